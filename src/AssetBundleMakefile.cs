@@ -1,0 +1,6 @@
+using UnityEngine;
+
+//! Core/AssetBundleMakeProvider
+public class AssetBundleMakefile : ScriptableObject
+{
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class InstantiateResourceAttribute : PropertyAttribute
+{
+	/// <summary>
+	/// Marker only; it holds no data.
+	/// </summary>
+	public InstantiateResourceAttribute()
+	{
+	}
+}

@@ -1,0 +1,5 @@
+public class NoticeInfo {
+	public int setting = 0;
+	public int mail = 0;
+	public int gacha = 0;
+}

@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class PaletteResource : ScriptableObject
+{
+	[SerializeField]
+	private Items[] m_Items;
+
+	private Dictionary<string, int> _hash;
+
+	// This: 返回一个索引
+	public Color this[int index] { get { return m_Items[index].color; } }
+
+	// This: 返回一个键值
+	public Color this[string symbol] { get { HashLoad(); return m_Items[HashFind(symbol)].color; } }
+
+	// Method: 查找数据，失败返回默认值
+	public Color find(string symbol, Color defaultvalue = default(Color))
+	{
+		HashLoad();
+		return HashContains(symbol) ? m_Items[HashFind(symbol)].color : defaultvalue;
+	}
+
+	// Method: 返回一个键值
+	public string symbol(int index) { return m_Items[index].symbol; }
+
+	// Method: 资源总数
+	public int count { get { return m_Items.Length; } }
+
+	// 加载内部哈希表
+	private void HashLoad()
+	{
+		if (_hash == null) { _hash = m_Items.SafeHashTable(it => ((Items)it).symbol); }
+	}
+
+	// 根据名称查找内部哈希表
+	private int HashFind(string symbol) { return _hash[symbol]; }
+
+	// 判断是否存在
+	private bool HashContains(string symbol) { return _hash.ContainsKey(symbol); }
+
+	[System.Serializable]
+	public class Items
+	{
+		public string symbol;
+		public Color color;
+	}
+}

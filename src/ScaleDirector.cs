@@ -1,0 +1,50 @@
+using UnityEngine;
+
+// #ScaleDirector
+// 3-Axis 크기 연출을 할 수 있는 컴포넌트.
+// 오브젝트 풀에 꼭 필요한 기본 컴포넌트로 생각할 것.
+[AddComponentMenu("GameFramework/Director/ScaleDirector")]
+public class ScaleDirector : MonoBehaviour {
+	
+	private float			m_Time;
+	
+	[SerializeField]
+	private Vector3			m_From;
+	[SerializeField]
+	private Vector3			m_To;
+	[SerializeField]
+	private AnimationCurve	m_Curve;
+
+	// OnEnable
+	void OnEnable() {
+		// Enabling restarts from time 0, so a pooled object replays each time it is activated.
+		m_Time = 0.0f;
+		Direction();
+	}
+	
+	// Update
+	void Update() {
+		m_Time += TimeService.deltaTime;
+		Direction();
+	}
+	
+	// Direction
+	void Direction() {
+		// Vector3.Lerp clamps its factor to 0..1, so curve overshoot cannot push the scale past
+		// From or To.
+		transform.localScale = Vector3.Lerp( m_From, m_To, m_Curve.Evaluate(m_Time) );
+	}
+	
+	// - Method
+	public void Play() {
+		m_Time = 0.0f;
+		Direction();
+	}
+	
+	public void Play( float amount ) {
+		// This jumps to a fraction of the last key's time, which needs at least one key. A last
+		// key at 2s with amount 0.25 gives 0.5s.
+		m_Time = m_Curve.keys[ m_Curve.length - 1 ].time * MathHelper.Clamp01( amount );
+		Direction();
+	}
+}

@@ -1,0 +1,568 @@
+using System;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+
+[AddComponentMenu("GameFramework/View/Viewport")]
+public class Viewport : MonoBehaviour
+{
+	/// <summary>
+	/// How the border texture fills the bars: Stretch uses the whole image, Tiling repeats it at
+	/// its pixel size.
+	/// </summary>
+	private enum WindowImageType
+	{
+		None,
+		Stretch,
+		Tiling
+	}
+
+	[Serializable]
+	private class WindowBox
+	{
+		[NonSerialized]
+		public Rect ltPosition = default(Rect);
+
+		[NonSerialized]
+		public Rect ltCoords = default(Rect);
+
+		[NonSerialized]
+		public Rect rbPosition = default(Rect);
+
+		[NonSerialized]
+		public Rect rbCoords = default(Rect);
+
+		public Color color = Color.black;
+
+		public Texture image;
+
+		public Viewport.WindowImageType type;
+
+		public float depth;
+
+		[Tooltip("写真撮影の機能を使うとOnGUIで表示されるはずのテクスチャが真っ黒になるのでスプライトを敷き詰めて同様の機能を再現する")]
+		public bool spriteMode;
+
+		public string spriteModeLayer = string.Empty;
+	}
+
+	/// <summary>
+	/// Lives on the border camera and draws the border image after that camera renders.
+	/// </summary>
+	private class WindowBoxBehaviour : MonoBehaviour
+	{
+		private Viewport thiz;
+
+		public void Load(Viewport viewport)
+		{
+			thiz = viewport;
+		}
+
+		private void OnPostRender()
+		{
+			if (thiz.m_WindowBox != null && thiz.m_WindowSetting != null && thiz.m_WindowSetting.image != null && thiz.m_WindowSetting.type != Viewport.WindowImageType.None)
+			{
+				if (thiz.m_WindowSetting.spriteMode)
+				{
+					// In sprite mode the border is made of tiled sprites instead, so nothing is
+					// drawn here.
+					return;
+				}
+				GL.PushMatrix();
+				// Pixel matrix with y flipped so the Rects from calcWindowBoxTexCoords are
+				// top-left based screen pixels.
+				GL.LoadPixelMatrix(0f, Screen.width, Screen.height, 0f);
+				Graphics.DrawTexture(thiz.m_WindowSetting.ltPosition, thiz.m_WindowSetting.image, thiz.m_WindowSetting.ltCoords, 0, 0, 0, 0);
+				Graphics.DrawTexture(thiz.m_WindowSetting.rbPosition, thiz.m_WindowSetting.image, thiz.m_WindowSetting.rbCoords, 0, 0, 0, 0);
+				GL.PopMatrix();
+			}
+		}
+	}
+
+	private GameObject m_WindowBox;
+
+	private Vector2 m_UpdateSize;
+
+	/// <summary>
+	/// Camera near and far planes captured at Start so stretching can always scale from the
+	/// originals.
+	/// </summary>
+	private Range m_NearFar;
+
+	private float m_FillStretch;
+
+	/// <summary>
+	/// Set by property changes; Update then recalculates the viewport once.
+	/// </summary>
+	private bool m_Dirty;
+
+	[SerializeField]
+	private bool m_FullScreen;
+
+	[SerializeField]
+	private bool m_PriorAspect;
+
+	[SerializeField]
+	private bool m_PriorFillRate;
+
+	[SerializeField]
+	private Range m_Width = default(Range);
+
+	[SerializeField]
+	private Range m_Height = default(Range);
+
+	[SerializeField]
+	private Viewport.WindowBox m_WindowSetting;
+
+	private bool _start;
+
+	public bool fullScreen
+	{
+		get
+		{
+			return m_FullScreen;
+		}
+		set
+		{
+			if (m_FullScreen != value)
+			{
+				m_FullScreen = value;
+				m_Dirty = true;
+			}
+		}
+	}
+
+	public bool priorAspect
+	{
+		get
+		{
+			return m_PriorAspect;
+		}
+		set
+		{
+			if (m_PriorAspect != value)
+			{
+				m_PriorAspect = value;
+				m_Dirty = true;
+			}
+		}
+	}
+
+	public bool priorFillRate
+	{
+		get
+		{
+			return m_PriorFillRate;
+		}
+		set
+		{
+			if (m_PriorFillRate != value)
+			{
+				m_PriorFillRate = value;
+				m_Dirty = true;
+			}
+		}
+	}
+
+	public float width { get; private set; }
+
+	public float height { get; private set; }
+
+	public float aspect { get; private set; }
+
+	public Rect range
+	{
+		get
+		{
+			return new Rect(m_Width.min, m_Height.min, m_Width.length, m_Height.length);
+		}
+	}
+
+	/// <summary>
+	/// Screen pixels per view unit; full screen averages both axes, otherwise the smaller one fits
+	/// the letterbox.
+	/// </summary>
+	public float density
+	{
+		get
+		{
+			float num = (float)Screen.width / width;
+			float num2 = (float)Screen.height / height;
+			if (fullScreen)
+			{
+				return (num + num2) / 2f;
+			}
+			return Mathf.Min(num, num2);
+		}
+	}
+
+	public float fillrateStretch
+	{
+		get
+		{
+			if (m_PriorFillRate)
+			{
+				return m_FillStretch;
+			}
+			return 1f;
+		}
+	}
+
+	public Rect lcdScreen { get; private set; }
+
+	public Vector2 lcdDensity
+	{
+		get
+		{
+			float num = (float)Screen.width / width;
+			float num2 = (float)Screen.height / height;
+			if (fullScreen)
+			{
+				return new Vector2(num, num2);
+			}
+			float num3 = Mathf.Min(num, num2);
+			return new Vector2(num3, num3);
+		}
+	}
+
+	private void Start()
+	{
+		// Guards against running twice when ApplyOnAwake or Apply has already started it.
+		if (_start)
+		{
+			return;
+		}
+		_start = true;
+		// Ranges are normalized before any min/max comparison below relies on them.
+		m_Width.Normalize();
+		m_Height.Normalize();
+		Camera component = GetComponent<Camera>();
+		m_NearFar.min = component.nearClipPlane;
+		m_NearFar.max = component.farClipPlane;
+		resetViewport();
+	}
+
+	private void Update()
+	{
+		if (isDirty())
+		{
+			resetViewport();
+		}
+	}
+
+	private bool isDirty()
+	{
+		if (m_Dirty)
+		{
+			return true;
+		}
+		if ((float)Screen.width != m_UpdateSize.x)
+		{
+			return true;
+		}
+		if ((float)Screen.height != m_UpdateSize.y)
+		{
+			return true;
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Builds the two bar rectangles; lt is the left or top bar, rb the right or bottom one.
+	/// </summary>
+	private void calcWindowBoxTexCoords()
+	{
+		if (m_WindowBox != null && m_WindowSetting != null && m_WindowSetting.image != null && m_WindowSetting.type != Viewport.WindowImageType.None)
+		{
+			Camera component = GetComponent<Camera>();
+			if (Screen.width == component.pixelWidth && Screen.height == component.pixelHeight)
+			{
+				m_WindowSetting.ltPosition = new Rect(0f, 0f, 0f, 0f);
+				m_WindowSetting.ltCoords = new Rect(0f, 0f, 0f, 0f);
+				m_WindowSetting.rbPosition = new Rect(0f, 0f, 0f, 0f);
+				m_WindowSetting.rbCoords = new Rect(0f, 0f, 0f, 0f);
+			}
+			else
+			{
+				// Bar thickness is half the unused pixels; on an axis with no gap it spans the
+				// full screen, e.g. 1280 screen and 960 camera width give two 160-pixel bars of
+				// full height.
+				float num = (Screen.width != component.pixelWidth) ? ((float)(Screen.width - component.pixelWidth) / 2f) : ((float)Screen.width);
+				float num2 = (Screen.height != component.pixelHeight) ? ((float)(Screen.height - component.pixelHeight) / 2f) : ((float)Screen.height);
+				// For tiling, texture coords above 1 repeat the image, e.g. a 160-pixel bar with a
+				// 64-pixel image gives 2.5.
+				float num3 = (m_WindowSetting.type != Viewport.WindowImageType.Stretch) ? (num / (float)m_WindowSetting.image.width) : 1f;
+				float num4 = (m_WindowSetting.type != Viewport.WindowImageType.Stretch) ? (num2 / (float)m_WindowSetting.image.height) : 1f;
+				m_WindowSetting.ltPosition = new Rect(0f, 0f, num, num2);
+				m_WindowSetting.ltCoords = new Rect(0f, 0f, num3, num4);
+				m_WindowSetting.rbPosition = new Rect((float)Screen.width - num, (float)Screen.height - num2, num, num2);
+				m_WindowSetting.rbCoords = new Rect(0f, 0f, num3, num4);
+			}
+		}
+	}
+
+	private void tilingWindowBoxSprite(GameObject root, string layer, Texture image)
+	{
+		if (root.transform.childCount > 0)
+		{
+			HierarchyService.ClearChild(root);
+		}
+		Camera component = root.GetComponent<Camera>();
+		Rect pixelRect = component.pixelRect;
+		root.layer = LayerMask.NameToLayer(layer);
+		component.cullingMask = LayerMask.GetMask(new string[]
+		{
+			layer
+		});
+		// Twice the camera pixel size per axis, in image-sized tiles, so tiles starting at minus
+		// that size cover the whole view.
+		int num = (int)MathHelper.Ceil(pixelRect.width * 2f / (float)image.width);
+		int num2 = (int)MathHelper.Ceil(pixelRect.height * 2f / (float)image.height);
+		for (int i = 0; i < num; i++)
+		{
+			for (int j = 0; j < num2; j++)
+			{
+				GameObject gameObject = new GameObject(string.Concat(new object[]
+				{
+					i,
+					":",
+					j
+				}));
+				SpriteRenderer spriteRenderer = gameObject.AddComponent<SpriteRenderer>();
+				gameObject.layer = root.layer;
+				gameObject.transform.parent = root.transform;
+				// Sprites go near the far plane so they sit behind anything else this camera could
+				// see.
+				gameObject.transform.position = new Vector3((float)i * (float)image.width - pixelRect.width, (float)j * (float)image.height - pixelRect.height, root.transform.localPosition.z + component.farClipPlane - 1f);
+				// Pixels per unit of 1 makes one sprite unit equal one texture pixel; the cast
+				// needs a Texture2D.
+				spriteRenderer.sprite = Sprite.Create((Texture2D)image, new Rect(0f, 0f, (float)image.width, (float)image.height), Vector2.zero, 1f);
+			}
+		}
+	}
+
+	private void internalApplyIPhone()
+	{
+		internalApplyAndroid();
+	}
+
+	private void internalApplyPSM()
+	{
+	}
+
+	private void internalApplyAndroid()
+	{
+		Camera component = GetComponent<Camera>();
+		if (m_FullScreen)
+		{
+			component.aspect = aspect;
+			component.rect = new Rect(0f, 0f, 1f, 1f);
+			lcdScreen = component.pixelRect;
+			if (m_WindowBox != null)
+			{
+				UnityEngine.Object.Destroy(m_WindowBox);
+				m_WindowBox = null;
+			}
+		}
+		else
+		{
+			// num2 is screen aspect over target aspect; below 1 the screen is taller, so bars go
+			// top and bottom, otherwise left and right.
+			float num = (float)Screen.width / (float)Screen.height;
+			Rect rect = component.rect;
+			float num2 = num / aspect;
+			float num3 = 1f / num2;
+			if (num2 < 1f)
+			{
+				rect.width = 1f;
+				rect.height = num2;
+				rect.x = 0f;
+				// Centers the view, e.g. num2 0.75 leaves 0.125 of the height above and below.
+				rect.y = (1f - num2) / 2f;
+			}
+			else
+			{
+				rect.width = num3;
+				rect.height = 1f;
+				rect.x = (1f - num3) / 2f;
+				rect.y = 0f;
+			}
+			component.rect = rect;
+			rect.width = (float)Screen.width * rect.width;
+			rect.height = (float)Screen.height * rect.height;
+			rect.x = (float)Screen.width * rect.x;
+			rect.y = (float)Screen.height * rect.y;
+			lcdScreen = rect;
+			// Bars exist only when aspects differ; otherwise any old border object is destroyed.
+			if (num2 != 1f || num3 != 1f)
+			{
+				if (m_WindowSetting != null)
+				{
+					if (m_WindowBox == null)
+					{
+						m_WindowBox = new GameObject("~WindowBox");
+						m_WindowBox.transform.parent = base.gameObject.transform;
+						m_WindowBox.transform.localPosition = Vector3.zero;
+						m_WindowBox.transform.localScale = Vector3.one;
+						m_WindowBox.transform.localEulerAngles = Vector3.zero;
+						m_WindowBox.AddComponent<Camera>();
+						m_WindowBox.AddComponent<WindowBoxBehaviour>();
+					}
+					Camera component2 = m_WindowBox.GetComponent<Camera>();
+					component2.clearFlags = CameraClearFlags.SolidColor;
+					component2.backgroundColor = m_WindowSetting.color;
+					// Culls nothing, so the border camera only clears to the border color before
+					// drawing.
+					component2.cullingMask = 0;
+					component2.orthographic = true;
+					component2.orthographicSize = component.orthographicSize;
+					component2.nearClipPlane = component.nearClipPlane;
+					component2.farClipPlane = component.farClipPlane;
+					component2.depth = m_WindowSetting.depth;
+					WindowBoxBehaviour component3 = m_WindowBox.GetComponent<WindowBoxBehaviour>();
+					component3.Load(this);
+					calcWindowBoxTexCoords();
+					if (m_WindowSetting.spriteMode)
+					{
+						tilingWindowBoxSprite(m_WindowBox, m_WindowSetting.spriteModeLayer, m_WindowSetting.image);
+					}
+				}
+			}
+			else if (m_WindowBox != null)
+			{
+				UnityEngine.Object.Destroy(m_WindowBox);
+				m_WindowBox = null;
+			}
+		}
+	}
+
+	private void resetViewport()
+	{
+		// With an empty width or height range nothing is fitted, but the size is recorded so
+		// Update does not retry every frame.
+		if (m_Width.IsEmpty() || m_Height.IsEmpty())
+		{
+			m_UpdateSize.x = (float)Screen.width;
+			m_UpdateSize.y = (float)Screen.height;
+			m_Dirty = false;
+			return;
+		}
+		m_FillStretch = 1f;
+		if (m_PriorAspect)
+		{
+			float num = (float)Screen.width / (float)Screen.height;
+			// Widest and narrowest aspects the ranges allow, e.g. width 960..1280 and height
+			// 640..720 give 1.333 to 2.
+			float num2 = m_Width.min / m_Height.max;
+			float num3 = m_Width.max / m_Height.min;
+			if (num2 <= num && num <= num3)
+			{
+				// Prefers the screen height clamped to range, then derives width from the screen
+				// aspect; falls back to width first if that width is out of range.
+				float num4 = MathHelper.Clamp((float)Screen.height, m_Height.min, m_Height.max);
+				float num5 = num4 * num;
+				if (m_Width.min <= num5 && num5 <= m_Width.max)
+				{
+					width = MathHelper.Clamp(num5, m_Width.min, m_Width.max);
+					height = MathHelper.Clamp(num4, m_Height.min, m_Height.max);
+				}
+				else
+				{
+					num5 = MathHelper.Inside((float)Screen.width, m_Width.min, m_Width.max);
+					num4 = num5 / num;
+					width = MathHelper.Clamp(num5, m_Width.min, m_Width.max);
+					height = MathHelper.Clamp(num4, m_Height.min, m_Height.max);
+				}
+			}
+			else if (num < num2)
+			{
+				width = m_Width.min;
+				height = m_Height.max;
+			}
+			else
+			{
+				width = m_Width.max;
+				height = m_Height.min;
+			}
+			// When the screen is smaller than the view on both axes, the stretch factor shrinks
+			// orthographic size and clip planes by the same ratio.
+			if (m_PriorFillRate && (float)Screen.width < width && (float)Screen.height < height)
+			{
+				m_FillStretch = Mathf.Max(width / (float)Screen.width, height / (float)Screen.height);
+			}
+		}
+		else
+		{
+			float num6 = 1f;
+			float num7 = 1f;
+			if ((float)Screen.width < m_Width.min)
+			{
+				num6 = m_Width.min / (float)Screen.width;
+			}
+			if ((float)Screen.width > m_Width.max)
+			{
+				num6 = m_Width.max / (float)Screen.width;
+			}
+			if ((float)Screen.height < m_Height.min)
+			{
+				num7 = m_Height.min / (float)Screen.height;
+			}
+			if ((float)Screen.height > m_Height.max)
+			{
+				num7 = m_Height.max / (float)Screen.height;
+			}
+			// Without aspect priority the axis needing the larger scale drives the other, then
+			// both are clamped.
+			if (num6 > num7)
+			{
+				width = MathHelper.Clamp((float)Screen.width, m_Width.min, m_Width.max);
+				height = MathHelper.Clamp((float)Screen.height * num6, m_Height.min, m_Height.max);
+			}
+			else
+			{
+				width = MathHelper.Clamp((float)Screen.width * num7, m_Width.min, m_Width.max);
+				height = MathHelper.Clamp((float)Screen.height, m_Height.min, m_Height.max);
+			}
+		}
+		// The aspect computed here is applied to the camera by internalApplyAndroid below.
+		aspect = width / height;
+		lcdScreen = new Rect(0f, 0f, (float)Screen.width, (float)Screen.height);
+		Camera component = GetComponent<Camera>();
+		if (m_FillStretch > 1f)
+		{
+			component.orthographicSize = height / 2f / m_FillStretch;
+			component.nearClipPlane = m_NearFar.min / m_FillStretch;
+			component.farClipPlane = m_NearFar.max / m_FillStretch;
+		}
+		else
+		{
+			component.orthographicSize = height / 2f;
+			component.nearClipPlane = m_NearFar.min;
+			component.farClipPlane = m_NearFar.max;
+		}
+		// All platforms use this path here; it also rebuilds the border camera.
+		internalApplyAndroid();
+		m_UpdateSize.x = (float)Screen.width;
+		m_UpdateSize.y = (float)Screen.height;
+		m_Dirty = false;
+	}
+
+	public void ApplyOnAwake()
+	{
+		Start();
+	}
+
+	/// <summary>
+	/// Before Start this runs the full setup, later it just refits the viewport.
+	/// </summary>
+	public void Apply()
+	{
+		if (!_start)
+		{
+			Start();
+		}
+		else
+		{
+			resetViewport();
+		}
+	}
+}
