@@ -91,7 +91,7 @@ public static class ExtensionsAnimator {
     }
 
 	// normal값을 기준으로 해당 상태로 재생을 돌입한다.
-	public static void PlayFrom(this Animator anim, string stateName, float normalizedTime ) {
+	public static void PlayFrom(this Animator anim, string stateName, float normalizedTime = 0f ) {
 
 		// Gets Animator
 		if( anim != null && anim.gameObject.activeInHierarchy ) {

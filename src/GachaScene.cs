@@ -396,7 +396,7 @@ public class GachaScene : BaseBehaviour {
     /// <summary>
     /// 非同期の画面切り替え
     /// </summary>
-    public static void ChangeAsync(MonoBehaviour coroutine, UnityAction failed) {
+    public static void ChangeAsync(MonoBehaviour coroutine, UnityAction failed = null) {
         TransisionController.Show();
         // The network busy state is left manual until the info call ends; it is set back to
         // automatic after the result.

@@ -674,7 +674,7 @@ public class GamePuzzle : BaseBehaviour
                 GameScene.Argument argument = SceneService.argument["Game"] as GameScene.Argument;
                 if(argument != null)
                 {
-                    PlayScene.Change(argument.room, argument.isextra ? argument.extra : ExtraMode.None, SingletonBehaviour<GameScene>.instance.result);
+                    PlayScene.Change(argument.room, argument.isextra ? (ExtraMode)argument.extra : ExtraMode.None, SingletonBehaviour<GameScene>.instance.result);
                 }
                 else
                 {

@@ -14,6 +14,7 @@ public enum InputState
     /// Free is 0, so an unset state reads as no input.
     /// </summary>
     Free = 0,
+    Idle = Free,
     Push,
     Hold,
     Release,

@@ -392,7 +392,7 @@ public class MaidScene : BaseBehaviour
 	/// </summary>
 	/// <param name="coroutine">コルーチン起動用Mono.</param>
 	/// <param name="failed">失敗した場合.</param>
-	public static void ChangeAsync(MonoBehaviour coroutine, UnityAction failed)
+	public static void ChangeAsync(MonoBehaviour coroutine, UnityAction failed = null)
 	{
 		TransisionController.Show();
 

@@ -10,6 +10,9 @@ public enum MaidType {
 	Blue,
 	Green,
 	Yellow,
+
+	// the puzzle's names for the same maids
+	MAID_FIRE = Red, MAID_WATER = Blue, MAID_EARTH = Green, MAID_WIND = Yellow,
 }
 
 public enum MaidDrop {

@@ -550,7 +550,7 @@ public class MyroomScene : BaseBehaviour
 		}
 	}
 
-	public static void ChangeAsyncRelogin(MonoBehaviour coroutine, UnityAction success)
+	public static void ChangeAsyncRelogin(MonoBehaviour coroutine, UnityAction success = null)
 	{
 		if (!TransisionController.shown)
 			TransisionController.Show();

@@ -1576,7 +1576,7 @@ public class PlayScene : BaseBehaviour
     /// 通信して待ってからシーン切替.
     /// </summary>
     public static void ChangeAsync(   MonoBehaviour coroutine,
-                                            UnityAction failed)
+                                            UnityAction failed = null)
     {
         TransisionController.Show();
 
