@@ -913,7 +913,7 @@ public class PopupController : BaseBehaviour
   //=========================================================
   ///! お知らせ.
   //=========================================================
-  public static void ShowInfomation(UnityEngine.Events.UnityAction close, UnityEngine.Events.UnityAction failed) {
+  public static void ShowInfomation(UnityEngine.Events.UnityAction close = null, UnityEngine.Events.UnityAction failed = null) {
     if (current == instance.m_PopupItemInfomation) {
       return;
     }
@@ -1307,6 +1307,7 @@ public class PopupController : BaseBehaviour
       };
       popup.close = delegate () {
         PopupController.Hide();
+        failed.SafeInvoke();
       };
       popup.Select(param);
       return;
@@ -1867,10 +1868,9 @@ public class PopupController : BaseBehaviour
         return;
       };
       popup.close = delegate () {
+        // Event clear is shown on close when eventstatus is 1, and finish is passed on to it.
         if (result.eventstatus == 1) {
-          // finish is not passed to the clear dialog here, so it does not run when the event is
-          // cleared.
-          ShowEventClear(ContentService.Utility.Text("POP_EVENT_CLEAR"), null);
+          ShowEventClear(ContentService.Utility.Text("POP_EVENT_CLEAR"), finish);
         } else {
           finish.SafeInvoke();
           Hide();

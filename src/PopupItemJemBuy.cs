@@ -138,7 +138,7 @@ public class PopupItemJemBuy : PopupItem
         if (m_State.step == 0)
         {
             NetworkService.busyManual = true;
-            IAPReceipt receipt = InAppPurchase.Receipt();
+            IAPReceipt receipt = PurchaseService.Receipt();
             if (receipt != null)
             {
                 // Step -1 matches no branch, so nothing runs while the server request is pending.
