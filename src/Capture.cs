@@ -413,11 +413,11 @@ public class ButtonSprite2D : HUDBehaviour
 					var obj = PickupService.GetObjectFromLCD(cam, pos);
 					ret = (click.gameObject == obj);
 				}
-				if(ret && context.HasBounds())
+				if(ret && HUDContext.Utility.HasBounds(context))
 				{
 					var hit = PickupService.GetHitFromLCD(cam, pos);
 					if(hit != null) {
-						ret = context.IsValidateBoundsPoint(hit.point);
+						ret = HUDContext.Utility.IsValidateBoundsPoint(context, hit.point);
 					}
 					else {
 						ret = false;
@@ -478,7 +478,7 @@ public class ButtonSprite2D : HUDBehaviour
 			case InputState.Release:
 			case InputState.Cancel:
 
-				if(hover == InputHover.Out) {
+				if(hover != InputHover.Hover) {
 					if(m_Sprites != null && m_Sprites.free != null) {
 						m_Renderer.sprite = m_Sprites.free;
 					}

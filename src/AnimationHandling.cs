@@ -1,0 +1,43 @@
+using UnityEngine;
+
+/// <summary>
+/// Tells the receiver (the root of its hierarchy when none is set) that the animation of this
+/// object ended: it sends OnAnimatedLabel(this) once per activation, when the Animator's state has
+/// played through (at once when there is no Animator). symbol tells the labels apart.
+/// </summary>
+[AddComponentMenu("GameFramework/Animation/AnimationHandling")]
+public class AnimationHandling : MonoBehaviour
+{
+	[SerializeField] private string m_Symbol;
+	[SerializeField] private GameObject m_Receiver;
+	private Animator m_Animator;
+	private bool m_Sent;
+
+	public string symbol { get { return m_Symbol; } }
+
+	void OnEnable()
+	{
+		// Each activation plays the label again and reports its end again.
+		m_Sent = false;
+		m_Animator = GetComponent<Animator>();
+	}
+
+	void Update()
+	{
+		if (m_Sent)
+		{
+			return;
+		}
+		if (m_Animator != null && m_Animator.enabled)
+		{
+			AnimatorStateInfo __info = m_Animator.GetCurrentAnimatorStateInfo(0);
+			if (__info.loop || __info.normalizedTime < 1.0f)
+			{
+				return;
+			}
+		}
+		m_Sent = true;
+		GameObject __receiver = (m_Receiver != null) ? m_Receiver : transform.root.gameObject;
+		__receiver.SendMessage("OnAnimatedLabel", this);
+	}
+}
