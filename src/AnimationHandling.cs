@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Tells the receiver (the root of its hierarchy when none is set) that the animation of this
+/// Tells the receiver (else the nearest ancestor that handles it) that the animation of this
 /// object ended: it sends OnAnimatedLabel(this) once per activation, when the Animator's state has
 /// played through (at once when there is no Animator). symbol tells the labels apart.
 /// </summary>
@@ -37,7 +37,30 @@ public class AnimationHandling : MonoBehaviour
 			}
 		}
 		m_Sent = true;
-		GameObject __receiver = (m_Receiver != null) ? m_Receiver : transform.root.gameObject;
-		__receiver.SendMessage("OnAnimatedLabel", this);
+		GameObject __receiver = (m_Receiver != null) ? m_Receiver : Receiver();
+		if (__receiver != null)
+		{
+			__receiver.SendMessage("OnAnimatedLabel", this);
+		}
+	}
+
+	/// <summary>
+	/// The nearest object above this one holding a behaviour with an OnAnimatedLabel method, as
+	/// SendMessageUpwards would reach it.
+	/// </summary>
+	GameObject Receiver()
+	{
+		const System.Reflection.BindingFlags __flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+		for (Transform __t = transform.parent; __t != null; __t = __t.parent)
+		{
+			foreach (MonoBehaviour __behaviour in __t.GetComponents<MonoBehaviour>())
+			{
+				if (__behaviour != null && __behaviour.GetType().GetMethod("OnAnimatedLabel", __flags) != null)
+				{
+					return __t.gameObject;
+				}
+			}
+		}
+		return null;
 	}
 }
