@@ -83,15 +83,15 @@ public class HttpConnection : MonoBehaviour
 		// on this connection.
 		m_State = 2;
 
-		// The callback passed to the call fires first, then the subscribed OnComplete event.
-		if (m_OnComplete != null)
-		{
-			m_OnComplete(this);
-		}
-
+		// The subscribed OnComplete event fires first, then the callback passed to the call.
 		if (this.OnComplete != null)
 		{
 			this.OnComplete(this);
+		}
+
+		if (m_OnComplete != null)
+		{
+			m_OnComplete(this);
 		}
 	}
 

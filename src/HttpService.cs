@@ -51,8 +51,8 @@ public static class HttpService
 		}
 		http = Instantiate();
 		http.GET(url);
-		// This handler destroys the connection object and frees the slot, so a new request can
-		// start only after it has run.
+		// This handler destroys the connection object (at the end of the frame) and frees the
+		// slot before the caller's callback runs, so the callback can start a new request.
 		http.OnComplete += OnComplete;
 		return http;
 	}
@@ -99,6 +99,21 @@ public static class HttpService
 		}
 		http = Instantiate();
 		http.POST(url, form, complete);
+		http.OnComplete += OnComplete;
+		return http;
+	}
+	/// <summary>
+	/// 指定URLにJSONを送信します。完了で関数が呼ばれます。
+	/// </summary>
+	/// <param name="complete">完了のイベントハンドラ</param>
+	public static HttpConnection POST(string url, System.Collections.IDictionary json, HttpConnection.HttpEvent complete)
+	{
+		if (null != http)
+		{
+			return null;
+		}
+		http = Instantiate();
+		http.POST(url, json, complete);
 		http.OnComplete += OnComplete;
 		return http;
 	}
