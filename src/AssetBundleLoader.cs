@@ -185,6 +185,10 @@ public static class AssetBundleLoader
         if( __request != null )
         {
             yield return __request;
+        }
+        // A package that gives no bundle (bytes the engine cannot read) fails like a missing file.
+        if( __request != null && __request.assetBundle != null )
+        {
             BundlesAttach(bind, __request.assetBundle);
 
             if( finish != null )

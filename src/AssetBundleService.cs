@@ -280,11 +280,24 @@ public static class AssetBundleService
 	}
 	public static class Utility
 	{
+		// A package that could not be bound leaves maids and texts empty: the lookups below then
+		// give these built-in defaults (no bomb, no profile text, empty names) instead of throwing.
+		private static MaidParamResource Maid(MaidType maid)
+		{
+			// MaidType values start at 1, so value 1 maps to maids[0].
+			var index = (int)maid-1;
+			return (index >= 0 && index < AssetBundleService.maids.Length) ? AssetBundleService.maids[index] : null;
+		}
+		private static string Text(int table, int type)
+		{
+			return (table < AssetBundleService.texts.Length && AssetBundleService.texts[table] != null)
+				? AssetBundleService.texts[table][type.ToString()] : string.Empty;
+		}
 		public static MaidParamResource.Bomb MaidBomb(
 				MaidType maid, int rank)
 		{
-			// MaidType values start at 1, so value 1 maps to maids[0].
-			var bombs = AssetBundleService.maids[(int)maid-1].maidbomb;
+			if (Maid(maid) == null) return new MaidParamResource.Bomb();
+			var bombs = Maid(maid).maidbomb;
 			// Rank is 1-based and clamped. With 3 bombs, rank 0 gives bombs[0] and rank 5 gives
 			// bombs[2].
 			return bombs[MathHelper.Clamp(rank-1, 0, bombs.Length-1)];
@@ -292,7 +305,8 @@ public static class AssetBundleService
 		public static MaidParamResource.Profile MaidProf(
 				MaidType maid, int rank)
 		{
-			var profs = AssetBundleService.maids[(int)maid-1].maidprofile;
+			if (Maid(maid) == null) return new MaidParamResource.Profile { text = string.Empty };
+			var profs = Maid(maid).maidprofile;
 			// Profiles are taken as sorted by ascending rank, and the last one whose rank is not
 			// above the given rank wins. With ranks 1, 5 and 10, rank 7 gives the rank-5 profile,
 			// and a rank below 1 gives profs[0].
@@ -309,7 +323,8 @@ public static class AssetBundleService
 		/// </summary>
 		public static bool MaidProfIsRenew(MaidType maid, int rank)
 		{
-			var profs = AssetBundleService.maids[(int)maid-1].maidprofile;
+			if (Maid(maid) == null) return false;
+			var profs = Maid(maid).maidprofile;
 			for (int ie = profs.Length-1; ie >= 0; --ie) {
 				if (rank == profs[ie].rank) {
 					return true;
@@ -320,16 +335,16 @@ public static class AssetBundleService
 		public static void MaidDrop(MaidType maid,
 				out string maidropname, out string maidropeffect)
 		{
-			maidropname = AssetBundleService.maids[(int)maid-1].maidrop;
-			maidropeffect = AssetBundleService.maids[(int)maid-1].maidropeffect;
+			maidropname = Maid(maid) != null ? Maid(maid).maidrop : string.Empty;
+			maidropeffect = Maid(maid) != null ? Maid(maid).maidropeffect : string.Empty;
 		}
 		public static string MailCategory(int type)
 		{
-			return AssetBundleService.texts[0][type.ToString()];
+			return Text(0, type);
 		}
 		public static string MailTitle(int type)
 		{
-			return AssetBundleService.texts[1][type.ToString()];
+			return Text(1, type);
 		}
 		public static Sprite Priform(int id)
 		{

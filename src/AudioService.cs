@@ -22,7 +22,7 @@ public static class AudioService
 	private static bool IsBGM(AudioLabel label)
 	{
 		// Only these labels follow the music setting. All others use the sound-effect setting.
-		if (label == AudioLabel.Bgm  || label == AudioLabel.BgmGameRed
+		if (label == AudioLabel.BgmTitle || label == AudioLabel.BgmGameRed
 			|| label == AudioLabel.BgmGameBlue
 			|| label == AudioLabel.BgmGameGreen
 			|| label == AudioLabel.BgmGameYellow

@@ -3,7 +3,7 @@ using UnityEngine;
 public class StorageHandle
 {
 	public string path = null;
-	public StorageDocument document = null;
+	public StorageDocument document = default(StorageDocument);
 	public System.Action<object> finished = null;
 	/// <summary>
 	/// Starts null, with position and length zero; this class sets none of them.

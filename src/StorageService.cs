@@ -223,8 +223,8 @@ public static class StorageService
 		yield return 0;
 		if(cnt > 0)
 		{
-			// Files go first, then directories; folders are listed parents-first, so nested
-			// folders may not be empty when deleted.
+			// Files go first, then directories; folders are listed parents-first, so they are
+			// deleted last-first, each nested folder before its parent.
 			for (int i = 0; i < fcnt; i++)
 			{
 				File.Delete(files[i]);
@@ -238,7 +238,7 @@ public static class StorageService
 			}
 			for (int i = 0; i < dcnt; i++)
 			{
-				Directory.Delete(directories[i]);
+				Directory.Delete(directories[dcnt - 1 - i]);
 				if (async.finished != null)
 				{
 					async.finished((fcnt + i) / cnt);
