@@ -1,0 +1,50 @@
+// Stand-ins for the Unity attributes the game puts on its classes and fields. SerializeField, HideInInspector and
+// DefaultExecutionOrder are read by EngineHost (wired scene parts, update order); the others are editor hints.
+using System;
+
+namespace UnityEngine
+{
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class SerializeField : Attribute { }
+
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class HideInInspector : Attribute { }
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class AddComponentMenu : Attribute
+	{
+		public AddComponentMenu(string menuName) { }
+	}
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class ExecuteInEditMode : Attribute { }
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public class DefaultExecutionOrder : Attribute
+	{
+		public DefaultExecutionOrder(int order) { this.order = order; }
+
+		public int order { get; private set; }
+	}
+
+	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+	public abstract class PropertyAttribute : Attribute { }
+
+	public class TooltipAttribute : PropertyAttribute
+	{
+		public TooltipAttribute(string tooltip) { }
+	}
+
+	public sealed class RangeAttribute : PropertyAttribute
+	{
+		public RangeAttribute(float min, float max) { }
+	}
+
+	public sealed class TextAreaAttribute : PropertyAttribute { }
+}
+
+namespace UnityEngine.Scripting
+{
+	// Keeps a member through code stripping; nothing to do here.
+	public class PreserveAttribute : Attribute { }
+}
