@@ -6,12 +6,6 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-	public enum SendMessageOptions
-	{
-		RequireReceiver = 0,
-		DontRequireReceiver = 1,
-	}
-
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> m_Components = new List<Component>();
@@ -36,6 +30,8 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return m_Transform; } }
+
+		public GameObject gameObject { get { return this; } }
 
 		public int layer { get; set; }
 
@@ -104,25 +100,15 @@ namespace UnityEngine
 
 		public T GetComponentInChildren<T>()
 		{
-			return GetComponentInChildren<T>(false);
-		}
-
-		public T GetComponentInChildren<T>(bool includeInactive)
-		{
 			List<T> list = new List<T>();
-			Collect(this, list, true, includeInactive);
+			Collect(this, list, true, false);
 			return list.Count > 0 ? list[0] : default(T);
 		}
 
 		public T[] GetComponentsInChildren<T>()
 		{
-			return GetComponentsInChildren<T>(false);
-		}
-
-		public T[] GetComponentsInChildren<T>(bool includeInactive)
-		{
 			List<T> list = new List<T>();
-			Collect(this, list, true, includeInactive);
+			Collect(this, list, true, false);
 			return list.ToArray();
 		}
 
@@ -140,26 +126,10 @@ namespace UnityEngine
 			}
 		}
 
+		// Calls the method on every MonoBehaviour of this object (disabled ones too, as Unity does).
 		public void SendMessage(string methodName)
 		{
-			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			SendMessage(methodName, null, options);
-		}
-
-		// Calls the method on every MonoBehaviour of this object (disabled ones too, as Unity does).
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			bool received = EngineHost.Deliver(this, methodName, value);
-			if (!received && options == SendMessageOptions.RequireReceiver)
+			if (!EngineHost.Deliver(this, methodName, null))
 			{
 				Debug.LogError("SendMessage " + methodName + " has no receiver! (" + name + ")");
 			}
