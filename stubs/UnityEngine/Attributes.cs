@@ -44,9 +44,3 @@ namespace UnityEngine
 
 	public sealed class TextAreaAttribute : PropertyAttribute { }
 }
-
-namespace UnityEngine.Scripting
-{
-	// Keeps a member through code stripping; nothing to do here.
-	public class PreserveAttribute : Attribute { }
-}

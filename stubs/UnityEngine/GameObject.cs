@@ -100,8 +100,13 @@ namespace UnityEngine
 
 		public T GetComponentInChildren<T>()
 		{
+			return GetComponentInChildren<T>(false);
+		}
+
+		public T GetComponentInChildren<T>(bool includeInactive)
+		{
 			List<T> list = new List<T>();
-			Collect(this, list, true, false);
+			Collect(this, list, true, includeInactive);
 			return list.Count > 0 ? list[0] : default(T);
 		}
 
