@@ -20,7 +20,7 @@ namespace UnityEngine
 
 	public sealed class AssetBundleCreateRequest : AsyncOperation
 	{
-		internal AssetBundleCreateRequest() { isDone = true; progress = 1f; }
+		internal AssetBundleCreateRequest() { m_Done = true; m_Progress = 1f; }
 
 		public AssetBundle assetBundle { get { return null; } }
 	}
