@@ -57,5 +57,10 @@ namespace UnityEngine
 		{
 			return EngineHost.StartCoroutine(this, routine);
 		}
+
+		public void StopCoroutine(Coroutine routine)
+		{
+			if (routine != null && routine.m_Owner == this) routine.m_Done = true;
+		}
 	}
 }

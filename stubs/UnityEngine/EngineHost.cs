@@ -544,20 +544,48 @@ namespace UnityEngine
 
 		// ---- scenes ----
 
-		// Builds a loaded scene's content: a root per behaviour with its wired parts, then wakes them.
+		// Loads the first scene at once, before the first frame, as the player does; the host's boot objects
+		// (made inactive, with their components) are roots of that scene and wake with its content.
+		public static void Start(string scene, params GameObject[] boot)
+		{
+			s_Boot = boot;
+			// Out of every scene until the load, so the single load does not unload them.
+			foreach (GameObject g in boot) if (g != null) g.m_SceneHandle = 0;
+			SceneManager.LoadScene(scene);
+			SceneManager.ApplyRequests();
+			s_Boot = null;
+		}
+
+		static GameObject[] s_Boot;
+
+		// Builds a loaded scene's content: a root per behaviour with its wired parts; then every behaviour of
+		// the scene wakes (Awake, OnEnable) in [DefaultExecutionOrder] order.
 		internal static void BuildScene(string name, int handle)
 		{
 			List<GameObject> roots = new List<GameObject>();
 			foreach (Type type in s_Scenes[name])
 			{
 				GameObject go = new GameObject(type.Name);
-				go.m_SceneHandle = handle;
 				go.m_ActiveSelf = false;
 				Component c = AddComponent(go, type, false);
 				if (c != null) Wire(c, new HashSet<Type> { type });
 				roots.Add(go);
 			}
-			foreach (GameObject go in roots) go.SetActive(true);
+			if (s_Boot != null) roots.InsertRange(0, s_Boot.Where(g => g != null));
+			List<MonoBehaviour> wake = new List<MonoBehaviour>();
+			foreach (GameObject go in roots)
+			{
+				go.m_SceneHandle = handle;
+				go.m_ActiveSelf = true;
+				foreach (GameObject g in Subtree(go, true))
+				{
+					foreach (Component c in g.m_Components) if (c is MonoBehaviour) wake.Add((MonoBehaviour)c);
+				}
+			}
+			foreach (MonoBehaviour mb in wake.OrderBy(m => m.m_Order))
+			{
+				if (!mb.m_Destroyed && mb.gameObject.activeInHierarchy) Wake(mb);
+			}
 		}
 
 		static bool Serialized(FieldInfo f)
