@@ -122,11 +122,8 @@ namespace UnityEngine
 		{
 			hit = new RaycastHit();
 			overlap = false;
-			Transform t = sphere.transform;
-			Vector3 scale = t.lossyScale;
-			float scaled = Math.Max(Math.Abs(scale.x), Math.Max(Math.Abs(scale.y), Math.Abs(scale.z)));
-			float R = sphere.radius * scaled;
-			Vector3 c = t.localToWorldMatrix.MultiplyPoint3x4(sphere.center);
+			float R = sphere.worldRadius;
+			Vector3 c = sphere.transform.localToWorldMatrix.MultiplyPoint3x4(sphere.center);
 			Vector3 oc = origin - c;
 			float reach = R + r;
 			float cc = oc.sqrMagnitude - reach * reach;

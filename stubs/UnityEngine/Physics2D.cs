@@ -10,6 +10,8 @@ namespace UnityEngine
 	{
 		public Collider2D collider { get { return null; } }
 		public float distance { get { return 0f; } }
+		public Vector2 point { get { return Vector2.zero; } }
+		public Vector2 normal { get { return Vector2.zero; } }
 	}
 
 	public static class Physics2D
