@@ -40,6 +40,8 @@ namespace UnityEngine
 		public RenderingPath renderingPath { get; set; } = RenderingPath.UsePlayerSettings;
 		public bool useOcclusionCulling { get; set; } = true;
 		public bool hdr { get; set; }
+		// Where it would draw; null for the screen.
+		public RenderTexture targetTexture { get; set; }
 		// The normalised viewport rect (0..1 of the screen).
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
