@@ -42,7 +42,6 @@ namespace UnityEngine
 	public struct AnimatorClipInfo
 	{
 		public AnimationClip clip { get; internal set; }
-		public float weight { get; internal set; }
 	}
 
 	public class Animator : Behaviour
@@ -122,7 +121,7 @@ namespace UnityEngine
 		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
 		{
 			Layer layer = GetLayer(layerIndex);
-			return new AnimatorClipInfo[] { new AnimatorClipInfo { clip = layer.clip, weight = 1f } };
+			return new AnimatorClipInfo[] { new AnimatorClipInfo { clip = layer.clip } };
 		}
 
 		public void SetBool(string name, bool value) { m_Bools[name] = value; }

@@ -14,6 +14,7 @@ namespace UnityEngine
 
 		// No bundle is ever made, so these are never reached; a bundle holds nothing.
 		public string[] GetAllAssetNames() { return new string[0]; }
+		public bool Contains(string name) { return false; }
 		public T LoadAsset<T>(string name) where T : Object { return null; }
 		public void Unload(bool unloadAllLoadedObjects) { }
 	}

@@ -1,5 +1,5 @@
 // Stand-in for Unity's AudioSource and AudioClip: plain, nothing is heard. An AudioSource holds its settings;
-// after Play it is playing (its time advancing with Time at `pitch`) until Stop, or until the clip's end when
+// after Play it is playing (its time advancing with Time) until Stop, or until the clip's end when
 // it does not loop. A placeholder clip lasts 1 second.
 namespace UnityEngine
 {
@@ -20,9 +20,7 @@ namespace UnityEngine
 
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
-		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 
 		// Brings the play position up to the current time.
 		void Advance()
@@ -30,7 +28,7 @@ namespace UnityEngine
 			float now = Time.time;
 			if (m_Playing && !m_Paused && clip != null)
 			{
-				m_Time += (now - m_Seen) * pitch;
+				m_Time += (now - m_Seen);
 				if (m_Time >= clip.length)
 				{
 					if (loop && clip.length > 0f) m_Time %= clip.length;
@@ -78,7 +76,5 @@ namespace UnityEngine
 
 		// A one-shot is fire-and-forget: it does not change the source's own state.
 		public void PlayOneShot(AudioClip clip) { }
-
-		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 	}
 }
