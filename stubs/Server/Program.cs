@@ -1,8 +1,24 @@
-// Stand-in of the game's server (see README). Filled in by the network work.
+// Stand-in of the game's server (see GameServer.cs): a console program on 127.0.0.1.
+// Usage: dotnet run --project stubs/Server -- [--port N]   (default 8790, the player's default --server URL)
+using System;
+using System.Threading;
+
 public static class Program
 {
 	public static int Main(string[] args)
 	{
+		int port = 8790;
+		for (int i = 0; i < args.Length; ++i)
+		{
+			if (args[i] == "--port" && i + 1 < args.Length && int.TryParse(args[i + 1], out port)) ++i;
+			else { Console.Error.WriteLine("usage: Server [--port N]"); return 2; }
+		}
+		GameServer server = GameServer.Start(port);
+		Console.WriteLine("server stand-in listening on " + server.url + " (Ctrl+C stops it)");
+		ManualResetEvent stop = new ManualResetEvent(false);
+		Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
+		stop.WaitOne();
+		server.Stop();
 		return 0;
 	}
 }

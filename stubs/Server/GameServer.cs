@@ -1,0 +1,589 @@
+// Stand-in of the game's server (the real one is not part of this project). It listens on 127.0.0.1 and
+// answers every API that the game's NetworkService calls: POST <url><APIName> with the arguments as a JSON
+// object (and the session's "id"/"token"), replied with a JSON object of the fields the client reads plus
+// "error" (0 ok, else a ServerTypes.Error code). Replies are computed from the request and a small in-memory
+// state (accounts, currencies, hearts and their timer, maids, items and their timers, mail, news, coin shop,
+// gacha and roulette tokens); it also serves the URL list, a package catalog (XML) and plain package bytes.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.Json;
+using System.Threading.Tasks;
+
+public sealed class GameServer
+{
+	// error codes of ServerTypes.Error
+	const int Etcetera = 1, JewelEmpty = 2, ItemEmpty = 5, HeartEmpty = 6, CoinEmpty = 7, GachaRefresh = 13;
+	const int HeartMax = 5, HeartSeconds = 1800, HeartPrice = 5;
+	const int MakeSeconds = 7200, MakeNeed = 10, BoostPrice = 3, FormNeed = 10, RetryPrice = 100, ContinuePrice = 500;
+	const string Contents = "1";
+	static readonly string[] Packages = { "m0000.pkg", "s0000.pkg", "t0000.pkg" };
+	static readonly int[] ShopProduct = { 1, 2, 3 }, ShopPrice = { 5, 20, 50 }, ShopNum = { 1000, 5000, 15000 };
+	static readonly int[] PurchaseJewel = { 10, 30, 60, 130, 280, 600 };
+	static readonly int[][] GachaPrizes = { new[] { 1, 120, 500 }, new[] { 1, 110, 1 }, new[] { 1, 210, 5 }, new[] { 1, 212, 5 },
+		new[] { 2, 300, 3 }, new[] { 2, 302, 3 }, new[] { 2, 400, 1 }, new[] { 2, 200, 1 } };
+	const int GachaPrice = 5;
+
+	class Maid { public int rank = 1, exp, pt, maidrop, pd = MakeNeed, boost; public long until; public List<int> forms = new List<int> { 0 }; }
+	class Item { public int num, drop = MakeNeed, boost; public long until; }
+	class Mail { public int id, type, read, itemid, itemnum; public bool deleted, received; public long time; public string message; }
+	class User
+	{
+		public string id, pass, name, token, backup, backuppass, gachatoken, roulettetoken;
+		public int level = 1, exp, jewel = 10, coin = 1000, heart = HeartMax, closet = 1, princess, tutorial, score;
+		public long heartfrom;
+		public Maid[] maids = { new Maid(), new Maid(), new Maid(), new Maid() };
+		public Item[] items = { new Item(), new Item(), new Item() };
+		public List<Mail> mails = new List<Mail>();
+	}
+
+	readonly HttpListener m_Listener = new HttpListener();
+	readonly Dictionary<string, User> m_Users = new Dictionary<string, User>();
+	readonly Random m_Random = new Random();
+	readonly object m_Lock = new object();
+
+	public string url { get; private set; }
+
+	// Starts listening on 127.0.0.1:port (0 takes a free port).
+	public static GameServer Start(int port)
+	{
+		if (port == 0)
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+		}
+		GameServer server = new GameServer();
+		server.url = "http://127.0.0.1:" + port + "/";
+		server.m_Listener.Prefixes.Add(server.url);
+		server.m_Listener.Start();
+		Task.Run(server.Loop);
+		return server;
+	}
+
+	public void Stop()
+	{
+		m_Listener.Stop();
+		m_Listener.Close();
+	}
+
+	async Task Loop()
+	{
+		while (m_Listener.IsListening)
+		{
+			HttpListenerContext context;
+			try { context = await m_Listener.GetContextAsync(); }
+			catch (Exception) { return; }
+			try { Handle(context); }
+			catch (Exception e) { Console.Error.WriteLine("server: " + e); }
+		}
+	}
+
+	void Handle(HttpListenerContext context)
+	{
+		string api = context.Request.Url.AbsolutePath.Trim('/');
+		string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+		byte[] bytes;
+		int status = 200;
+		string type = "application/json";
+		if (context.Request.HttpMethod == "GET")
+		{
+			// the pages the URL list points at.
+			bytes = Encoding.UTF8.GetBytes("<html><body>" + WebUtility.HtmlEncode(api) + " (server stand-in)</body></html>");
+			type = "text/html";
+		}
+		else
+		{
+			Dictionary<string, object> reply;
+			lock (m_Lock)
+			{
+				reply = Answer(api, body);
+			}
+			if (reply == null) { status = 404; reply = new Dictionary<string, object> { { "error", Etcetera } }; }
+			bytes = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(reply));
+		}
+		Console.WriteLine("server: " + context.Request.HttpMethod + " /" + api + " -> " + status);
+		context.Response.StatusCode = status;
+		context.Response.ContentType = type;
+		context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+		context.Response.Close();
+	}
+
+	static long Now() { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
+
+	// ---- requests
+	class Args
+	{
+		readonly JsonElement m_Root;
+		public Args(string body)
+		{
+			try { m_Root = JsonDocument.Parse(string.IsNullOrEmpty(body) ? "{}" : body).RootElement; }
+			catch (JsonException) { m_Root = JsonDocument.Parse("{}").RootElement; }
+		}
+		JsonElement? Get(string key)
+		{
+			JsonElement value;
+			return m_Root.ValueKind == JsonValueKind.Object && m_Root.TryGetProperty(key, out value) ? value : (JsonElement?)null;
+		}
+		public string Str(string key) { JsonElement? v = Get(key); return v.HasValue && v.Value.ValueKind == JsonValueKind.String ? v.Value.GetString() : string.Empty; }
+		public int Int(string key) { JsonElement? v = Get(key); return v.HasValue && v.Value.ValueKind == JsonValueKind.Number ? v.Value.GetInt32() : 0; }
+		public bool Bool(string key) { JsonElement? v = Get(key); return v.HasValue && v.Value.ValueKind == JsonValueKind.True; }
+		public Args Obj(string key) { JsonElement? v = Get(key); return new Args(v.HasValue ? v.Value.GetRawText() : "{}"); }
+		public int Sum(string key)
+		{
+			JsonElement? v = Get(key);
+			return v.HasValue && v.Value.ValueKind == JsonValueKind.Array ? v.Value.EnumerateArray().Where(e => e.ValueKind == JsonValueKind.Number).Sum(e => e.GetInt32()) : Int(key);
+		}
+		public int At(string key, int index)
+		{
+			JsonElement? v = Get(key);
+			return v.HasValue && v.Value.ValueKind == JsonValueKind.Array && index < v.Value.GetArrayLength() && v.Value[index].ValueKind == JsonValueKind.Number ? v.Value[index].GetInt32() : 0;
+		}
+	}
+
+	static Dictionary<string, object> Reply(int error = 0) { return new Dictionary<string, object> { { "error", error } }; }
+
+	Dictionary<string, object> Answer(string api, string body)
+	{
+		Args a = new Args(body);
+		Dictionary<string, object> r = Reply();
+		switch (api)
+		{
+		case "APIGetURL":
+			r["license"] = url + "license"; r["help"] = url + "help"; r["credit"] = url + "credit";
+			return r;
+		case "APIDownloadCatalog":
+			r["status"] = a.Str("version") == Contents ? 0 : 1;
+			r["catalog"] = Catalog(); r["contents"] = Contents;
+			return r;
+		case "APIDownloadPackage":
+			if (!Packages.Contains(a.Str("name"))) return Reply(Etcetera);
+			r["package"] = Convert.ToBase64String(Encoding.UTF8.GetBytes("stand-in package " + a.Str("name") + " " + a.Str("tag")));
+			return r;
+		case "APIRefresh":
+			r["updateappli"] = false; r["updateasset"] = false;
+			return r;
+		case "APIEntry":
+			{
+				User user = new User { id = Token(8), pass = Token(8), name = a.Str("name"), heartfrom = Now() };
+				user.mails.Add(new Mail { id = 1, type = 1, itemid = 100, itemnum = 5, time = Now(), message = "Welcome! 5 jewels for you." });
+				m_Users[user.id] = user;
+				r["userid"] = user.id; r["password"] = user.pass;
+				return r;
+			}
+		case "APILogin":
+			{
+				User user;
+				if (!m_Users.TryGetValue(a.Str("userid"), out user) || user.pass != a.Str("password"))
+				{
+					// unknown or moved away (restored elsewhere).
+					r = Reply(Etcetera); r["invalid"] = true;
+					return r;
+				}
+				user.token = Token(16);
+				r["token"] = user.token; r["login"] = true; r["invalid"] = false;
+				r["eventedwin"] = false; r["evented"] = 0; r["eventedmode"] = 0;
+				return r;
+			}
+		case "APIBackupRestore":
+			{
+				User user = m_Users.Values.FirstOrDefault(u => u.backup != null && u.backup == a.Str("code") && u.backuppass == a.Str("pass"));
+				if (user == null) return Reply(Etcetera);
+				// the account moves to the new device: the old password no longer logs in.
+				user.pass = Token(8); user.token = null; user.backup = null;
+				r["userid"] = user.id; r["password"] = user.pass; r["name"] = user.name;
+				return r;
+			}
+		}
+
+		User u;
+		if (!m_Users.TryGetValue(a.Str("id"), out u) || u.token == null || u.token != a.Str("token")) return null == Known(api) ? null : Reply(Etcetera);
+		Hearts(u);
+		switch (api)
+		{
+		case "APIBackupID":
+			u.backup = Token(8); u.backuppass = m_Random.Next(1000, 10000).ToString();
+			r["code"] = u.backup; r["pass"] = u.backuppass;
+			return r;
+		case "APIUserInfo":
+			Profile(u, r); Currency(u, r);
+			r["heartprice"] = HeartPrice;
+			r["priitem"] = 3;
+			r["priitemid"] = new[] { 400, 401, 402 };
+			r["priitemnum"] = u.items.Select(i => i.num).ToArray();
+			r["priitemdrop"] = u.items.Select(i => i.drop).ToArray();
+			r["priitemboost"] = u.items.Select(i => i.boost).ToArray();
+			r["priitemprice"] = u.items.Select(i => MakeNeed).ToArray();
+			r["priitemstate"] = u.items.Select(i => State(i.until)).ToArray();
+			r["priitemtime"] = u.items.Select(i => Rest(i.until)).ToArray();
+			r["notifysetting"] = 0; r["notifygacha"] = 0;
+			r["mail"] = u.mails.Count(m => !m.deleted && m.read == 0);
+			r["ranking"] = 1; r["rankingprincess"] = new[] { u.closet }; r["rankingscore"] = new[] { u.score };
+			r["rankingrank"] = new[] { 1 }; r["rankingname"] = new[] { u.name };
+			r["scroll"] = "Welcome to the server stand-in.";
+			return r;
+		case "APIInfomation":
+			r["message"] = 2;
+			r["messagedate"] = new[] { "2026/12/01", "2026/12/10" };
+			r["messagetext"] = new[] { "The server stand-in is up.", "Hearts come back one every 30 minutes." };
+			return r;
+		case "APIMailInfo":
+			{
+				List<Mail> mails = u.mails.Where(m => !m.deleted).ToList();
+				r["mail"] = mails.Count;
+				r["mailid"] = mails.Select(m => m.id).ToArray();
+				r["mailtype"] = mails.Select(m => m.type).ToArray();
+				r["mailread"] = mails.Select(m => m.read).ToArray();
+				r["maildelete"] = mails.Select(m => m.received).ToArray();
+				r["mailtime"] = mails.Select(m => m.time).ToArray();
+				return r;
+			}
+		case "APIMailDetails":
+			{
+				Mail mail = u.mails.FirstOrDefault(m => m.id == a.Int("mailid") && !m.deleted);
+				if (mail == null) return Reply(Etcetera);
+				mail.read = 1;
+				r["message"] = mail.message;
+				if (!mail.received && mail.itemid != 0)
+				{
+					mail.received = true;
+					r["receive"] = 1;
+					r["receiveitemid"] = new[] { mail.itemid };
+					r["receiveitemnum"] = new[] { Give(u, mail.itemid, mail.itemnum) };
+				}
+				else { r["receive"] = 0; r["receiveitemid"] = new int[0]; r["receiveitemnum"] = new int[0]; }
+				return r;
+			}
+		case "APIMailDelete":
+			{
+				Mail mail = u.mails.FirstOrDefault(m => m.id == a.Int("mailid"));
+				if (mail == null) return Reply(Etcetera);
+				mail.deleted = true;
+				return r;
+			}
+		case "APIHeartBuy":
+			// status 1 bought, 2 already full, 3 not enough jewels.
+			if (u.heart >= HeartMax) r["status"] = 2;
+			else if (u.jewel < HeartPrice) r["status"] = 3;
+			else { u.jewel -= HeartPrice; u.heart = HeartMax; Hearts(u); r["status"] = 1; r["jewel"] = u.jewel; r["heart"] = u.heart; }
+			r["hearttime"] = HeartTime(u);
+			return r;
+		case "APICoinShop":
+			r["shop"] = ShopProduct.Length; r["shopproduct"] = ShopProduct; r["shopprice"] = ShopPrice; r["shopnum"] = ShopNum;
+			return r;
+		case "APICoinBuy":
+			{
+				int index = Array.IndexOf(ShopProduct, a.Int("product"));
+				if (index < 0) r = Reply(Etcetera);
+				else if (u.jewel < ShopPrice[index]) r = Reply(JewelEmpty);
+				else { u.jewel -= ShopPrice[index]; u.coin += ShopNum[index]; }
+				r["coin"] = u.coin; r["jewel"] = u.jewel;
+				return r;
+			}
+		case "APIInAppPurchase":
+			{
+				// a receipt of one of the game's jewel products ("...jewelN").
+				string product = a.Obj("receipt").Str("product");
+				int n;
+				int at = product.LastIndexOf("jewel", StringComparison.Ordinal);
+				if (at < 0 || !int.TryParse(product.Substring(at + 5), out n) || n < 1 || n > PurchaseJewel.Length) r = Reply(Etcetera);
+				else u.jewel += PurchaseJewel[n - 1];
+				r["jewel"] = u.jewel;
+				return r;
+			}
+		case "APIGachaInfo":
+			Profile(u, r); Currency(u, r);
+			u.gachatoken = Token(8);
+			r["price"] = GachaPrice; r["token"] = u.gachatoken;
+			r["gachakind"] = GachaPrizes.Select(p => p[0]).ToArray();
+			r["gachaid"] = GachaPrizes.Select(p => p[1]).ToArray();
+			r["gachanum"] = GachaPrizes.Select(p => p[2]).ToArray();
+			r["updateappli"] = false; r["updateasset"] = false;
+			return r;
+		case "APIGachaLot":
+			{
+				if (u.gachatoken == null || u.gachatoken != a.Str("gachatoken")) return Reply(GachaRefresh);
+				if (u.jewel < GachaPrice) return Reply(JewelEmpty);
+				u.jewel -= GachaPrice;
+				int[] prize = GachaPrizes[m_Random.Next(GachaPrizes.Length)];
+				r["itemcount"] = Give(u, prize[1], prize[2]);
+				r["jewel"] = u.jewel; r["heart"] = u.heart; r["hearttime"] = HeartTime(u);
+				r["gachakind"] = prize[0]; r["gachaid"] = prize[1]; r["gachanum"] = prize[2]; r["price"] = GachaPrice;
+				return r;
+			}
+		case "APIMaidInfo":
+			Currency(u, r);
+			r["closet"] = u.closet; r["princess"] = u.princess; r["maid"] = 4;
+			r["maidid"] = new[] { 1, 2, 3, 4 };
+			r["maidpt"] = u.maids.Select(m => m.pt).ToArray();
+			r["maidptneed"] = u.maids.Select(m => FormNeed).ToArray();
+			r["maidptstate"] = u.maids.Select(m => m.pt >= FormNeed ? 1 : 0).ToArray();
+			r["maidrop"] = u.maids.Select(m => m.maidrop).ToArray();
+			r["maidpd"] = u.maids.Select(m => m.pd).ToArray();
+			r["maidpdneed"] = u.maids.Select(m => MakeNeed).ToArray();
+			r["maidpdstate"] = u.maids.Select(m => m.pd >= MakeNeed ? 1 : 0).ToArray();
+			r["maidrank"] = u.maids.Select(m => m.rank).ToArray();
+			r["maidprice"] = u.maids.Select(m => RankPrice(m)).ToArray();
+			r["maidexp"] = u.maids.Select(m => m.exp).ToArray();
+			r["maidexpnext"] = u.maids.Select(m => RankExp(m)).ToArray();
+			r["maidstate"] = u.maids.Select(m => State(m.until)).ToArray();
+			r["maidropjewel"] = u.maids.Select(m => m.boost).ToArray();
+			r["maidroptimer"] = u.maids.Select(m => Rest(m.until)).ToArray();
+			r["updateappli"] = false; r["updateasset"] = false;
+			return r;
+		}
+
+		Maid maid = (a.Int("maid") >= 1 && a.Int("maid") <= 4) ? u.maids[a.Int("maid") - 1] : null;
+		Item item = (a.Int("item") >= 400 && a.Int("item") <= 402) ? u.items[a.Int("item") - 400] : null;
+		switch (api)
+		{
+		case "APIMaidDetails":
+			if (maid == null) return Reply(Etcetera);
+			r["rank"] = maid.rank; r["exp"] = maid.exp; r["expnext"] = RankExp(maid);
+			return r;
+		case "APIMaidRankUP":
+			if (maid == null) return Reply(Etcetera);
+			// result 0 ranked up, 4 not enough coins.
+			if (u.coin < RankPrice(maid)) { r["result"] = 4; return r; }
+			u.coin -= RankPrice(maid); maid.rank++; maid.exp = 0;
+			r["result"] = 0; r["coin"] = u.coin; r["rank"] = maid.rank; r["exp"] = maid.exp; r["expnext"] = RankExp(maid); r["coinnext"] = RankPrice(maid);
+			return r;
+		case "APIMaidFormOpen":
+			if (maid == null) return Reply(Etcetera);
+			if (maid.pt < FormNeed) { r["result"] = 1; r["pt"] = maid.pt; r["ptnext"] = FormNeed; return r; }
+			maid.pt -= FormNeed; maid.forms.Add(maid.forms.Count);
+			r["result"] = 0; r["form"] = maid.forms.Count - 1; r["pt"] = maid.pt; r["ptnext"] = FormNeed;
+			return r;
+		case "APIMaidFormList":
+			if (maid == null) return Reply(Etcetera);
+			r["list"] = maid.forms.Count; r["listform"] = maid.forms.ToArray();
+			r["listnew"] = maid.forms.Select((f, i) => i == maid.forms.Count - 1 && i > 0).ToArray();
+			return r;
+		case "APIPriFormChange":
+			if (maid == null || !maid.forms.Contains(a.Int("form"))) return Reply(Etcetera);
+			u.closet = a.Int("maid"); u.princess = a.Int("form");
+			r["princess"] = u.princess; r["newstate"] = 0;
+			return r;
+		case "APIMaidropMake":
+			{
+				if (maid == null) return Reply(Etcetera);
+				// status 0 started, 1 not enough drops or already making.
+				if (maid.pd < MakeNeed || maid.until != 0) { r["status"] = 1; return r; }
+				maid.pd -= MakeNeed; maid.until = Now() + MakeSeconds; maid.boost = BoostPrice;
+				r["status"] = 0; r["jewel"] = u.jewel; r["drops"] = maid.pd; r["boost"] = maid.boost; r["time"] = Rest(maid.until);
+				return r;
+			}
+		case "APIMaidropMakeBoost":
+			// status 0 already done, 1 not enough jewels, 2 finished now.
+			if (maid == null) return Reply(Etcetera);
+			if (maid.until == 0) { r["status"] = 0; return r; }
+			if (u.jewel < maid.boost) { r["status"] = 1; return r; }
+			u.jewel -= maid.boost; maid.until = 0; maid.boost = 0; maid.maidrop++;
+			r["status"] = 2; r["jewel"] = u.jewel; r["maidrop"] = maid.maidrop; r["boost"] = 0; r["time"] = 0L;
+			return r;
+		case "APIMaidropMakeComplete":
+			// status 2 finished, 0 not yet.
+			if (maid == null) return Reply(Etcetera);
+			if (maid.until == 0 || maid.until > Now()) { r["status"] = 0; return r; }
+			maid.until = 0; maid.boost = 0; maid.maidrop++;
+			r["status"] = 2; r["maidrop"] = maid.maidrop; r["boost"] = 0; r["time"] = 0L;
+			return r;
+		case "APIPrincessItem":
+			r["jewel"] = u.jewel; r["item"] = 3;
+			r["itemid"] = new[] { 400, 401, 402 };
+			r["itemnum"] = u.items.Select(i => i.num).ToArray();
+			r["itemdrop"] = u.items.Select(i => i.drop).ToArray();
+			r["itemboost"] = u.items.Select(i => i.boost).ToArray();
+			r["itemprice"] = u.items.Select(i => MakeNeed).ToArray();
+			r["itemstate"] = u.items.Select(i => State(i.until)).ToArray();
+			r["itemtime"] = u.items.Select(i => Rest(i.until)).ToArray();
+			return r;
+		case "APIPrincessItemMake":
+			if (item == null) return Reply(Etcetera);
+			if (item.drop < MakeNeed || item.until != 0) { r["status"] = 3; return r; }
+			item.drop -= MakeNeed; item.until = Now() + MakeSeconds; item.boost = BoostPrice;
+			r["status"] = 0; r["jewel"] = u.jewel; r["drop"] = item.drop; r["boost"] = item.boost; r["time"] = Rest(item.until);
+			return r;
+		case "APIPrincessItemMakeBoost":
+			if (item == null) return Reply(Etcetera);
+			if (item.until == 0) { r["status"] = 0; return r; }
+			if (u.jewel < item.boost) { r["status"] = 1; return r; }
+			u.jewel -= item.boost; item.until = 0; item.boost = 0; item.num++;
+			r["status"] = 2; r["jewel"] = u.jewel; r["item"] = item.num; r["boost"] = 0; r["time"] = 0L;
+			return r;
+		case "APIPrincessItemMakeComplete":
+			if (item == null) return Reply(Etcetera);
+			if (item.until == 0 || item.until > Now()) { r["status"] = 0; return r; }
+			item.until = 0; item.boost = 0; item.num++;
+			r["status"] = 2; r["item"] = item.num; r["boost"] = 0; r["time"] = 0L;
+			return r;
+		case "APIRouletteInfo":
+			{
+				Currency(u, r);
+				u.roulettetoken = Token(8);
+				// twelve faces: ranks 1-3, numbers 1-4 (the built-in stages).
+				int[] ranks = Enumerable.Range(0, 12).Select(i => i % 3 + 1).ToArray();
+				int[] numbers = Enumerable.Range(0, 12).Select(i => i / 3 + 1).ToArray();
+				r["token"] = u.roulettetoken; r["stage"] = 12; r["nextstage"] = 12;
+				r["stagerank"] = ranks; r["stagenumber"] = numbers; r["nextstagerank"] = ranks; r["nextstagenumber"] = numbers;
+				r["stageclear"] = new bool[12]; r["nextstageclear"] = new bool[12];
+				r["stagetiara"] = new uint[12]; r["nextstagetiara"] = new uint[12];
+				r["retryprice"] = RetryPrice; r["eventmode"] = 0; r["eventtime"] = 0L;
+				r["complete"] = false; r["updateappli"] = false; r["updateasset"] = false; r["updatedate"] = false;
+				r["compbonus"] = 1; r["compbonusid"] = new[] { 100 }; r["compbonusnum"] = new[] { 5 }; r["compbonushave"] = new[] { u.jewel };
+				r["prize"] = 1; r["prizeid"] = new[] { 120 }; r["prizenum"] = new[] { 300 };
+				r["priitemstate"] = u.items.Select(i => State(i.until)).ToArray();
+				r["priitemprice"] = u.items.Select(i => i.num).ToArray();
+				r["priitemtime"] = u.items.Select(i => Rest(i.until)).ToArray();
+				return r;
+			}
+		case "APIRouletteLot":
+			{
+				if (u.roulettetoken == null || u.roulettetoken != a.Str("roulettetoken")) return Reply(Etcetera);
+				// the first turn is free, each turn again costs coins.
+				if (a.Int("times") > 0)
+				{
+					if (u.coin < RetryPrice) return Reply(CoinEmpty);
+					u.coin -= RetryPrice;
+					r["coinnum"] = u.coin;
+				}
+				int face = m_Random.Next(12);
+				r["stagerank"] = face % 3 + 1; r["stagenumber"] = face / 3 + 1;
+				r["hearttime"] = HeartTime(u); r["updatedate"] = false;
+				return r;
+			}
+		case "APIPuzzleStart":
+		case "APIPuzzleRetry":
+			{
+				if (u.heart <= 0) return Reply(HeartEmpty);
+				bool[] use = { a.Bool("item1"), a.Bool("item2"), a.Bool("item3") };
+				for (int i = 0; i < 3; ++i) if (use[i] && u.items[i].num <= 0) return Reply(ItemEmpty);
+				for (int i = 0; i < 3; ++i) if (use[i]) u.items[i].num--;
+				if (u.heart >= HeartMax) u.heartfrom = Now();
+				u.heart--;
+				r["heart"] = u.heart; r["hearttime"] = HeartTime(u);
+				r["item"] = 3; r["itemid"] = new[] { 400, 401, 402 }; r["itemnum"] = u.items.Select(i => i.num).ToArray();
+				if (api == "APIPuzzleStart")
+				{
+					r["coin"] = u.coin; r["maid"] = 4; r["maidid"] = new[] { 1, 2, 3, 4 };
+					r["maidrop"] = u.maids.Select(m => m.maidrop).ToArray();
+				}
+				return r;
+			}
+		case "APIPuzzleContinue":
+			if (!a.Bool("movie"))
+			{
+				if (u.coin < ContinuePrice) return Reply(CoinEmpty);
+				u.coin -= ContinuePrice;
+			}
+			r["coin"] = u.coin;
+			return r;
+		case "APIPuzzleGameover":
+			Spend(u, a.Obj("score"));
+			r["coin"] = u.coin; r["heart"] = u.heart; r["hearttime"] = HeartTime(u);
+			r["maid"] = 4; r["maidid"] = new[] { 1, 2, 3, 4 }; r["maidrop"] = u.maids.Select(m => m.maidrop).ToArray();
+			r["continueheart"] = 1; r["continuecoin"] = ContinuePrice;
+			return r;
+		case "APIPuzzleResult":
+			{
+				Args s = a.Obj("score");
+				Spend(u, s);
+				int erase = s.Sum("erases"), fall = s.Sum("falls"), tiara = s.Sum("crowns");
+				int caught = s.Int("maid1drop") + s.Int("maid2drop") + s.Int("maid3drop") + s.Int("maid4drop");
+				int exp = erase + fall + tiara + caught, coin = exp * 10;
+				for (int i = 0; i < 4; ++i) u.maids[i].pt += s.At("crowns", i);
+				int before = u.level;
+				u.coin += coin; u.exp += exp; u.score += exp;
+				while (u.exp >= u.level * 100) { u.exp -= u.level * 100; u.level++; }
+				r["coin"] = u.coin; r["heart"] = u.heart; r["hearttime"] = HeartTime(u);
+				r["maid"] = 4; r["maidid"] = new[] { 1, 2, 3, 4 }; r["maidrop"] = u.maids.Select(m => m.maidrop).ToArray();
+				r["resultdeletepd"] = erase; r["resultcatchpd"] = caught; r["resultfallpd"] = fall; r["resulttiara"] = tiara;
+				r["resultexp"] = exp; r["resultcoin"] = coin;
+				r["level"] = u.level; r["levelup"] = before; r["exp"] = u.exp; r["expnext"] = u.level * 100;
+				r["scoretotal"] = u.score; r["scoreget"] = exp; r["scorerank"] = 1;
+				r["bonus"] = 0; r["bonuslevel"] = new int[0]; r["bonusitemid"] = new int[0]; r["bonusitemnum"] = new int[0];
+				r["eventkind"] = 0; r["eventstatus"] = 0; r["eventbefore"] = 0; r["eventafter"] = 0; r["eventend"] = 0;
+				r["eventpresent"] = 0; r["eventpresenttarget"] = new int[0]; r["eventpresentid"] = new int[0]; r["eventpresentnum"] = new int[0];
+				r["eventget"] = 0; r["eventgetid"] = new int[0]; r["eventgetnum"] = new int[0];
+				return r;
+			}
+		case "APIEventInfo":
+			// no event running.
+			r["eventstatus"] = 0; r["maidnow"] = 0; r["maidtarget"] = 0; r["maidprize"] = 0;
+			r["maidprizetarget"] = new int[0]; r["maidprizeid"] = new int[0]; r["maidprizecnt"] = new int[0];
+			r["witchnow"] = 0; r["witchtarget"] = 0; r["witchsuccess"] = 0; r["witchsuccessid"] = new int[0]; r["witchsuccesscnt"] = new int[0];
+			return r;
+		case "APITutorialSequence":
+			u.tutorial = a.Int("sequence");
+			return r;
+		case "APIPushRegist":
+		case "APIPushUnregist":
+			return r;
+		}
+		return null;
+	}
+
+	static string Known(string api) { return api.StartsWith("API", StringComparison.Ordinal) ? api : null; }
+
+	string Token(int length)
+	{
+		const string chars = "abcdefghijklmnopqrstuvwxyz0123456789";
+		return new string(Enumerable.Range(0, length).Select(i => chars[m_Random.Next(chars.Length)]).ToArray());
+	}
+
+	static string Catalog()
+	{
+		StringBuilder xml = new StringBuilder();
+		xml.Append("<?xml version=\"1.0\" encoding=\"utf-8\"?><catalog><versions><version name=\"v").Append(Contents).Append("\" code=\"").Append(Contents).Append("\"/></versions>");
+		xml.Append("<packages windows=\"1\" android=\"1\" ios=\"1\">");
+		foreach (string name in Packages) xml.Append("<package name=\"").Append(name).Append("\" version=\"").Append(Contents).Append("\"/>");
+		xml.Append("</packages></catalog>");
+		return xml.ToString();
+	}
+
+	// hearts come back one every HeartSeconds up to HeartMax.
+	static void Hearts(User u)
+	{
+		if (u.heart >= HeartMax) { u.heartfrom = Now(); return; }
+		long gained = (Now() - u.heartfrom) / HeartSeconds;
+		if (gained <= 0) return;
+		u.heart = (int)Math.Min(HeartMax, u.heart + gained);
+		u.heartfrom = u.heart >= HeartMax ? Now() : u.heartfrom + gained * HeartSeconds;
+	}
+
+	static int HeartTime(User u) { return u.heart >= HeartMax ? 0 : (int)(u.heartfrom + HeartSeconds - Now()); }
+	static long Rest(long until) { return until == 0 ? 0 : Math.Max(0, until - Now()); }
+	static int State(long until) { return until == 0 ? 0 : (until > Now() ? 2 : 3); }
+	static int RankPrice(Maid m) { return m.rank * 1000; }
+	static int RankExp(Maid m) { return m.rank * 100; }
+
+	static void Profile(User u, Dictionary<string, object> r) { r["level"] = u.level; r["exp"] = u.exp; r["expnext"] = u.level * 100; }
+	static void Currency(User u, Dictionary<string, object> r) { r["jewel"] = u.jewel; r["coin"] = u.coin; r["heart"] = u.heart; r["hearttime"] = HeartTime(u); }
+
+	// gives an item and returns the count now held.
+	static int Give(User u, int id, int num)
+	{
+		if (id == 100) return u.jewel += num;
+		if (id == 110) return u.heart += num;
+		if (id == 120) return u.coin += num;
+		if (id >= 200 && id <= 203) return u.maids[id - 200].pt += num;
+		if (id >= 210 && id <= 213) return u.maids[id - 210].pd += num;
+		if (id >= 300 && id <= 303) return u.maids[id - 300].maidrop += num;
+		if (id >= 400 && id <= 402) return u.items[id - 400].num += num;
+		if (id == 214) return u.items[0].drop += num;
+		if (id == 216) return u.items[1].drop += num;
+		if (id == 218) return u.items[2].drop += num;
+		return num;
+	}
+
+	// the maid drops a round used.
+	static void Spend(User u, Args score)
+	{
+		for (int i = 0; i < 4; ++i) u.maids[i].maidrop = Math.Max(0, u.maids[i].maidrop - score.At("maidrop", i));
+	}
+}
