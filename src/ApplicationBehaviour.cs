@@ -132,7 +132,8 @@ public abstract class ApplicationBehaviour<T> : SingletonBehaviour<T> where T : 
         ApplicationService.Regist(
             typeof(TimeService),
             0,
-            "Awake"
+            "Awake",
+            "Update"
             );
         if (m_HintTouchpad)
         {

@@ -42,7 +42,7 @@ public static class Extensions {
 	// -------------------------------------
 	
 	// Prefab을 객체화 한다.
-	public static GameObject InstantiatePrefab( Object prefab ) {
+	public static GameObject InstantiatePrefab( this Object prefab ) {
 		GameObject go = GameObject.Instantiate( prefab ) as GameObject;
 		// The prefab's name is copied so the instance drops the "(Clone)" suffix Unity appends.
 		go.name = prefab.name;
@@ -51,7 +51,7 @@ public static class Extensions {
 	
 	// Object를 제거
 	// IDispose문제로 지역 변수로 잡고 있을 경우 모두 Dispose 처리 해줘야 하는 문제가 발생
-	public static void DestoryObject( Object obj ) {
+	public static void DestoryObject( this Object obj ) {
 		// Destroy is not allowed in edit mode, so DestroyImmediate is used there.
 		if( !Application.isPlaying ) GameObject.DestroyImmediate( obj );
 		else GameObject.Destroy( obj );
@@ -131,4 +131,11 @@ public static class Extensions {
 			o.hideFlags = HideFlags.HideInInspector;
 		}
 	}
+}
+
+// The array forms (`objects.ObjectsHideFlags()`, `components.DestoryComponents()`): `this` cannot
+// join `params`, so they hand on to the params forms above.
+public static class ExtensionsObjects {
+	public static void ObjectsHideFlags( this Object[] obj ) { Extensions.ObjectsHideFlags( obj ); }
+	public static void DestoryComponents( this object[] components ) { Extensions.DestoryComponents( components ); }
 }

@@ -232,11 +232,12 @@ public static class HardwareService
 	public static void Localize(string localize)
 	{
 		HardwareService.localize = localize;
-		// The string must hold a '-'; "ja" alone leaves a single item and items[1] throws
-		// IndexOutOfRangeException, and null throws before splitting.
-		string[] items = localize.Split(new string[] { "-" }, System.StringSplitOptions.None);
-		// For "ja-JP" the locale becomes "JP" and the language becomes "ja"; anything after a
-		// second '-' is dropped.
+		// The string must hold a '-' or a '_' (the hint list writes both, "ja-JP" and "en_US"); "ja"
+		// alone leaves a single item and items[1] throws IndexOutOfRangeException, and null throws
+		// before splitting.
+		string[] items = localize.Split(new string[] { "-", "_" }, System.StringSplitOptions.None);
+		// For "ja-JP" or "ja_JP" the locale becomes "JP" and the language becomes "ja"; anything
+		// after a second separator is dropped.
 		lc_locale = items[1];
 		lc_language = items[0];
 	}

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Text;
 using System.Security;
-using System.Runtime.Remoting.Contexts;
 using System.Collections;
 
 [AddComponentMenu("GameFramework/Network/Http Connection")]

@@ -67,7 +67,7 @@ public static class MathHelper {
 	/// 指定値がstartからendの間にあるときの割合を返す。startからendの外だった場合はstart又はendに補正され、
 	/// 結果的に常に0～1の値になる。
 	/// </summary>
-	public static float Amount01(int lerp, int start, int end) {
+	public static float Amount01(this int lerp, int start, int end) {
 		int sub1 = lerp - start;
 		int sub2 = end - start;
 		return (sub2 == 0) ? 0 : Clamp01((float) sub1 / sub2);

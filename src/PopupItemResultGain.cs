@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using ContentService;
+using static ContentService;
 
 [AddComponentMenu("Scripts/Game Main/Sub Scene/Popup Item Result Gain")]
 public class PopupItemResultGain : MonoBehaviour

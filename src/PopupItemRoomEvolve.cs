@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using ContentService;
+using static ContentService;
 using System;
 
 [AddComponentMenu("Scripts/Game Main/Sub Scene/Popup Item Room Evolve")]

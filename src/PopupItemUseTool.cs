@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
-using ContentService;
+using static ContentService;
 
 [AddComponentMenu("Scripts/Game Main/Sub Scene/Popup Item Tool Item")]
 public class PopupItemUseToolItem : MonoBehaviour
