@@ -1,20 +1,8 @@
-using UnityEngine;
-
 /// <summary>
 /// 加速度センサー
+/// Registered by default (the "accelmeter" hint) with Awake/Update; nothing in the game reads the
+/// sensor, so it holds nothing, and the names it is registered with are skipped.
 /// </summary>
 public static class AcceleroMeter
 {
-	public static Vector3 acceleration { get; private set; }
-
-	[UnityEngine.Scripting.Preserve]
-	static void Awake()
-	{
-		acceleration = Input.acceleration;
-	}
-	[UnityEngine.Scripting.Preserve]
-	static void Update()
-	{
-		acceleration = Input.acceleration;
-	}
 }
