@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// Easing from start to end over value 0..1 (Penner's curves).
 /// </summary>
@@ -14,7 +12,7 @@ public static class EaseCurves
 	public static float EaseOutExpo(float start, float end, float value)
 	{
 		end -= start;
-		return end * (-Mathf.Pow(2f, -10f * value) + 1f) + start;
+		return end * (-(float)System.Math.Pow(2.0, -10.0 * value) + 1f) + start;
 	}
 
 	public static float EaseOutBounce(float start, float end, float value)

@@ -47,7 +47,7 @@ public static class ExtensionsGameObject
 		{
 			if (typeof(Component).IsAssignableFrom(typeof(T)))
 			{
-				return gameObject.GetComponentInChildren(typeof(T), true) as T;
+				return gameObject.GetComponentInChildren<T>(true);
 			}
 			return null;
 		}
