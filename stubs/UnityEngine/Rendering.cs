@@ -191,6 +191,8 @@ namespace UnityEngine
 
 		public void SetColor(string name, Color value) { m_Properties[name] = value; }
 		public void SetTexture(string name, Texture value) { m_Properties[name] = value; }
+		public void SetVector(string name, Vector4 value) { m_Properties[name] = value; }
+		public void SetFloat(string name, float value) { m_Properties[name] = value; }
 		Texture GetTexture(string name) { object v; return m_Properties.TryGetValue(name, out v) ? v as Texture : null; }
 	}
 
