@@ -1,8 +1,227 @@
-// The start: the host's part of running the game (see README). Filled in by the engine stand-in work.
+// The start: the host's part of running the game, as Unity's player and the (unwritten) scene data would do it.
+// It sets the engine stand-in's folders and screen and the server URL, names the behaviour each scene holds,
+// builds the boot object (Control and the parts the code reaches by a fixed path, holding blank assets), loads
+// the first scene and runs frames. Host commands come one a line on standard input:
+//   send <object path> <method> [<object path>]   tap <x> <y>   wait <frames>   quit
+// With no input it runs --frames frames. Game types are looked up by name: one not in the build is skipped.
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+
 public static class Program
 {
+	static readonly Assembly Game = Assembly.Load("Game");
+
+	// Scene name -> the behaviours its roots hold.
+	static readonly string[][] Scenes =
+	{
+		new[] { "Title", "TitleScene" }, new[] { "Opening", "OpeningScene" }, new[] { "Myroom", "MyroomScene" },
+		new[] { "Maid", "MaidScene" }, new[] { "Chara", "CharaScene" }, new[] { "Gacha", "GachaScene" },
+		new[] { "Play", "PlayScene" }, new[] { "Game", "GameScene" }, new[] { "Transition", "TransisionController" },
+		new[] { "UI", "UIController" }, new[] { "Popup", "PopupController" }, new[] { "Present", "PresentController" },
+	};
+
+	// Wired arrays the code indexes by a fixed count: owner type, field, count.
+	static readonly object[][] Counts =
+	{
+		new object[] { "MaidScene", "m_Maids", 4 }, new object[] { "PlayScene", "m_PriItems", 3 },
+		new object[] { "PlayScene", "m_EventTimers", 2 }, new object[] { "UIFooterPuzzle", "m_Buttons", 3 },
+	};
+
+	// Content/Builtin: name -> table type and the symbols the code reads (stage1-3 are left out: PuzzleStage
+	// falls back to its built-in levels).
+	static readonly object[][] Builtin =
+	{
+		new object[] { "sprite", "UnityEngine.Material" }, new object[] { "effect", "UnityEngine.Material" },
+		new object[] { "texts", "AssetResource" }, new object[] { "itemicon", "SpriteResource" },
+		new object[] { "lost", "PaletteResource" }, new object[] { "improper", "GlossaryResource" },
+		new object[] { "princess", "SpriteResource", "form", "face", "dress" },
+		new object[] { "bomb", "SpriteResource", "0", "1", "2", "3", "4", "5", "6", "7", "8", "9", "10", "11", "12", "13", "14" },
+		new object[] { "tools", "SpriteResource", "0", "1", "2", "3", "4", "5", "6", "7", "8", "9", "10", "11" },
+		new object[] { "drops", "SpriteResource", "red", "blue", "green", "yellow", "purple", "pink", "orange", "cyan",
+			"white", "black", "item1", "item2", "item3", "item4", "item5", "item6", "item7", "item8", "maid_red",
+			"maid_blue", "maid_green", "maid_yellow", "crown_red", "crown_blue", "crown_green", "crown_yellow",
+			"change", "change_red", "change_blue", "change_green", "change_yellow", "change_purple", "change_pink",
+			"change_orange", "change_cyan", "change_white", "rock1", "rock2", "gel1", "gel2", "gear", "gear_bright",
+			"descent", "descent_weight", "clowd", "clear1", "clear2", "chain", "bumper", "bomb", "plus", "strom",
+			"pri_longguide", "pri_plusstock", "pri_slowdown", "pri_longguide_sozai", "pri_plusstock_sozai",
+			"pri_slowdown_sozai" },
+	};
+
 	public static int Main(string[] args)
 	{
+		int frames = 120, width = 1080, height = 1920;
+		string scene = "Title", server = "http://127.0.0.1:8790/";
+		string data = Path.Combine(Path.GetTempPath(), "game-player");
+		for (int i = 0; i + 1 < args.Length; i += 2)
+		{
+			switch (args[i])
+			{
+				case "--frames": frames = int.Parse(args[i + 1]); break;
+				case "--scene": scene = args[i + 1]; break;
+				case "--data": data = args[i + 1]; break;
+				case "--server": server = args[i + 1]; break;
+				case "--width": width = int.Parse(args[i + 1]); break;
+				case "--height": height = int.Parse(args[i + 1]); break;
+				default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
+			}
+		}
+
+		EngineHost.Reset();
+		EngineHost.Configure(Path.Combine(data, "data"), Path.Combine(data, "cache"), width, height);
+		SetMember(Type("NetworkService"), null, "server", server);
+		foreach (string[] s in Scenes)
+		{
+			Type t = Type(s[1]);
+			EngineHost.DefineScene(s[0], t != null ? new[] { t } : new Type[0]);
+		}
+		foreach (object[] c in Counts)
+		{
+			Type t = Type((string)c[0]);
+			if (t != null) EngineHost.SetCount(t, (string)c[1], (int)c[2]);
+		}
+		EngineHost.Start(scene, Boot());
+
+		int run = 0;
+		string line = null;
+		while (!EngineHost.quit && (line = Console.In.ReadLine()) != null)
+		{
+			string[] w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+			if (w.Length == 0) continue;
+			if (w[0] == "quit") break;
+			if (w[0] == "wait" && w.Length == 2) { run += Run(int.Parse(w[1])); continue; }
+			if (w[0] == "send" && w.Length >= 3)
+			{
+				bool ok = EngineHost.Send(w[1], w[2], w.Length > 3 ? w[3] : null);
+				Console.WriteLine("send " + w[1] + " " + w[2] + (ok ? ": delivered" : ": no such object or receiver"));
+				continue;
+			}
+			if (w[0] == "tap" && w.Length == 3)
+			{
+				float x = float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture), y = float.Parse(w[2], System.Globalization.CultureInfo.InvariantCulture);
+				EngineHost.Touch(x, y, true);
+				run += Run(3);
+				EngineHost.Touch(x, y, false);
+				run += Run(1);
+				continue;
+			}
+			Console.Error.WriteLine("unknown command: " + line);
+		}
+		if (line == null) run += Run(frames - run);
+		Console.WriteLine("ran " + run + " frames; scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name
+			+ (EngineHost.quit ? "; quit" : "") + "; exceptions logged: " + EngineHost.exceptions);
 		return 0;
+	}
+
+	static int Run(int n)
+	{
+		int i = 0;
+		for (; i < n && !EngineHost.quit; i++) EngineHost.Frame();
+		return i;
+	}
+
+	static readonly System.Collections.Generic.HashSet<string> Missing = new System.Collections.Generic.HashSet<string>();
+
+	static Type Type(string name)
+	{
+		Type t = Game.GetType(name) ?? typeof(GameObject).Assembly.GetType(name);
+		if (t == null && Missing.Add(name)) Console.Error.WriteLine("note: " + name + " is not in the build; skipped");
+		return t;
+	}
+
+	static void SetMember(Type type, object target, string name, object value)
+	{
+		if (type == null) return;
+		const BindingFlags any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
+		FieldInfo f = type.GetField(name, any);
+		if (f != null) { f.SetValue(target, value); return; }
+		PropertyInfo p = type.GetProperty(name, any);
+		if (p != null) p.SetValue(target, value);
+	}
+
+	// A blank asset of the type, as Resources gives it.
+	static object Blank(Type type, string name)
+	{
+		return typeof(Resources).GetMethod("Load", new[] { typeof(string) }).MakeGenericMethod(type).Invoke(null, new object[] { name });
+	}
+
+	// Control, inactive until the first scene wakes it, with Content/Builtin (named blank assets and tables) and
+	// Audio (an AudioPlayer with one item per AudioLabel, in label order).
+	static GameObject Boot()
+	{
+		GameObject control = new GameObject("Control");
+		control.SetActive(false);
+		Type type = Type("Control");
+		if (type != null) control.AddComponent(type);
+
+		GameObject content = Child(control, "Content");
+		GameObject builtin = Child(content, "Builtin");
+		Type raw = Type("RawObject");
+		if (raw != null)
+		{
+			Component holder = builtin.AddComponent(raw);
+			Type rawItem = raw.GetNestedType("Items");
+			Array items = Array.CreateInstance(rawItem, Builtin.Length);
+			for (int i = 0; i < Builtin.Length; i++)
+			{
+				object[] b = Builtin[i];
+				object item = Activator.CreateInstance(rawItem);
+				SetMember(rawItem, item, "symbol", b[0]);
+				SetMember(rawItem, item, "reference", Table((string)b[0], (string)b[1], b));
+				items.SetValue(item, i);
+			}
+			SetMember(raw, holder, "items", items);
+		}
+
+		GameObject audio = Child(control, "Audio");
+		Type player = Type("AudioPlayer"), itemType = Type("AudioItem"), labels = Type("AudioLabel");
+		if (player != null && itemType != null && labels != null)
+		{
+			Component ap = audio.AddComponent(player);
+			string[] names = Array.FindAll(Enum.GetNames(labels), n => (int)Enum.Parse(labels, n) >= 0);
+			Array items = Array.CreateInstance(itemType, names.Length);
+			foreach (string n in names)
+			{
+				object item = Activator.CreateInstance(itemType);
+				SetMember(itemType, item, "label", n);
+				SetMember(itemType, item, "source", Child(audio, n).AddComponent<AudioSource>());
+				items.SetValue(item, (int)Enum.Parse(labels, n));
+			}
+			SetMember(player, ap, "m_Items", items);
+		}
+		return control;
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go;
+	}
+
+	// A blank asset, or a table asset (m_Items of {symbol, value}) listing the given symbols with blank values.
+	static object Table(string name, string typeName, object[] entry)
+	{
+		Type type = Type(typeName);
+		if (type == null) return null;
+		if (!typeof(ScriptableObject).IsAssignableFrom(type)) return Blank(type, "Builtin/" + name);
+		ScriptableObject table = ScriptableObject.CreateInstance(type);
+		table.name = name;
+		FieldInfo field = type.GetField("m_Items", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
+		Type itemType = field.FieldType.GetElementType();
+		Array items = Array.CreateInstance(itemType, entry.Length - 2);
+		for (int i = 2; i < entry.Length; i++)
+		{
+			object item = Activator.CreateInstance(itemType);
+			foreach (FieldInfo f in itemType.GetFields())
+			{
+				if (f.Name == "symbol") f.SetValue(item, entry[i]);
+				else if (typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)) f.SetValue(item, Blank(f.FieldType, "Builtin/" + name + "/" + entry[i]));
+			}
+			items.SetValue(item, i - 2);
+		}
+		field.SetValue(table, items);
+		return table;
 	}
 }

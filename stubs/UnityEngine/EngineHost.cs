@@ -568,7 +568,7 @@ namespace UnityEngine
 				GameObject go = new GameObject(type.Name);
 				go.m_ActiveSelf = false;
 				Component c = AddComponent(go, type, false);
-				if (c != null) Wire(c, new HashSet<Type> { type });
+				if (c != null) Wire(c, new HashSet<Type> { type }, c);
 				roots.Add(go);
 			}
 			if (s_Boot != null) roots.InsertRange(0, s_Boot.Where(g => g != null));
@@ -609,10 +609,10 @@ namespace UnityEngine
 		// Fills the null wired fields of a scene-made part as the scene data would: a Component (or GameObject)
 		// field gets a blank child named after the field holding that component, recursively (a type is not made
 		// again below itself); arrays and lists get the host's count of parts (else none); strings and
-		// serializable plain classes are made non-null as Unity's serializer does.
-		static void Wire(object owner, HashSet<Type> above)
+		// serializable plain classes are made non-null as Unity's serializer does (their parts hang under the
+		// component that holds them).
+		static void Wire(object owner, HashSet<Type> above, Component host)
 		{
-			Component host = owner as Component;
 			Type ownerType = owner.GetType();
 			foreach (FieldInfo f in Fields(ownerType))
 			{
@@ -666,7 +666,7 @@ namespace UnityEngine
 				if (c != null)
 				{
 					HashSet<Type> below = new HashSet<Type>(above) { type };
-					Wire(c, below);
+					Wire(c, below, c);
 				}
 				return c;
 			}
@@ -675,7 +675,7 @@ namespace UnityEngine
 			{
 				object plain = Activator.CreateInstance(type, true);
 				HashSet<Type> below = new HashSet<Type>(above) { type };
-				Wire(plain, below);
+				Wire(plain, below, host);
 				return plain;
 			}
 			return null;
