@@ -40,7 +40,7 @@ public class ClippingMask : MonoBehaviour
 		Vector4 __rect = new Vector4(__bounds.min.x, __bounds.min.y, __bounds.max.x, __bounds.max.y);
 		float __smooth = Utility.disableSmooth ? 0.0f : m_Smooth;
 
-		Renderer[] __renderers = GetComponentsInChildren<Renderer>(true);
+		Renderer[] __renderers = gameObject.GetComponentsInChildren<Renderer>();
 		for (int __i = 0; __i < __renderers.Length; ++__i)
 		{
 			Material __material = __renderers[__i].material;

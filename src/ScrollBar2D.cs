@@ -38,7 +38,7 @@ public class ScrollBar2D : MonoBehaviour
 				return;
 			}
 			m_Disable = value;
-			SpriteRenderer[] __renderers = GetComponentsInChildren<SpriteRenderer>(true);
+			SpriteRenderer[] __renderers = gameObject.GetComponentsInChildren<SpriteRenderer>();
 			for (int __i = 0; __i < __renderers.Length; ++__i)
 			{
 				__renderers[__i].color = value ? m_DisableColor : Color.white;

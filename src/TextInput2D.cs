@@ -30,7 +30,7 @@ public class TextInput2D : MonoBehaviour
 
 	void Awake()
 	{
-		if (m_Label == null) { m_Label = GetComponentInChildren<LabelText2D>(); }
+		if (m_Label == null) { m_Label = gameObject.GetComponentInChildren<LabelText2D>(); }
 		m_Clickable = gameObject.RequireComponent<Clickable>();
 		m_Clickable.events += OnClickable;
 	}
