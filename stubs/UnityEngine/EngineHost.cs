@@ -37,7 +37,7 @@ namespace UnityEngine
 		static EngineHost() { Reset(); }
 
 		// Forgets every object (all read as destroyed, no messages run), scene, coroutine, scene definition, the
-		// time and the input. Other stand-in types with a static HostReset() are reset too.
+		// time and the input.
 		public static void Reset()
 		{
 			foreach (Object o in s_All.ToArray()) o.m_Destroyed = true;
@@ -54,12 +54,7 @@ namespace UnityEngine
 			Time.Reset();
 			Resources.Reset();
 			SceneManager.Reset();
-			foreach (Type t in typeof(EngineHost).Assembly.GetTypes())
-			{
-				if (t == typeof(EngineHost)) continue;
-				MethodInfo m = t.GetMethod("HostReset", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-				if (m != null) m.Invoke(null, null);
-			}
+			Input.HostReset();
 		}
 
 		// The data folder (Application.persistentDataPath), the cache folder (temporaryCachePath) and the screen size.
@@ -96,6 +91,7 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			Time.Advance();
+			Input.HostFrame();
 			RunStarts();
 			RunCoroutines(false);
 			MonoBehaviour[] order = Ordered();
@@ -148,9 +144,7 @@ namespace UnityEngine
 		// Feeds Input as a touch (and mouse button 0) at that screen point.
 		public static void Touch(float x, float y, bool pressed)
 		{
-			// Input belongs to the maths part of the stand-in; reached by name until it is in the build.
-			MethodInfo m = typeof(EngineHost).Assembly.GetType("UnityEngine.Input")?.GetMethod("HostTouch", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-			if (m != null) m.Invoke(null, new object[] { x, y, pressed });
+			Input.HostTouch(x, y, pressed);
 		}
 
 		// ---- objects ----
