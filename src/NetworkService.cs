@@ -10,7 +10,7 @@ using System.Reflection;
 /// JSON object (plus the session's id and token); the reply is a JSON object holding the fields
 /// of the API's Param class and an "error" code, 0 when the request was accepted.
 /// </summary>
-public static class NetworkService
+public static partial class NetworkService
 {
 	/// <summary>
 	/// Base URL of the game server, ending with "/"; the start sets it.
@@ -38,6 +38,7 @@ public static class NetworkService
 	private static Dictionary<string, string> m_Hints = new Dictionary<string, string>();
 	private static Dictionary<string, string> m_URLs = new Dictionary<string, string>();
 	private static Request m_Last = null;
+	private static List<Request> m_Waiting = new List<Request>();
 
 	//! 最後の通信が終わった
 	public static bool done { get; private set; }
@@ -70,6 +71,7 @@ public static class NetworkService
 		m_Hints.Clear();
 		m_URLs.Clear();
 		m_Last = null;
+		m_Waiting.Clear();
 		m_BusyMode = BusyMode.Auto;
 		m_Busy = false;
 	}
@@ -377,52 +379,6 @@ public static class NetworkService
 	}
 	#endregion
 
-	#region Dialog
-	//========================================================================
-	// ダイアログ: 今のポップアップはUNDOに積み、閉じた後に戻す. コールバックは閉じた後.
-	//========================================================================
-	public static void OpenFailed() { Open("NET_FAILED", null); }
-	public static void OpenFailed(UnityAction close) { Open("NET_FAILED", close); }
-	public static void OpenJewelEmpty(UnityAction yes, UnityAction no) { Open("NET_JEWELEMPTY", yes, no); }
-	public static void OpenCoinEmpty(UnityAction yes, UnityAction no) { Open("NET_COINEMPTY", yes, no); }
-	public static void OpenHeartFull(UnityAction close) { Open("NET_HEARTFULL", close); }
-	public static void OpenFileCollapse(UnityAction close) { Open("NET_FILECOLLAPSE", close); }
-	public static void OpenFileFull(UnityAction close) { Open("NET_FILEFULL", close); }
-	public static void OpenAlreadyConvert(UnityAction close) { Open("NET_ALREADYCONVERT", close); }
-	public static void OpenEventCompleted(UnityAction close) { Open("NET_EVENTCOMPLETED", close); }
-	public static void OpenGachaExpire(UnityAction close) { Open("NET_GACHAEXPIRE", close); }
-	public static void OpenPurchaseRestart(UnityAction close) { Open("NET_PURCHASERESTART", close); }
-	public static void OpenPurchaseError(UnityAction close) { Open("NET_PURCHASEERROR", close); }
-
-	private static void Open(string text, UnityAction close)
-	{
-		PopupController.UndoPoint();
-		PopupController.ShowOK(ContentService.Utility.Text("NET_CAPTION"), ContentService.Utility.Text(text), () => { Later(close); });
-	}
-
-	private static void Open(string text, UnityAction yes, UnityAction no)
-	{
-		PopupController.UndoPoint();
-		// OK does not close the dialog by itself; cancel closes it after its callback.
-		PopupController.ShowOK(ContentService.Utility.Text("NET_CAPTION"), ContentService.Utility.Text(text),
-			() => { PopupController.Hide(); Later(yes); }, () => { Later(no); });
-	}
-
-	// runs the callback on the next frame, once the dialog has closed and the popup under it is back.
-	private static void Later(UnityAction action)
-	{
-		if (action == null) return;
-		Control control = SingletonBehaviour<Control>.instance;
-		if (control == null) { action(); return; }
-		control.StartCoroutine(LaterCoroutine(action));
-	}
-
-	private static IEnumerator LaterCoroutine(UnityAction action)
-	{
-		yield return null;
-		action();
-	}
-	#endregion
 
 	#region Details
 	private class Request
@@ -491,22 +447,9 @@ public static class NetworkService
 		}
 		else
 		{
-			// another request holds the connection: this one waits for it.
-			Control control = SingletonBehaviour<Control>.instance;
-			if (control != null) control.StartCoroutine(SendLater(request, body));
-			else Receive(request, null);
+			// another request holds the connection: this one goes when it is done.
+			m_Waiting.Add(request);
 		}
-	}
-
-	private static IEnumerator SendLater(Request request, Dictionary<string, object> body)
-	{
-		HttpConnection http = null;
-		while (http == null)
-		{
-			yield return null;
-			http = HttpService.POST(server + request.api, body, (HttpConnection arg) => { Receive(request, arg); });
-		}
-		http.SetTimeout(Timeout);
 	}
 
 	private static void Receive(Request request, HttpConnection http)
@@ -534,8 +477,15 @@ public static class NetworkService
 		done = true;
 		if (m_BusyMode == BusyMode.Auto) m_Busy = false;
 
-		if (connected) request.success.SafeInvoke();
-		else request.failed.SafeInvoke();
+		UnityAction callback = connected ? request.success : request.failed;
+		if (callback != null) callback();
+
+		if (m_Waiting.Count > 0)
+		{
+			Request next = m_Waiting[0];
+			m_Waiting.RemoveAt(0);
+			Send(next);
+		}
 	}
 
 	// fills the Param's fields from the reply fields of the same name; absent ones keep their default.
