@@ -14,6 +14,8 @@ namespace UnityEngine
 	public sealed class AddComponentMenu : Attribute
 	{
 		public AddComponentMenu(string menuName) { }
+
+		public AddComponentMenu(string menuName, int order) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]
@@ -41,10 +43,4 @@ namespace UnityEngine
 	}
 
 	public sealed class TextAreaAttribute : PropertyAttribute { }
-}
-
-namespace UnityEngine.Scripting
-{
-	// Keeps a member through code stripping; nothing to do here.
-	public class PreserveAttribute : Attribute { }
 }
