@@ -67,9 +67,14 @@ public sealed class PartsHost : IDisposable
 		return go.AddComponent<T>();
 	}
 
-	static readonly string[] Drops = { "red", "blue", "green", "yellow", "purple", "pink", "orange", "cyan", "white",
-		"item1", "maid_red", "maid_blue", "maid_green", "maid_yellow", "pri_longguide", "pri_plusstock", "pri_slowdown",
-		"pri_longguide_sozai", "pri_plusstock_sozai", "pri_slowdown_sozai" };
+	static readonly string[] Drops = { "red", "blue", "green", "yellow", "purple", "pink", "orange", "cyan",
+		"white", "black", "item1", "item2", "item3", "item4", "item5", "item6", "item7", "item8", "maid_red",
+		"maid_blue", "maid_green", "maid_yellow", "crown_red", "crown_blue", "crown_green", "crown_yellow",
+		"change", "change_red", "change_blue", "change_green", "change_yellow", "change_purple", "change_pink",
+		"change_orange", "change_cyan", "change_white", "rock1", "rock2", "gel1", "gel2", "gear", "gear_bright",
+		"descent", "descent_weight", "clowd", "clear1", "clear2", "chain", "bumper", "bomb", "plus", "strom",
+		"pri_longguide", "pri_plusstock", "pri_slowdown", "pri_longguide_sozai", "pri_plusstock_sozai",
+		"pri_slowdown_sozai" };
 
 	static GameObject Boot()
 	{
@@ -83,7 +88,7 @@ public sealed class PartsHost : IDisposable
 			Item("texts", Table<AssetResource>("texts")), Item("itemicon", Table<SpriteResource>("itemicon")),
 			Item("lost", Table<PaletteResource>("lost")), Item("improper", Table<GlossaryResource>("improper")),
 			Item("princess", Table<SpriteResource>("princess", "form", "face", "dress")),
-			Item("bomb", Table<SpriteResource>("bomb")), Item("tools", Table<SpriteResource>("tools")),
+			Item("bomb", Table<SpriteResource>("bomb", Numbers(15))), Item("tools", Table<SpriteResource>("tools", Numbers(12))),
 			Item("drops", Table<SpriteResource>("drops", Drops)),
 		};
 		GameObject audio = Child(control, "Audio");
@@ -99,6 +104,13 @@ public sealed class PartsHost : IDisposable
 		}
 		Set(player, "m_Items", items.ToArray());
 		return control;
+	}
+
+	static string[] Numbers(int n)
+	{
+		string[] s = new string[n];
+		for (int i = 0; i < n; i++) s[i] = i.ToString();
+		return s;
 	}
 
 	static RawObject.Items Item(string symbol, UnityEngine.Object reference)
