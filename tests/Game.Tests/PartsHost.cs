@@ -59,6 +59,22 @@ public sealed class PartsHost : IDisposable
 		Assert.True(condition());
 	}
 
+	// A prefab as the scene data holds it: a root with the behaviour and its wired parts (made by a scene load).
+	public static T Prefab<T>() where T : Component
+	{
+		EngineHost.DefineScene(typeof(T).Name + "Prefab", typeof(T));
+		UnityEngine.SceneManagement.SceneManager.LoadScene(typeof(T).Name + "Prefab", UnityEngine.SceneManagement.LoadSceneMode.Additive);
+		EngineHost.Frame();
+		return EngineHost.Find(typeof(T).Name).GetComponent<T>();
+	}
+
+	public static string PathOf(Component part)
+	{
+		string path = part.name;
+		for (Transform t = part.transform.parent; t != null; t = t.parent) path = t.name + "/" + path;
+		return path;
+	}
+
 	// A wired part the code reads by name (GameObject.raw), as the popup's scene data holds it.
 	public static T Part<T>(Component owner, string name) where T : Component
 	{

@@ -81,4 +81,35 @@ public class PopupTests
 			Assert.False(PopupController.visible);
 		}
 	}
+
+	// The shop goes through PurchaseService; the billing stand-in answers unpaid, so the jewels stay.
+	[Fact]
+	public void AnUnpaidJewelPurchaseLeavesTheJewelsUnchanged()
+	{
+		using (new PartsHost("Test"))
+		{
+			InAppPurchase.Testing.Reset();
+			PurchaseService.Ready();
+			var shop = Popup<PopupItemJemBuy>("m_PopupItemJemBuy");
+			GridAnchor products = (GridAnchor)typeof(PopupItemJemBuy).GetField("m_Products", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(shop);
+			// the row prefab: a button holding the row
+			products.item = PartsHost.Prefab<JemBuyItem>().gameObject;
+			products.item.AddComponent<ButtonSprite2D>();
+			typeof(GridAnchor).GetField("m_ItemActivate", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(products, true);
+			int jewels = GlobalInstance.currency.jewel;
+
+			PopupController.ShowJemBuy();
+			EngineHost.Frames(3);
+			Assert.True(shop.gameObject.activeSelf);
+			JemBuyItem product = System.Array.Find(Object.FindObjectsOfType<JemBuyItem>(), it => it.gameObject.activeInHierarchy);
+			Assert.NotNull(product);
+
+			Assert.True(EngineHost.Send(PartsHost.PathOf(product), "OnClickItem", PartsHost.PathOf(product)));
+			EngineHost.Frames(5);
+			Assert.Equal(IAPStatus.CANCELED, PurchaseService.PurchaseStatus());
+			Assert.Null(PurchaseService.Receipt());
+			Assert.Equal(jewels, GlobalInstance.currency.jewel);
+			Assert.True(shop.gameObject.activeSelf);
+		}
+	}
 }

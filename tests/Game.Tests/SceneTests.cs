@@ -22,13 +22,6 @@ public class SceneTests
 		return (T)owner.GetType().GetField(name, Any).GetValue(owner);
 	}
 
-	static string PathOf(Component part)
-	{
-		string path = part.name;
-		for (Transform t = part.transform.parent; t != null; t = t.parent) path = t.name + "/" + path;
-		return path;
-	}
-
 	static PopupItem Popup(string field)
 	{
 		return Field<PopupItem>(EngineHost.Find("PopupController").GetComponent<PopupController>(), field);
@@ -57,12 +50,12 @@ public class SceneTests
 			PopupItem confirm = Popup("m_PopupItemMadeConfirm");
 			PartsHost.Part<LabelText2D>(confirm, "title");
 			PartsHost.Part<LabelText2D>(confirm, "text");
-			Assert.True(EngineHost.Send(PathOf(tool), "OnClickMake", PathOf(make)));
+			Assert.True(EngineHost.Send(PartsHost.PathOf(tool), "OnClickMake", PartsHost.PathOf(make)));
 			EngineHost.Frames(2);
 			Assert.True(confirm.gameObject.activeSelf);
 
 			var buttons = Field<ButtonSprite2D[]>(confirm, "m_Buttons");
-			Assert.True(EngineHost.Send(PathOf(confirm), "OnClickButtons", PathOf(buttons[0])));
+			Assert.True(EngineHost.Send(PartsHost.PathOf(confirm), "OnClickButtons", PartsHost.PathOf(buttons[0])));
 			PartsHost.Until(() => Field<ButtonSprite2D>(tool, "m_Boost").gameObject.activeSelf);
 			Assert.False(make.gameObject.activeSelf);
 			Assert.True(Field<GameObject>(tool, "m_Time").activeSelf);
