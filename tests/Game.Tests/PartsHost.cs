@@ -59,6 +59,16 @@ public sealed class PartsHost : IDisposable
 		Assert.True(condition());
 	}
 
+	public static void Login()
+	{
+		NetworkService.APIEntry("amy");
+		Until(() => NetworkService.done);
+		var entry = NetworkService.GetParameter<NetworkService.ParamEntry>();
+		NetworkService.APILogin(entry.userid, entry.password);
+		Until(() => NetworkService.done);
+		Assert.True(NetworkService.connected);
+	}
+
 	// A prefab as the scene data holds it: a root with the behaviour and its wired parts (made by a scene load).
 	public static T Prefab<T>() where T : Component
 	{

@@ -112,4 +112,24 @@ public class PopupTests
 			Assert.True(shop.gameObject.activeSelf);
 		}
 	}
+
+	// GamePuzzle:239-243 waits for the item choice; closing it without starting calls back so the round reopens it.
+	[Fact]
+	public void ClosingTheItemChoiceCallsBack()
+	{
+		using (new PartsHost("Test"))
+		{
+			PartsHost.Login();
+			var choice = Popup<PopupItemUseTool>("m_PopupItemPriItem");
+			bool started = false, closed = false;
+
+			PopupController.ShowUsePriItem(false, (a, b, c) => started = true, () => closed = true);
+			PartsHost.Until(() => choice.gameObject.activeSelf);
+			Assert.True(EngineHost.Send(choice.name, "OnClickClose", null));
+			EngineHost.Frames(2);
+			Assert.True(closed);
+			Assert.False(started);
+			Assert.False(PopupController.visible);
+		}
+	}
 }

@@ -7,16 +7,6 @@ public class SceneTests
 {
 	const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
 
-	static void Login()
-	{
-		NetworkService.APIEntry("amy");
-		PartsHost.Until(() => NetworkService.done);
-		var entry = NetworkService.GetParameter<NetworkService.ParamEntry>();
-		NetworkService.APILogin(entry.userid, entry.password);
-		PartsHost.Until(() => NetworkService.done);
-		Assert.True(NetworkService.connected);
-	}
-
 	static T Field<T>(object owner, string name)
 	{
 		return (T)owner.GetType().GetField(name, Any).GetValue(owner);
@@ -34,7 +24,7 @@ public class SceneTests
 	{
 		using (new PartsHost("Test"))
 		{
-			Login();
+			PartsHost.Login();
 			MaidScene.ChangeAsync(Control.instance);
 			// the transition clip's events, as the host delivers them
 			Assert.True(EngineHost.Send("TransisionController", "OnAnimeShown", null));
@@ -61,6 +51,31 @@ public class SceneTests
 			Assert.True(Field<GameObject>(tool, "m_Time").activeSelf);
 			Assert.True(GlobalInstance.factory.maidroptime[0] > UnixEpoch.nowSeconds);
 			Assert.False(PopupController.visible);
+		}
+	}
+
+	// Transition: covering calls back once the cover is shown, uncovering once it is hidden (the clip's events).
+	[Fact]
+	public void TheTransitionCallsBackWhenShownAndHidden()
+	{
+		using (new PartsHost("Test"))
+		{
+			bool shown = false, hidden = false;
+			TransisionController.Show(() => shown = true);
+			EngineHost.Frame();
+			Assert.True(TransisionController.visible);
+			Assert.False(shown);
+			Assert.True(EngineHost.Send("TransisionController", "OnAnimeShown", null));
+			Assert.True(shown);
+			Assert.True(TransisionController.shown);
+
+			TransisionController.Hide(() => hidden = true);
+			EngineHost.Frame();
+			Assert.False(hidden);
+			Assert.True(EngineHost.Send("TransisionController", "OnAnimeHidden", null));
+			Assert.True(hidden);
+			Assert.True(TransisionController.hidden);
+			Assert.False(TransisionController.visible);
 		}
 	}
 }
