@@ -81,6 +81,9 @@ public static class Program
 			Type t = Type((string)c[0]);
 			if (t != null) EngineHost.SetCount(t, (string)c[1], (int)c[2]);
 		}
+		// Resources "materials": its first entry is the default sprite material (Extensions.spritesdefault).
+		Type assets = Type("AssetResource");
+		if (assets != null) Table("materials", assets, new object[] { "materials", null, "Sprites-Default" }, typeof(Material));
 		EngineHost.Start(scene, Boot());
 
 		int run = 0;
@@ -168,7 +171,7 @@ public static class Program
 				object[] b = Builtin[i];
 				object item = Activator.CreateInstance(rawItem);
 				SetMember(rawItem, item, "symbol", b[0]);
-				SetMember(rawItem, item, "reference", Table((string)b[0], (string)b[1], b));
+				SetMember(rawItem, item, "reference", Table((string)b[0], Type((string)b[1]), b));
 				items.SetValue(item, i);
 			}
 			SetMember(raw, holder, "items", items);
@@ -200,13 +203,13 @@ public static class Program
 		return go;
 	}
 
-	// A blank asset, or a table asset (m_Items of {symbol, value}) listing the given symbols with blank values.
-	static object Table(string name, string typeName, object[] entry)
+	// A blank asset, or a table asset (m_Items of {symbol, value}) listing the given symbols with blank values
+	// (of the value field's type, or the given one). A table named with no folder is the one Resources gives.
+	static object Table(string name, Type type, object[] entry, Type valueType = null)
 	{
-		Type type = Type(typeName);
 		if (type == null) return null;
 		if (!typeof(ScriptableObject).IsAssignableFrom(type)) return Blank(type, "Builtin/" + name);
-		ScriptableObject table = ScriptableObject.CreateInstance(type);
+		ScriptableObject table = entry[1] == null ? (ScriptableObject)Blank(type, name) : ScriptableObject.CreateInstance(type);
 		table.name = name;
 		FieldInfo field = type.GetField("m_Items", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
 		Type itemType = field.FieldType.GetElementType();
@@ -217,7 +220,7 @@ public static class Program
 			foreach (FieldInfo f in itemType.GetFields())
 			{
 				if (f.Name == "symbol") f.SetValue(item, entry[i]);
-				else if (typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)) f.SetValue(item, Blank(f.FieldType, "Builtin/" + name + "/" + entry[i]));
+				else if (typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)) f.SetValue(item, Blank(valueType ?? f.FieldType, "Builtin/" + name + "/" + entry[i]));
 			}
 			items.SetValue(item, i - 2);
 		}

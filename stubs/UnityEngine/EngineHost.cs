@@ -691,6 +691,8 @@ namespace UnityEngine
 				Register(o);
 			}
 			o.name = name;
+			// As Unity's serializer leaves them: arrays and lists empty, strings "", serializable classes made.
+			if (o is ScriptableObject) Wire(o, new HashSet<Type> { type }, null);
 			return o;
 		}
 
