@@ -27,6 +27,7 @@ public static class Program
 	{
 		new object[] { "MaidScene", "m_Maids", 4 }, new object[] { "PlayScene", "m_PriItems", 3 },
 		new object[] { "PlayScene", "m_EventTimers", 2 }, new object[] { "UIFooterPuzzle", "m_Buttons", 3 },
+		new object[] { "PopupItem", "m_Buttons", 2 },
 	};
 
 	// Content/Builtin: name -> table type and the symbols the code reads (stage1-3 are left out: PuzzleStage

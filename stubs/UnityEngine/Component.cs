@@ -24,6 +24,7 @@ namespace UnityEngine
 		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
 
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
+		public Component GetComponent(Type t) { return m_GameObject.GetComponent(t); }
 
 		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
 	}

@@ -618,7 +618,7 @@ namespace UnityEngine
 				}
 				else if (ft.IsArray && ft.GetArrayRank() == 1)
 				{
-					int n = Count(f);
+					int n = Count(ownerType, f);
 					Array a = Array.CreateInstance(ft.GetElementType(), n);
 					for (int i = 0; i < n; i++) a.SetValue(MakePart(host, ft.GetElementType(), f.Name + i, above), i);
 					f.SetValue(owner, a);
@@ -626,7 +626,7 @@ namespace UnityEngine
 				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
 				{
 					IList list = (IList)Activator.CreateInstance(ft);
-					int n = Count(f);
+					int n = Count(ownerType, f);
 					for (int i = 0; i < n; i++) list.Add(MakePart(host, ft.GetGenericArguments()[0], f.Name + i, above));
 					f.SetValue(owner, list);
 				}
@@ -638,14 +638,15 @@ namespace UnityEngine
 			}
 		}
 
-		static int Count(FieldInfo f)
+		// The count the host gave for the field, on the owner's type or a base type.
+		static int Count(Type owner, FieldInfo f)
 		{
 			int n;
-			for (Type t = f.ReflectedType; t != null; t = t.BaseType)
+			for (Type t = owner; t != null; t = t.BaseType)
 			{
 				if (s_Counts.TryGetValue(t.FullName + "." + f.Name, out n)) return n;
 			}
-			return s_Counts.TryGetValue(f.DeclaringType.FullName + "." + f.Name, out n) ? n : 0;
+			return 0;
 		}
 
 		static object MakePart(Component host, Type type, string name, HashSet<Type> above)
