@@ -37,7 +37,7 @@ namespace UnityEngine
 		static EngineHost() { Reset(); }
 
 		// Forgets every object (all read as destroyed, no messages run), scene, coroutine, scene definition, the
-		// time and the input. Other stand-in types with a static HostReset() are reset too.
+		// time and the input.
 		public static void Reset()
 		{
 			foreach (Object o in s_All.ToArray()) o.m_Destroyed = true;
@@ -54,12 +54,7 @@ namespace UnityEngine
 			Time.Reset();
 			Resources.Reset();
 			SceneManager.Reset();
-			foreach (Type t in typeof(EngineHost).Assembly.GetTypes())
-			{
-				if (t == typeof(EngineHost)) continue;
-				MethodInfo m = t.GetMethod("HostReset", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-				if (m != null) m.Invoke(null, null);
-			}
+			Input.HostReset();
 		}
 
 		// The data folder (Application.persistentDataPath), the cache folder (temporaryCachePath) and the screen size.
@@ -96,6 +91,7 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			Time.Advance();
+			Input.HostFrame();
 			RunStarts();
 			RunCoroutines(false);
 			MonoBehaviour[] order = Ordered();
@@ -148,9 +144,7 @@ namespace UnityEngine
 		// Feeds Input as a touch (and mouse button 0) at that screen point.
 		public static void Touch(float x, float y, bool pressed)
 		{
-			// Input belongs to the maths part of the stand-in; reached by name until it is in the build.
-			MethodInfo m = typeof(EngineHost).Assembly.GetType("UnityEngine.Input")?.GetMethod("HostTouch", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-			if (m != null) m.Invoke(null, new object[] { x, y, pressed });
+			Input.HostTouch(x, y, pressed);
 		}
 
 		// ---- objects ----
@@ -568,7 +562,7 @@ namespace UnityEngine
 				GameObject go = new GameObject(type.Name);
 				go.m_ActiveSelf = false;
 				Component c = AddComponent(go, type, false);
-				if (c != null) Wire(c, new HashSet<Type> { type });
+				if (c != null) Wire(c, new HashSet<Type> { type }, c);
 				roots.Add(go);
 			}
 			if (s_Boot != null) roots.InsertRange(0, s_Boot.Where(g => g != null));
@@ -609,10 +603,10 @@ namespace UnityEngine
 		// Fills the null wired fields of a scene-made part as the scene data would: a Component (or GameObject)
 		// field gets a blank child named after the field holding that component, recursively (a type is not made
 		// again below itself); arrays and lists get the host's count of parts (else none); strings and
-		// serializable plain classes are made non-null as Unity's serializer does.
-		static void Wire(object owner, HashSet<Type> above)
+		// serializable plain classes are made non-null as Unity's serializer does (their parts hang under the
+		// component that holds them).
+		static void Wire(object owner, HashSet<Type> above, Component host)
 		{
-			Component host = owner as Component;
 			Type ownerType = owner.GetType();
 			foreach (FieldInfo f in Fields(ownerType))
 			{
@@ -624,7 +618,7 @@ namespace UnityEngine
 				}
 				else if (ft.IsArray && ft.GetArrayRank() == 1)
 				{
-					int n = Count(f);
+					int n = Count(ownerType, f);
 					Array a = Array.CreateInstance(ft.GetElementType(), n);
 					for (int i = 0; i < n; i++) a.SetValue(MakePart(host, ft.GetElementType(), f.Name + i, above), i);
 					f.SetValue(owner, a);
@@ -632,7 +626,7 @@ namespace UnityEngine
 				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
 				{
 					IList list = (IList)Activator.CreateInstance(ft);
-					int n = Count(f);
+					int n = Count(ownerType, f);
 					for (int i = 0; i < n; i++) list.Add(MakePart(host, ft.GetGenericArguments()[0], f.Name + i, above));
 					f.SetValue(owner, list);
 				}
@@ -644,14 +638,15 @@ namespace UnityEngine
 			}
 		}
 
-		static int Count(FieldInfo f)
+		// The count the host gave for the field, on the owner's type or a base type.
+		static int Count(Type owner, FieldInfo f)
 		{
 			int n;
-			for (Type t = f.ReflectedType; t != null; t = t.BaseType)
+			for (Type t = owner; t != null; t = t.BaseType)
 			{
 				if (s_Counts.TryGetValue(t.FullName + "." + f.Name, out n)) return n;
 			}
-			return s_Counts.TryGetValue(f.DeclaringType.FullName + "." + f.Name, out n) ? n : 0;
+			return 0;
 		}
 
 		static object MakePart(Component host, Type type, string name, HashSet<Type> above)
@@ -666,7 +661,7 @@ namespace UnityEngine
 				if (c != null)
 				{
 					HashSet<Type> below = new HashSet<Type>(above) { type };
-					Wire(c, below);
+					Wire(c, below, c);
 				}
 				return c;
 			}
@@ -675,7 +670,7 @@ namespace UnityEngine
 			{
 				object plain = Activator.CreateInstance(type, true);
 				HashSet<Type> below = new HashSet<Type>(above) { type };
-				Wire(plain, below);
+				Wire(plain, below, host);
 				return plain;
 			}
 			return null;
@@ -697,6 +692,8 @@ namespace UnityEngine
 				Register(o);
 			}
 			o.name = name;
+			// As Unity's serializer leaves them: arrays and lists empty, strings "", serializable classes made.
+			if (o is ScriptableObject) Wire(o, new HashSet<Type> { type }, null);
 			return o;
 		}
 
