@@ -11,7 +11,6 @@ namespace UnityEngine
 		public float inTangent;
 		public float outTangent;
 
-		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = 0f; outTangent = 0f; }
 		public Keyframe(float time, float value, float inTangent, float outTangent)
 		{
 			this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
@@ -29,11 +28,7 @@ namespace UnityEngine
 			Array.Sort(m_Keys, (p, q) => p.time.CompareTo(q.time));
 		}
 
-		public Keyframe[] keys
-		{
-			get { return (Keyframe[])m_Keys.Clone(); }
-			set { m_Keys = value == null ? new Keyframe[0] : (Keyframe[])value.Clone(); Array.Sort(m_Keys, (p, q) => p.time.CompareTo(q.time)); }
-		}
+		public Keyframe[] keys { get { return (Keyframe[])m_Keys.Clone(); } }
 
 		public int length { get { return m_Keys.Length; } }
 

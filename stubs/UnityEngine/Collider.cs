@@ -9,7 +9,6 @@ namespace UnityEngine
 		bool m_Enabled = true;
 
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-		public bool isTrigger { get; set; }
 
 		// The world-space axis-aligned box around the collider; empty when it is off or inactive (as Unity).
 		public Bounds bounds

@@ -9,13 +9,11 @@ namespace UnityEngine
 		Began = 0,
 		Moved = 1,
 		Stationary = 2,
-		Ended = 3,
-		Canceled = 4
+		Ended = 3
 	}
 
 	public enum KeyCode
 	{
-		None = 0,
 		Escape = 27,
 		Menu = 319
 	}
