@@ -14,13 +14,14 @@ namespace UnityEngine
 
 		// No bundle is ever made, so these are never reached; a bundle holds nothing.
 		public string[] GetAllAssetNames() { return new string[0]; }
+		public bool Contains(string name) { return false; }
 		public T LoadAsset<T>(string name) where T : Object { return null; }
 		public void Unload(bool unloadAllLoadedObjects) { }
 	}
 
 	public sealed class AssetBundleCreateRequest : AsyncOperation
 	{
-		internal AssetBundleCreateRequest() { isDone = true; progress = 1f; }
+		internal AssetBundleCreateRequest() { m_Done = true; m_Progress = 1f; }
 
 		public AssetBundle assetBundle { get { return null; } }
 	}
