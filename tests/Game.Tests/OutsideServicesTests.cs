@@ -1,0 +1,177 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.Advertisements;
+using Xunit;
+
+// Purchases, push, ads and audio through their services as the game calls them, after Control's boot
+// (which runs every service's Ready) against the server stand-in started here.
+public class OutsideServicesTests : IDisposable
+{
+	GameServer m_Server;
+
+	public OutsideServicesTests()
+	{
+		EngineHost.Reset();
+		InAppPurchase.Testing.Reset();
+		PushNotify.Reset();
+		Advertisement.Reset();
+		var root = Path.Combine(Path.GetTempPath(), "game-tests-outside-" + System.Environment.ProcessId);
+		EngineHost.Configure(Path.Combine(root, "data"), Path.Combine(root, "cache"), 1080, 1920);
+		var data = StorageService.Path(null, StorageDocument.Persistent);
+		if (Directory.Exists(data)) Directory.Delete(data, true);
+		m_Server = GameServer.Start(0);
+		NetworkService.server = m_Server.url;
+
+		// The host's boot object: Control, with an empty Content/Builtin and Audio holding one item per AudioLabel (each with a clip).
+		var control = new GameObject("Control");
+		control.SetActive(false);
+		control.AddComponent<Control>();
+		var content = new GameObject("Content");
+		content.transform.parent = control.transform;
+		new GameObject("Builtin").transform.parent = content.transform;
+		var audio = new GameObject("Audio");
+		audio.transform.parent = control.transform;
+		var player = audio.AddComponent<AudioPlayer>();
+		var labels = Array.FindAll((AudioLabel[])Enum.GetValues(typeof(AudioLabel)), l => l >= 0);
+		var items = new AudioItem[labels.Length];
+		foreach (var label in labels)
+		{
+			var source = new GameObject(label.ToString());
+			source.transform.parent = audio.transform;
+			items[(int)label] = new AudioItem { label = label.ToString(), source = source.AddComponent<AudioSource>() };
+			items[(int)label].source.clip = Resources.Load<AudioClip>("Audio/" + label);
+		}
+		typeof(AudioPlayer).GetField("m_Items", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(player, items);
+		EngineHost.DefineScene("Boot");
+		EngineHost.Start("Boot", control);
+		EngineHost.Frames(2);
+	}
+
+	public void Dispose()
+	{
+		m_Server.Stop();
+		EngineHost.Reset();
+	}
+
+	static void Until(Func<bool> condition)
+	{
+		var watch = Stopwatch.StartNew();
+		while (!condition() && watch.Elapsed.TotalSeconds < 20)
+		{
+			EngineHost.Frame();
+			Thread.Sleep(1);
+		}
+		Assert.True(condition());
+	}
+
+	static void Login()
+	{
+		NetworkService.APIEntry("amy");
+		Until(() => NetworkService.done);
+		var entry = NetworkService.GetParameter<NetworkService.ParamEntry>();
+		SaveService.Utility.Save(entry, "amy");
+		NetworkService.APILogin(entry.userid, entry.password);
+		Until(() => NetworkService.done);
+	}
+
+	[Fact]
+	public void APurchaseEndsUnpaidUnlessTheTestPaysAndAPaidOneIsReportedSavedAndConsumed()
+	{
+		Login();
+		Assert.True(PurchaseService.isSupport);
+		Assert.NotEmpty(PurchaseService.sku);
+		var jewels = GlobalInstance.currency.jewel;
+
+		PurchaseService.Purchase(PurchaseService.sku[0]);
+		Assert.Equal(IAPStatus.CANCELED, PurchaseService.PurchaseStatus());
+		Assert.Null(PurchaseService.Receipt());
+		Assert.Equal(jewels, GlobalInstance.currency.jewel);
+
+		// PopupItemJemBuy: a paid receipt goes to the server, the jewels are saved, then it is consumed.
+		InAppPurchase.Testing.PayNextPurchase();
+		PurchaseService.Purchase(PurchaseService.sku[0]);
+		Assert.Equal(IAPStatus.SUCCESSED, PurchaseService.PurchaseStatus());
+		var receipt = PurchaseService.Receipt();
+		Assert.NotNull(receipt);
+		bool reported = false;
+		NetworkService.APIInAppPurchase(receipt, () =>
+		{
+			SaveService.Utility.Save(NetworkService.GetParameter<NetworkService.ParamInAppPurchase>());
+			PurchaseService.Consume(receipt);
+			reported = true;
+		});
+		Until(() => NetworkService.done);
+		Assert.True(reported);
+		Assert.Equal(IAPStatus.SUCCESSED, PurchaseService.ConsumeStatus());
+		Assert.Null(PurchaseService.Receipt());
+		Assert.True(GlobalInstance.currency.jewel > jewels);
+		var saved = GlobalInstance.currency.jewel;
+		GlobalInstance.currency.jewel = 0;
+		SaveService.Load(SaveType.Currency);
+		Assert.Equal(saved, GlobalInstance.currency.jewel);
+	}
+
+	[Fact]
+	public void PushRegistersWithTheServerThenUnregisters()
+	{
+		// The boot's push start registers once the session is there.
+		Login();
+		Until(() => GlobalInstance.user.pushstatus == 2);
+		Assert.NotEmpty(GlobalInstance.user.pushtoken);
+		Assert.True(PushService.IsRegisted());
+		EngineHost.Frames(5); // the start's run ends (a Regist during it is dropped)
+
+		bool finished = false;
+		PushService.Regist(false, () => finished = true);
+		Until(() => finished);
+		Assert.Equal(3, GlobalInstance.user.pushstatus);
+		Assert.Empty(GlobalInstance.user.pushtoken);
+		Assert.False(PushService.IsAvailable());
+
+		finished = false;
+		PushService.Regist(true, () => finished = true);
+		Until(() => finished);
+		Assert.Equal(2, GlobalInstance.user.pushstatus);
+		Assert.NotEmpty(GlobalInstance.user.pushtoken);
+	}
+
+	[Fact]
+	public void AMovieGrantsItsRewardWhenFinishedAndNotWhenSkipped()
+	{
+		EngineHost.Frames(2);
+		Assert.True(AdsService.MovieReady());
+		int rewards = 0;
+		AdsService.MovieShow(() => rewards++);
+		Assert.Equal(1, rewards);
+
+		Advertisement.nextResult = ShowResult.Skipped;
+		AdsService.MovieShow(() => rewards++);
+		Assert.Equal(1, rewards);
+
+		// An interstitial shows nothing and hands on to finish.
+		bool finished = false;
+		AdsService.InterstitialShow(AdsSituation.EndOfResult, () => finished = true);
+		Assert.True(finished);
+	}
+
+	[Fact]
+	public void MusicVolumeFollowsTheOption()
+	{
+		var source = EngineHost.Find("Control/Audio/BgmTitle").GetComponent<AudioSource>();
+		GlobalInstance.option.bgm = 0;
+		Assert.True(AudioService.Play(AudioLabel.BgmTitle, AudioPlay.IsStopped));
+		Assert.True(AudioService.IsPlaying(AudioLabel.BgmTitle));
+		Assert.Equal(0f, source.volume);
+
+		GlobalInstance.option.bgm = 1;
+		AudioService.Play(AudioLabel.BgmTitle, AudioPlay.IsStopped);
+		Assert.Equal(1f, source.volume);
+		// Sound effects follow their own option.
+		GlobalInstance.option.se = 0;
+		AudioService.Play(AudioLabel.SeAgree);
+		Assert.Equal(0f, EngineHost.Find("Control/Audio/SeAgree").GetComponent<AudioSource>().volume);
+	}
+}
