@@ -98,8 +98,7 @@ public class SaveStorageTests : IDisposable
 		if (!AssetBundleCatalog.Validation(crc, info.hash, info.valid)) return false;
 		Assert.True(StorageService.FileWrite(info.name[0] + "/" + info.name, StorageDocument.Cache, package));
 		list[info.name] = info.version.code;
-		GlobalInstance.Utility.DownloadCommit(list);
-		return SaveService.Save(SaveType.Download);
+		return SaveService.Utility.Save(new NetworkService.ParamDownloadPackage { package = package }, list);
 	}
 
 	[Fact]
