@@ -22,6 +22,9 @@ namespace UnityEngine
 	{
 		Keyframe[] m_Keys;
 
+		// No keys (a serialized curve field the host fills starts so): Evaluate gives 0.
+		public AnimationCurve() { m_Keys = new Keyframe[0]; }
+
 		public AnimationCurve(params Keyframe[] keys)
 		{
 			m_Keys = keys == null ? new Keyframe[0] : (Keyframe[])keys.Clone();
