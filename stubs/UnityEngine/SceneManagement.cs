@@ -150,10 +150,10 @@ namespace UnityEngine.SceneManagement
 
 		// End of frame: applies the requests in order. An asynchronous load reaches progress 0.9 in the frame it
 		// was asked and is applied in a later frame once allowSceneActivation is true; requests behind a load
-		// that waits for activation wait too.
+		// that waits for activation wait too. Requests made while a scene loads (in Awake) wait for the next frame.
 		internal static void ApplyRequests()
 		{
-			while (s_Requests.Count > 0)
+			for (int n = s_Requests.Count; n > 0 && s_Requests.Count > 0; n--)
 			{
 				Request r = s_Requests[0];
 				if (r.op != null && !r.unload)
