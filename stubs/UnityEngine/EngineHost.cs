@@ -31,7 +31,7 @@ namespace UnityEngine
 		static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
 		static readonly Dictionary<string, Type[]> s_Scenes = new Dictionary<string, Type[]>();
 		static readonly Dictionary<string, int> s_Counts = new Dictionary<string, int>();
-		static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<(Type, string, Type), MethodInfo> s_Methods = new Dictionary<(Type, string, Type), MethodInfo>();
 		static int s_EndOfFrameTick;
 
 		static EngineHost() { Reset(); }
@@ -409,7 +409,7 @@ namespace UnityEngine
 
 		static MethodInfo FindMethod(Type type, string name, object value)
 		{
-			string key = type.FullName + ":" + name + ":" + (value == null ? "" : value.GetType().FullName);
+			var key = (type, name, value == null ? null : value.GetType());
 			MethodInfo found;
 			if (s_Methods.TryGetValue(key, out found)) return found;
 			MethodInfo zero = null, one = null;
