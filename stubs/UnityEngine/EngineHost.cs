@@ -759,11 +759,22 @@ namespace UnityEngine
 				if (t == typeof(MonoBehaviour)) continue;
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsInitOnly && !engine) continue;
-					if (!engine && !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsNotSerialized && !engine) continue;
+					// A script keeps its own (constructor) value where Unity does not serialize the field.
+					if (!engine && (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || !Serializable(f.FieldType))) continue;
 					f.SetValue(to, CopyValue(f.GetValue(from), map, engine, 0));
 				}
 			}
+		}
+
+		// The field types Unity's serializer keeps: plain values, engine objects and structs, [Serializable]
+		// types, and arrays or lists of them.
+		static bool Serializable(Type t)
+		{
+			if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType());
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
+			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
+			if (t.Assembly == typeof(Object).Assembly && !typeof(Delegate).IsAssignableFrom(t)) return true;
+			return !t.IsGenericType && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t);
 		}
 
 		static object CopyValue(object value, Dictionary<Object, Object> map, bool shallow, int depth)
