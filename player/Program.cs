@@ -147,7 +147,8 @@ public static class Program
 	// A blank asset of the type, as Resources gives it.
 	static object Blank(Type type, string name)
 	{
-		return typeof(Resources).GetMethod("Load", new[] { typeof(string) }).MakeGenericMethod(type).Invoke(null, new object[] { name });
+		MethodInfo load = Array.Find(typeof(Resources).GetMethods(), m => m.Name == "Load" && m.IsGenericMethodDefinition);
+		return load.MakeGenericMethod(type).Invoke(null, new object[] { name });
 	}
 
 	// Control, inactive until the first scene wakes it, with Content/Builtin (named blank assets and tables) and
