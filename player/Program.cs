@@ -3,7 +3,8 @@
 // builds the boot object (Control and the parts the code reaches by a fixed path, holding blank assets), loads
 // the first scene and runs frames. Host commands come one a line on standard input:
 //   send <object path> <method> [<object path>]   tap <x> <y>   wait <frames>   quit
-// With no input it runs --frames frames. Game types are looked up by name: one not in the build is skipped.
+// (through a pipe or a file). With no input it runs --frames frames; after the input ends it runs on up to
+// --frames frames in all. Game types are looked up by name: one not in the build is skipped.
 using System;
 using System.IO;
 using System.Reflection;
@@ -89,7 +90,9 @@ public static class Program
 
 		int run = 0;
 		string line = null;
-		while (!EngineHost.quit && (line = Console.In.ReadLine()) != null)
+		// Commands come through a pipe or a file; from a terminal the run is just --frames frames.
+		TextReader input = Console.IsInputRedirected ? Console.In : TextReader.Null;
+		while (!EngineHost.quit && (line = input.ReadLine()) != null)
 		{
 			string[] w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 			if (w.Length == 0) continue;
