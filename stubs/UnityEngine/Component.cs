@@ -24,7 +24,7 @@ namespace UnityEngine
 		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
 
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-		public Component GetComponent(Type t) { return m_GameObject.GetComponent(t); }
+		public Component GetComponent(System.Type type) { return m_GameObject.GetComponent(type); }
 
 		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
 	}
@@ -43,6 +43,8 @@ namespace UnityEngine
 				EngineHost.EnabledChanged(this);
 			}
 		}
+
+		public bool isActiveAndEnabled { get { return m_Enabled && gameObject.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour

@@ -140,6 +140,15 @@ namespace UnityEngine
 			}
 		}
 
+		// The same with one argument (Clickable's click response, AnimationHandling).
+		public void SendMessage(string methodName, object value)
+		{
+			if (!EngineHost.Deliver(this, methodName, value))
+			{
+				Debug.LogError("SendMessage " + methodName + " has no receiver! (" + name + ")");
+			}
+		}
+
 		// Finds an active object by name or by path ("a/b/c", "/a/b" from a root).
 		public static GameObject Find(string name)
 		{
