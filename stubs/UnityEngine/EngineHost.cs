@@ -31,7 +31,7 @@ namespace UnityEngine
 		static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
 		static readonly Dictionary<string, Type[]> s_Scenes = new Dictionary<string, Type[]>();
 		static readonly Dictionary<string, int> s_Counts = new Dictionary<string, int>();
-		static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<(Type, string, Type), MethodInfo> s_Methods = new Dictionary<(Type, string, Type), MethodInfo>();
 		static int s_EndOfFrameTick;
 
 		static EngineHost() { Reset(); }
@@ -409,7 +409,7 @@ namespace UnityEngine
 
 		static MethodInfo FindMethod(Type type, string name, object value)
 		{
-			string key = type.FullName + ":" + name + ":" + (value == null ? "" : value.GetType().FullName);
+			var key = (type, name, value == null ? null : value.GetType());
 			MethodInfo found;
 			if (s_Methods.TryGetValue(key, out found)) return found;
 			MethodInfo zero = null, one = null;
@@ -759,11 +759,22 @@ namespace UnityEngine
 				if (t == typeof(MonoBehaviour)) continue;
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsInitOnly && !engine) continue;
-					if (!engine && !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsNotSerialized && !engine) continue;
+					// A script keeps its own (constructor) value where Unity does not serialize the field.
+					if (!engine && (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || !Serializable(f.FieldType))) continue;
 					f.SetValue(to, CopyValue(f.GetValue(from), map, engine, 0));
 				}
 			}
+		}
+
+		// The field types Unity's serializer keeps: plain values, engine objects and structs, [Serializable]
+		// types, and arrays or lists of them.
+		static bool Serializable(Type t)
+		{
+			if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType());
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
+			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
+			if (t.Assembly == typeof(Object).Assembly && !typeof(Delegate).IsAssignableFrom(t)) return true;
+			return !t.IsGenericType && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t);
 		}
 
 		static object CopyValue(object value, Dictionary<Object, Object> map, bool shallow, int depth)
