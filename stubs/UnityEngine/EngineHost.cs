@@ -37,7 +37,7 @@ namespace UnityEngine
 		static EngineHost() { Reset(); }
 
 		// Forgets every object (all read as destroyed, no messages run), scene, coroutine, scene definition, the
-		// time and the input. Other stand-in types with a static HostReset() are reset too.
+		// time and the input.
 		public static void Reset()
 		{
 			foreach (Object o in s_All.ToArray()) o.m_Destroyed = true;
@@ -54,12 +54,7 @@ namespace UnityEngine
 			Time.Reset();
 			Resources.Reset();
 			SceneManager.Reset();
-			foreach (Type t in typeof(EngineHost).Assembly.GetTypes())
-			{
-				if (t == typeof(EngineHost)) continue;
-				MethodInfo m = t.GetMethod("HostReset", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-				if (m != null) m.Invoke(null, null);
-			}
+			Input.HostReset();
 		}
 
 		// The data folder (Application.persistentDataPath), the cache folder (temporaryCachePath) and the screen size.
@@ -96,6 +91,7 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			Time.Advance();
+			Input.HostFrame();
 			RunStarts();
 			RunCoroutines(false);
 			MonoBehaviour[] order = Ordered();
@@ -148,9 +144,7 @@ namespace UnityEngine
 		// Feeds Input as a touch (and mouse button 0) at that screen point.
 		public static void Touch(float x, float y, bool pressed)
 		{
-			// Input belongs to the maths part of the stand-in; reached by name until it is in the build.
-			MethodInfo m = typeof(EngineHost).Assembly.GetType("UnityEngine.Input")?.GetMethod("HostTouch", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-			if (m != null) m.Invoke(null, new object[] { x, y, pressed });
+			Input.HostTouch(x, y, pressed);
 		}
 
 		// ---- objects ----
@@ -544,20 +538,48 @@ namespace UnityEngine
 
 		// ---- scenes ----
 
-		// Builds a loaded scene's content: a root per behaviour with its wired parts, then wakes them.
+		// Loads the first scene at once, before the first frame, as the player does; the host's boot objects
+		// (made inactive, with their components) are roots of that scene and wake with its content.
+		public static void Start(string scene, params GameObject[] boot)
+		{
+			s_Boot = boot;
+			// Out of every scene until the load, so the single load does not unload them.
+			foreach (GameObject g in boot) if (g != null) g.m_SceneHandle = 0;
+			SceneManager.LoadScene(scene);
+			SceneManager.ApplyRequests();
+			s_Boot = null;
+		}
+
+		static GameObject[] s_Boot;
+
+		// Builds a loaded scene's content: a root per behaviour with its wired parts; then every behaviour of
+		// the scene wakes (Awake, OnEnable) in [DefaultExecutionOrder] order.
 		internal static void BuildScene(string name, int handle)
 		{
 			List<GameObject> roots = new List<GameObject>();
 			foreach (Type type in s_Scenes[name])
 			{
 				GameObject go = new GameObject(type.Name);
-				go.m_SceneHandle = handle;
 				go.m_ActiveSelf = false;
 				Component c = AddComponent(go, type, false);
-				if (c != null) Wire(c, new HashSet<Type> { type });
+				if (c != null) Wire(c, new HashSet<Type> { type }, c);
 				roots.Add(go);
 			}
-			foreach (GameObject go in roots) go.SetActive(true);
+			if (s_Boot != null) roots.InsertRange(0, s_Boot.Where(g => g != null));
+			List<MonoBehaviour> wake = new List<MonoBehaviour>();
+			foreach (GameObject go in roots)
+			{
+				go.m_SceneHandle = handle;
+				go.m_ActiveSelf = true;
+				foreach (GameObject g in Subtree(go, true))
+				{
+					foreach (Component c in g.m_Components) if (c is MonoBehaviour) wake.Add((MonoBehaviour)c);
+				}
+			}
+			foreach (MonoBehaviour mb in wake.OrderBy(m => m.m_Order))
+			{
+				if (!mb.m_Destroyed && mb.gameObject.activeInHierarchy) Wake(mb);
+			}
 		}
 
 		static bool Serialized(FieldInfo f)
@@ -581,10 +603,10 @@ namespace UnityEngine
 		// Fills the null wired fields of a scene-made part as the scene data would: a Component (or GameObject)
 		// field gets a blank child named after the field holding that component, recursively (a type is not made
 		// again below itself); arrays and lists get the host's count of parts (else none); strings and
-		// serializable plain classes are made non-null as Unity's serializer does.
-		static void Wire(object owner, HashSet<Type> above)
+		// serializable plain classes are made non-null as Unity's serializer does (their parts hang under the
+		// component that holds them).
+		static void Wire(object owner, HashSet<Type> above, Component host)
 		{
-			Component host = owner as Component;
 			Type ownerType = owner.GetType();
 			foreach (FieldInfo f in Fields(ownerType))
 			{
@@ -638,7 +660,7 @@ namespace UnityEngine
 				if (c != null)
 				{
 					HashSet<Type> below = new HashSet<Type>(above) { type };
-					Wire(c, below);
+					Wire(c, below, c);
 				}
 				return c;
 			}
@@ -647,7 +669,7 @@ namespace UnityEngine
 			{
 				object plain = Activator.CreateInstance(type, true);
 				HashSet<Type> below = new HashSet<Type>(above) { type };
-				Wire(plain, below);
+				Wire(plain, below, host);
 				return plain;
 			}
 			return null;
@@ -669,6 +691,8 @@ namespace UnityEngine
 				Register(o);
 			}
 			o.name = name;
+			// As Unity's serializer leaves them: arrays and lists empty, strings "", serializable classes made.
+			if (o is ScriptableObject) Wire(o, new HashSet<Type> { type }, null);
 			return o;
 		}
 
