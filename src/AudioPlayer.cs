@@ -96,7 +96,7 @@ public class AudioPlayer : MonoBehaviour
 		if (__item == null) return false;
 
 		StopFade(__item);
-		if (fadeout > 0f && __item.source.isPlaying && isActiveAndEnabled)
+		if (fadeout > 0f && __item.source.isPlaying && gameObject.activeInHierarchy)
 		{
 			__item.coroutine = StartCoroutine(_FadeOut(__item, fadeout));
 		}
