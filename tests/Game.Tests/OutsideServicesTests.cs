@@ -18,6 +18,7 @@ public class OutsideServicesTests : IDisposable
 		InAppPurchase.Testing.Reset();
 		PushNotify.Reset();
 		Advertisement.Reset();
+		NendUnityPlugin.AD.NendAdInterstitial.Reset();
 		var root = Path.Combine(Path.GetTempPath(), "game-tests-outside-" + System.Environment.ProcessId);
 		EngineHost.Configure(Path.Combine(root, "data"), Path.Combine(root, "cache"), 1080, 1920);
 		var data = StorageService.Path(null, StorageDocument.Persistent);
