@@ -4,11 +4,11 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// Turns the touchpad into clicks on this object's collider: each frame the state moves
-/// Free -> Push -> Hold -> Release (or Cancel when the press leaves it), and a click sends the
-/// methods of its actions to response.target with the button's GameObject (or response.argument)
-/// as the argument. This is how the OnClick, OnSingle and OnDouble handlers of the scenes are
-/// reached.
+/// Turns the touchpad (or, without it, the hardware pointer) into clicks on this object's collider:
+/// each frame the state moves Free -> Push -> Hold -> Release (or Cancel when the press leaves it),
+/// and a click sends the methods of its actions to response.target with the button's GameObject
+/// (or response.argument) as the argument. This is how the OnClick, OnSingle and OnDouble handlers
+/// of the scenes are reached.
 /// </summary>
 [AddComponentMenu("GameFramework/Input/Clickable")]
 public class Clickable : MonoBehaviour
@@ -71,6 +71,7 @@ public class Clickable : MonoBehaviour
 	private bool m_SinglePending;
 	private float m_ClickTime = -1000f;
 	private Collider m_Collider;
+	private bool m_Down;
 
 	public event UnityAction<Clickable> events;
 
@@ -105,7 +106,12 @@ public class Clickable : MonoBehaviour
 		InputHover __hover = m_Hover;
 		bool __requested = m_Requested;
 
-		if (m_Disable || !TouchpadService.enable)
+		// The touchpad service when it runs, else the pointer as the hardware reports it.
+		bool __down = TouchpadService.enable ? TouchpadService.stateDown : HardwareService.InputPush();
+		bool __push = TouchpadService.enable ? (TouchpadService.state == InputState.Push) : (__down && !m_Down);
+		m_Down = __down;
+
+		if (m_Disable)
 		{
 			// A press under way is cancelled once, then the button rests.
 			m_State = (m_State == InputState.Push || m_State == InputState.Hold) ? InputState.Cancel : InputState.Free;
@@ -122,14 +128,14 @@ public class Clickable : MonoBehaviour
 				case InputState.Cancel:
 					m_State = InputState.Free;
 					m_Requested = false;
-					if (TouchpadService.state == InputState.Push && IsPressed())
+					if (__push && IsPressed())
 					{
 						m_State = InputState.Push;
 					}
 					break;
 				case InputState.Push:
 				case InputState.Hold:
-					if (TouchpadService.stateDown)
+					if (__down)
 					{
 						m_State = IsPressed() ? InputState.Hold : InputState.Cancel;
 					}
@@ -180,18 +186,33 @@ public class Clickable : MonoBehaviour
 		{
 			return m_Input.press(this);
 		}
-		TouchpadService.touched.camera = (m_Response.camera != null) ? m_Response.camera : Camera.main;
+		Camera __camera = (m_Response.camera != null) ? m_Response.camera : Camera.main;
+		if (!TouchpadService.enable)
+		{
+			return PickupService.GetObjectFromLCD(__camera, HardwareService.InputCursor()) == gameObject;
+		}
+		TouchpadService.touched.camera = __camera;
 		return TouchpadService.touched.pickup == gameObject;
 	}
 
 	private InputHover Hover()
 	{
-		if (Utility.hoverdisable || m_Disable || !collide || !TouchpadService.enable)
+		if (Utility.hoverdisable || m_Disable || !collide)
 		{
 			return InputHover.None;
 		}
-		TouchpadService.touched.camera = (m_Response.camera != null) ? m_Response.camera : Camera.main;
-		if (TouchpadService.touched.hover == gameObject)
+		Camera __camera = (m_Response.camera != null) ? m_Response.camera : Camera.main;
+		GameObject __over;
+		if (TouchpadService.enable)
+		{
+			TouchpadService.touched.camera = __camera;
+			__over = TouchpadService.touched.hover;
+		}
+		else
+		{
+			__over = PickupService.GetObjectFromLCD(__camera, HardwareService.InputCursor());
+		}
+		if (__over == gameObject)
 		{
 			return InputHover.Hover;
 		}
