@@ -23,7 +23,9 @@ public class HudTests
 	public class Receiver : MonoBehaviour
 	{
 		public List<GameObject> clicks = new List<GameObject>();
+		public List<string> animated = new List<string>();
 		void OnClickButtons(GameObject arg) { clicks.Add(arg); }
+		void OnAnimatedLabel(AnimationHandling arg) { animated.Add(arg.symbol); }
 	}
 
 	// The scene data that the editor would hold: a serialized private field.
@@ -210,9 +212,22 @@ public class HudTests
 	}
 
 	[Fact]
-	public void LabelDirectorTypesOutAndNumberDirectorCountsUp()
+	public void LabelDirectorTypesOutNumberDirectorCountsUpAnimatedLabelReports()
 	{
 		World();
+
+		// GamePuzzle's start label: its (1 s) animation's end is reported to the puzzle above it.
+		var puzzle = new GameObject("Puzzle").AddComponent<Receiver>();
+		var start = new GameObject("Start");
+		start.transform.parent = puzzle.transform;
+		start.SetActive(false);
+		start.AddComponent<Animator>();
+		Wire(start.AddComponent<AnimationHandling>(), "m_Symbol", "start");
+		start.SetActive(true);
+		EngineHost.Frames(30);
+		Assert.Empty(puzzle.animated);
+		EngineHost.Frames(40);
+		Assert.Equal(new[] { "start" }, puzzle.animated);
 
 		// 0.02 s a character at 60 frames a second.
 		var label = new GameObject("Label").AddComponent<LabelText2D>();
