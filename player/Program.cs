@@ -121,10 +121,20 @@ public static class Program
 		return 0;
 	}
 
+	static readonly System.Diagnostics.Stopwatch Clock = System.Diagnostics.Stopwatch.StartNew();
+	static double s_Next;
+
+	// Frames at the device's pace (60 a second), so replies from the server arrive in game time as on a device.
 	static int Run(int n)
 	{
 		int i = 0;
-		for (; i < n && !EngineHost.quit; i++) EngineHost.Frame();
+		for (; i < n && !EngineHost.quit; i++)
+		{
+			EngineHost.Frame();
+			s_Next = Math.Max(s_Next + 1000.0 / 60.0, Clock.Elapsed.TotalMilliseconds - 100.0);
+			double wait = s_Next - Clock.Elapsed.TotalMilliseconds;
+			if (wait > 0) System.Threading.Thread.Sleep(TimeSpan.FromMilliseconds(wait));
+		}
 		return i;
 	}
 
