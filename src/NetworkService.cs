@@ -17,11 +17,6 @@ public static partial class NetworkService
 	/// </summary>
 	public static string server = string.Empty;
 
-	/// <summary>
-	/// Seconds before a request is given up.
-	/// </summary>
-	private const float Timeout = 30.0f;
-
 	private enum BusyMode
 	{
 		Auto,		// shown while a request is in flight
@@ -440,12 +435,9 @@ public static partial class NetworkService
 		body["id"] = Hint("ID");
 		body["token"] = Hint("TOKEN");
 
+		// no timeout of our own: game time runs by frames, the connection gives up by itself.
 		HttpConnection http = HttpService.POST(server + request.api, body, (HttpConnection arg) => { Receive(request, arg); });
-		if (http != null)
-		{
-			http.SetTimeout(Timeout);
-		}
-		else
+		if (http == null)
 		{
 			// another request holds the connection: this one goes when it is done.
 			m_Waiting.Add(request);

@@ -80,7 +80,7 @@ public sealed class GameServer
 			try { context = await m_Listener.GetContextAsync(); }
 			catch (Exception) { return; }
 			try { Handle(context); }
-			catch (Exception e) { Console.Error.WriteLine("server: " + e); }
+			catch (Exception e) { Console.Error.WriteLine("server: " + e.GetType().Name + ": " + e.Message); }
 		}
 	}
 
