@@ -24,8 +24,8 @@ public static partial class NetworkService
 		Silent,		// never shown
 	}
 
+	// the game's files hold no busy indicator: the mode and state are kept for one.
 	private static BusyMode m_BusyMode = BusyMode.Auto;
-	private static bool m_BusyManual = false;
 	private static bool m_Busy = false;
 
 	private static ServerTypes.Error m_Error = ServerTypes.Error.None;
@@ -48,7 +48,7 @@ public static partial class NetworkService
 	//! 通信中表示を手動で切り替える
 	public static bool busyManual
 	{
-		set { m_BusyMode = BusyMode.Manual; m_BusyManual = value; m_Busy = value; }
+		set { m_BusyMode = BusyMode.Manual; m_Busy = value; }
 	}
 	//! 通信中表示を出さない
 	public static bool busySilent
