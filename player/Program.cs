@@ -3,7 +3,8 @@
 // builds the boot object (Control and the parts the code reaches by a fixed path, holding blank assets), loads
 // the first scene and runs frames. Host commands come one a line on standard input:
 //   send <object path> <method> [<object path>]   tap <x> <y>   wait <frames>   quit
-// With no input it runs --frames frames. Game types are looked up by name: one not in the build is skipped.
+// (through a pipe or a file). With no input it runs --frames frames; after the input ends it runs on up to
+// --frames frames in all. Game types are looked up by name: one not in the build is skipped.
 using System;
 using System.IO;
 using System.Reflection;
@@ -27,6 +28,7 @@ public static class Program
 	{
 		new object[] { "MaidScene", "m_Maids", 4 }, new object[] { "PlayScene", "m_PriItems", 3 },
 		new object[] { "PlayScene", "m_EventTimers", 2 }, new object[] { "UIFooterPuzzle", "m_Buttons", 3 },
+		new object[] { "PopupItem", "m_Buttons", 2 },
 	};
 
 	// Content/Builtin: name -> table type and the symbols the code reads (stage1-3 are left out: PuzzleStage
@@ -81,11 +83,16 @@ public static class Program
 			Type t = Type((string)c[0]);
 			if (t != null) EngineHost.SetCount(t, (string)c[1], (int)c[2]);
 		}
+		// Resources "materials": its first entry is the default sprite material (Extensions.spritesdefault).
+		Type assets = Type("AssetResource");
+		if (assets != null) Table("materials", assets, new object[] { "materials", null, "Sprites-Default" }, typeof(Material));
 		EngineHost.Start(scene, Boot());
 
 		int run = 0;
 		string line = null;
-		while (!EngineHost.quit && (line = Console.In.ReadLine()) != null)
+		// Commands come through a pipe or a file; from a terminal the run is just --frames frames.
+		TextReader input = Console.IsInputRedirected ? Console.In : TextReader.Null;
+		while (!EngineHost.quit && (line = input.ReadLine()) != null)
 		{
 			string[] w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 			if (w.Length == 0) continue;
@@ -114,10 +121,20 @@ public static class Program
 		return 0;
 	}
 
+	static readonly System.Diagnostics.Stopwatch Clock = System.Diagnostics.Stopwatch.StartNew();
+	static double s_Next;
+
+	// Frames at the device's pace (60 a second), so replies from the server arrive in game time as on a device.
 	static int Run(int n)
 	{
 		int i = 0;
-		for (; i < n && !EngineHost.quit; i++) EngineHost.Frame();
+		for (; i < n && !EngineHost.quit; i++)
+		{
+			EngineHost.Frame();
+			s_Next = Math.Max(s_Next + 1000.0 / 60.0, Clock.Elapsed.TotalMilliseconds - 100.0);
+			double wait = s_Next - Clock.Elapsed.TotalMilliseconds;
+			if (wait > 0) System.Threading.Thread.Sleep(TimeSpan.FromMilliseconds(wait));
+		}
 		return i;
 	}
 
@@ -143,7 +160,8 @@ public static class Program
 	// A blank asset of the type, as Resources gives it.
 	static object Blank(Type type, string name)
 	{
-		return typeof(Resources).GetMethod("Load", new[] { typeof(string) }).MakeGenericMethod(type).Invoke(null, new object[] { name });
+		MethodInfo load = Array.Find(typeof(Resources).GetMethods(), m => m.Name == "Load" && m.IsGenericMethodDefinition);
+		return load.MakeGenericMethod(type).Invoke(null, new object[] { name });
 	}
 
 	// Control, inactive until the first scene wakes it, with Content/Builtin (named blank assets and tables) and
@@ -168,7 +186,7 @@ public static class Program
 				object[] b = Builtin[i];
 				object item = Activator.CreateInstance(rawItem);
 				SetMember(rawItem, item, "symbol", b[0]);
-				SetMember(rawItem, item, "reference", Table((string)b[0], (string)b[1], b));
+				SetMember(rawItem, item, "reference", Table((string)b[0], Type((string)b[1]), b));
 				items.SetValue(item, i);
 			}
 			SetMember(raw, holder, "items", items);
@@ -200,13 +218,13 @@ public static class Program
 		return go;
 	}
 
-	// A blank asset, or a table asset (m_Items of {symbol, value}) listing the given symbols with blank values.
-	static object Table(string name, string typeName, object[] entry)
+	// A blank asset, or a table asset (m_Items of {symbol, value}) listing the given symbols with blank values
+	// (of the value field's type, or the given one). A table named with no folder is the one Resources gives.
+	static object Table(string name, Type type, object[] entry, Type valueType = null)
 	{
-		Type type = Type(typeName);
 		if (type == null) return null;
 		if (!typeof(ScriptableObject).IsAssignableFrom(type)) return Blank(type, "Builtin/" + name);
-		ScriptableObject table = ScriptableObject.CreateInstance(type);
+		ScriptableObject table = entry[1] == null ? (ScriptableObject)Blank(type, name) : ScriptableObject.CreateInstance(type);
 		table.name = name;
 		FieldInfo field = type.GetField("m_Items", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
 		Type itemType = field.FieldType.GetElementType();
@@ -217,7 +235,7 @@ public static class Program
 			foreach (FieldInfo f in itemType.GetFields())
 			{
 				if (f.Name == "symbol") f.SetValue(item, entry[i]);
-				else if (typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)) f.SetValue(item, Blank(f.FieldType, "Builtin/" + name + "/" + entry[i]));
+				else if (typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)) f.SetValue(item, Blank(valueType ?? f.FieldType, "Builtin/" + name + "/" + entry[i]));
 			}
 			items.SetValue(item, i - 2);
 		}

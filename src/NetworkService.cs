@@ -17,11 +17,6 @@ public static partial class NetworkService
 	/// </summary>
 	public static string server = string.Empty;
 
-	/// <summary>
-	/// Seconds before a request is given up.
-	/// </summary>
-	private const float Timeout = 30.0f;
-
 	private enum BusyMode
 	{
 		Auto,		// shown while a request is in flight
@@ -29,8 +24,8 @@ public static partial class NetworkService
 		Silent,		// never shown
 	}
 
+	// the game's files hold no busy indicator: the mode and state are kept for one.
 	private static BusyMode m_BusyMode = BusyMode.Auto;
-	private static bool m_BusyManual = false;
 	private static bool m_Busy = false;
 
 	private static ServerTypes.Error m_Error = ServerTypes.Error.None;
@@ -53,7 +48,7 @@ public static partial class NetworkService
 	//! 通信中表示を手動で切り替える
 	public static bool busyManual
 	{
-		set { m_BusyMode = BusyMode.Manual; m_BusyManual = value; m_Busy = value; }
+		set { m_BusyMode = BusyMode.Manual; m_Busy = value; }
 	}
 	//! 通信中表示を出さない
 	public static bool busySilent
@@ -440,12 +435,9 @@ public static partial class NetworkService
 		body["id"] = Hint("ID");
 		body["token"] = Hint("TOKEN");
 
+		// no timeout of our own: game time runs by frames, the connection gives up by itself.
 		HttpConnection http = HttpService.POST(server + request.api, body, (HttpConnection arg) => { Receive(request, arg); });
-		if (http != null)
-		{
-			http.SetTimeout(Timeout);
-		}
-		else
+		if (http == null)
 		{
 			// another request holds the connection: this one goes when it is done.
 			m_Waiting.Add(request);

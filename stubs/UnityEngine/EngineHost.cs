@@ -31,7 +31,7 @@ namespace UnityEngine
 		static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
 		static readonly Dictionary<string, Type[]> s_Scenes = new Dictionary<string, Type[]>();
 		static readonly Dictionary<string, int> s_Counts = new Dictionary<string, int>();
-		static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<(Type, string, Type), MethodInfo> s_Methods = new Dictionary<(Type, string, Type), MethodInfo>();
 		static int s_EndOfFrameTick;
 
 		static EngineHost() { Reset(); }
@@ -409,7 +409,7 @@ namespace UnityEngine
 
 		static MethodInfo FindMethod(Type type, string name, object value)
 		{
-			string key = type.FullName + ":" + name + ":" + (value == null ? "" : value.GetType().FullName);
+			var key = (type, name, value == null ? null : value.GetType());
 			MethodInfo found;
 			if (s_Methods.TryGetValue(key, out found)) return found;
 			MethodInfo zero = null, one = null;
@@ -618,7 +618,7 @@ namespace UnityEngine
 				}
 				else if (ft.IsArray && ft.GetArrayRank() == 1)
 				{
-					int n = Count(f);
+					int n = Count(ownerType, f);
 					Array a = Array.CreateInstance(ft.GetElementType(), n);
 					for (int i = 0; i < n; i++) a.SetValue(MakePart(host, ft.GetElementType(), f.Name + i, above), i);
 					f.SetValue(owner, a);
@@ -626,7 +626,7 @@ namespace UnityEngine
 				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
 				{
 					IList list = (IList)Activator.CreateInstance(ft);
-					int n = Count(f);
+					int n = Count(ownerType, f);
 					for (int i = 0; i < n; i++) list.Add(MakePart(host, ft.GetGenericArguments()[0], f.Name + i, above));
 					f.SetValue(owner, list);
 				}
@@ -638,14 +638,15 @@ namespace UnityEngine
 			}
 		}
 
-		static int Count(FieldInfo f)
+		// The count the host gave for the field, on the owner's type or a base type.
+		static int Count(Type owner, FieldInfo f)
 		{
 			int n;
-			for (Type t = f.ReflectedType; t != null; t = t.BaseType)
+			for (Type t = owner; t != null; t = t.BaseType)
 			{
 				if (s_Counts.TryGetValue(t.FullName + "." + f.Name, out n)) return n;
 			}
-			return s_Counts.TryGetValue(f.DeclaringType.FullName + "." + f.Name, out n) ? n : 0;
+			return 0;
 		}
 
 		static object MakePart(Component host, Type type, string name, HashSet<Type> above)
@@ -691,6 +692,8 @@ namespace UnityEngine
 				Register(o);
 			}
 			o.name = name;
+			// As Unity's serializer leaves them: arrays and lists empty, strings "", serializable classes made.
+			if (o is ScriptableObject) Wire(o, new HashSet<Type> { type }, null);
 			return o;
 		}
 
@@ -756,11 +759,22 @@ namespace UnityEngine
 				if (t == typeof(MonoBehaviour)) continue;
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsInitOnly && !engine) continue;
-					if (!engine && !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsNotSerialized && !engine) continue;
+					// A script keeps its own (constructor) value where Unity does not serialize the field.
+					if (!engine && (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || !Serializable(f.FieldType))) continue;
 					f.SetValue(to, CopyValue(f.GetValue(from), map, engine, 0));
 				}
 			}
+		}
+
+		// The field types Unity's serializer keeps: plain values, engine objects and structs, [Serializable]
+		// types, and arrays or lists of them.
+		static bool Serializable(Type t)
+		{
+			if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType());
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
+			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
+			if (t.Assembly == typeof(Object).Assembly && !typeof(Delegate).IsAssignableFrom(t)) return true;
+			return !t.IsGenericType && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t);
 		}
 
 		static object CopyValue(object value, Dictionary<Object, Object> map, bool shallow, int depth)
