@@ -156,9 +156,10 @@ namespace UnityEngine
 			else if (o is MonoBehaviour) s_Behaviours.Add((MonoBehaviour)o);
 		}
 
+		// In creation order.
 		internal static IEnumerable<Object> LiveObjects()
 		{
-			return s_All.Where(o => !o.m_Destroyed).ToArray();
+			return s_All.Where(o => !o.m_Destroyed).OrderBy(o => o.GetInstanceID()).ToArray();
 		}
 
 		static GameObject[] LiveGameObjects()
