@@ -22,7 +22,7 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-		public Component GetComponent(System.Type type) { return m_GameObject.GetComponent(type); }
+		public Component GetComponent(Type t) { return m_GameObject.GetComponent(t); }
 
 		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
 	}
@@ -41,8 +41,6 @@ namespace UnityEngine
 				EngineHost.EnabledChanged(this);
 			}
 		}
-
-		public bool isActiveAndEnabled { get { return m_Enabled && gameObject.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
