@@ -85,7 +85,7 @@ public static class Program
 		}
 		// Resources "materials": its first entry is the default sprite material (Extensions.spritesdefault).
 		Type assets = Type("AssetResource");
-		if (assets != null) Table("materials", assets, new object[] { "materials", null, "Sprites-Default" }, typeof(Material));
+		if (assets != null) Table("materials", assets, new object[] { "materials", "", "Sprites-Default" }, typeof(Material), true);
 		EngineHost.Start(scene, Boot());
 
 		int run = 0;
@@ -219,12 +219,12 @@ public static class Program
 	}
 
 	// A blank asset, or a table asset (m_Items of {symbol, value}) listing the given symbols with blank values
-	// (of the value field's type, or the given one). A table named with no folder is the one Resources gives.
-	static object Table(string name, Type type, object[] entry, Type valueType = null)
+	// (of the value field's type, or the given one); with resource, the table is the one Resources gives for name.
+	static object Table(string name, Type type, object[] entry, Type valueType = null, bool resource = false)
 	{
 		if (type == null) return null;
 		if (!typeof(ScriptableObject).IsAssignableFrom(type)) return Blank(type, "Builtin/" + name);
-		ScriptableObject table = entry[1] == null ? (ScriptableObject)Blank(type, name) : ScriptableObject.CreateInstance(type);
+		ScriptableObject table = resource ? (ScriptableObject)Blank(type, name) : ScriptableObject.CreateInstance(type);
 		table.name = name;
 		FieldInfo field = type.GetField("m_Items", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
 		Type itemType = field.FieldType.GetElementType();
