@@ -132,4 +132,49 @@ public class PopupTests
 			Assert.False(PopupController.visible);
 		}
 	}
+
+	// User entry: the name is corrected as typed (12 characters at most, no "@", no emoji), an empty or improper name
+	// keeps the button off, and a good one is sent by APIEntry.
+	[Fact]
+	public void TheUserEntryNameRules()
+	{
+		using (new PartsHost("Test"))
+		{
+			var improper = new GlossaryResource.Items { symbol = "0", text = "baka" };
+			typeof(GlossaryResource).GetField("m_Items", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ContentService.improper, new[] { improper });
+			var entry = Popup<PopupItem>("m_PopupItemEntry");
+			var error = PartsHost.Part<LabelText2D>(entry, "Text (2)");
+			var input = PartsHost.Part<TextInput2D>(entry, "Input");
+			var buttons = (ButtonSprite2D[])typeof(PopupItem).GetField("m_Buttons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(entry);
+			bool entered = false;
+			PopupController.ShowUserEntry(() => entered = true, null);
+			EngineHost.Frames(2);
+			Assert.True(buttons[0].disable);
+
+			input.input = "abcdefghijklmnop";
+			input.formChanged(input);
+			Assert.Equal("abcdefghijkl", input.input);
+			input.input = "ab@cd\U0001F600ef";
+			input.formChanged(input);
+			Assert.Equal("ab\uFF20cdef", input.input);
+			Assert.False(buttons[0].disable);
+
+			input.input = "";
+			input.formChanged(input);
+			Assert.True(buttons[0].disable);
+
+			input.input = "mybaka";
+			input.formChanged(input);
+			Assert.True(buttons[0].disable);
+			Assert.True(error.gameObject.activeSelf);
+
+			input.input = "amy";
+			input.formChanged(input);
+			Assert.False(buttons[0].disable);
+			Assert.False(error.gameObject.activeSelf);
+			Button(entry, 0);
+			PartsHost.Until(() => entered);
+			Assert.False(PopupController.visible);
+		}
+	}
 }
