@@ -78,4 +78,28 @@ public class SceneTests
 			Assert.False(TransisionController.visible);
 		}
 	}
+
+	// UI header: the heart refill time counts down the current heart's slot, and hearts come back as slots pass.
+	[Fact]
+	public void TheHeaderHeartTimerRegainsHearts()
+	{
+		using (new PartsHost("Test"))
+		{
+			UIHeader header = Field<UIHeader>(EngineHost.Find("UIController").GetComponent<UIController>(), "m_Header");
+			LabelText2D time = Field<LabelText2D>(header, "m_HeartTime");
+			UIController.Show();
+			GlobalInstance.currency.heart = 0;
+			// full in 3 slots and 10 s: four hearts are missing, the next comes in 10 s
+			GlobalInstance.currency.hearttime = UnixEpoch.nowSeconds + 3 * 1800 + 10;
+			EngineHost.Frames(2);
+			Assert.Equal(1, GlobalInstance.currency.heart);
+			Assert.Equal("00:10", time.text);
+			Assert.True(time.gameObject.activeSelf);
+
+			GlobalInstance.currency.hearttime = UnixEpoch.nowSeconds + 1800 + 600;
+			EngineHost.Frames(2);
+			Assert.Equal(3, GlobalInstance.currency.heart);
+			Assert.Equal("10:00", time.text);
+		}
+	}
 }
