@@ -177,4 +177,30 @@ public class PopupTests
 			Assert.False(PopupController.visible);
 		}
 	}
+
+	// A mail with an attachment: reading it receives the jewels once; delete removes it and closes.
+	[Fact]
+	public void AMailReadWithAnAttachmentGivesItAndIsDeleted()
+	{
+		using (var host = new PartsHost("Test"))
+		{
+			PartsHost.Login();
+			UIController.Show();
+			var mail = Popup<PopupItem>("m_PopupItemMail");
+			var text = PartsHost.Part<LabelText2D>(mail, "text");
+			bool deleted = false;
+
+			PopupController.ShowMail(1, null, () => deleted = true);
+			PartsHost.Until(() => mail.gameObject.activeSelf);
+			Assert.Equal("Welcome! 5 jewels for you.", text.text);
+			Assert.Equal(15, GlobalInstance.currency.jewel);
+
+			Button(mail, 1);
+			PartsHost.Until(() => deleted);
+			Assert.False(PopupController.visible);
+			NetworkService.APIMailInfo();
+			PartsHost.Until(() => NetworkService.done);
+			Assert.Equal(0, NetworkService.GetParameter<NetworkService.ParamMailInfo>().mail);
+		}
+	}
 }
