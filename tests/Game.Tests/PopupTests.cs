@@ -203,4 +203,46 @@ public class PopupTests
 			Assert.Equal(0, NetworkService.GetParameter<NetworkService.ParamMailInfo>().mail);
 		}
 	}
+
+	// Heart buy short of jewels: the server refuses, the shortage dialog offers the jewel shop, which opens.
+	[Fact]
+	public void AHeartBuyShortOfJewelsOpensTheShop()
+	{
+		using (new PartsHost("Test"))
+		{
+			PartsHost.Login();
+			UIController.Show();
+			// a round started (one heart spent) and the jewels spent on coins
+			NetworkService.APIPuzzleStart(false, false, false);
+			PartsHost.Until(() => NetworkService.done);
+			SaveService.Utility.Save(NetworkService.GetParameter<NetworkService.ParamPuzzleStart>());
+			for (int i = 0; i < 2; i++)
+			{
+				NetworkService.APICoinBuy(1);
+				PartsHost.Until(() => NetworkService.done);
+			}
+			Assert.True(GlobalInstance.currency.heart < 5);
+			InAppPurchase.Testing.Reset();
+			PurchaseService.Ready();
+			var heart = Popup<PopupItem>("m_PopupItemHeartBuy");
+			var ok = Popup<PopupItem>("m_PopupItemOK");
+			var shop = Popup<PopupItemJemBuy>("m_PopupItemJemBuy");
+			PartsHost.Part<LabelText2D>(heart, "text");
+			PartsHost.Part<LabelText2D>(ok, "title");
+			PartsHost.Part<LabelText2D>(ok, "text");
+			PartsHost.Part<Transform>(ok, "close");
+
+			PopupController.ShowHeartBuy();
+			EngineHost.Frames(2);
+			Assert.True(heart.gameObject.activeSelf);
+			Button(heart, 0);
+			PartsHost.Until(() => ok.gameObject.activeSelf);
+			Assert.Equal(ServerTypes.Error.None, NetworkService.GetError());
+			Assert.Equal(3, NetworkService.GetParameter<NetworkService.ParamHeartBuy>().status);
+
+			Button(ok, 0);
+			PartsHost.Until(() => shop.gameObject.activeSelf);
+			Assert.False(heart.gameObject.activeSelf);
+		}
+	}
 }
