@@ -36,6 +36,10 @@ public sealed class PartsHost : IDisposable
 		EngineHost.SetCount(typeof(PlayScene), "m_PriItems", 3);
 		EngineHost.SetCount(typeof(PlayScene), "m_EventTimers", 2);
 		EngineHost.SetCount(typeof(UIFooterPuzzle), "m_Buttons", 3);
+		EngineHost.SetCount(typeof(UIFooterMyroom), "m_Buttons", 3);
+		EngineHost.SetCount(typeof(UIFooterGacha), "m_Buttons", 2);
+		EngineHost.SetCount(typeof(UIFooterMaid), "m_Buttons", 2);
+		EngineHost.SetCount(typeof(UIFooterLady), "m_Buttons", 1);
 		EngineHost.SetCount(typeof(PopupItem), "m_Buttons", 2);
 		EngineHost.Start(scene, Boot());
 		EngineHost.Frames(5);

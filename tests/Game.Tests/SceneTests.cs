@@ -102,4 +102,47 @@ public class SceneTests
 			Assert.Equal("10:00", time.text);
 		}
 	}
+
+	// Gacha: the footer's start, the price confirmation, APIGachaLot, the roll, then the prize popup.
+	[Fact]
+	public void AGachaDrawShowsThePrize()
+	{
+		using (new PartsHost("Test"))
+		{
+			PartsHost.Login();
+			GachaItemPanel panel = PartsHost.Prefab<GachaItemPanel>();
+			Object.DontDestroyOnLoad(panel.gameObject);
+			GachaScene.ChangeAsync(Control.instance);
+			Assert.True(EngineHost.Send("TransisionController", "OnAnimeShown", null));
+			PartsHost.Until(() => SceneService.activate == "Gacha");
+			// the board as the scene data holds it: a panel per prize the server lists (it lists 8)
+			GachaScene gacha = Object.FindObjectsOfType<GachaScene>()[0];
+			GridAnchor board = Field<GridAnchor>(gacha, "m_Items");
+			typeof(GridAnchor).GetField("m_Column", Any).SetValue(board, 4);
+			typeof(GridAnchor).GetField("m_Row", Any).SetValue(board, 2);
+			board.item = panel.gameObject;
+			typeof(GridAnchor).GetField("m_ItemActivate", Any).SetValue(board, true);
+			EngineHost.Send("TransisionController", "OnAnimeHidden", null);
+			EngineHost.Frames(3);
+			PopupItem ok = Popup("m_PopupItemOK");
+			PartsHost.Part<LabelText2D>(ok, "title");
+			PartsHost.Part<LabelText2D>(ok, "text");
+			PartsHost.Part<Transform>(ok, "close");
+			PopupItem prize = Popup("m_PopupItemGacha");
+
+			UIFooterGacha footer = Object.FindObjectsOfType<UIFooterGacha>()[0];
+			ButtonSprite2D start = Field<ButtonSprite2D[]>(footer, "m_Buttons")[0];
+			Assert.True(EngineHost.Send(PartsHost.PathOf(footer), "OnClickButtons", PartsHost.PathOf(start)));
+			EngineHost.Frames(2);
+			Assert.True(ok.gameObject.activeSelf);
+			EngineHost.Send(PartsHost.PathOf(ok), "OnClickButtons", PartsHost.PathOf(Field<ButtonSprite2D[]>(ok, "m_Buttons")[0]));
+
+			PartsHost.Until(() => prize.gameObject.activeSelf);
+			var lot = NetworkService.GetParameter<NetworkService.ParamGachaLot>();
+			GachaItemPanel stop = board.element<GachaItemPanel>(Field<int>(gacha, "m_Stop"));
+			Assert.Equal(lot.gachaid, stop.id);
+			Assert.Equal(lot.gachanum, stop.count);
+			Assert.Equal(5, GlobalInstance.currency.jewel);
+		}
+	}
 }
