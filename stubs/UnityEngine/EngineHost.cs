@@ -24,7 +24,9 @@ namespace UnityEngine
 		internal static int screenWidth = 1080;
 		internal static int screenHeight = 1920;
 
-		static readonly HashSet<Object> s_All = new HashSet<Object>(ReferenceEqualityComparer.Instance);
+		// Every object made since Reset, in creation order; destroyed ones are dropped now and then.
+		static readonly List<Object> s_All = new List<Object>();
+		static int s_Dead;
 		static readonly List<GameObject> s_GameObjects = new List<GameObject>();
 		static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
 		static readonly List<Object> s_DestroyQueue = new List<Object>();
@@ -40,8 +42,9 @@ namespace UnityEngine
 		// time and the input.
 		public static void Reset()
 		{
-			foreach (Object o in s_All.ToArray()) o.m_Destroyed = true;
+			foreach (Object o in s_All) o.m_Destroyed = true;
 			s_All.Clear();
+			s_Dead = 0;
 			s_GameObjects.Clear();
 			s_Behaviours.Clear();
 			s_DestroyQueue.Clear();
@@ -159,7 +162,7 @@ namespace UnityEngine
 		// In creation order.
 		internal static IEnumerable<Object> LiveObjects()
 		{
-			return s_All.Where(o => !o.m_Destroyed).OrderBy(o => o.GetInstanceID()).ToArray();
+			return s_All.Where(o => !o.m_Destroyed).ToArray();
 		}
 
 		static GameObject[] LiveGameObjects()
@@ -403,7 +406,11 @@ namespace UnityEngine
 		static void Forget(Object o)
 		{
 			o.m_Destroyed = true;
-			s_All.Remove(o);
+			if (++s_Dead > 1000 && s_Dead > s_All.Count / 2)
+			{
+				s_All.RemoveAll(x => x.m_Destroyed);
+				s_Dead = 0;
+			}
 		}
 
 		// ---- messages ----
