@@ -18,7 +18,8 @@ namespace UnityEngine
 		// Application.Quit was called.
 		public static bool quit;
 
-		// Exceptions logged from messages and coroutines since Reset (Unity logs them and goes on).
+		// Exceptions logged since Reset (Debug.LogException): thrown by messages and coroutines, which Unity logs
+		// and goes on, or logged by the game itself.
 		public static int exceptions;
 
 		internal static int screenWidth = 1080;
@@ -47,6 +48,7 @@ namespace UnityEngine
 			s_Dead = 0;
 			s_GameObjects.Clear();
 			s_Behaviours.Clear();
+			s_Sorted = null;
 			s_DestroyQueue.Clear();
 			s_Coroutines.Clear();
 			s_Scenes.Clear();
