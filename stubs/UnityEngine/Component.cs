@@ -41,6 +41,8 @@ namespace UnityEngine
 				EngineHost.EnabledChanged(this);
 			}
 		}
+
+		public bool isActiveAndEnabled { get { return m_Enabled && gameObject.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
