@@ -70,23 +70,7 @@ public static class Program
 			}
 		}
 
-		EngineHost.Reset();
-		EngineHost.Configure(Path.Combine(data, "data"), Path.Combine(data, "cache"), width, height);
-		SetMember(Type("NetworkService"), null, "server", server);
-		foreach (string[] s in Scenes)
-		{
-			Type t = Type(s[1]);
-			EngineHost.DefineScene(s[0], t != null ? new[] { t } : new Type[0]);
-		}
-		foreach (object[] c in Counts)
-		{
-			Type t = Type((string)c[0]);
-			if (t != null) EngineHost.SetCount(t, (string)c[1], (int)c[2]);
-		}
-		// Resources "materials": its first entry is the default sprite material (Extensions.spritesdefault).
-		Type assets = Type("AssetResource");
-		if (assets != null) Table("materials", assets, new object[] { "materials", "", "Sprites-Default" }, typeof(Material), true);
-		EngineHost.Start(scene, Boot());
+		Host(scene, data, server, width, height);
 
 		int run = 0;
 		string line = null;
@@ -119,6 +103,28 @@ public static class Program
 		Console.WriteLine("ran " + run + " frames; scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name
 			+ (EngineHost.quit ? "; quit" : "") + "; exceptions logged: " + EngineHost.exceptions);
 		return 0;
+	}
+
+	// The host's part up to the first scene: folders, screen, server URL, the scene table and the boot object.
+	public static void Host(string scene, string data, string server, int width = 1080, int height = 1920)
+	{
+		EngineHost.Reset();
+		EngineHost.Configure(Path.Combine(data, "data"), Path.Combine(data, "cache"), width, height);
+		SetMember(Type("NetworkService"), null, "server", server);
+		foreach (string[] s in Scenes)
+		{
+			Type t = Type(s[1]);
+			EngineHost.DefineScene(s[0], t != null ? new[] { t } : new Type[0]);
+		}
+		foreach (object[] c in Counts)
+		{
+			Type t = Type((string)c[0]);
+			if (t != null) EngineHost.SetCount(t, (string)c[1], (int)c[2]);
+		}
+		// Resources "materials": its first entry is the default sprite material (Extensions.spritesdefault).
+		Type assets = Type("AssetResource");
+		if (assets != null) Table("materials", assets, new object[] { "materials", "", "Sprites-Default" }, typeof(Material), true);
+		EngineHost.Start(scene, Boot());
 	}
 
 	static readonly System.Diagnostics.Stopwatch Clock = System.Diagnostics.Stopwatch.StartNew();
@@ -172,6 +178,13 @@ public static class Program
 		control.SetActive(false);
 		Type type = Type("Control");
 		if (type != null) control.AddComponent(type);
+
+		// The camera every scene of the game draws with, reached by its tag (Camera.main), fitted by the Viewport.
+		GameObject camera = Child(control, "Main Camera");
+		camera.tag = "MainCamera";
+		camera.AddComponent<Camera>().orthographic = true;
+		Type viewport = Type("Viewport");
+		if (viewport != null) camera.AddComponent(viewport);
 
 		GameObject content = Child(control, "Content");
 		GameObject builtin = Child(content, "Builtin");
