@@ -10,7 +10,7 @@ using System.IO;
 using System.Reflection;
 using UnityEngine;
 
-public static class Program
+public static class Player
 {
 	static readonly Assembly Game = Assembly.Load("Game");
 
