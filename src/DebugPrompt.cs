@@ -7,13 +7,18 @@ using System.Collections.Generic;
 public static class DebugPrompt {
 
 	/// <summary>
-	/// Clear fills this list, and calling it again drops every registered handler.
+	/// Clear empties this list, dropping every registered handler.
 	/// </summary>
-	private static List<IDebugPrompt>	commands;
+	private static List<IDebugPrompt>	commands = new List<IDebugPrompt>();
 
 	// 제거한다... - 주의) 이걸하면 Prompt 명령 등록을 다시 해줘야함.
 	public static void Clear() {
 		commands = new List<IDebugPrompt>();
+	}
+
+	// 등록한다. - 먼저 등록한 것이 먼저 응답한다.
+	internal static void Regist( IDebugPrompt prompt ) {
+		commands.Add( prompt );
 	}
 
 	// 에코
