@@ -1,5 +1,6 @@
-// Stand-ins for the Unity attributes the game puts on its classes and fields. SerializeField, HideInInspector and
-// DefaultExecutionOrder are read by EngineHost (wired scene parts, update order); the others are editor hints.
+// Stand-ins for the Unity attributes the game puts on its classes and fields. SerializeField, HideInInspector,
+// DefaultExecutionOrder and RequireComponent are read by EngineHost (wired scene parts, update order, added
+// components); the others are editor hints.
 using System;
 
 namespace UnityEngine
@@ -16,6 +17,15 @@ namespace UnityEngine
 		public AddComponentMenu(string menuName) { }
 
 		public AddComponentMenu(string menuName, int order) { }
+	}
+
+	// AddComponent adds the required component first when the object lacks it (TextMesh requires its MeshRenderer).
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+	public sealed class RequireComponent : Attribute
+	{
+		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+
+		public Type m_Type0;
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]

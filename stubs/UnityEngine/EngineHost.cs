@@ -210,6 +210,10 @@ namespace UnityEngine
 				return null;
 			}
 			if (type == typeof(Transform)) return go.transform;
+			foreach (RequireComponent need in type.GetCustomAttributes(typeof(RequireComponent), true))
+			{
+				if (go.GetComponent(need.m_Type0) == null) AddComponent(go, need.m_Type0, messages);
+			}
 			Component c;
 			try
 			{
@@ -711,7 +715,9 @@ namespace UnityEngine
 			copy.name = source.name + "(Clone)";
 			foreach (KeyValuePair<Object, Object> pair in map.ToArray())
 			{
-				if (pair.Key is Component) CopyFields(pair.Key, pair.Value, map);
+				// A Transform's place and local values are set by CloneTree (a copied m_Parent would tie a clone of a
+				// child to the original's parent without being among its children).
+				if (pair.Key is Component && !(pair.Key is Transform)) CopyFields(pair.Key, pair.Value, map);
 			}
 			if (source.m_ActiveSelf) copy.SetActive(true);
 			return go != null ? copy : map[comp];

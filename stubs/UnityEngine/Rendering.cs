@@ -219,6 +219,7 @@ namespace UnityEngine
 	public enum TextAlignment { Left, Center, Right }
 	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 
+	[RequireComponent(typeof(MeshRenderer))]
 	public sealed class TextMesh : Component
 	{
 		public string text { get; set; } = "";
