@@ -70,23 +70,7 @@ public static class Program
 			}
 		}
 
-		EngineHost.Reset();
-		EngineHost.Configure(Path.Combine(data, "data"), Path.Combine(data, "cache"), width, height);
-		SetMember(Type("NetworkService"), null, "server", server);
-		foreach (string[] s in Scenes)
-		{
-			Type t = Type(s[1]);
-			EngineHost.DefineScene(s[0], t != null ? new[] { t } : new Type[0]);
-		}
-		foreach (object[] c in Counts)
-		{
-			Type t = Type((string)c[0]);
-			if (t != null) EngineHost.SetCount(t, (string)c[1], (int)c[2]);
-		}
-		// Resources "materials": its first entry is the default sprite material (Extensions.spritesdefault).
-		Type assets = Type("AssetResource");
-		if (assets != null) Table("materials", assets, new object[] { "materials", null, "Sprites-Default" }, typeof(Material));
-		EngineHost.Start(scene, Boot());
+		Host(scene, data, server, width, height);
 
 		int run = 0;
 		string line = null;
@@ -119,6 +103,28 @@ public static class Program
 		Console.WriteLine("ran " + run + " frames; scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name
 			+ (EngineHost.quit ? "; quit" : "") + "; exceptions logged: " + EngineHost.exceptions);
 		return 0;
+	}
+
+	// The host's part up to the first scene: folders, screen, server URL, the scene table and the boot object.
+	public static void Host(string scene, string data, string server, int width = 1080, int height = 1920)
+	{
+		EngineHost.Reset();
+		EngineHost.Configure(Path.Combine(data, "data"), Path.Combine(data, "cache"), width, height);
+		SetMember(Type("NetworkService"), null, "server", server);
+		foreach (string[] s in Scenes)
+		{
+			Type t = Type(s[1]);
+			EngineHost.DefineScene(s[0], t != null ? new[] { t } : new Type[0]);
+		}
+		foreach (object[] c in Counts)
+		{
+			Type t = Type((string)c[0]);
+			if (t != null) EngineHost.SetCount(t, (string)c[1], (int)c[2]);
+		}
+		// Resources "materials": its first entry is the default sprite material (Extensions.spritesdefault).
+		Type assets = Type("AssetResource");
+		if (assets != null) Table("materials", assets, new object[] { "materials", "", "Sprites-Default" }, typeof(Material), true);
+		EngineHost.Start(scene, Boot());
 	}
 
 	static readonly System.Diagnostics.Stopwatch Clock = System.Diagnostics.Stopwatch.StartNew();
@@ -173,6 +179,13 @@ public static class Program
 		Type type = Type("Control");
 		if (type != null) control.AddComponent(type);
 
+		// The camera every scene of the game draws with, reached by its tag (Camera.main), fitted by the Viewport.
+		GameObject camera = Child(control, "Main Camera");
+		camera.tag = "MainCamera";
+		camera.AddComponent<Camera>().orthographic = true;
+		Type viewport = Type("Viewport");
+		if (viewport != null) camera.AddComponent(viewport);
+
 		GameObject content = Child(control, "Content");
 		GameObject builtin = Child(content, "Builtin");
 		Type raw = Type("RawObject");
@@ -219,12 +232,12 @@ public static class Program
 	}
 
 	// A blank asset, or a table asset (m_Items of {symbol, value}) listing the given symbols with blank values
-	// (of the value field's type, or the given one). A table named with no folder is the one Resources gives.
-	static object Table(string name, Type type, object[] entry, Type valueType = null)
+	// (of the value field's type, or the given one); with resource, the table is the one Resources gives for name.
+	static object Table(string name, Type type, object[] entry, Type valueType = null, bool resource = false)
 	{
 		if (type == null) return null;
 		if (!typeof(ScriptableObject).IsAssignableFrom(type)) return Blank(type, "Builtin/" + name);
-		ScriptableObject table = entry[1] == null ? (ScriptableObject)Blank(type, name) : ScriptableObject.CreateInstance(type);
+		ScriptableObject table = resource ? (ScriptableObject)Blank(type, name) : ScriptableObject.CreateInstance(type);
 		table.name = name;
 		FieldInfo field = type.GetField("m_Items", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
 		Type itemType = field.FieldType.GetElementType();
