@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -86,6 +85,7 @@ public class DebugTests
 		EngineHost.DefineScene("Maid", typeof(Tweener));
 		GameObject keeper = new GameObject("Keeper");
 		keeper.AddComponent<DontDestroyObject>();
+		GameObject loose = new GameObject("Loose");
 
 		// the scene's provider makes a copy of its wired prefab while active, and drops it when made inactive
 		SceneManager.LoadScene("Myroom");
@@ -108,6 +108,7 @@ public class DebugTests
 		Assert.True(provider == null);
 		Assert.True(copy == null);
 		Assert.NotNull(EngineHost.Find("Tweener"));
+		Assert.True(loose == null);
 		Assert.True(keeper != null);
 		Assert.NotNull(keeper.GetComponent<DontDestroyObject>());
 	}
