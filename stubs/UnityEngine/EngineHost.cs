@@ -18,13 +18,16 @@ namespace UnityEngine
 		// Application.Quit was called.
 		public static bool quit;
 
-		// Exceptions logged from messages and coroutines since Reset (Unity logs them and goes on).
+		// Exceptions logged since Reset (Debug.LogException): thrown by messages and coroutines, which Unity logs
+		// and goes on, or logged by the game itself.
 		public static int exceptions;
 
 		internal static int screenWidth = 1080;
 		internal static int screenHeight = 1920;
 
-		static readonly HashSet<Object> s_All = new HashSet<Object>(ReferenceEqualityComparer.Instance);
+		// Every object made since Reset, in creation order; destroyed ones are dropped now and then.
+		static readonly List<Object> s_All = new List<Object>();
+		static int s_Dead;
 		static readonly List<GameObject> s_GameObjects = new List<GameObject>();
 		static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
 		static readonly List<Object> s_DestroyQueue = new List<Object>();
@@ -40,10 +43,12 @@ namespace UnityEngine
 		// time and the input.
 		public static void Reset()
 		{
-			foreach (Object o in s_All.ToArray()) o.m_Destroyed = true;
+			foreach (Object o in s_All) o.m_Destroyed = true;
 			s_All.Clear();
+			s_Dead = 0;
 			s_GameObjects.Clear();
 			s_Behaviours.Clear();
+			s_Sorted = null;
 			s_DestroyQueue.Clear();
 			s_Coroutines.Clear();
 			s_Scenes.Clear();
@@ -159,7 +164,7 @@ namespace UnityEngine
 		// In creation order.
 		internal static IEnumerable<Object> LiveObjects()
 		{
-			return s_All.Where(o => !o.m_Destroyed).OrderBy(o => o.GetInstanceID()).ToArray();
+			return s_All.Where(o => !o.m_Destroyed).ToArray();
 		}
 
 		static GameObject[] LiveGameObjects()
@@ -211,6 +216,10 @@ namespace UnityEngine
 				return null;
 			}
 			if (type == typeof(Transform)) return go.transform;
+			foreach (RequireComponent need in type.GetCustomAttributes(typeof(RequireComponent), true))
+			{
+				if (go.GetComponent(need.m_Type0) == null) AddComponent(go, need.m_Type0, messages);
+			}
 			Component c;
 			try
 			{
@@ -403,7 +412,11 @@ namespace UnityEngine
 		static void Forget(Object o)
 		{
 			o.m_Destroyed = true;
-			s_All.Remove(o);
+			if (++s_Dead > 1000 && s_Dead > s_All.Count / 2)
+			{
+				s_All.RemoveAll(x => x.m_Destroyed);
+				s_Dead = 0;
+			}
 		}
 
 		// ---- messages ----
@@ -712,7 +725,9 @@ namespace UnityEngine
 			copy.name = source.name + "(Clone)";
 			foreach (KeyValuePair<Object, Object> pair in map.ToArray())
 			{
-				if (pair.Key is Component) CopyFields(pair.Key, pair.Value, map);
+				// A Transform's place and local values are set by CloneTree (a copied m_Parent would tie a clone of a
+				// child to the original's parent without being among its children).
+				if (pair.Key is Component && !(pair.Key is Transform)) CopyFields(pair.Key, pair.Value, map);
 			}
 			if (source.m_ActiveSelf) copy.SetActive(true);
 			return go != null ? copy : map[comp];
