@@ -40,7 +40,14 @@ public sealed class PartsHost : IDisposable
 		EngineHost.SetCount(typeof(UIFooterGacha), "m_Buttons", 2);
 		EngineHost.SetCount(typeof(UIFooterMaid), "m_Buttons", 2);
 		EngineHost.SetCount(typeof(UIFooterLady), "m_Buttons", 1);
-		EngineHost.SetCount(typeof(PopupItem), "m_Buttons", 2);
+		EngineHost.SetCount(typeof(PopupItem), "m_Buttons", 6);
+		// Resources the code loads by path: the default sprite material, the help pages of each help category
+		Fill(Resources.Load<AssetResource>("materials"), new AssetResource.Items { symbol = "Sprites-Default", asset = Resources.Load<Material>("Sprites-Default") });
+		for (int i = 1; i <= 7; i++)
+		{
+			string path = string.Format("Help/HelpResource{0:D2}", i);
+			Fill(Resources.Load<SpriteResource>(path), new SpriteResource.Items { symbol = "0", sprite = Resources.Load<Sprite>(path + "/0") });
+		}
 		EngineHost.Start(scene, Boot());
 		EngineHost.Frames(5);
 	}
@@ -141,6 +148,11 @@ public sealed class PartsHost : IDisposable
 		string[] s = new string[n];
 		for (int i = 0; i < n; i++) s[i] = i.ToString();
 		return s;
+	}
+
+	static void Fill<T>(ScriptableObject table, params T[] items)
+	{
+		table.GetType().GetField("m_Items", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(table, items);
 	}
 
 	static RawObject.Items Item(string symbol, UnityEngine.Object reference)

@@ -145,4 +145,42 @@ public class SceneTests
 			Assert.Equal(5, GlobalInstance.currency.jewel);
 		}
 	}
+
+	static void Press(PopupItem popup, int index)
+	{
+		Assert.True(EngineHost.Send(PartsHost.PathOf(popup), "OnClickButtons", PartsHost.PathOf(Field<ButtonSprite2D[]>(popup, "m_Buttons")[index])));
+	}
+
+	// Title on a first start: tap, the terms, the content check, the user entry, login, the news, then the route:
+	// a player who has not seen the opening goes to the Opening scene.
+	[Fact]
+	public void TheTitleRoutesANewPlayerToTheOpening()
+	{
+		using (new PartsHost("Title"))
+		{
+			PopupItem eula = Popup("m_PopupItemEULA");
+			PopupItem entry = Popup("m_PopupItemEntry");
+			PopupItem news = Popup("m_PopupItemInfomation");
+			PartsHost.Part<LabelText2D>(entry, "Text (2)");
+			TextInput2D input = PartsHost.Part<TextInput2D>(entry, "Input");
+
+			Assert.True(EngineHost.Send("TitleScene", "OnClickTapStart", "TitleScene"));
+			PartsHost.Until(() => eula.gameObject.activeSelf);
+			Press(eula, 1);
+			// the content check and download run; login waits for a tap
+			PartsHost.Until(() => EngineHost.Send("TitleScene", "OnClickTapStart", "TitleScene") && entry.gameObject.activeSelf);
+			Assert.True(GlobalInstance.user.terms);
+
+			input.input = "amy";
+			input.formChanged(input);
+			Press(entry, 0);
+			PartsHost.Until(() => news.gameObject.activeSelf);
+			Assert.False(string.IsNullOrEmpty(GlobalInstance.user.id));
+			Assert.True(EngineHost.Send(PartsHost.PathOf(news), "OnClickClose", null));
+
+			PartsHost.Until(() => TransisionController.visible);
+			EngineHost.Send("TransisionController", "OnAnimeShown", null);
+			PartsHost.Until(() => SceneService.activate == "Opening");
+		}
+	}
 }
