@@ -34,6 +34,7 @@ namespace UnityEngine
 		static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
 		static readonly Dictionary<string, Type[]> s_Scenes = new Dictionary<string, Type[]>();
 		static readonly Dictionary<string, int> s_Counts = new Dictionary<string, int>();
+		static readonly Dictionary<string, Type[]> s_Prefabs = new Dictionary<string, Type[]>();
 		static readonly Dictionary<(Type, string, Type), MethodInfo> s_Methods = new Dictionary<(Type, string, Type), MethodInfo>();
 		static int s_EndOfFrameTick;
 
@@ -53,6 +54,7 @@ namespace UnityEngine
 			s_Coroutines.Clear();
 			s_Scenes.Clear();
 			s_Counts.Clear();
+			s_Prefabs.Clear();
 			s_EndOfFrameTick = 0;
 			quit = false;
 			exceptions = 0;
@@ -83,6 +85,20 @@ namespace UnityEngine
 		public static void SetCount(Type owner, string field, int count)
 		{
 			s_Counts[owner.FullName + "." + field] = count;
+		}
+
+		// A wired prefab (a GameObject or Component field; each element of an array or list) whose object also
+		// holds these components, wired in turn. As a prefab asset it is out of every scene: its behaviours never
+		// wake and it is found by no query of the world; Instantiate gives an active copy in the scene that wakes.
+		public static void SetPrefab(Type owner, string field, params Type[] components)
+		{
+			s_Prefabs[owner.FullName + "." + field] = components;
+		}
+
+		// Resources.Load(path) gives this asset (a table the code reads by path).
+		public static void SetResource(string path, Object asset)
+		{
+			Resources.Set(path, asset);
 		}
 
 		internal static bool HasScene(string name) { return s_Scenes.ContainsKey(name); }
@@ -633,20 +649,22 @@ namespace UnityEngine
 				else if (ft.IsArray && ft.GetArrayRank() == 1)
 				{
 					int n = Count(ownerType, f);
+					Type[] prefab = Prefab(ownerType, f);
 					Array a = Array.CreateInstance(ft.GetElementType(), n);
-					for (int i = 0; i < n; i++) a.SetValue(MakePart(host, ft.GetElementType(), f.Name + i, above), i);
+					for (int i = 0; i < n; i++) a.SetValue(MakePart(host, ft.GetElementType(), f.Name + i, above, prefab), i);
 					f.SetValue(owner, a);
 				}
 				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
 				{
 					IList list = (IList)Activator.CreateInstance(ft);
 					int n = Count(ownerType, f);
-					for (int i = 0; i < n; i++) list.Add(MakePart(host, ft.GetGenericArguments()[0], f.Name + i, above));
+					Type[] prefab = Prefab(ownerType, f);
+					for (int i = 0; i < n; i++) list.Add(MakePart(host, ft.GetGenericArguments()[0], f.Name + i, above, prefab));
 					f.SetValue(owner, list);
 				}
 				else
 				{
-					object part = MakePart(host, ft, f.Name, above);
+					object part = Ancestor(owner, ft, above, host) ?? MakePart(host, ft, f.Name, above, Prefab(ownerType, f));
 					if (part != null) f.SetValue(owner, part);
 				}
 			}
@@ -663,21 +681,61 @@ namespace UnityEngine
 			return 0;
 		}
 
-		static object MakePart(Component host, Type type, string name, HashSet<Type> above)
+		// The components the host gave for a prefab field, on the owner's type or a base type (else null).
+		static Type[] Prefab(Type owner, FieldInfo f)
+		{
+			Type[] components;
+			for (Type t = owner; t != null; t = t.BaseType)
+			{
+				if (s_Prefabs.TryGetValue(t.FullName + "." + f.Name, out components)) return components;
+			}
+			return null;
+		}
+
+		// A field typed as a part above it (its own type or a base of it) points at the nearest such component
+		// of the owner's object or its parents, as the scene data would wire a part back to its owner.
+		static Component Ancestor(object owner, Type type, HashSet<Type> above, Component host)
+		{
+			if (host == null || !typeof(Component).IsAssignableFrom(type) || !above.Any(a => type.IsAssignableFrom(a))) return null;
+			for (Transform t = host.transform; t != null; t = t.m_Parent)
+			{
+				foreach (Component c in t.gameObject.m_Components)
+				{
+					if (c != owner && !c.m_Destroyed && type.IsInstanceOfType(c)) return c;
+				}
+			}
+			return null;
+		}
+
+		static object MakePart(Component host, Type type, string name, HashSet<Type> above, Type[] prefab = null)
 		{
 			if (host != null && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
 			{
-				if (above.Contains(type) || type.IsAbstract || type.IsInterface) return null;
+				if (prefab == null && (above.Contains(type) || type.IsAbstract || type.IsInterface)) return null;
+				if (prefab != null && (type.IsAbstract || type.IsInterface) && !prefab.Any(p => type.IsAssignableFrom(p))) return null;
 				GameObject child = new GameObject(name);
-				child.transform.SetParent(host.transform, false);
-				if (type == typeof(GameObject)) return child;
-				Component c = AddComponent(child, type, false);
-				if (c != null)
+				if (prefab != null)
 				{
-					HashSet<Type> below = new HashSet<Type>(above) { type };
-					Wire(c, below, c);
+					// An asset: a root out of every scene (handle -1), out of the world.
+					child.m_Asset = true;
+					child.m_SceneHandle = -1;
 				}
-				return c;
+				else child.transform.SetParent(host.transform, false);
+				List<Type> types = new List<Type>();
+				if (type != typeof(GameObject) && !type.IsAbstract && !type.IsInterface && !above.Contains(type)) types.Add(type);
+				// A type is not made again below itself (so a prefab holding its own kind ends).
+				if (prefab != null) types.AddRange(prefab.Where(p => !types.Contains(p) && !above.Contains(p)));
+				Component made = null;
+				foreach (Type ct in types)
+				{
+					Component c = AddComponent(child, ct, false);
+					if (c == null) continue;
+					HashSet<Type> below = new HashSet<Type>(above) { ct };
+					Wire(c, below, c);
+					if (made == null && type.IsInstanceOfType(c)) made = c;
+				}
+				if (type == typeof(GameObject)) return child;
+				return made;
 			}
 			if (type.IsClass && !type.IsAbstract && !typeof(Object).IsAssignableFrom(type) && type.IsDefined(typeof(SerializableAttribute), false)
 				&& type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null && !above.Contains(type))

@@ -11,6 +11,8 @@ namespace UnityEngine
 		internal readonly List<Component> m_Components = new List<Component>();
 		internal bool m_ActiveSelf = true;
 		internal int m_SceneHandle;
+		// A prefab asset (EngineHost.SetPrefab): out of the world, never active in the hierarchy.
+		internal bool m_Asset;
 		Transform m_Transform;
 
 		public GameObject() : this("New Game Object") { }
@@ -52,7 +54,7 @@ namespace UnityEngine
 			{
 				for (Transform t = m_Transform; t != null; t = t.parent)
 				{
-					if (!t.gameObject.m_ActiveSelf) return false;
+					if (!t.gameObject.m_ActiveSelf || t.gameObject.m_Asset) return false;
 				}
 				return true;
 			}

@@ -8,8 +8,12 @@ namespace UnityEngine
 	public static class Resources
 	{
 		static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
+		// The assets the host set by path (EngineHost.SetResource).
+		static readonly Dictionary<string, Object> s_Set = new Dictionary<string, Object>();
 
-		internal static void Reset() { s_Loaded.Clear(); }
+		internal static void Reset() { s_Loaded.Clear(); s_Set.Clear(); }
+
+		internal static void Set(string path, Object asset) { s_Set[path] = asset; }
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 
@@ -19,6 +23,7 @@ namespace UnityEngine
 		{
 			string key = type.FullName + ":" + path;
 			Object asset;
+			if (s_Set.TryGetValue(path, out asset) && asset && type.IsInstanceOfType(asset)) return asset;
 			if (s_Loaded.TryGetValue(key, out asset) && asset) return asset;
 			asset = EngineHost.Blank(type, path);
 			if (asset != null) s_Loaded[key] = asset;
