@@ -28,7 +28,51 @@ public static class Player
 	{
 		new object[] { "MaidScene", "m_Maids", 4 }, new object[] { "PlayScene", "m_PriItems", 3 },
 		new object[] { "PlayScene", "m_EventTimers", 2 }, new object[] { "UIFooterPuzzle", "m_Buttons", 3 },
-		new object[] { "PopupItem", "m_Buttons", 2 },
+		new object[] { "UIFooterMyroom", "m_Buttons", 3 }, new object[] { "UIFooterGacha", "m_Buttons", 2 },
+		new object[] { "UIFooterMaid", "m_Buttons", 2 }, new object[] { "UIFooterLady", "m_Buttons", 1 },
+		new object[] { "PopupItem", "m_Buttons", 6 },
+	};
+
+	// Parts the code reaches by name or path below a wired part: owner type, field, path, the components.
+	static readonly string[][] Parts =
+	{
+		new[] { "PopupController", "m_PopupItemOK", "title", "LabelText2D" },
+		new[] { "PopupController", "m_PopupItemOK", "text", "LabelText2D" },
+		new[] { "PopupController", "m_PopupItemOK", "close" },
+		new[] { "PopupController", "m_PopupItemEntry", "Text (2)", "LabelText2D" },
+		new[] { "PopupController", "m_PopupItemEntry", "Input", "TextInput2D" },
+		new[] { "PopupController", "m_PopupItemBackupRestore", "ID/Input", "TextInput2D" },
+		new[] { "PopupController", "m_PopupItemBackupRestore", "Password/Input", "TextInput2D" },
+		new[] { "PopupController", "m_PopupItemBackupRestore", "ScrollArea", "ScrollArea" },
+		new[] { "PopupController", "m_PopupItemBackupStore", "id", "LabelText2D" },
+		new[] { "PopupController", "m_PopupItemBackupStore", "pw", "LabelText2D" },
+		new[] { "PopupController", "m_PopupItemHeartBuy", "text", "LabelText2D" },
+		new[] { "PopupController", "m_PopupItemMail", "text", "LabelText2D" },
+		new[] { "PopupController", "m_PopupItemMaidRankUP", "Text_Content01", "LabelText2D" },
+		new[] { "PopupController", "m_PopupItemMadeConfirm", "title", "LabelText2D" },
+		new[] { "PopupController", "m_PopupItemMadeConfirm", "text", "LabelText2D" },
+		new[] { "PopupController", "m_PopupItemMadeBoost", "num", "LabelText2D" },
+		new[] { "PopupController", "m_PopupItemMadeBoost", "text", "LabelText2D" },
+		new[] { "PopupController", "m_PopupItemRouletteRefresh", "bonus", "UnityEngine.SpriteRenderer" },
+		new[] { "PopupController", "m_PopupItemRouletteRefresh", "item", "LabelText2D" },
+		new[] { "PopupController", "m_PopupItemRouletteComplete", "bonus", "UnityEngine.SpriteRenderer" },
+		new[] { "PopupController", "m_PopupItemRouletteComplete", "item", "LabelText2D" },
+		new[] { "PopupController", "m_PopupItemEventClear", "text", "LabelText2D" },
+	};
+
+	// Wired prefabs: owner type, field, the components the prefab's object holds.
+	static readonly string[][] Prefabs =
+	{
+	};
+
+	// Tables the code loads from Resources by path: path, table type, the symbols it indexes (each a blank asset).
+	static readonly string[][] ResourceTables =
+	{
+		new[] { "materials", "AssetResource", "Sprites-Default" },
+		new[] { "Help/HelpResource01", "SpriteResource", "0" }, new[] { "Help/HelpResource02", "SpriteResource", "0" },
+		new[] { "Help/HelpResource03", "SpriteResource", "0" }, new[] { "Help/HelpResource04", "SpriteResource", "0" },
+		new[] { "Help/HelpResource05", "SpriteResource", "0" }, new[] { "Help/HelpResource06", "SpriteResource", "0" },
+		new[] { "Help/TutorialResource01", "SpriteResource", "0" }, new[] { "Help/TutorialResource02", "SpriteResource", "0" },
 	};
 
 	// Content/Builtin: name -> table type and the symbols the code reads (stage1-3 are left out: PuzzleStage
@@ -111,6 +155,8 @@ public static class Player
 		EngineHost.Reset();
 		EngineHost.Configure(Path.Combine(data, "data"), Path.Combine(data, "cache"), width, height);
 		SetMember(Type("NetworkService"), null, "server", server);
+		// A scene name not in the table starts with the boot object alone.
+		EngineHost.DefineScene(scene);
 		foreach (string[] s in Scenes)
 		{
 			Type t = Type(s[1]);
@@ -121,9 +167,24 @@ public static class Player
 			Type t = Type((string)c[0]);
 			if (t != null) EngineHost.SetCount(t, (string)c[1], (int)c[2]);
 		}
+		foreach (string[] p in Parts)
+		{
+			Type t = Type(p[0]);
+			Type[] components = Types(p, 3);
+			if (t != null && components != null) EngineHost.SetPart(t, p[1], p[2], components);
+		}
+		foreach (string[] p in Prefabs)
+		{
+			Type t = Type(p[0]);
+			Type[] components = Types(p, 2);
+			if (t != null && components != null) EngineHost.SetPrefab(t, p[1], components);
+		}
 		// Resources "materials": its first entry is the default sprite material (Extensions.spritesdefault).
-		Type assets = Type("AssetResource");
-		if (assets != null) Table("materials", assets, new object[] { "materials", "", "Sprites-Default" }, typeof(Material), true);
+		foreach (string[] r in ResourceTables)
+		{
+			object table = Table(r[0], Type(r[1]), r, r[0] == "materials" ? typeof(Material) : null);
+			if (table != null) EngineHost.SetResource(r[0], (UnityEngine.Object)table);
+		}
 		EngineHost.Start(scene, Boot());
 	}
 
@@ -142,6 +203,18 @@ public static class Player
 			if (wait > 0) System.Threading.Thread.Sleep(TimeSpan.FromMilliseconds(wait));
 		}
 		return i;
+	}
+
+	// The types named from index on, or null when one is not in the build.
+	static Type[] Types(string[] names, int from)
+	{
+		Type[] types = new Type[names.Length - from];
+		for (int i = from; i < names.Length; i++)
+		{
+			types[i - from] = Type(names[i]);
+			if (types[i - from] == null) return null;
+		}
+		return types;
 	}
 
 	static readonly System.Collections.Generic.HashSet<string> Missing = new System.Collections.Generic.HashSet<string>();
@@ -216,7 +289,9 @@ public static class Player
 			{
 				object item = Activator.CreateInstance(itemType);
 				SetMember(itemType, item, "label", n);
-				SetMember(itemType, item, "source", Child(audio, n).AddComponent<AudioSource>());
+				AudioSource source = Child(audio, n).AddComponent<AudioSource>();
+				source.clip = Resources.Load<AudioClip>("Audio/" + n);
+				SetMember(itemType, item, "source", source);
 				items.SetValue(item, (int)Enum.Parse(labels, n));
 			}
 			SetMember(player, ap, "m_Items", items);
@@ -232,12 +307,12 @@ public static class Player
 	}
 
 	// A blank asset, or a table asset (m_Items of {symbol, value}) listing the given symbols with blank values
-	// (of the value field's type, or the given one); with resource, the table is the one Resources gives for name.
-	static object Table(string name, Type type, object[] entry, Type valueType = null, bool resource = false)
+	// (of the value field's type, or the given one).
+	static object Table(string name, Type type, object[] entry, Type valueType = null)
 	{
 		if (type == null) return null;
 		if (!typeof(ScriptableObject).IsAssignableFrom(type)) return Blank(type, "Builtin/" + name);
-		ScriptableObject table = resource ? (ScriptableObject)Blank(type, name) : ScriptableObject.CreateInstance(type);
+		ScriptableObject table = ScriptableObject.CreateInstance(type);
 		table.name = name;
 		FieldInfo field = type.GetField("m_Items", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
 		Type itemType = field.FieldType.GetElementType();

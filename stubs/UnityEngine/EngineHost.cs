@@ -35,6 +35,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, Type[]> s_Scenes = new Dictionary<string, Type[]>();
 		static readonly Dictionary<string, int> s_Counts = new Dictionary<string, int>();
 		static readonly Dictionary<string, Type[]> s_Prefabs = new Dictionary<string, Type[]>();
+		static readonly Dictionary<string, List<KeyValuePair<string, Type[]>>> s_Parts = new Dictionary<string, List<KeyValuePair<string, Type[]>>>();
 		static readonly Dictionary<(Type, string, Type), MethodInfo> s_Methods = new Dictionary<(Type, string, Type), MethodInfo>();
 		static int s_EndOfFrameTick;
 
@@ -55,6 +56,7 @@ namespace UnityEngine
 			s_Scenes.Clear();
 			s_Counts.Clear();
 			s_Prefabs.Clear();
+			s_Parts.Clear();
 			s_EndOfFrameTick = 0;
 			quit = false;
 			exceptions = 0;
@@ -93,6 +95,15 @@ namespace UnityEngine
 		public static void SetPrefab(Type owner, string field, params Type[] components)
 		{
 			s_Prefabs[owner.FullName + "." + field] = components;
+		}
+
+		// A part the code reaches by name or path below a wired part ("title", "ID/Input"): the field's blank object
+		// (each element's, for an array or list) gets that descendant holding these components, wired in turn.
+		public static void SetPart(Type owner, string field, string path, params Type[] components)
+		{
+			string key = owner.FullName + "." + field;
+			if (!s_Parts.ContainsKey(key)) s_Parts[key] = new List<KeyValuePair<string, Type[]>>();
+			s_Parts[key].Add(new KeyValuePair<string, Type[]>(path, components));
 		}
 
 		// Resources.Load(path) gives this asset (a table the code reads by path).
@@ -651,7 +662,7 @@ namespace UnityEngine
 					int n = Count(ownerType, f);
 					Type[] prefab = Prefab(ownerType, f);
 					Array a = Array.CreateInstance(ft.GetElementType(), n);
-					for (int i = 0; i < n; i++) a.SetValue(MakePart(host, ft.GetElementType(), f.Name + i, above, prefab), i);
+					for (int i = 0; i < n; i++) a.SetValue(MakePart(host, ft.GetElementType(), f.Name + i, above, prefab, Parts(ownerType, f)), i);
 					f.SetValue(owner, a);
 				}
 				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
@@ -659,12 +670,12 @@ namespace UnityEngine
 					IList list = (IList)Activator.CreateInstance(ft);
 					int n = Count(ownerType, f);
 					Type[] prefab = Prefab(ownerType, f);
-					for (int i = 0; i < n; i++) list.Add(MakePart(host, ft.GetGenericArguments()[0], f.Name + i, above, prefab));
+					for (int i = 0; i < n; i++) list.Add(MakePart(host, ft.GetGenericArguments()[0], f.Name + i, above, prefab, Parts(ownerType, f)));
 					f.SetValue(owner, list);
 				}
 				else
 				{
-					object part = Ancestor(owner, ft, above, host) ?? MakePart(host, ft, f.Name, above, Prefab(ownerType, f));
+					object part = Ancestor(owner, ft, above, host) ?? MakePart(host, ft, f.Name, above, Prefab(ownerType, f), Parts(ownerType, f));
 					if (part != null) f.SetValue(owner, part);
 				}
 			}
@@ -692,6 +703,17 @@ namespace UnityEngine
 			return null;
 		}
 
+		// The named parts the host gave below a field's part, on the owner's type or a base type (else null).
+		static List<KeyValuePair<string, Type[]>> Parts(Type owner, FieldInfo f)
+		{
+			List<KeyValuePair<string, Type[]>> parts;
+			for (Type t = owner; t != null; t = t.BaseType)
+			{
+				if (s_Parts.TryGetValue(t.FullName + "." + f.Name, out parts)) return parts;
+			}
+			return null;
+		}
+
 		// A field typed as a part above it (its own type or a base of it) points at the nearest such component
 		// of the owner's object or its parents, as the scene data would wire a part back to its owner.
 		static Component Ancestor(object owner, Type type, HashSet<Type> above, Component host)
@@ -707,7 +729,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		static object MakePart(Component host, Type type, string name, HashSet<Type> above, Type[] prefab = null)
+		static object MakePart(Component host, Type type, string name, HashSet<Type> above, Type[] prefab = null, List<KeyValuePair<string, Type[]>> parts = null)
 		{
 			if (host != null && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
 			{
@@ -734,6 +756,10 @@ namespace UnityEngine
 					Wire(c, below, c);
 					if (made == null && type.IsInstanceOfType(c)) made = c;
 				}
+				if (parts != null)
+				{
+					foreach (KeyValuePair<string, Type[]> part in parts) AddPart(child, part.Key, part.Value, above);
+				}
 				if (type == typeof(GameObject)) return child;
 				return made;
 			}
@@ -746,6 +772,31 @@ namespace UnityEngine
 				return plain;
 			}
 			return null;
+		}
+
+		// The descendant at the path below the object (made where missing) with the components, wired in turn.
+		static void AddPart(GameObject go, string path, Type[] components, HashSet<Type> above)
+		{
+			Transform at = go.transform;
+			foreach (string step in path.Split('/'))
+			{
+				Transform next = null;
+				foreach (Transform t in at.m_Children) if (t.gameObject.name == step) { next = t; break; }
+				if (next == null)
+				{
+					GameObject made = new GameObject(step);
+					made.m_SceneHandle = go.m_SceneHandle;
+					made.transform.SetParent(at, false);
+					next = made.transform;
+				}
+				at = next;
+			}
+			foreach (Type type in components)
+			{
+				if (at.gameObject.GetComponent(type) != null) continue;
+				Component c = AddComponent(at.gameObject, type, false);
+				if (c != null) Wire(c, new HashSet<Type>(above) { type }, c);
+			}
 		}
 
 		// A blank placeholder asset of the type, named after its path (Resources.Load).
