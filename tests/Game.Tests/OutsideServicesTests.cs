@@ -1,7 +1,5 @@
 using System;
-using System.Diagnostics;
 using System.IO;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using Xunit;
@@ -14,40 +12,13 @@ public class OutsideServicesTests : IDisposable
 
 	public OutsideServicesTests()
 	{
-		EngineHost.Reset();
 		InAppPurchase.Testing.Reset();
 		PushNotify.Reset();
 		Advertisement.Reset();
 		NendUnityPlugin.AD.NendAdInterstitial.Reset();
-		var root = Path.Combine(Path.GetTempPath(), "game-tests-outside-" + System.Environment.ProcessId);
-		EngineHost.Configure(Path.Combine(root, "data"), Path.Combine(root, "cache"), 1080, 1920);
-		var data = StorageService.Path(null, StorageDocument.Persistent);
-		if (Directory.Exists(data)) Directory.Delete(data, true);
 		m_Server = GameServer.Start(0);
-		NetworkService.server = m_Server.url;
-
-		// The host's boot object: Control, with an empty Content/Builtin and Audio holding one item per AudioLabel (each with a clip).
-		var control = new GameObject("Control");
-		control.SetActive(false);
-		control.AddComponent<Control>();
-		var content = new GameObject("Content");
-		content.transform.parent = control.transform;
-		new GameObject("Builtin").transform.parent = content.transform;
-		var audio = new GameObject("Audio");
-		audio.transform.parent = control.transform;
-		var player = audio.AddComponent<AudioPlayer>();
-		var labels = Array.FindAll((AudioLabel[])Enum.GetValues(typeof(AudioLabel)), l => l >= 0);
-		var items = new AudioItem[labels.Length];
-		foreach (var label in labels)
-		{
-			var source = new GameObject(label.ToString());
-			source.transform.parent = audio.transform;
-			items[(int)label] = new AudioItem { label = label.ToString(), source = source.AddComponent<AudioSource>() };
-			items[(int)label].source.clip = Resources.Load<AudioClip>("Audio/" + label);
-		}
-		typeof(AudioPlayer).GetField("m_Items", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(player, items);
-		EngineHost.DefineScene("Boot");
-		EngineHost.Start("Boot", control);
+		// The game started as the player starts it, with no scene of its own beside the boot object.
+		Player.Host("Boot", Path.Combine(Path.GetTempPath(), "game-tests-outside-" + Guid.NewGuid().ToString("N")), m_Server.url);
 		EngineHost.Frames(2);
 	}
 
@@ -57,25 +28,14 @@ public class OutsideServicesTests : IDisposable
 		EngineHost.Reset();
 	}
 
-	static void Until(Func<bool> condition)
-	{
-		var watch = Stopwatch.StartNew();
-		while (!condition() && watch.Elapsed.TotalSeconds < 20)
-		{
-			EngineHost.Frame();
-			Thread.Sleep(1);
-		}
-		Assert.True(condition());
-	}
-
 	static void Login()
 	{
 		NetworkService.APIEntry("amy");
-		Until(() => NetworkService.done);
+		PartsHost.Until(() => NetworkService.done);
 		var entry = NetworkService.GetParameter<NetworkService.ParamEntry>();
 		SaveService.Utility.Save(entry, "amy");
 		NetworkService.APILogin(entry.userid, entry.password);
-		Until(() => NetworkService.done);
+		PartsHost.Until(() => NetworkService.done);
 	}
 
 	[Fact]
@@ -104,7 +64,7 @@ public class OutsideServicesTests : IDisposable
 			PurchaseService.Consume(receipt);
 			reported = true;
 		});
-		Until(() => NetworkService.done);
+		PartsHost.Until(() => NetworkService.done);
 		Assert.True(reported);
 		Assert.Equal(IAPStatus.SUCCESSED, PurchaseService.ConsumeStatus());
 		Assert.Null(PurchaseService.Receipt());
@@ -120,21 +80,21 @@ public class OutsideServicesTests : IDisposable
 	{
 		// The boot's push start registers once the session is there.
 		Login();
-		Until(() => GlobalInstance.user.pushstatus == 2);
+		PartsHost.Until(() => GlobalInstance.user.pushstatus == 2);
 		Assert.NotEmpty(GlobalInstance.user.pushtoken);
 		Assert.True(PushService.IsRegisted());
 		EngineHost.Frames(5); // the start's run ends (a Regist during it is dropped)
 
 		bool finished = false;
 		PushService.Regist(false, () => finished = true);
-		Until(() => finished);
+		PartsHost.Until(() => finished);
 		Assert.Equal(3, GlobalInstance.user.pushstatus);
 		Assert.Empty(GlobalInstance.user.pushtoken);
 		Assert.False(PushService.IsAvailable());
 
 		finished = false;
 		PushService.Regist(true, () => finished = true);
-		Until(() => finished);
+		PartsHost.Until(() => finished);
 		Assert.Equal(2, GlobalInstance.user.pushstatus);
 		Assert.NotEmpty(GlobalInstance.user.pushtoken);
 	}

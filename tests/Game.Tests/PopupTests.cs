@@ -25,10 +25,6 @@ public class PopupTests
 		{
 			var ok = Popup<PopupItem>("m_PopupItemOK");
 			var clear = Popup<PopupItem>("m_PopupItemEventClear");
-			PartsHost.Part<LabelText2D>(ok, "title");
-			PartsHost.Part<LabelText2D>(ok, "text");
-			PartsHost.Part<Transform>(ok, "close");
-			PartsHost.Part<LabelText2D>(clear, "text");
 
 			PopupController.ShowOK("caption", "first");
 			EngineHost.Frames(2);
@@ -61,7 +57,6 @@ public class PopupTests
 		{
 			var witch = Popup<PopupItemEventWitch>("m_PopupItemEventWitch");
 			var clear = Popup<PopupItem>("m_PopupItemEventClear");
-			PartsHost.Part<LabelText2D>(clear, "text");
 			var result = new GameResult();
 			result.eventkind = 3;
 			result.eventstatus = 1;
@@ -227,10 +222,6 @@ public class PopupTests
 			var heart = Popup<PopupItem>("m_PopupItemHeartBuy");
 			var ok = Popup<PopupItem>("m_PopupItemOK");
 			var shop = Popup<PopupItemJemBuy>("m_PopupItemJemBuy");
-			PartsHost.Part<LabelText2D>(heart, "text");
-			PartsHost.Part<LabelText2D>(ok, "title");
-			PartsHost.Part<LabelText2D>(ok, "text");
-			PartsHost.Part<Transform>(ok, "close");
 
 			PopupController.ShowHeartBuy();
 			EngineHost.Frames(2);

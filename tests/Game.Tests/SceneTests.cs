@@ -38,8 +38,6 @@ public class SceneTests
 			Assert.False(make.disable);
 
 			PopupItem confirm = Popup("m_PopupItemMadeConfirm");
-			PartsHost.Part<LabelText2D>(confirm, "title");
-			PartsHost.Part<LabelText2D>(confirm, "text");
 			Assert.True(EngineHost.Send(PartsHost.PathOf(tool), "OnClickMake", PartsHost.PathOf(make)));
 			EngineHost.Frames(2);
 			Assert.True(confirm.gameObject.activeSelf);
@@ -125,9 +123,6 @@ public class SceneTests
 			EngineHost.Send("TransisionController", "OnAnimeHidden", null);
 			EngineHost.Frames(3);
 			PopupItem ok = Popup("m_PopupItemOK");
-			PartsHost.Part<LabelText2D>(ok, "title");
-			PartsHost.Part<LabelText2D>(ok, "text");
-			PartsHost.Part<Transform>(ok, "close");
 			PopupItem prize = Popup("m_PopupItemGacha");
 
 			UIFooterGacha footer = Object.FindObjectsOfType<UIFooterGacha>()[0];
@@ -161,7 +156,6 @@ public class SceneTests
 			PopupItem eula = Popup("m_PopupItemEULA");
 			PopupItem entry = Popup("m_PopupItemEntry");
 			PopupItem news = Popup("m_PopupItemInfomation");
-			PartsHost.Part<LabelText2D>(entry, "Text (2)");
 			TextInput2D input = PartsHost.Part<TextInput2D>(entry, "Input");
 
 			Assert.True(EngineHost.Send("TitleScene", "OnClickTapStart", "TitleScene"));
