@@ -31,6 +31,8 @@ public static class Player
 		new object[] { "UIFooterMyroom", "m_Buttons", 3 }, new object[] { "UIFooterGacha", "m_Buttons", 2 },
 		new object[] { "UIFooterMaid", "m_Buttons", 2 }, new object[] { "UIFooterLady", "m_Buttons", 1 },
 		new object[] { "PopupItem", "m_Buttons", 6 },
+		new object[] { "PuzzleCrown", "m_EffectColor", 4 }, new object[] { "PuzzleCrown", "m_Header", 3 },
+		new object[] { "PuzzleCrown", "m_Tiara", 3 }, new object[] { "PuzzleCrown", "m_Effect", 3 },
 	};
 
 	// Parts the code reaches by name or path below a wired part: owner type, field, path, the components.
@@ -58,11 +60,19 @@ public static class Player
 		new[] { "PopupController", "m_PopupItemRouletteComplete", "bonus", "UnityEngine.SpriteRenderer" },
 		new[] { "PopupController", "m_PopupItemRouletteComplete", "item", "LabelText2D" },
 		new[] { "PopupController", "m_PopupItemEventClear", "text", "LabelText2D" },
+		new[] { "DropAnimation", "tiaralost", "tiara/sprite", "UnityEngine.SpriteRenderer" },
+	};
+
+	// Wired parts the code finds by another name than their field's: owner type, field, name.
+	static readonly string[][] Names =
+	{
+		new[] { "DropBehaviour", "image", "sprite" },
 	};
 
 	// Wired prefabs: owner type, field, the components the prefab's object holds.
 	static readonly string[][] Prefabs =
 	{
+		new[] { "GamePuzzle", "m_Drop", "DropBehaviour" }, new[] { "PuzzleLaunch", "m_Tracer", "UnityEngine.SpriteRenderer" },
 	};
 
 	// Tables the code loads from Resources by path: path, table type, the symbols it indexes (each a blank asset).
@@ -114,9 +124,10 @@ public static class Player
 			}
 		}
 
-		Host(scene, data, server, width, height);
+		bool enter = scene != "Title" && scene != "Boot";
+		Host(enter ? "Boot" : scene, data, server, width, height);
 
-		int run = 0;
+		int run = enter ? Enter(scene) : 0;
 		string line = null;
 		// Commands come through a pipe or a file; from a terminal the run is just --frames frames.
 		TextReader input = Console.IsInputRedirected ? Console.In : TextReader.Null;
@@ -179,6 +190,11 @@ public static class Player
 			Type[] components = Types(p, 2);
 			if (t != null && components != null) EngineHost.SetPrefab(t, p[1], components);
 		}
+		foreach (string[] n in Names)
+		{
+			Type t = Type(n[0]);
+			if (t != null) EngineHost.SetName(t, n[1], n[2]);
+		}
 		// Resources "materials": its first entry is the default sprite material (Extensions.spritesdefault).
 		foreach (string[] r in ResourceTables)
 		{
@@ -186,6 +202,25 @@ public static class Player
 			if (table != null) EngineHost.SetResource(r[0], (UnityEngine.Object)table);
 		}
 		EngineHost.Start(scene, Boot());
+	}
+
+	// A start in a scene other than Title reaches it as the game does: the boot object wakes in the blank "Boot"
+	// scene, where Control brings up the overlays; the player is entered (once per --data) and logged in as the
+	// Title's user entry and login do; then the scene's own Change() loads it (GameScene.Change(): room 0, a
+	// stage drawn from PuzzleStage's built-in levels).
+	static int Enter(string scene)
+	{
+		int run = Run(2);
+		if (string.IsNullOrEmpty(GlobalInstance.user.id))
+		{
+			NetworkService.APIEntry("player", () => SaveService.Utility.Save(NetworkService.GetParameter<NetworkService.ParamEntry>(), "player"));
+			while (!NetworkService.done && !EngineHost.quit) run += Run(1);
+		}
+		NetworkService.APILogin(GlobalInstance.user.id, GlobalInstance.user.pass, () => SaveService.Utility.Save(NetworkService.GetParameter<NetworkService.ParamLogin>()));
+		while (!NetworkService.done && !EngineHost.quit) run += Run(1);
+		Console.WriteLine("login " + (NetworkService.connected ? "done" : "failed") + "; entering " + scene);
+		Type(scene + "Scene")?.GetMethod("Change", System.Type.EmptyTypes)?.Invoke(null, null);
+		return run + Run(2);
 	}
 
 	static readonly System.Diagnostics.Stopwatch Clock = System.Diagnostics.Stopwatch.StartNew();

@@ -709,7 +709,8 @@ public class GamePuzzle : BaseBehaviour
         drophere.SetFall(0.0f, Vector3.zero, 0.0f);
         drophere.SetEffect();
 
-        SpriteRenderer effect = drop.GetComponentInChildren<SpriteRenderer>();
+        // SetIdentity(0) above has deactivated the copy, so its renderers are looked up inactive too.
+        SpriteRenderer effect = drop.GetComponentInChildren<SpriteRenderer>(true);
         // 43 matches the size of the per-drop arrays in GameScore.
         for(int i = 0; i < 43; i++)
         {

@@ -35,6 +35,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, Type[]> s_Scenes = new Dictionary<string, Type[]>();
 		static readonly Dictionary<string, int> s_Counts = new Dictionary<string, int>();
 		static readonly Dictionary<string, Type[]> s_Prefabs = new Dictionary<string, Type[]>();
+		static readonly Dictionary<string, string> s_Names = new Dictionary<string, string>();
 		static readonly Dictionary<string, List<KeyValuePair<string, Type[]>>> s_Parts = new Dictionary<string, List<KeyValuePair<string, Type[]>>>();
 		static readonly Dictionary<(Type, string, Type), MethodInfo> s_Methods = new Dictionary<(Type, string, Type), MethodInfo>();
 		static int s_EndOfFrameTick;
@@ -56,6 +57,7 @@ namespace UnityEngine
 			s_Scenes.Clear();
 			s_Counts.Clear();
 			s_Prefabs.Clear();
+			s_Names.Clear();
 			s_Parts.Clear();
 			s_EndOfFrameTick = 0;
 			quit = false;
@@ -104,6 +106,12 @@ namespace UnityEngine
 			string key = owner.FullName + "." + field;
 			if (!s_Parts.ContainsKey(key)) s_Parts[key] = new List<KeyValuePair<string, Type[]>>();
 			s_Parts[key].Add(new KeyValuePair<string, Type[]>(path, components));
+		}
+
+		// The blank object filled into that field is named so (the code finds it by that name), not after the field.
+		public static void SetName(Type owner, string field, string name)
+		{
+			s_Names[owner.FullName + "." + field] = name;
 		}
 
 		// Resources.Load(path) gives this asset (a table the code reads by path).
@@ -675,7 +683,7 @@ namespace UnityEngine
 				}
 				else
 				{
-					object part = Ancestor(owner, ft, above, host) ?? MakePart(host, ft, f.Name, above, Prefab(ownerType, f), Parts(ownerType, f));
+					object part = Ancestor(owner, ft, above, host) ?? MakePart(host, ft, s_Names.TryGetValue(ownerType.FullName + "." + f.Name, out string name) ? name : f.Name, above, Prefab(ownerType, f), Parts(ownerType, f));
 					if (part != null) f.SetValue(owner, part);
 				}
 			}
