@@ -33,6 +33,7 @@ public static class Player
 		new object[] { "PopupItem", "m_Buttons", 6 },
 		new object[] { "PuzzleCrown", "m_EffectColor", 4 }, new object[] { "PuzzleCrown", "m_Header", 3 },
 		new object[] { "PuzzleCrown", "m_Tiara", 3 }, new object[] { "PuzzleCrown", "m_Effect", 3 },
+		new object[] { "PopupItemUseTool", "m_LabelSprites", 2 },
 	};
 
 	// Parts the code reaches by name or path below a wired part: owner type, field, path, the components.
@@ -61,6 +62,7 @@ public static class Player
 		new[] { "PopupController", "m_PopupItemRouletteComplete", "item", "LabelText2D" },
 		new[] { "PopupController", "m_PopupItemEventClear", "text", "LabelText2D" },
 		new[] { "DropAnimation", "tiaralost", "tiara/sprite", "UnityEngine.SpriteRenderer" },
+		new[] { "GamePuzzle", "m_LabelGameStart", "start", "AnimationHandling" },
 	};
 
 	// Wired parts the code finds by another name than their field's: owner type, field, name.
@@ -136,7 +138,7 @@ public static class Player
 			string[] w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 			if (w.Length == 0) continue;
 			if (w[0] == "quit") break;
-			if (w[0] == "wait" && w.Length == 2) { run += Run(int.Parse(w[1])); continue; }
+			if (w[0] == "wait" && w.Length == 2) { run += Run(int.Parse(w[1])); Score(); continue; }
 			if (w[0] == "send" && w.Length >= 3)
 			{
 				bool ok = EngineHost.Send(w[1], w[2], w.Length > 3 ? w[3] : null);
@@ -150,6 +152,7 @@ public static class Player
 				run += Run(3);
 				EngineHost.Touch(x, y, false);
 				run += Run(1);
+				Score();
 				continue;
 			}
 			Console.Error.WriteLine("unknown command: " + line);
@@ -221,6 +224,18 @@ public static class Player
 		Console.WriteLine("login " + (NetworkService.connected ? "done" : "failed") + "; entering " + scene);
 		Type(scene + "Scene")?.GetMethod("Change", System.Type.EmptyTypes)?.Invoke(null, null);
 		return run + Run(2);
+	}
+
+	static string s_Score;
+
+	// In the Game scene, the round's score as it changes: shots fired, drops erased by matches and fallen.
+	static void Score()
+	{
+		if (!GameScene.IsActive() || GameScene.instance == null) return;
+		GameScore score = GameScene.instance.score;
+		string text = "game: shots " + score.shoot + ", erased " + System.Linq.Enumerable.Sum(score.erases)
+			+ ", fallen " + System.Linq.Enumerable.Sum(score.falls);
+		if (text != s_Score) Console.WriteLine(s_Score = text);
 	}
 
 	static readonly System.Diagnostics.Stopwatch Clock = System.Diagnostics.Stopwatch.StartNew();

@@ -9,11 +9,11 @@ using UnityEngine;
 public class AnimationHandling : MonoBehaviour
 {
 	[SerializeField] private string m_Symbol;
-	[SerializeField] private GameObject m_Receiver;
 	private Animator m_Animator;
 	private bool m_Sent;
 
-	public string symbol { get { return m_Symbol; } }
+	// Unset, the symbol is the object's name (the scene data names a label's part after its symbol).
+	public string symbol { get { return string.IsNullOrEmpty(m_Symbol) ? name : m_Symbol; } }
 
 	void OnEnable()
 	{
@@ -37,7 +37,7 @@ public class AnimationHandling : MonoBehaviour
 			}
 		}
 		m_Sent = true;
-		GameObject __receiver = (m_Receiver != null) ? m_Receiver : Receiver();
+		GameObject __receiver = Receiver();
 		if (__receiver != null)
 		{
 			__receiver.SendMessage("OnAnimatedLabel", this);
