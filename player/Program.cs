@@ -33,7 +33,7 @@ public static class Player
 		new object[] { "PopupItem", "m_Buttons", 6 },
 		new object[] { "PuzzleCrown", "m_EffectColor", 4 }, new object[] { "PuzzleCrown", "m_Header", 3 },
 		new object[] { "PuzzleCrown", "m_Tiara", 3 }, new object[] { "PuzzleCrown", "m_Effect", 3 },
-		new object[] { "PopupItemUseTool", "m_LabelSprites", 2 },
+		new object[] { "PopupItemUseTool", "m_LabelSprites", 2 }, new object[] { "PaletteResource", "m_Items", 13 },
 	};
 
 	// Parts the code reaches by name or path below a wired part: owner type, field, path, the components.

@@ -739,6 +739,8 @@ namespace UnityEngine
 
 		static object MakePart(Component host, Type type, string name, HashSet<Type> above, Type[] prefab = null, List<KeyValuePair<string, Type[]>> parts = null)
 		{
+			// A table asset field (a palette, a sprite list) holds a blank placeholder asset with the host's count of entries.
+			if (host != null && typeof(ScriptableObject).IsAssignableFrom(type) && !above.Contains(type)) return Blank(type, name);
 			if (host != null && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
 			{
 				if (prefab == null && (above.Contains(type) || type.IsAbstract || type.IsInterface)) return null;
