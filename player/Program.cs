@@ -2,7 +2,7 @@
 // It sets the engine stand-in's folders and screen and the server URL, names the behaviour each scene holds,
 // builds the boot object (Control and the parts the code reaches by a fixed path, holding blank assets), loads
 // the first scene and runs frames. Host commands come one a line on standard input:
-//   send <object path> <method> [<object path>]   tap <x> <y>   wait <frames>   quit
+//   send <object path> <method> [<object path>]   tap <x> <y>   type <text>   wait <frames>   quit
 // (through a pipe or a file). With no input it runs --frames frames; after the input ends it runs on up to
 // --frames frames in all. Game types are looked up by name: one not in the build is skipped.
 using System;
@@ -40,7 +40,7 @@ public static class Player
 		new[] { "PopupController", "m_PopupItemOK", "text", "LabelText2D" },
 		new[] { "PopupController", "m_PopupItemOK", "close" },
 		new[] { "PopupController", "m_PopupItemEntry", "Text (2)", "LabelText2D" },
-		new[] { "PopupController", "m_PopupItemEntry", "Input", "TextInput2D" },
+		new[] { "PopupController", "m_PopupItemEntry", "Input", "TextInput2D", "UnityEngine.BoxCollider" },
 		new[] { "PopupController", "m_PopupItemBackupRestore", "ID/Input", "TextInput2D" },
 		new[] { "PopupController", "m_PopupItemBackupRestore", "Password/Input", "TextInput2D" },
 		new[] { "PopupController", "m_PopupItemBackupRestore", "ScrollArea", "ScrollArea" },
@@ -130,6 +130,13 @@ public static class Player
 			{
 				bool ok = EngineHost.Send(w[1], w[2], w.Length > 3 ? w[3] : null);
 				Console.WriteLine("send " + w[1] + " " + w[2] + (ok ? ": delivered" : ": no such object or receiver"));
+				continue;
+			}
+			if (w[0] == "type" && w.Length >= 2)
+			{
+				bool ok = EngineHost.TypeText(line.Trim().Substring(4).Trim());
+				Console.WriteLine("type" + (ok ? ": typed" : ": no keyboard open"));
+				run += Run(1);
 				continue;
 			}
 			if (w[0] == "tap" && w.Length == 3)

@@ -64,6 +64,7 @@ namespace UnityEngine
 			Resources.Reset();
 			SceneManager.Reset();
 			Input.HostReset();
+			TouchScreenKeyboard.s_Last = null;
 		}
 
 		// The data folder (Application.persistentDataPath), the cache folder (temporaryCachePath) and the screen size.
@@ -177,6 +178,16 @@ namespace UnityEngine
 		public static void Touch(float x, float y, bool pressed)
 		{
 			Input.HostTouch(x, y, pressed);
+		}
+
+		// Types the text into the open on-screen keyboard (the last one opened), as the user would; false when none
+		// is open.
+		public static bool TypeText(string text)
+		{
+			TouchScreenKeyboard k = TouchScreenKeyboard.s_Last;
+			if (k == null || !k.active) return false;
+			k.text = text;
+			return true;
 		}
 
 		// ---- objects ----
@@ -723,7 +734,7 @@ namespace UnityEngine
 			{
 				foreach (Component c in t.gameObject.m_Components)
 				{
-					if (c != owner && !c.m_Destroyed && type.IsInstanceOfType(c)) return c;
+					if ((object)c != owner && !c.m_Destroyed && type.IsInstanceOfType(c)) return c;
 				}
 			}
 			return null;

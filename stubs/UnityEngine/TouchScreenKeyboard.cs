@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.TouchScreenKeyboard, the on-screen keyboard (TextInput2D opens it). It holds
-// the text it was opened with and stays active until closed; the host types nothing into it.
+// the text it was opened with and stays active until closed; the host's typing (EngineHost.TypeText) goes to the
+// last one opened.
 namespace UnityEngine
 {
 	public class TouchScreenKeyboard
@@ -7,9 +8,11 @@ namespace UnityEngine
 		public string text { get; set; }
 		public bool active { get; set; }
 
+		internal static TouchScreenKeyboard s_Last;
+
 		public static TouchScreenKeyboard Open(string text)
 		{
-			return new TouchScreenKeyboard { text = text, active = true };
+			return s_Last = new TouchScreenKeyboard { text = text, active = true };
 		}
 	}
 }
