@@ -186,8 +186,6 @@ namespace UnityEngine.SceneManagement
 			SceneData scene = NewScene(name);
 			if (mode == LoadSceneMode.Single || s_Active == null) s_Active = scene;
 			EngineHost.BuildScene(name, scene.handle);
-			// A line for the reader of a run.
-			Console.WriteLine("scene " + name + " loaded" + (mode == LoadSceneMode.Additive ? " (additive)" : ""));
 		}
 
 		static void Unload(string name)
