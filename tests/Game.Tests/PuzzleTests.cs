@@ -10,21 +10,22 @@ public class PuzzleTests
 {
 	const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
 
-	// Loads "Game" for the room; the scene data's own wiring is added: each puzzle part's m_Parent points back at
-	// the GamePuzzle above it, and the drop prefab holds a DropBehaviour with its parts.
+	// Loads "Game" for the room as the roulette's Enter does, with the player's scene data.
 	static GamePuzzle LoadGame(int room, int stage)
 	{
 		GameScene.Change(room, 1, stage, 0, ExtraMode.None, false);
-		EngineHost.DefineScene("DropPrefab", typeof(DropBehaviour));
-		SceneManager.LoadScene("DropPrefab", LoadSceneMode.Additive);
 		EngineHost.Frame();
-		GamePuzzle puzzle = GameScene.instance.puzzle;
-		foreach (MonoBehaviour part in puzzle.gameObject.GetComponentsInChildren<MonoBehaviour>())
-		{
-			FieldInfo parent = part.GetType().GetField("m_Parent", Any);
-			if (parent != null && parent.FieldType == typeof(GamePuzzle)) parent.SetValue(part, puzzle);
-		}
-		typeof(GamePuzzle).GetField("m_Drop", Any).SetValue(puzzle, EngineHost.Find("DropBehaviour"));
+		return GameScene.instance.puzzle;
+	}
+
+	// A logged-in round played up to the first shot: the item popup's start button, then the start label.
+	static GamePuzzle Play(int room, int stage)
+	{
+		PartsHost.Login();
+		GamePuzzle puzzle = LoadGame(room, stage);
+		PartsHost.Until(() => PopupController.visible);
+		Assert.True(EngineHost.Send("PopupController/m_PopupItemPriItem", "OnClickButtons", "PopupController/m_PopupItemPriItem/m_Buttons0"));
+		PartsHost.Until(() => !puzzle.launcher.disable);
 		return puzzle;
 	}
 
@@ -33,6 +34,19 @@ public class PuzzleTests
 	{
 		var shown = hexes.gameObject.GetComponentsInChildren<DropBehaviour>().Where(d => d.name.Contains(":") && !d.name.StartsWith("change")).ToList();
 		return shown.Concat(shown.SelectMany(d => d.hex.node)).Where(d => d != null).Distinct().ToList();
+	}
+
+	// The empty cells touching two drops of one colour that touch each other.
+	static List<DropBehaviour> Targets(List<DropBehaviour> cells)
+	{
+		return cells.Where(c => c.identity == 0 && Colour(c) != 0).ToList();
+	}
+
+	static int Colour(DropBehaviour cell)
+	{
+		DropBehaviour n = cell.hex.node.FirstOrDefault(n => n != null && n.identity >= 1 && n.identity <= 9
+			&& n.hex.node.Any(m => m != null && m != cell && m.identity == n.identity));
+		return n == null ? 0 : n.identity;
 	}
 
 	// A shot of that colour at the empty cell's place.
@@ -69,18 +83,8 @@ public class PuzzleTests
 			List<DropBehaviour> cells = Cells(hexes);
 			Assert.Contains(cells, c => c.identity != 0);
 
-			// an empty cell touching two drops of one colour that touch each other
-			DropBehaviour target = null;
-			int colour = 0;
-			foreach (DropBehaviour cell in cells.Where(c => c.identity == 0))
-			{
-				foreach (DropBehaviour n in cell.hex.node.Where(n => n != null && n.identity >= 1 && n.identity <= 9))
-				{
-					if (n.hex.node.Any(m => m != null && m != cell && m.identity == n.identity)) { target = cell; colour = n.identity; break; }
-				}
-				if (target != null) break;
-			}
-			Assert.NotNull(target);
+			DropBehaviour target = Targets(cells).First();
+			int colour = Colour(target);
 			int before = cells.Count(c => c.identity != 0);
 
 			DropCast[] matched, falled;
@@ -97,6 +101,61 @@ public class PuzzleTests
 			Assert.True(hexes.Launched(Shot(puzzle, lone, 9), out matched, out falled));
 			Assert.Null(matched);
 			Assert.Equal(9, lone.identity);
+
+			// a match that cuts drops off from the rest drops them too: the board is reloaded until a target does
+			for (int i = 0; falled == null && i < 20; i++)
+			{
+				hexes.Load();
+				List<DropBehaviour> targets = Targets(Cells(hexes));
+				if (i >= targets.Count) break;
+				before = Cells(hexes).Count(c => c.identity != 0);
+				hexes.Launched(Shot(puzzle, targets[i], Colour(targets[i])), out matched, out falled);
+			}
+			Assert.NotNull(falled);
+			Assert.True(falled.Length < before - matched.Length, falled.Length + " of " + before);
+			Assert.Equal(before + 1 - matched.Length - falled.Length, Cells(hexes).Count(c => c.identity != 0));
+		}
+	}
+
+	[Fact]
+	public void AClearSendsTheScoreAndBuildsTheResultFromTheServersAnswer()
+	{
+		using (new PartsHost("Test"))
+		{
+			GamePuzzle puzzle = Play(5, 2);
+			// a straight shot up the middle lands on the board
+			EngineHost.Touch(540, 1700, true);
+			EngineHost.Frames(3);
+			EngineHost.Touch(540, 1700, false);
+			PartsHost.Until(() => puzzle.launcher.ready && GameScene.instance.score.shoot == 1);
+
+			// only obstacles left: the stage clears and the score goes to the server
+			foreach (DropBehaviour d in Cells(puzzle.hexes)) d.SetIdentity(0);
+			// the local result first, then the server's (the stand-in's level 1 needs 100 to the next)
+			PartsHost.Until(() => GameScene.instance.result.expnext == 100);
+			GameScore score = GameScene.instance.score;
+			int erased = score.erases.Sum(), fallen = score.falls.Sum();
+			Assert.Equal(1, score.shoot);
+			Assert.Equal(erased, GameScene.instance.result.pddelete);
+			Assert.Equal(fallen, GameScene.instance.result.pdfall);
+			Assert.Equal((erased + fallen) * 10, GameScene.instance.result.getcoin);
+			Assert.Equal(GameScene.instance.keycolor, GameScene.instance.result.keycolor);
+		}
+	}
+
+	[Fact]
+	public void ALossSendsTheScoreAndOffersTheContinue()
+	{
+		using (new PartsHost("Test"))
+		{
+			GamePuzzle puzzle = Play(3, 1);
+			// the board reaches the line
+			EngineHost.Find("GameScene/m_Puzzle/m_GameOver").transform.position = new Vector3(0, puzzle.hexes.under + 1, 0);
+			PartsHost.Until(() => puzzle.gameover);
+			Assert.True(puzzle.launcher.disable);
+			// the server's answer sets the continue price, offered after the round's 4 s
+			PartsHost.Until(() => PopupController.visible);
+			Assert.True(EngineHost.Find("PopupController/m_PopupItemContinue").activeSelf);
 		}
 	}
 }
