@@ -34,6 +34,9 @@ public static class Player
 		new object[] { "PuzzleCrown", "m_EffectColor", 4 }, new object[] { "PuzzleCrown", "m_Header", 3 },
 		new object[] { "PuzzleCrown", "m_Tiara", 3 }, new object[] { "PuzzleCrown", "m_Effect", 3 },
 		new object[] { "PopupItemUseTool", "m_LabelSprites", 2 }, new object[] { "PaletteResource", "m_Items", 13 },
+		new object[] { "PlayScene", "m_RouletteTexture1", 2 }, new object[] { "PlayScene", "m_RouletteTexture2", 2 },
+		new object[] { "PlayScene", "m_RouletteTexture3", 2 }, new object[] { "PlayScene", "m_RouletteDrops", 12 },
+		new object[] { "PlayScene", "m_EventIcons", 7 },
 	};
 
 	// Parts the code reaches by name or path below a wired part: owner type, field, path, the components.

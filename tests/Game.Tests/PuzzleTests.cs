@@ -123,22 +123,15 @@ public class PuzzleTests
 		using (new PartsHost("Test"))
 		{
 			GamePuzzle puzzle = Play(5, 2);
-			// a straight shot up the middle lands on the board
-			EngineHost.Touch(540, 1700, true);
-			EngineHost.Frames(3);
-			EngineHost.Touch(540, 1700, false);
-			PartsHost.Until(() => puzzle.launcher.ready && GameScene.instance.score.shoot == 1);
-
+			// three red drops erased in the round so far
+			for (int i = 0; i < 3; i++) GameScene.instance.score.Erased(1);
 			// only obstacles left: the stage clears and the score goes to the server
 			foreach (DropBehaviour d in Cells(puzzle.hexes)) d.SetIdentity(0);
 			// the local result first, then the server's (the stand-in's level 1 needs 100 to the next)
 			PartsHost.Until(() => GameScene.instance.result.expnext == 100);
-			GameScore score = GameScene.instance.score;
-			int erased = score.erases.Sum(), fallen = score.falls.Sum();
-			Assert.Equal(1, score.shoot);
-			Assert.Equal(erased, GameScene.instance.result.pddelete);
-			Assert.Equal(fallen, GameScene.instance.result.pdfall);
-			Assert.Equal((erased + fallen) * 10, GameScene.instance.result.getcoin);
+			Assert.Equal(3, GameScene.instance.result.pddelete);
+			Assert.Equal(3, GameScene.instance.result.getexp);
+			Assert.Equal(30, GameScene.instance.result.getcoin);
 			Assert.Equal(GameScene.instance.keycolor, GameScene.instance.result.keycolor);
 		}
 	}

@@ -1,0 +1,46 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+// The Play scene's roulette as the game enters it (PlayScene.ChangeSync: APIRouletteInfo), with the server stand-in.
+public class RouletteTests
+{
+	[Fact]
+	public void TheRoulettePicksTheStageTheServerDrew()
+	{
+		using (new PartsHost("Test"))
+		{
+			PartsHost.Login();
+			bool entered = false;
+			PlayScene.ChangeSync(ExtraMode.None, () => { entered = true; PlayScene.Change(); }, null);
+			PartsHost.Until(() => entered);
+			// the info's prize first, closed
+			PartsHost.Until(() => PopupController.visible);
+			Assert.True(EngineHost.Send("PopupController/m_PopupItemRouletteRefresh", "OnClickClose", null));
+			ButtonSprite2D enter = EngineHost.Find("PlayScene/m_Enter").GetComponent<ButtonSprite2D>();
+			PartsHost.Until(() => enter.disable);
+
+			// a flick: a drag round the wheel's centre, a quarter turn a frame (the wheel's collider stands in front of
+			// the camera, as the scene lays it out)
+			EngineHost.Find("PlayScene/m_RouletteCollider").transform.position = new Vector3(0, 0, 10);
+			for (int i = 0; i <= 4; i++)
+			{
+				double a = -i * Math.PI / 2;
+				EngineHost.Touch(540 + (float)(0.3 * Math.Cos(a)), 960 + (float)(0.3 * Math.Sin(a)), true);
+				EngineHost.Frame();
+			}
+			EngineHost.Touch(540, 960, false);
+			PartsHost.Until(() => !enter.disable);
+
+			// APIRouletteLot drew the face; Enter starts that stage once the cover is shown
+			var lot = NetworkService.GetParameter<NetworkService.ParamRouletteLot>();
+			Assert.True(EngineHost.Send("PlayScene", "OnClickButtons", "PlayScene/m_Enter"));
+			EngineHost.Frames(2);
+			EngineHost.Send("TransisionController", "OnAnimeShown", null);
+			PartsHost.Until(() => GameScene.IsActive());
+			var game = (GameScene.Argument)SceneService.argument["Game"];
+			Assert.Equal(lot.stagenumber, game.stage);
+			Assert.Equal((lot.stagenumber - 1) * 3 + lot.stagerank, game.room);
+		}
+	}
+}
