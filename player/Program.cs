@@ -125,6 +125,7 @@ public static class Player
 				case "--server": server = args[i + 1]; break;
 				case "--width": width = int.Parse(args[i + 1]); break;
 				case "--height": height = int.Parse(args[i + 1]); break;
+				case "--seed": Type("RandomService").GetMethod("Seed").Invoke(null, new object[] { int.Parse(args[i + 1]) }); break;
 				default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
 			}
 		}
