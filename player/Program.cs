@@ -23,6 +23,43 @@ public static class Player
 		new[] { "UI", "UIController" }, new[] { "Popup", "PopupController" }, new[] { "Present", "PresentController" },
 	};
 
+	// Scenes the game reaches only from another one: they read the argument that their ChangeAsync sets and need the
+	// UI overlay loaded (UIController.mode). The player boots in a blank scene, logs in as the Title does and moves
+	// there as the game does; the transition's clip events then come by `send`.
+	static readonly System.Collections.Generic.Dictionary<string, Action> Entries = new System.Collections.Generic.Dictionary<string, Action>
+	{
+		{ "Myroom", () => MyroomScene.ChangeAsync(Control.instance, MyroomScene.Change, null) },
+		{ "Maid", () => MaidScene.ChangeAsync(Control.instance) },
+		{ "Gacha", () => GachaScene.ChangeAsync(Control.instance) },
+		{ "Chara", CharaScene.Change },
+	};
+
+	// Boots (until the overlays are loaded), logs in (a new user is entered first, as the Title's entry popup does)
+	// and starts the move to the scene. Gives the frames run.
+	static int Enter(string scene)
+	{
+		int run = 0;
+		while (!EngineHost.quit && run < 600 && EngineHost.Find("PopupController") == null) run += Run(1);
+		// a saved user that the server does not know (a restarted stand-in) is entered anew
+		for (int login = 0; login < 2 && !EngineHost.quit; login++)
+		{
+			if (login == 1 || string.IsNullOrEmpty(GlobalInstance.user.id))
+			{
+				NetworkService.APIEntry("player");
+				while (!NetworkService.done) run += Run(1);
+				if (NetworkService.connected) SaveService.Utility.Save(NetworkService.GetParameter<NetworkService.ParamEntry>(), "player");
+			}
+			NetworkService.APILogin(GlobalInstance.user.id, GlobalInstance.user.pass);
+			while (!NetworkService.done) run += Run(1);
+			if (NetworkService.connected) break;
+		}
+		if (!NetworkService.connected) { Console.Error.WriteLine("login failed: is the server stand-in running at " + NetworkService.server + "?"); return run; }
+		SaveService.Utility.Save(NetworkService.GetParameter<NetworkService.ParamLogin>());
+		Console.WriteLine("logged in as " + GlobalInstance.user.id + "; moving to " + scene);
+		Entries[scene]();
+		return run;
+	}
+
 	// Wired arrays the code indexes by a fixed count: owner type, field, count.
 	static readonly object[][] Counts =
 	{
@@ -63,6 +100,21 @@ public static class Player
 	// Wired prefabs: owner type, field, the components the prefab's object holds.
 	static readonly string[][] Prefabs =
 	{
+	};
+
+	// One wired part's scene data, by the part's path: the item prefab of a grid (path, field, components) and
+	// the column and row counts of the gacha board, whose 16 panels GachaScene indexes (path, field, value).
+	static readonly string[][] PartPrefabs =
+	{
+		new[] { "GachaScene/m_Items", "m_Item", "GachaItemPanel" },
+		new[] { "PopupController/m_PopupItemJemBuy/m_Products", "m_Item", "ButtonSprite2D", "JemBuyItem" },
+		new[] { "PopupController/m_PopupItemJemTrade/m_Products", "m_Item", "ButtonSprite2D", "JemTradeItem" },
+		new[] { "PopupController/m_PopupItemPrincessChange/m_Products", "m_Item", "ButtonSprite2D", "PriformItem" },
+	};
+	static readonly object[][] Values =
+	{
+		new object[] { "GachaScene/m_Items", "m_Column", 4 }, new object[] { "GachaScene/m_Items", "m_Row", 4 },
+		new object[] { "GachaScene/m_Items", "m_ItemActivate", true },
 	};
 
 	// Tables the code loads from Resources by path: path, table type, the symbols it indexes (each a blank asset).
@@ -114,9 +166,9 @@ public static class Player
 			}
 		}
 
-		Host(scene, data, server, width, height);
+		Host(Entries.ContainsKey(scene) ? "Boot" : scene, data, server, width, height);
 
-		int run = 0;
+		int run = Entries.ContainsKey(scene) ? Enter(scene) : 0;
 		string line = null;
 		// Commands come through a pipe or a file; from a terminal the run is just --frames frames.
 		TextReader input = Console.IsInputRedirected ? Console.In : TextReader.Null;
@@ -179,6 +231,12 @@ public static class Player
 			Type[] components = Types(p, 2);
 			if (t != null && components != null) EngineHost.SetPrefab(t, p[1], components);
 		}
+		foreach (string[] p in PartPrefabs)
+		{
+			Type[] components = Types(p, 2);
+			if (components != null) EngineHost.SetPrefab(p[0], p[1], components);
+		}
+		foreach (object[] v in Values) EngineHost.SetValue((string)v[0], (string)v[1], v[2]);
 		// Resources "materials": its first entry is the default sprite material (Extensions.spritesdefault).
 		foreach (string[] r in ResourceTables)
 		{
@@ -198,6 +256,7 @@ public static class Player
 		for (; i < n && !EngineHost.quit; i++)
 		{
 			EngineHost.Frame();
+			Report();
 			s_Next = Math.Max(s_Next + 1000.0 / 60.0, Clock.Elapsed.TotalMilliseconds - 100.0);
 			double wait = s_Next - Clock.Elapsed.TotalMilliseconds;
 			if (wait > 0) System.Threading.Thread.Sleep(TimeSpan.FromMilliseconds(wait));
@@ -215,6 +274,21 @@ public static class Player
 			if (types[i - from] == null) return null;
 		}
 		return types;
+	}
+
+	static string s_Shown;
+
+	// Prints what is on screen when it changes: the active scene and the popups shown.
+	static void Report()
+	{
+		string shown = "scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+		GameObject popups = EngineHost.Find("PopupController");
+		for (int i = 0; popups != null && i < popups.transform.childCount; i++)
+		{
+			GameObject popup = popups.transform.GetChild(i).gameObject;
+			if (popup.activeSelf && popup.name.StartsWith("m_PopupItem")) shown += ", popup " + popup.name;
+		}
+		if (shown != s_Shown) Console.WriteLine(s_Shown = shown);
 	}
 
 	static readonly System.Collections.Generic.HashSet<string> Missing = new System.Collections.Generic.HashSet<string>();

@@ -35,6 +35,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, Type[]> s_Scenes = new Dictionary<string, Type[]>();
 		static readonly Dictionary<string, int> s_Counts = new Dictionary<string, int>();
 		static readonly Dictionary<string, Type[]> s_Prefabs = new Dictionary<string, Type[]>();
+		static readonly Dictionary<string, object> s_Values = new Dictionary<string, object>();
 		static readonly Dictionary<string, List<KeyValuePair<string, Type[]>>> s_Parts = new Dictionary<string, List<KeyValuePair<string, Type[]>>>();
 		static readonly Dictionary<(Type, string, Type), MethodInfo> s_Methods = new Dictionary<(Type, string, Type), MethodInfo>();
 		static int s_EndOfFrameTick;
@@ -56,6 +57,7 @@ namespace UnityEngine
 			s_Scenes.Clear();
 			s_Counts.Clear();
 			s_Prefabs.Clear();
+			s_Values.Clear();
 			s_Parts.Clear();
 			s_EndOfFrameTick = 0;
 			quit = false;
@@ -95,6 +97,20 @@ namespace UnityEngine
 		public static void SetPrefab(Type owner, string field, params Type[] components)
 		{
 			s_Prefabs[owner.FullName + "." + field] = components;
+		}
+
+		// The same for one wired part, named by its path (as Find takes it), where parts of one type differ in their
+		// scene data (the item prefab of one grid).
+		public static void SetPrefab(string path, string field, params Type[] components)
+		{
+			s_Prefabs["/" + path + "." + field] = components;
+		}
+
+		// An inspector value of one wired part, named by its path: the field holds it instead of its default (the
+		// column and row counts of a grid whose cells the code indexes).
+		public static void SetValue(string path, string field, object value)
+		{
+			s_Values["/" + path + "." + field] = value;
 		}
 
 		// A part the code reaches by name or path below a wired part ("title", "ID/Input"): the field's blank object
@@ -649,8 +665,11 @@ namespace UnityEngine
 		static void Wire(object owner, HashSet<Type> above, Component host)
 		{
 			Type ownerType = owner.GetType();
+			string at = host != null ? "/" + PathOf(host.gameObject) + "." : null;
 			foreach (FieldInfo f in Fields(ownerType))
 			{
+				object value;
+				if (at != null && Serialized(f) && s_Values.TryGetValue(at + f.Name, out value)) { f.SetValue(owner, value); continue; }
 				if (!Serialized(f) || f.GetValue(owner) != null) continue;
 				Type ft = f.FieldType;
 				if (ft == typeof(string))
@@ -675,7 +694,7 @@ namespace UnityEngine
 				}
 				else
 				{
-					object part = Ancestor(owner, ft, above, host) ?? MakePart(host, ft, f.Name, above, Prefab(ownerType, f), Parts(ownerType, f));
+					object part = Ancestor(owner, ft, above, host) ?? MakePart(host, ft, f.Name, above, Prefab(ownerType, f, at), Parts(ownerType, f));
 					if (part != null) f.SetValue(owner, part);
 				}
 			}
@@ -692,10 +711,11 @@ namespace UnityEngine
 			return 0;
 		}
 
-		// The components the host gave for a prefab field, on the owner's type or a base type (else null).
-		static Type[] Prefab(Type owner, FieldInfo f)
+		// The components the host gave for a prefab field, on that part or the owner's type or a base type (else null).
+		static Type[] Prefab(Type owner, FieldInfo f, string at = null)
 		{
 			Type[] components;
+			if (at != null && s_Prefabs.TryGetValue(at + f.Name, out components)) return components;
 			for (Type t = owner; t != null; t = t.BaseType)
 			{
 				if (s_Prefabs.TryGetValue(t.FullName + "." + f.Name, out components)) return components;
