@@ -68,6 +68,9 @@ public static class Player
 		new object[] { "UIFooterMyroom", "m_Buttons", 3 }, new object[] { "UIFooterGacha", "m_Buttons", 2 },
 		new object[] { "UIFooterMaid", "m_Buttons", 2 }, new object[] { "UIFooterLady", "m_Buttons", 1 },
 		new object[] { "PopupItem", "m_Buttons", 6 },
+		new object[] { "PopupItemPrincessChange", "m_TitleText", 4 }, new object[] { "PopupItemPrincessChange", "m_BackgroundColor", 4 },
+		new object[] { "PopupItemPrincessChange", "m_ProductsBackground", 4 }, new object[] { "PopupItemMaidRankUP", "m_Images", 4 },
+		new object[] { "MyroomRanker", "m_BgColors", 5 }, new object[] { "MyroomRanker", "m_RoseColors", 5 },
 	};
 
 	// Parts the code reaches by name or path below a wired part: owner type, field, path, the components.
@@ -103,18 +106,23 @@ public static class Player
 	};
 
 	// One wired part's scene data, by the part's path: the item prefab of a grid (path, field, components) and
-	// the column and row counts of the gacha board, whose 16 panels GachaScene indexes (path, field, value).
+	// the column and row counts of the gacha board, whose 16 panels GachaScene indexes (path, field, value); the code hides a grid's item prefab
+	// before it copies it, the grid shows the copies (m_ItemActivate).
 	static readonly string[][] PartPrefabs =
 	{
 		new[] { "GachaScene/m_Items", "m_Item", "GachaItemPanel" },
-		new[] { "PopupController/m_PopupItemJemBuy/m_Products", "m_Item", "ButtonSprite2D", "JemBuyItem" },
-		new[] { "PopupController/m_PopupItemJemTrade/m_Products", "m_Item", "ButtonSprite2D", "JemTradeItem" },
-		new[] { "PopupController/m_PopupItemPrincessChange/m_Products", "m_Item", "ButtonSprite2D", "PriformItem" },
+		new[] { "MyroomScene/m_ContentsItems", "m_Item", "ButtonSprite2D", "UnityEngine.BoxCollider", "MyroomRanker" },
+		new[] { "PopupController/m_PopupItemJemBuy/m_Products", "m_Item", "ButtonSprite2D", "UnityEngine.BoxCollider", "JemBuyItem" },
+		new[] { "PopupController/m_PopupItemJemTrade/m_Products", "m_Item", "ButtonSprite2D", "UnityEngine.BoxCollider", "JemTradeItem" },
+		new[] { "PopupController/m_PopupItemPrincessChange/m_Products", "m_Item", "ButtonSprite2D", "UnityEngine.BoxCollider", "PriformItem" },
 	};
 	static readonly object[][] Values =
 	{
 		new object[] { "GachaScene/m_Items", "m_Column", 4 }, new object[] { "GachaScene/m_Items", "m_Row", 4 },
-		new object[] { "GachaScene/m_Items", "m_ItemActivate", true },
+		new object[] { "GachaScene/m_Items", "m_ItemActivate", true }, new object[] { "MyroomScene/m_ContentsItems", "m_ItemActivate", true },
+		new object[] { "PopupController/m_PopupItemJemBuy/m_Products", "m_ItemActivate", true },
+		new object[] { "PopupController/m_PopupItemJemTrade/m_Products", "m_ItemActivate", true },
+		new object[] { "PopupController/m_PopupItemPrincessChange/m_Products", "m_ItemActivate", true },
 	};
 
 	// Tables the code loads from Resources by path: path, table type, the symbols it indexes (each a blank asset).

@@ -39,7 +39,8 @@ public sealed class GameServer
 		public string id, pass, name, token, backup, backuppass, gachatoken, roulettetoken;
 		public int level = 1, exp, jewel = 10, coin = 1000, heart = HeartMax, closet = 1, princess, tutorial, score;
 		public long heartfrom;
-		public Maid[] maids = { new Maid(), new Maid(), new Maid(), new Maid() };
+		// the red maid starts with the experience of her rank, ready to rank up
+		public Maid[] maids = { new Maid { exp = 100 }, new Maid(), new Maid(), new Maid() };
 		public Item[] items = { new Item(), new Item(), new Item() };
 		public List<Mail> mails = new List<Mail>();
 	}
@@ -334,7 +335,7 @@ public sealed class GameServer
 			r["maidprice"] = u.maids.Select(m => RankPrice(m)).ToArray();
 			r["maidexp"] = u.maids.Select(m => m.exp).ToArray();
 			r["maidexpnext"] = u.maids.Select(m => RankExp(m)).ToArray();
-			r["maidstate"] = u.maids.Select(m => State(m.until)).ToArray();
+			r["maidstate"] = u.maids.Select(m => m.exp >= RankExp(m) ? 1 : 0).ToArray(); // 0 not yet, 1 can rank up
 			r["maidropjewel"] = u.maids.Select(m => m.boost).ToArray();
 			r["maidroptimer"] = u.maids.Select(m => Rest(m.until)).ToArray();
 			r["updateappli"] = false; r["updateasset"] = false;
