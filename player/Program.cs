@@ -70,6 +70,7 @@ public static class Player
 		new object[] { "PopupItem", "m_Buttons", 6 },
 		new object[] { "PopupItemPrincessChange", "m_TitleText", 4 }, new object[] { "PopupItemPrincessChange", "m_BackgroundColor", 4 },
 		new object[] { "PopupItemPrincessChange", "m_ProductsBackground", 4 }, new object[] { "PopupItemMaidRankUP", "m_Images", 4 },
+		new object[] { "PopupItemSetting", "m_Toggle", 2 }, new object[] { "PopupItemUseTool", "m_LabelSprites", 2 },
 		new object[] { "MyroomRanker", "m_BgColors", 5 }, new object[] { "MyroomRanker", "m_RoseColors", 5 },
 	};
 
@@ -112,6 +113,7 @@ public static class Player
 	{
 		new[] { "GachaScene/m_Items", "m_Item", "GachaItemPanel" },
 		new[] { "MyroomScene/m_ContentsItems", "m_Item", "ButtonSprite2D", "UnityEngine.BoxCollider", "MyroomRanker" },
+		new[] { "PopupController/m_PopupItemMailList/m_Items", "m_Item", "BoundingBox", "PopupItemMailItem" },
 		new[] { "PopupController/m_PopupItemJemBuy/m_Products", "m_Item", "ButtonSprite2D", "UnityEngine.BoxCollider", "JemBuyItem" },
 		new[] { "PopupController/m_PopupItemJemTrade/m_Products", "m_Item", "ButtonSprite2D", "UnityEngine.BoxCollider", "JemTradeItem" },
 		new[] { "PopupController/m_PopupItemPrincessChange/m_Products", "m_Item", "ButtonSprite2D", "UnityEngine.BoxCollider", "PriformItem" },
@@ -120,6 +122,7 @@ public static class Player
 	{
 		new object[] { "GachaScene/m_Items", "m_Column", 4 }, new object[] { "GachaScene/m_Items", "m_Row", 4 },
 		new object[] { "GachaScene/m_Items", "m_ItemActivate", true }, new object[] { "MyroomScene/m_ContentsItems", "m_ItemActivate", true },
+		new object[] { "PopupController/m_PopupItemMailList/m_Items", "m_ItemActivate", true },
 		new object[] { "PopupController/m_PopupItemJemBuy/m_Products", "m_ItemActivate", true },
 		new object[] { "PopupController/m_PopupItemJemTrade/m_Products", "m_ItemActivate", true },
 		new object[] { "PopupController/m_PopupItemPrincessChange/m_Products", "m_ItemActivate", true },
