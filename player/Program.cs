@@ -289,7 +289,7 @@ public static class Player
 
 	static string s_Shown;
 
-	// Prints what is on screen when it changes: the active scene and the popups shown.
+	// Prints what is on screen when it changes: the active scene, the popups shown and the music playing.
 	static void Report()
 	{
 		string shown = "scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
@@ -298,6 +298,12 @@ public static class Player
 		{
 			GameObject popup = popups.transform.GetChild(i).gameObject;
 			if (popup.activeSelf && popup.name.StartsWith("m_PopupItem")) shown += ", popup " + popup.name;
+		}
+		GameObject audio = EngineHost.Find("Control/Audio");
+		for (int i = 0; audio != null && i < audio.transform.childCount; i++)
+		{
+			AudioSource music = audio.transform.GetChild(i).GetComponent<AudioSource>();
+			if (music != null && music.isPlaying && music.name.StartsWith("Bgm")) shown += ", music " + music.name;
 		}
 		if (shown != s_Shown) Console.WriteLine(s_Shown = shown);
 	}
@@ -374,6 +380,8 @@ public static class Player
 			{
 				object item = Activator.CreateInstance(itemType);
 				SetMember(itemType, item, "label", n);
+				// one music at a time: the music items stop each other
+				SetMember(itemType, item, "exclusive", n.StartsWith("Bgm"));
 				AudioSource source = Child(audio, n).AddComponent<AudioSource>();
 				source.clip = Resources.Load<AudioClip>("Audio/" + n);
 				SetMember(itemType, item, "source", source);
