@@ -23,19 +23,21 @@ public static class Player
 		new[] { "UI", "UIController" }, new[] { "Popup", "PopupController" }, new[] { "Present", "PresentController" },
 	};
 
-	// Scenes the game reaches only from another one: they read the argument that their ChangeAsync sets and need the
-	// UI overlay loaded (UIController.mode). The player boots in a blank scene, logs in as the Title does and moves
-	// there as the game does; the transition's clip events then come by `send`.
+	// A start in a scene other than Title reaches it as the game does (the scenes read the argument their
+	// ChangeAsync sets and need the UI overlay loaded: UIController.mode): the boot object wakes in the blank
+	// "Boot" scene, where Control brings up the overlays; the player is entered (once per --data, or anew when
+	// the server does not know the saved one) and logged in as the Title's user entry and login do; then the
+	// scene's own move starts: the ChangeAsync below (the transition's clip events then come by `send`), else
+	// the scene's Change() (GameScene.Change(): room 0, a stage drawn from PuzzleStage's built-in levels).
 	static readonly System.Collections.Generic.Dictionary<string, Action> Entries = new System.Collections.Generic.Dictionary<string, Action>
 	{
 		{ "Myroom", () => MyroomScene.ChangeAsync(Control.instance, MyroomScene.Change, null) },
 		{ "Maid", () => MaidScene.ChangeAsync(Control.instance) },
 		{ "Gacha", () => GachaScene.ChangeAsync(Control.instance) },
-		{ "Chara", CharaScene.Change },
+		{ "Play", () => PlayScene.ChangeAsync(Control.instance) },
 	};
 
-	// Boots (until the overlays are loaded), logs in (a new user is entered first, as the Title's entry popup does)
-	// and starts the move to the scene. Gives the frames run.
+	// Gives the frames run.
 	static int Enter(string scene)
 	{
 		int run = 0;
@@ -55,8 +57,10 @@ public static class Player
 		}
 		if (!NetworkService.connected) { Console.Error.WriteLine("login failed: is the server stand-in running at " + NetworkService.server + "?"); return run; }
 		SaveService.Utility.Save(NetworkService.GetParameter<NetworkService.ParamLogin>());
-		Console.WriteLine("logged in as " + GlobalInstance.user.id + "; moving to " + scene);
-		Entries[scene]();
+		Console.WriteLine("logged in as " + GlobalInstance.user.id + "; entering " + scene);
+		Action change;
+		if (Entries.TryGetValue(scene, out change)) change();
+		else Type(scene + "Scene")?.GetMethod("Change", System.Type.EmptyTypes)?.Invoke(null, null);
 		return run;
 	}
 
@@ -72,6 +76,9 @@ public static class Player
 		new object[] { "PopupItemPrincessChange", "m_ProductsBackground", 4 }, new object[] { "PopupItemMaidRankUP", "m_Images", 4 },
 		new object[] { "PopupItemSetting", "m_Toggle", 2 }, new object[] { "PopupItemUseTool", "m_LabelSprites", 2 },
 		new object[] { "MyroomRanker", "m_BgColors", 5 }, new object[] { "MyroomRanker", "m_RoseColors", 5 },
+		new object[] { "PuzzleCrown", "m_EffectColor", 4 }, new object[] { "PuzzleCrown", "m_Header", 3 },
+		new object[] { "PuzzleCrown", "m_Tiara", 3 }, new object[] { "PuzzleCrown", "m_Effect", 3 },
+		new object[] { "PaletteResource", "m_Items", 13 },
 	};
 
 	// Parts the code reaches by name or path below a wired part: owner type, field, path, the components.
@@ -99,11 +106,20 @@ public static class Player
 		new[] { "PopupController", "m_PopupItemRouletteComplete", "bonus", "UnityEngine.SpriteRenderer" },
 		new[] { "PopupController", "m_PopupItemRouletteComplete", "item", "LabelText2D" },
 		new[] { "PopupController", "m_PopupItemEventClear", "text", "LabelText2D" },
+		new[] { "DropAnimation", "tiaralost", "tiara/sprite", "UnityEngine.SpriteRenderer" },
+		new[] { "GamePuzzle", "m_LabelGameStart", "start", "AnimationHandling" },
+	};
+
+	// Wired parts the code finds by another name than their field's: owner type, field, name.
+	static readonly string[][] Names =
+	{
+		new[] { "DropBehaviour", "image", "sprite" },
 	};
 
 	// Wired prefabs: owner type, field, the components the prefab's object holds.
 	static readonly string[][] Prefabs =
 	{
+		new[] { "GamePuzzle", "m_Drop", "DropBehaviour" }, new[] { "PuzzleLaunch", "m_Tracer", "UnityEngine.SpriteRenderer" },
 	};
 
 	// One wired part's scene data, by the part's path: the item prefab of a grid (path, field, components) and
@@ -177,9 +193,10 @@ public static class Player
 			}
 		}
 
-		Host(Entries.ContainsKey(scene) ? "Boot" : scene, data, server, width, height);
+		bool enter = scene != "Title" && scene != "Boot";
+		Host(enter ? "Boot" : scene, data, server, width, height);
 
-		int run = Entries.ContainsKey(scene) ? Enter(scene) : 0;
+		int run = enter ? Enter(scene) : 0;
 		string line = null;
 		// Commands come through a pipe or a file; from a terminal the run is just --frames frames.
 		TextReader input = Console.IsInputRedirected ? Console.In : TextReader.Null;
@@ -188,7 +205,7 @@ public static class Player
 			string[] w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 			if (w.Length == 0) continue;
 			if (w[0] == "quit") break;
-			if (w[0] == "wait" && w.Length == 2) { run += Run(int.Parse(w[1])); continue; }
+			if (w[0] == "wait" && w.Length == 2) { run += Run(int.Parse(w[1])); Score(); continue; }
 			if (w[0] == "send" && w.Length >= 3)
 			{
 				bool ok = EngineHost.Send(w[1], w[2], w.Length > 3 ? w[3] : null);
@@ -209,6 +226,7 @@ public static class Player
 				run += Run(3);
 				EngineHost.Touch(x, y, false);
 				run += Run(1);
+				Score();
 				continue;
 			}
 			Console.Error.WriteLine("unknown command: " + line);
@@ -255,6 +273,11 @@ public static class Player
 			if (components != null) EngineHost.SetPrefab(p[0], p[1], components);
 		}
 		foreach (object[] v in Values) EngineHost.SetValue((string)v[0], (string)v[1], v[2]);
+		foreach (string[] n in Names)
+		{
+			Type t = Type(n[0]);
+			if (t != null) EngineHost.SetName(t, n[1], n[2]);
+		}
 		// Resources "materials": its first entry is the default sprite material (Extensions.spritesdefault).
 		foreach (string[] r in ResourceTables)
 		{
@@ -262,6 +285,18 @@ public static class Player
 			if (table != null) EngineHost.SetResource(r[0], (UnityEngine.Object)table);
 		}
 		EngineHost.Start(scene, Boot());
+	}
+
+	static string s_Score;
+
+	// In the Game scene, the round's score as it changes: shots fired, drops erased by matches and fallen.
+	static void Score()
+	{
+		if (!GameScene.IsActive() || GameScene.instance == null) return;
+		GameScore score = GameScene.instance.score;
+		string text = "game: shots " + score.shoot + ", erased " + System.Linq.Enumerable.Sum(score.erases)
+			+ ", fallen " + System.Linq.Enumerable.Sum(score.falls);
+		if (text != s_Score) Console.WriteLine(s_Score = text);
 	}
 
 	static readonly System.Diagnostics.Stopwatch Clock = System.Diagnostics.Stopwatch.StartNew();

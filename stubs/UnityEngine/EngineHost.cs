@@ -36,6 +36,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, int> s_Counts = new Dictionary<string, int>();
 		static readonly Dictionary<string, Type[]> s_Prefabs = new Dictionary<string, Type[]>();
 		static readonly Dictionary<string, object> s_Values = new Dictionary<string, object>();
+		static readonly Dictionary<string, string> s_Names = new Dictionary<string, string>();
 		static readonly Dictionary<string, List<KeyValuePair<string, Type[]>>> s_Parts = new Dictionary<string, List<KeyValuePair<string, Type[]>>>();
 		static readonly Dictionary<(Type, string, Type), MethodInfo> s_Methods = new Dictionary<(Type, string, Type), MethodInfo>();
 		static int s_EndOfFrameTick;
@@ -58,6 +59,7 @@ namespace UnityEngine
 			s_Counts.Clear();
 			s_Prefabs.Clear();
 			s_Values.Clear();
+			s_Names.Clear();
 			s_Parts.Clear();
 			s_EndOfFrameTick = 0;
 			quit = false;
@@ -121,6 +123,12 @@ namespace UnityEngine
 			string key = owner.FullName + "." + field;
 			if (!s_Parts.ContainsKey(key)) s_Parts[key] = new List<KeyValuePair<string, Type[]>>();
 			s_Parts[key].Add(new KeyValuePair<string, Type[]>(path, components));
+		}
+
+		// The blank object filled into that field is named so (the code finds it by that name), not after the field.
+		public static void SetName(Type owner, string field, string name)
+		{
+			s_Names[owner.FullName + "." + field] = name;
 		}
 
 		// Resources.Load(path) gives this asset (a table the code reads by path).
@@ -705,7 +713,7 @@ namespace UnityEngine
 				}
 				else
 				{
-					object part = Ancestor(owner, ft, above, host) ?? MakePart(host, ft, f.Name, above, Prefab(ownerType, f, at), Parts(ownerType, f));
+					object part = Ancestor(owner, ft, above, host) ?? MakePart(host, ft, s_Names.TryGetValue(ownerType.FullName + "." + f.Name, out string name) ? name : f.Name, above, Prefab(ownerType, f, at), Parts(ownerType, f));
 					if (part != null) f.SetValue(owner, part);
 				}
 			}
@@ -762,6 +770,8 @@ namespace UnityEngine
 
 		static object MakePart(Component host, Type type, string name, HashSet<Type> above, Type[] prefab = null, List<KeyValuePair<string, Type[]>> parts = null)
 		{
+			// A table asset field (a palette, a sprite list) holds a blank placeholder asset with the host's count of entries.
+			if (host != null && typeof(ScriptableObject).IsAssignableFrom(type) && !above.Contains(type)) return Blank(type, name);
 			if (host != null && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
 			{
 				if (prefab == null && (above.Contains(type) || type.IsAbstract || type.IsInterface)) return null;
