@@ -86,11 +86,6 @@ public class PopupTests
 			InAppPurchase.Testing.Reset();
 			PurchaseService.Ready();
 			var shop = Popup<PopupItemJemBuy>("m_PopupItemJemBuy");
-			GridAnchor products = (GridAnchor)typeof(PopupItemJemBuy).GetField("m_Products", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(shop);
-			// the row prefab: a button holding the row
-			products.item = PartsHost.Prefab<JemBuyItem>().gameObject;
-			products.item.AddComponent<ButtonSprite2D>();
-			typeof(GridAnchor).GetField("m_ItemActivate", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(products, true);
 			int jewels = GlobalInstance.currency.jewel;
 
 			PopupController.ShowJemBuy();

@@ -108,18 +108,12 @@ public class SceneTests
 		using (new PartsHost("Test"))
 		{
 			PartsHost.Login();
-			GachaItemPanel panel = PartsHost.Prefab<GachaItemPanel>();
-			Object.DontDestroyOnLoad(panel.gameObject);
 			GachaScene.ChangeAsync(Control.instance);
 			Assert.True(EngineHost.Send("TransisionController", "OnAnimeShown", null));
 			PartsHost.Until(() => SceneService.activate == "Gacha");
-			// the board as the scene data holds it: 16 panels, a prize the server lists on each
+			// the board as the player's scene data holds it: 16 panels, a prize the server lists on each
 			GachaScene gacha = Object.FindObjectsOfType<GachaScene>()[0];
 			GridAnchor board = Field<GridAnchor>(gacha, "m_Items");
-			typeof(GridAnchor).GetField("m_Column", Any).SetValue(board, 4);
-			typeof(GridAnchor).GetField("m_Row", Any).SetValue(board, 4);
-			board.item = panel.gameObject;
-			typeof(GridAnchor).GetField("m_ItemActivate", Any).SetValue(board, true);
 			EngineHost.Send("TransisionController", "OnAnimeHidden", null);
 			EngineHost.Frames(3);
 			PopupItem ok = Popup("m_PopupItemOK");
