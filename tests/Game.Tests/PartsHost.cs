@@ -46,15 +46,6 @@ public sealed class PartsHost : IDisposable
 		Assert.True(NetworkService.connected);
 	}
 
-	// A prefab as the scene data holds it: a root with the behaviour and its wired parts (made by a scene load).
-	public static T Prefab<T>() where T : Component
-	{
-		EngineHost.DefineScene(typeof(T).Name + "Prefab", typeof(T));
-		UnityEngine.SceneManagement.SceneManager.LoadScene(typeof(T).Name + "Prefab", UnityEngine.SceneManagement.LoadSceneMode.Additive);
-		EngineHost.Frame();
-		return EngineHost.Find(typeof(T).Name).GetComponent<T>();
-	}
-
 	public static string PathOf(Component part)
 	{
 		string path = part.name;
