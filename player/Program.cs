@@ -122,9 +122,8 @@ public static class Player
 		new[] { "GamePuzzle", "m_Drop", "DropBehaviour" }, new[] { "PuzzleLaunch", "m_Tracer", "UnityEngine.SpriteRenderer" },
 	};
 
-	// One wired part's scene data, by the part's path: the item prefab of a grid (path, field, components) and
-	// the column and row counts of the gacha board, whose 16 panels GachaScene indexes (path, field, value); the code hides a grid's item prefab
-	// before it copies it, the grid shows the copies (m_ItemActivate).
+	// One wired part's scene data, by the part's path. The item prefab of a grid: path, field, components (a
+	// button's collider is made in the editor, where ButtonSprite2D runs too).
 	static readonly string[][] PartPrefabs =
 	{
 		new[] { "GachaScene/m_Items", "m_Item", "GachaItemPanel" },
@@ -134,6 +133,8 @@ public static class Player
 		new[] { "PopupController/m_PopupItemJemTrade/m_Products", "m_Item", "ButtonSprite2D", "UnityEngine.BoxCollider", "JemTradeItem" },
 		new[] { "PopupController/m_PopupItemPrincessChange/m_Products", "m_Item", "ButtonSprite2D", "UnityEngine.BoxCollider", "PriformItem" },
 	};
+	// Inspector values: path, field, value. The gacha board's column and row counts (GachaScene indexes its 16
+	// panels); the code hides a grid's item prefab before it copies it, the grid shows the copies (m_ItemActivate).
 	static readonly object[][] Values =
 	{
 		new object[] { "GachaScene/m_Items", "m_Column", 4 }, new object[] { "GachaScene/m_Items", "m_Row", 4 },
