@@ -23,6 +23,47 @@ public static class Player
 		new[] { "UI", "UIController" }, new[] { "Popup", "PopupController" }, new[] { "Present", "PresentController" },
 	};
 
+	// A start in a scene other than Title reaches it as the game does (the scenes read the argument their
+	// ChangeAsync sets and need the UI overlay loaded: UIController.mode): the boot object wakes in the blank
+	// "Boot" scene, where Control brings up the overlays; the player is entered (once per --data, or anew when
+	// the server does not know the saved one) and logged in as the Title's user entry and login do; then the
+	// scene's own move starts: the ChangeAsync below (the transition's clip events then come by `send`), else
+	// the scene's Change() (GameScene.Change(): room 0, a stage drawn from PuzzleStage's built-in levels).
+	static readonly System.Collections.Generic.Dictionary<string, Action> Entries = new System.Collections.Generic.Dictionary<string, Action>
+	{
+		{ "Myroom", () => MyroomScene.ChangeAsync(Control.instance, MyroomScene.Change, null) },
+		{ "Maid", () => MaidScene.ChangeAsync(Control.instance) },
+		{ "Gacha", () => GachaScene.ChangeAsync(Control.instance) },
+		{ "Play", () => PlayScene.ChangeAsync(Control.instance) },
+	};
+
+	// Gives the frames run.
+	static int Enter(string scene)
+	{
+		int run = 0;
+		while (!EngineHost.quit && run < 600 && EngineHost.Find("PopupController") == null) run += Run(1);
+		// a saved user that the server does not know (a restarted stand-in) is entered anew
+		for (int login = 0; login < 2 && !EngineHost.quit; login++)
+		{
+			if (login == 1 || string.IsNullOrEmpty(GlobalInstance.user.id))
+			{
+				NetworkService.APIEntry("player");
+				while (!NetworkService.done) run += Run(1);
+				if (NetworkService.connected) SaveService.Utility.Save(NetworkService.GetParameter<NetworkService.ParamEntry>(), "player");
+			}
+			NetworkService.APILogin(GlobalInstance.user.id, GlobalInstance.user.pass);
+			while (!NetworkService.done) run += Run(1);
+			if (NetworkService.connected) break;
+		}
+		if (!NetworkService.connected) { Console.Error.WriteLine("login failed: is the server stand-in running at " + NetworkService.server + "?"); return run; }
+		SaveService.Utility.Save(NetworkService.GetParameter<NetworkService.ParamLogin>());
+		Console.WriteLine("logged in as " + GlobalInstance.user.id + "; entering " + scene);
+		Action change;
+		if (Entries.TryGetValue(scene, out change)) change();
+		else Type(scene + "Scene")?.GetMethod("Change", System.Type.EmptyTypes)?.Invoke(null, null);
+		return run;
+	}
+
 	// Wired arrays the code indexes by a fixed count: owner type, field, count.
 	static readonly object[][] Counts =
 	{
@@ -31,9 +72,13 @@ public static class Player
 		new object[] { "UIFooterMyroom", "m_Buttons", 3 }, new object[] { "UIFooterGacha", "m_Buttons", 2 },
 		new object[] { "UIFooterMaid", "m_Buttons", 2 }, new object[] { "UIFooterLady", "m_Buttons", 1 },
 		new object[] { "PopupItem", "m_Buttons", 6 },
+		new object[] { "PopupItemPrincessChange", "m_TitleText", 4 }, new object[] { "PopupItemPrincessChange", "m_BackgroundColor", 4 },
+		new object[] { "PopupItemPrincessChange", "m_ProductsBackground", 4 }, new object[] { "PopupItemMaidRankUP", "m_Images", 4 },
+		new object[] { "PopupItemSetting", "m_Toggle", 2 }, new object[] { "PopupItemUseTool", "m_LabelSprites", 2 },
+		new object[] { "MyroomRanker", "m_BgColors", 5 }, new object[] { "MyroomRanker", "m_RoseColors", 5 },
 		new object[] { "PuzzleCrown", "m_EffectColor", 4 }, new object[] { "PuzzleCrown", "m_Header", 3 },
 		new object[] { "PuzzleCrown", "m_Tiara", 3 }, new object[] { "PuzzleCrown", "m_Effect", 3 },
-		new object[] { "PopupItemUseTool", "m_LabelSprites", 2 }, new object[] { "PaletteResource", "m_Items", 13 },
+		new object[] { "PaletteResource", "m_Items", 13 },
 		new object[] { "PlayScene", "m_RouletteTexture1", 2 }, new object[] { "PlayScene", "m_RouletteTexture2", 2 },
 		new object[] { "PlayScene", "m_RouletteTexture3", 2 }, new object[] { "PlayScene", "m_RouletteDrops", 12 },
 		new object[] { "PlayScene", "m_EventIcons", 7 },
@@ -78,6 +123,29 @@ public static class Player
 	static readonly string[][] Prefabs =
 	{
 		new[] { "GamePuzzle", "m_Drop", "DropBehaviour" }, new[] { "PuzzleLaunch", "m_Tracer", "UnityEngine.SpriteRenderer" },
+	};
+
+	// One wired part's scene data, by the part's path. The item prefab of a grid: path, field, components (a
+	// button's collider is made in the editor, where ButtonSprite2D runs too).
+	static readonly string[][] PartPrefabs =
+	{
+		new[] { "GachaScene/m_Items", "m_Item", "GachaItemPanel" },
+		new[] { "MyroomScene/m_ContentsItems", "m_Item", "ButtonSprite2D", "UnityEngine.BoxCollider", "MyroomRanker" },
+		new[] { "PopupController/m_PopupItemMailList/m_Items", "m_Item", "BoundingBox", "PopupItemMailItem" },
+		new[] { "PopupController/m_PopupItemJemBuy/m_Products", "m_Item", "ButtonSprite2D", "UnityEngine.BoxCollider", "JemBuyItem" },
+		new[] { "PopupController/m_PopupItemJemTrade/m_Products", "m_Item", "ButtonSprite2D", "UnityEngine.BoxCollider", "JemTradeItem" },
+		new[] { "PopupController/m_PopupItemPrincessChange/m_Products", "m_Item", "ButtonSprite2D", "UnityEngine.BoxCollider", "PriformItem" },
+	};
+	// Inspector values: path, field, value. The gacha board's column and row counts (GachaScene indexes its 16
+	// panels); the code hides a grid's item prefab before it copies it, the grid shows the copies (m_ItemActivate).
+	static readonly object[][] Values =
+	{
+		new object[] { "GachaScene/m_Items", "m_Column", 4 }, new object[] { "GachaScene/m_Items", "m_Row", 4 },
+		new object[] { "GachaScene/m_Items", "m_ItemActivate", true }, new object[] { "MyroomScene/m_ContentsItems", "m_ItemActivate", true },
+		new object[] { "PopupController/m_PopupItemMailList/m_Items", "m_ItemActivate", true },
+		new object[] { "PopupController/m_PopupItemJemBuy/m_Products", "m_ItemActivate", true },
+		new object[] { "PopupController/m_PopupItemJemTrade/m_Products", "m_ItemActivate", true },
+		new object[] { "PopupController/m_PopupItemPrincessChange/m_Products", "m_ItemActivate", true },
 	};
 
 	// Tables the code loads from Resources by path: path, table type, the symbols it indexes (each a blank asset).
@@ -204,6 +272,12 @@ public static class Player
 			Type[] components = Types(p, 2);
 			if (t != null && components != null) EngineHost.SetPrefab(t, p[1], components);
 		}
+		foreach (string[] p in PartPrefabs)
+		{
+			Type[] components = Types(p, 2);
+			if (components != null) EngineHost.SetPrefab(p[0], p[1], components);
+		}
+		foreach (object[] v in Values) EngineHost.SetValue((string)v[0], (string)v[1], v[2]);
 		foreach (string[] n in Names)
 		{
 			Type t = Type(n[0]);
@@ -216,25 +290,6 @@ public static class Player
 			if (table != null) EngineHost.SetResource(r[0], (UnityEngine.Object)table);
 		}
 		EngineHost.Start(scene, Boot());
-	}
-
-	// A start in a scene other than Title reaches it as the game does: the boot object wakes in the blank "Boot"
-	// scene, where Control brings up the overlays; the player is entered (once per --data) and logged in as the
-	// Title's user entry and login do; then the scene's own Change() loads it (GameScene.Change(): room 0, a
-	// stage drawn from PuzzleStage's built-in levels).
-	static int Enter(string scene)
-	{
-		int run = Run(2);
-		if (string.IsNullOrEmpty(GlobalInstance.user.id))
-		{
-			NetworkService.APIEntry("player", () => SaveService.Utility.Save(NetworkService.GetParameter<NetworkService.ParamEntry>(), "player"));
-			while (!NetworkService.done && !EngineHost.quit) run += Run(1);
-		}
-		NetworkService.APILogin(GlobalInstance.user.id, GlobalInstance.user.pass, () => SaveService.Utility.Save(NetworkService.GetParameter<NetworkService.ParamLogin>()));
-		while (!NetworkService.done && !EngineHost.quit) run += Run(1);
-		Console.WriteLine("login " + (NetworkService.connected ? "done" : "failed") + "; entering " + scene);
-		Type(scene + "Scene")?.GetMethod("Change", System.Type.EmptyTypes)?.Invoke(null, null);
-		return run + Run(2);
 	}
 
 	static string s_Score;
@@ -259,6 +314,7 @@ public static class Player
 		for (; i < n && !EngineHost.quit; i++)
 		{
 			EngineHost.Frame();
+			Report();
 			s_Next = Math.Max(s_Next + 1000.0 / 60.0, Clock.Elapsed.TotalMilliseconds - 100.0);
 			double wait = s_Next - Clock.Elapsed.TotalMilliseconds;
 			if (wait > 0) System.Threading.Thread.Sleep(TimeSpan.FromMilliseconds(wait));
@@ -276,6 +332,27 @@ public static class Player
 			if (types[i - from] == null) return null;
 		}
 		return types;
+	}
+
+	static string s_Shown;
+
+	// Prints what is on screen when it changes: the active scene, the popups shown and the music playing.
+	static void Report()
+	{
+		string shown = "scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+		GameObject popups = EngineHost.Find("PopupController");
+		for (int i = 0; popups != null && i < popups.transform.childCount; i++)
+		{
+			GameObject popup = popups.transform.GetChild(i).gameObject;
+			if (popup.activeSelf && popup.name.StartsWith("m_PopupItem")) shown += ", popup " + popup.name;
+		}
+		GameObject audio = EngineHost.Find("Control/Audio");
+		for (int i = 0; audio != null && i < audio.transform.childCount; i++)
+		{
+			AudioSource music = audio.transform.GetChild(i).GetComponent<AudioSource>();
+			if (music != null && music.isPlaying && music.name.StartsWith("Bgm")) shown += ", music " + music.name;
+		}
+		if (shown != s_Shown) Console.WriteLine(s_Shown = shown);
 	}
 
 	static readonly System.Collections.Generic.HashSet<string> Missing = new System.Collections.Generic.HashSet<string>();
@@ -350,6 +427,8 @@ public static class Player
 			{
 				object item = Activator.CreateInstance(itemType);
 				SetMember(itemType, item, "label", n);
+				// one music at a time: the music items stop each other
+				SetMember(itemType, item, "exclusive", n.StartsWith("Bgm"));
 				AudioSource source = Child(audio, n).AddComponent<AudioSource>();
 				source.clip = Resources.Load<AudioClip>("Audio/" + n);
 				SetMember(itemType, item, "source", source);

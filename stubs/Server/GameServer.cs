@@ -24,8 +24,11 @@ public sealed class GameServer
 	static readonly string[] Packages = { "m0000.pkg", "s0000.pkg", "t0000.pkg" };
 	static readonly int[] ShopProduct = { 1, 2, 3 }, ShopPrice = { 5, 20, 50 }, ShopNum = { 1000, 5000, 15000 };
 	static readonly int[] PurchaseJewel = { 10, 30, 60, 130, 280, 600 };
-	static readonly int[][] GachaPrizes = { new[] { 1, 120, 500 }, new[] { 1, 110, 1 }, new[] { 1, 210, 5 }, new[] { 1, 212, 5 },
-		new[] { 2, 300, 3 }, new[] { 2, 302, 3 }, new[] { 2, 400, 1 }, new[] { 2, 200, 1 } };
+	// one prize per panel of the gacha board (16: GachaScene.BuildItems reads one per panel)
+	static readonly int[][] GachaPrizes = { new[] { 1, 120, 500 }, new[] { 1, 120, 1000 }, new[] { 1, 110, 1 }, new[] { 1, 110, 3 },
+		new[] { 1, 210, 5 }, new[] { 1, 211, 5 }, new[] { 1, 212, 5 }, new[] { 1, 213, 5 },
+		new[] { 2, 300, 3 }, new[] { 2, 301, 3 }, new[] { 2, 302, 3 }, new[] { 2, 303, 3 },
+		new[] { 2, 400, 1 }, new[] { 2, 401, 1 }, new[] { 2, 402, 1 }, new[] { 2, 200, 1 } };
 	const int GachaPrice = 5;
 
 	class Maid { public int rank = 1, exp, pt, maidrop, pd = MakeNeed, boost; public long until; public List<int> forms = new List<int> { 0 }; }
@@ -36,7 +39,8 @@ public sealed class GameServer
 		public string id, pass, name, token, backup, backuppass, gachatoken, roulettetoken;
 		public int level = 1, exp, jewel = 10, coin = 1000, heart = HeartMax, closet = 1, princess, tutorial, score;
 		public long heartfrom;
-		public Maid[] maids = { new Maid(), new Maid(), new Maid(), new Maid() };
+		// the red maid starts with the experience of her rank, ready to rank up
+		public Maid[] maids = { new Maid { exp = 100 }, new Maid(), new Maid(), new Maid() };
 		public Item[] items = { new Item(), new Item(), new Item() };
 		public List<Mail> mails = new List<Mail>();
 	}
@@ -331,7 +335,7 @@ public sealed class GameServer
 			r["maidprice"] = u.maids.Select(m => RankPrice(m)).ToArray();
 			r["maidexp"] = u.maids.Select(m => m.exp).ToArray();
 			r["maidexpnext"] = u.maids.Select(m => RankExp(m)).ToArray();
-			r["maidstate"] = u.maids.Select(m => State(m.until)).ToArray();
+			r["maidstate"] = u.maids.Select(m => m.exp >= RankExp(m) ? 1 : 0).ToArray(); // 0 not yet, 1 can rank up
 			r["maidropjewel"] = u.maids.Select(m => m.boost).ToArray();
 			r["maidroptimer"] = u.maids.Select(m => Rest(m.until)).ToArray();
 			r["updateappli"] = false; r["updateasset"] = false;
