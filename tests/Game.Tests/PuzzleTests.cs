@@ -1,15 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 // The Game scene as GameScene.Change loads it, and its board (PuzzleHexes) as GamePuzzle joins it.
 public class PuzzleTests
 {
-	const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
-
 	// Loads "Game" for the room as the roulette's Enter does, with the player's scene data.
 	static GamePuzzle LoadGame(int room, int stage)
 	{
