@@ -167,7 +167,7 @@ public sealed class GameServer
 			return r;
 		case "APIDownloadPackage":
 			if (!Packages.Contains(a.Str("name"))) return Reply(Etcetera);
-			r["package"] = Convert.ToBase64String(Encoding.UTF8.GetBytes("stand-in package " + a.Str("name") + " " + a.Str("tag")));
+			r["package"] = Convert.ToBase64String(Package(a.Str("name"), a.Str("tag")));
 			return r;
 		case "APIRefresh":
 			r["updateappli"] = false; r["updateasset"] = false;
@@ -540,12 +540,20 @@ public sealed class GameServer
 		return new string(Enumerable.Range(0, length).Select(i => chars[m_Random.Next(chars.Length)]).ToArray());
 	}
 
+	// A package's plain bytes, named after it and its version tag.
+	static byte[] Package(string name, string tag)
+	{
+		return Encoding.UTF8.GetBytes("stand-in package " + name + " " + tag);
+	}
+
 	static string Catalog()
 	{
 		StringBuilder xml = new StringBuilder();
 		xml.Append("<?xml version=\"1.0\" encoding=\"utf-8\"?><catalog><versions><version name=\"v").Append(Contents).Append("\" code=\"").Append(Contents).Append("\"/></versions>");
 		xml.Append("<packages windows=\"1\" android=\"1\" ios=\"1\">");
-		foreach (string name in Packages) xml.Append("<package name=\"").Append(name).Append("\" version=\"").Append(Contents).Append("\"/>");
+		// validate 3: the client checks the CRC32 of the whole package against hash.
+		foreach (string name in Packages) xml.Append("<package name=\"").Append(name).Append("\" version=\"").Append(Contents)
+			.Append("\" validate=\"3\" hash=\"").Append(System.IO.Hashing.Crc32.HashToUInt32(Package(name, "v" + Contents)).ToString("X8")).Append("\"/>");
 		xml.Append("</packages></catalog>");
 		return xml.ToString();
 	}
