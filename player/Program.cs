@@ -427,10 +427,11 @@ public static class Player
 			{
 				object item = Activator.CreateInstance(itemType);
 				SetMember(itemType, item, "label", n);
-				// one music at a time: the music items stop each other
+				// one music at a time: the music items stop each other, and the music loops
 				SetMember(itemType, item, "exclusive", n.StartsWith("Bgm"));
 				AudioSource source = Child(audio, n).AddComponent<AudioSource>();
 				source.clip = Resources.Load<AudioClip>("Audio/" + n);
+				source.loop = n.StartsWith("Bgm");
 				SetMember(itemType, item, "source", source);
 				items.SetValue(item, (int)Enum.Parse(labels, n));
 			}

@@ -1,6 +1,6 @@
 // Stand-in for Unity's AudioSource and AudioClip: plain, nothing is heard. An AudioSource holds its settings;
-// after Play it is playing (its time advancing with Time) until Stop or the clip's end (nothing
-// loops: no source is set to). A placeholder clip lasts 1 second.
+// after Play it is playing (its time advancing with Time) until Stop or the clip's end, or on and on when it
+// loops. A placeholder clip lasts 1 second.
 namespace UnityEngine
 {
 	public sealed class AudioClip : Object
@@ -20,6 +20,7 @@ namespace UnityEngine
 
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
+		public bool loop { get; set; }
 
 		// Brings the play position up to the current time.
 		void Advance()
@@ -28,7 +29,8 @@ namespace UnityEngine
 			if (m_Playing && !m_Paused && clip != null)
 			{
 				m_Time += (now - m_Seen);
-				if (m_Time >= clip.length) { m_Time = 0f; m_Playing = false; }
+				if (m_Time >= clip.length && loop) m_Time %= clip.length;
+				else if (m_Time >= clip.length) { m_Time = 0f; m_Playing = false; }
 			}
 			m_Seen = now;
 		}
