@@ -40,13 +40,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static string LayerToName(int layer)
-		{
-			if (layer < 0 || layer >= 32)
-				return string.Empty;
-			return Names[layer] ?? string.Empty;
-		}
-
 		// -1 for a name that is not in the list (as Unity).
 		public static int NameToLayer(string layerName)
 		{

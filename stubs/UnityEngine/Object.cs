@@ -34,8 +34,6 @@ namespace UnityEngine
 			EngineHost.Register(this);
 		}
 
-		internal static void ResetIds() { s_NextId = 1; }
-
 		// A Component's name is its GameObject's name.
 		public virtual string name
 		{
