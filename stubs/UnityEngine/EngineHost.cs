@@ -697,37 +697,38 @@ namespace UnityEngine
 				}
 				else if (ft.IsArray && ft.GetArrayRank() == 1)
 				{
-					int n = Count(ownerType, f);
+					int n = Lookup(s_Counts, ownerType, f);
 					Type[] prefab = Prefab(ownerType, f);
 					Array a = Array.CreateInstance(ft.GetElementType(), n);
-					for (int i = 0; i < n; i++) a.SetValue(MakePart(host, ft.GetElementType(), f.Name + i, above, prefab, Parts(ownerType, f)), i);
+					for (int i = 0; i < n; i++) a.SetValue(MakePart(host, ft.GetElementType(), f.Name + i, above, prefab, Lookup(s_Parts, ownerType, f)), i);
 					f.SetValue(owner, a);
 				}
 				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
 				{
 					IList list = (IList)Activator.CreateInstance(ft);
-					int n = Count(ownerType, f);
+					int n = Lookup(s_Counts, ownerType, f);
 					Type[] prefab = Prefab(ownerType, f);
-					for (int i = 0; i < n; i++) list.Add(MakePart(host, ft.GetGenericArguments()[0], f.Name + i, above, prefab, Parts(ownerType, f)));
+					for (int i = 0; i < n; i++) list.Add(MakePart(host, ft.GetGenericArguments()[0], f.Name + i, above, prefab, Lookup(s_Parts, ownerType, f)));
 					f.SetValue(owner, list);
 				}
 				else
 				{
-					object part = Ancestor(owner, ft, above, host) ?? MakePart(host, ft, s_Names.TryGetValue(ownerType.FullName + "." + f.Name, out string name) ? name : f.Name, above, Prefab(ownerType, f, at), Parts(ownerType, f));
+					object part = Ancestor(owner, ft, above, host) ?? MakePart(host, ft, Lookup(s_Names, ownerType, f) ?? f.Name, above, Prefab(ownerType, f, at), Lookup(s_Parts, ownerType, f));
 					if (part != null) f.SetValue(owner, part);
 				}
 			}
 		}
 
-		// The count the host gave for the field, on the owner's type or a base type.
-		static int Count(Type owner, FieldInfo f)
+		// The host's entry for the field, given on the owner's type or a base type (else the default: no count,
+		// no prefab, no named parts, no other name).
+		static T Lookup<T>(Dictionary<string, T> table, Type owner, FieldInfo f)
 		{
-			int n;
+			T value;
 			for (Type t = owner; t != null; t = t.BaseType)
 			{
-				if (s_Counts.TryGetValue(t.FullName + "." + f.Name, out n)) return n;
+				if (table.TryGetValue(t.FullName + "." + f.Name, out value)) return value;
 			}
-			return 0;
+			return default(T);
 		}
 
 		// The components the host gave for a prefab field, on that part or the owner's type or a base type (else null).
@@ -735,22 +736,7 @@ namespace UnityEngine
 		{
 			Type[] components;
 			if (at != null && s_Prefabs.TryGetValue(at + f.Name, out components)) return components;
-			for (Type t = owner; t != null; t = t.BaseType)
-			{
-				if (s_Prefabs.TryGetValue(t.FullName + "." + f.Name, out components)) return components;
-			}
-			return null;
-		}
-
-		// The named parts the host gave below a field's part, on the owner's type or a base type (else null).
-		static List<KeyValuePair<string, Type[]>> Parts(Type owner, FieldInfo f)
-		{
-			List<KeyValuePair<string, Type[]>> parts;
-			for (Type t = owner; t != null; t = t.BaseType)
-			{
-				if (s_Parts.TryGetValue(t.FullName + "." + f.Name, out parts)) return parts;
-			}
-			return null;
+			return Lookup(s_Prefabs, owner, f);
 		}
 
 		// A field typed as a part above it (its own type or a base of it) points at the nearest such component
