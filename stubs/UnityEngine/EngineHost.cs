@@ -807,12 +807,10 @@ namespace UnityEngine
 			Transform at = go.transform;
 			foreach (string step in path.Split('/'))
 			{
-				Transform next = null;
-				foreach (Transform t in at.m_Children) if (t.gameObject.name == step) { next = t; break; }
+				Transform next = at.FindChild(step);
 				if (next == null)
 				{
 					GameObject made = new GameObject(step);
-					made.m_SceneHandle = go.m_SceneHandle;
 					made.transform.SetParent(at, false);
 					next = made.transform;
 				}
