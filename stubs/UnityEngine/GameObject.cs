@@ -136,10 +136,7 @@ namespace UnityEngine
 		// Calls the method on every MonoBehaviour of this object (disabled ones too, as Unity does).
 		public void SendMessage(string methodName)
 		{
-			if (!EngineHost.Deliver(this, methodName, null))
-			{
-				Debug.LogError("SendMessage " + methodName + " has no receiver! (" + name + ")");
-			}
+			SendMessage(methodName, null);
 		}
 
 		// The same with one argument (Clickable's click response, AnimationHandling).
