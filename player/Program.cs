@@ -247,7 +247,7 @@ public static class Player
 	{
 		EngineHost.Reset();
 		EngineHost.Configure(Path.Combine(data, "data"), Path.Combine(data, "cache"), width, height);
-		SetMember(Type("NetworkService"), null, "server", server);
+		NetworkService.server = server;
 		// A scene name not in the table starts with the boot object alone.
 		EngineHost.DefineScene(scene);
 		foreach (string[] s in Scenes)
@@ -374,13 +374,6 @@ public static class Player
 		if (p != null) p.SetValue(target, value);
 	}
 
-	// A blank asset of the type, as Resources gives it.
-	static object Blank(Type type, string name)
-	{
-		MethodInfo load = Array.Find(typeof(Resources).GetMethods(), m => m.Name == "Load" && m.IsGenericMethodDefinition);
-		return load.MakeGenericMethod(type).Invoke(null, new object[] { name });
-	}
-
 	// Control, inactive until the first scene wakes it, with Content/Builtin (named blank assets and tables) and
 	// Audio (an AudioPlayer with one item per AudioLabel, in label order).
 	static GameObject Boot()
@@ -452,7 +445,7 @@ public static class Player
 	static object Table(string name, Type type, object[] entry, Type valueType = null)
 	{
 		if (type == null) return null;
-		if (!typeof(ScriptableObject).IsAssignableFrom(type)) return Blank(type, "Builtin/" + name);
+		if (!typeof(ScriptableObject).IsAssignableFrom(type)) return Resources.Load("Builtin/" + name, type);
 		ScriptableObject table = ScriptableObject.CreateInstance(type);
 		table.name = name;
 		FieldInfo field = type.GetField("m_Items", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
@@ -464,7 +457,7 @@ public static class Player
 			foreach (FieldInfo f in itemType.GetFields())
 			{
 				if (f.Name == "symbol") f.SetValue(item, entry[i]);
-				else if (typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)) f.SetValue(item, Blank(valueType ?? f.FieldType, "Builtin/" + name + "/" + entry[i]));
+				else if (typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)) f.SetValue(item, Resources.Load("Builtin/" + name + "/" + entry[i], valueType ?? f.FieldType));
 			}
 			items.SetValue(item, i - 2);
 		}

@@ -19,7 +19,7 @@ namespace UnityEngine
 
 		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 
-		static Object Load(string path, Type type)
+		public static Object Load(string path, Type type)
 		{
 			string key = type.FullName + ":" + path;
 			Object asset;
