@@ -187,6 +187,9 @@ namespace UnityEngine
 			foreach (KeyValuePair<string, object> it in source.m_Properties) m_Properties[it.Key] = it.Value;
 		}
 
+		// Instantiate's copy has its own properties (a field-by-field copy would share the source's).
+		internal override Object CloneObject() { return new Material(this) { hideFlags = hideFlags }; }
+
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
 		public void SetColor(string name, Color value) { m_Properties[name] = value; }
