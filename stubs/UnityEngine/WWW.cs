@@ -82,19 +82,10 @@ namespace UnityEngine
 		public void Dispose() { m_Cancel.Cancel(); }
 	}
 
+	// The game passes a form on to WWW but adds no fields to one: its body is empty.
 	public sealed class WWWForm
 	{
-		readonly StringBuilder m_Body = new StringBuilder();
-
-		public void AddField(string fieldName, string value)
-		{
-			if (m_Body.Length > 0) m_Body.Append('&');
-			m_Body.Append(Uri.EscapeDataString(fieldName)).Append('=').Append(Uri.EscapeDataString(value ?? ""));
-		}
-
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-
-		public byte[] data { get { return Encoding.UTF8.GetBytes(m_Body.ToString()); } }
+		public byte[] data { get { return new byte[0]; } }
 
 		public Dictionary<string, string> headers
 		{
