@@ -120,7 +120,7 @@ namespace UnityEngine
 		internal virtual Object CloneObject()
 		{
 			Object copy = (Object)MemberwiseClone();
-			copy.m_InstanceID = s_NextId++;
+			copy.SetId();
 			copy.m_Destroyed = false;
 			copy.m_DestroyPending = false;
 			EngineHost.Register(copy);
