@@ -49,7 +49,7 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) { return false; }
 
 		// Host side (not Unity API): press, move (pressed again) or release the touch at a screen point.
-		public static void HostTouch(float x, float y, bool pressed)
+		internal static void HostTouch(float x, float y, bool pressed)
 		{
 			s_HostPosition = new Vector2(x, y);
 			if (pressed && !s_HostDown)
@@ -60,7 +60,7 @@ namespace UnityEngine
 		}
 
 		// Host side: advances the touch to this frame's phase; the frame loop calls it first in a frame.
-		public static void HostFrame()
+		internal static void HostFrame()
 		{
 			bool held = s_Active && s_Touch.phase != TouchPhase.Ended;
 			if (held)
@@ -92,7 +92,7 @@ namespace UnityEngine
 		}
 
 		// Host side: no touch, nothing pending (EngineHost.Reset).
-		public static void HostReset()
+		internal static void HostReset()
 		{
 			s_HostPosition = Vector2.zero;
 			s_HostDown = false;
