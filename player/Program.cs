@@ -48,11 +48,11 @@ public static class Player
 			if (login == 1 || string.IsNullOrEmpty(GlobalInstance.user.id))
 			{
 				NetworkService.APIEntry("player");
-				while (!NetworkService.done) run += Run(1);
+				while (!NetworkService.done && !EngineHost.quit) run += Run(1);
 				if (NetworkService.connected) SaveService.Utility.Save(NetworkService.GetParameter<NetworkService.ParamEntry>(), "player");
 			}
 			NetworkService.APILogin(GlobalInstance.user.id, GlobalInstance.user.pass);
-			while (!NetworkService.done) run += Run(1);
+			while (!NetworkService.done && !EngineHost.quit) run += Run(1);
 			if (NetworkService.connected) break;
 		}
 		if (!NetworkService.connected) { Console.Error.WriteLine("login failed: is the server stand-in running at " + NetworkService.server + "?"); return run; }
