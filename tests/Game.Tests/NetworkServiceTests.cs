@@ -1,6 +1,4 @@
 using System;
-using System.Diagnostics;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -23,32 +21,10 @@ public class NetworkServiceTests : IDisposable
 		EngineHost.Reset();
 	}
 
-	// runs frames until the condition holds (the HTTP replies arrive on their own threads).
-	static void Until(Func<bool> condition)
-	{
-		Stopwatch watch = Stopwatch.StartNew();
-		while (!condition() && watch.Elapsed.TotalSeconds < 20)
-		{
-			EngineHost.Frame();
-			Thread.Sleep(1);
-		}
-		Assert.True(condition());
-	}
-
-	static void Login()
-	{
-		NetworkService.APIEntry("amy");
-		Until(() => NetworkService.done);
-		var entry = NetworkService.GetParameter<NetworkService.ParamEntry>();
-		NetworkService.APILogin(entry.userid, entry.password);
-		Until(() => NetworkService.done);
-	}
-
 	[Fact]
 	public void LoginKeepsTheSessionAndARefusedLoginStillFillsItsParam()
 	{
-		Login();
-		Assert.True(NetworkService.connected);
+		PartsHost.Login();
 		Assert.True(NetworkService.GetParameter<NetworkService.ParamLogin>().login);
 		Assert.Equal(NetworkService.GetParameter<NetworkService.ParamEntry>().userid, NetworkService.Hint("ID"));
 		Assert.NotEmpty(NetworkService.Hint("TOKEN"));
@@ -57,7 +33,7 @@ public class NetworkServiceTests : IDisposable
 		bool invalid = false;
 		NetworkService.APILogin(NetworkService.Hint("ID"), "wrong", null,
 			() => { invalid = NetworkService.GetParameter<NetworkService.ParamLogin>().invalid; });
-		Until(() => NetworkService.done);
+		PartsHost.Until(() => NetworkService.done);
 		Assert.False(NetworkService.connected);
 		Assert.True(invalid);
 	}
@@ -65,10 +41,10 @@ public class NetworkServiceTests : IDisposable
 	[Fact]
 	public void CoinBuyWithoutEnoughJewelsIsRefused()
 	{
-		Login();
+		PartsHost.Login();
 		bool success = false, failed = false;
 		NetworkService.APICoinBuy(3, () => success = true, () => failed = true);
-		Until(() => NetworkService.done);
+		PartsHost.Until(() => NetworkService.done);
 		Assert.False(success);
 		Assert.True(failed);
 		Assert.Equal(ServerTypes.Error.JewelEmpty, NetworkService.GetError());
@@ -82,13 +58,13 @@ public class NetworkServiceTests : IDisposable
 		m_Server.Stop();
 		bool success = false, failed = false;
 		NetworkService.APIRefresh(() => success = true, () => failed = true);
-		Until(() => NetworkService.done);
+		PartsHost.Until(() => NetworkService.done);
 		Assert.False(NetworkService.connected);
 		Assert.True(failed);
 
 		m_Server = GameServer.Start(port);
 		NetworkService.Retry();
-		Until(() => NetworkService.done);
+		PartsHost.Until(() => NetworkService.done);
 		Assert.True(NetworkService.connected);
 		Assert.True(success);
 	}
@@ -97,14 +73,14 @@ public class NetworkServiceTests : IDisposable
 	public void RequestChainedInASuccessCallbackIsSent()
 	{
 		// PlayScene: the roulette's lot is asked for inside the roulette info's success callback.
-		Login();
+		PartsHost.Login();
 		NetworkService.ParamRouletteLot lot = null;
 		NetworkService.APIRouletteInfo(ExtraMode.None, () =>
 		{
 			var info = NetworkService.GetParameter<NetworkService.ParamRouletteInfo>();
 			NetworkService.APIRouletteLot(0, info.token, () => { lot = NetworkService.GetParameter<NetworkService.ParamRouletteLot>(); });
 		});
-		Until(() => lot != null);
+		PartsHost.Until(() => lot != null);
 		Assert.InRange(lot.stagerank, 1, 3);
 		Assert.Equal(-1, lot.coinnum);
 	}
