@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -59,5 +60,20 @@ public sealed class PartsHost : IDisposable
 		T part = owner.gameObject.raw<T>(name);
 		Assert.NotNull(part);
 		return part;
+	}
+
+	// A popup of the PopupController as the player's scene data wires it, by its field's name.
+	public static T Popup<T>(string field) where T : PopupItem
+	{
+		object controller = EngineHost.Find("PopupController").GetComponent<PopupController>();
+		return (T)typeof(PopupController).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(controller);
+	}
+
+	// Presses the popup's index-th button (its wired response, OnClickButtons), then runs two frames.
+	public static void Press(PopupItem popup, int index)
+	{
+		var buttons = (ButtonSprite2D[])typeof(PopupItem).GetField("m_Buttons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(popup);
+		Assert.True(EngineHost.Send(PathOf(popup), "OnClickButtons", PathOf(buttons[index])));
+		EngineHost.Frames(2);
 	}
 }

@@ -5,26 +5,13 @@ using Xunit;
 // PopupController as the game calls it, in the "Popup" overlay that Control pushes at boot.
 public class PopupTests
 {
-	static T Popup<T>(string field) where T : PopupItem
-	{
-		object controller = EngineHost.Find("PopupController").GetComponent<PopupController>();
-		return (T)typeof(PopupController).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(controller);
-	}
-
-	static void Button(PopupItem popup, int index)
-	{
-		var buttons = (ButtonSprite2D[])typeof(PopupItem).GetField("m_Buttons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(popup);
-		Assert.True(EngineHost.Send(popup.gameObject.name, "OnClickButtons", popup.gameObject.name + "/" + buttons[index].gameObject.name));
-		EngineHost.Frames(2);
-	}
-
 	[Fact]
 	public void ASecondPopupOverTheFirstReturnsToItWhenClosed()
 	{
 		using (new PartsHost("Test"))
 		{
-			var ok = Popup<PopupItem>("m_PopupItemOK");
-			var clear = Popup<PopupItem>("m_PopupItemEventClear");
+			var ok = PartsHost.Popup<PopupItem>("m_PopupItemOK");
+			var clear = PartsHost.Popup<PopupItem>("m_PopupItemEventClear");
 
 			PopupController.ShowOK("caption", "first");
 			EngineHost.Frames(2);
@@ -37,13 +24,13 @@ public class PopupTests
 			Assert.True(clear.gameObject.activeSelf);
 			Assert.False(ok.gameObject.activeSelf);
 
-			Button(clear, 0);
+			PartsHost.Press(clear, 0);
 			Assert.True(finished);
 			Assert.False(clear.gameObject.activeSelf);
 			Assert.True(ok.gameObject.activeSelf);
 			Assert.True(PopupController.visible);
 
-			Button(ok, 0);
+			PartsHost.Press(ok, 0);
 			Assert.False(ok.gameObject.activeSelf);
 			Assert.False(PopupController.visible);
 		}
@@ -55,8 +42,8 @@ public class PopupTests
 	{
 		using (new PartsHost("Test"))
 		{
-			var witch = Popup<PopupItemEventWitch>("m_PopupItemEventWitch");
-			var clear = Popup<PopupItem>("m_PopupItemEventClear");
+			var witch = PartsHost.Popup<PopupItemEventWitch>("m_PopupItemEventWitch");
+			var clear = PartsHost.Popup<PopupItem>("m_PopupItemEventClear");
 			var result = new GameResult();
 			result.eventkind = 3;
 			result.eventstatus = 1;
@@ -67,11 +54,11 @@ public class PopupTests
 			EngineHost.Frames(2);
 			Assert.True(witch.gameObject.activeSelf);
 
-			Button(witch, 0);
+			PartsHost.Press(witch, 0);
 			Assert.True(clear.gameObject.activeSelf);
 			Assert.False(finished);
 
-			Button(clear, 0);
+			PartsHost.Press(clear, 0);
 			Assert.True(finished);
 			Assert.False(PopupController.visible);
 		}
@@ -85,7 +72,7 @@ public class PopupTests
 		{
 			InAppPurchase.Testing.Reset();
 			PurchaseService.Ready();
-			var shop = Popup<PopupItemJemBuy>("m_PopupItemJemBuy");
+			var shop = PartsHost.Popup<PopupItemJemBuy>("m_PopupItemJemBuy");
 			int jewels = GlobalInstance.currency.jewel;
 
 			PopupController.ShowJemBuy();
@@ -110,7 +97,7 @@ public class PopupTests
 		using (new PartsHost("Test"))
 		{
 			PartsHost.Login();
-			var choice = Popup<PopupItemUseTool>("m_PopupItemPriItem");
+			var choice = PartsHost.Popup<PopupItemUseTool>("m_PopupItemPriItem");
 			bool started = false, closed = false;
 
 			PopupController.ShowUsePriItem(false, (a, b, c) => started = true, () => closed = true);
@@ -132,7 +119,7 @@ public class PopupTests
 		{
 			var improper = new GlossaryResource.Items { symbol = "0", text = "baka" };
 			typeof(GlossaryResource).GetField("m_Items", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ContentService.improper, new[] { improper });
-			var entry = Popup<PopupItem>("m_PopupItemEntry");
+			var entry = PartsHost.Popup<PopupItem>("m_PopupItemEntry");
 			var error = PartsHost.Part<LabelText2D>(entry, "Text (2)");
 			var input = PartsHost.Part<TextInput2D>(entry, "Input");
 			var buttons = (ButtonSprite2D[])typeof(PopupItem).GetField("m_Buttons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(entry);
@@ -162,7 +149,7 @@ public class PopupTests
 			input.formChanged(input);
 			Assert.False(buttons[0].disable);
 			Assert.False(error.gameObject.activeSelf);
-			Button(entry, 0);
+			PartsHost.Press(entry, 0);
 			PartsHost.Until(() => entered);
 			Assert.False(PopupController.visible);
 		}
@@ -176,7 +163,7 @@ public class PopupTests
 		{
 			PartsHost.Login();
 			UIController.Show();
-			var mail = Popup<PopupItem>("m_PopupItemMail");
+			var mail = PartsHost.Popup<PopupItem>("m_PopupItemMail");
 			var text = PartsHost.Part<LabelText2D>(mail, "text");
 			bool deleted = false;
 
@@ -185,7 +172,7 @@ public class PopupTests
 			Assert.Equal("Welcome! 5 jewels for you.", text.text);
 			Assert.Equal(15, GlobalInstance.currency.jewel);
 
-			Button(mail, 1);
+			PartsHost.Press(mail, 1);
 			PartsHost.Until(() => deleted);
 			Assert.False(PopupController.visible);
 			NetworkService.APIMailInfo();
@@ -214,19 +201,19 @@ public class PopupTests
 			Assert.True(GlobalInstance.currency.heart < 5);
 			InAppPurchase.Testing.Reset();
 			PurchaseService.Ready();
-			var heart = Popup<PopupItem>("m_PopupItemHeartBuy");
-			var ok = Popup<PopupItem>("m_PopupItemOK");
-			var shop = Popup<PopupItemJemBuy>("m_PopupItemJemBuy");
+			var heart = PartsHost.Popup<PopupItem>("m_PopupItemHeartBuy");
+			var ok = PartsHost.Popup<PopupItem>("m_PopupItemOK");
+			var shop = PartsHost.Popup<PopupItemJemBuy>("m_PopupItemJemBuy");
 
 			PopupController.ShowHeartBuy();
 			EngineHost.Frames(2);
 			Assert.True(heart.gameObject.activeSelf);
-			Button(heart, 0);
+			PartsHost.Press(heart, 0);
 			PartsHost.Until(() => ok.gameObject.activeSelf);
 			Assert.Equal(ServerTypes.Error.None, NetworkService.GetError());
 			Assert.Equal(3, NetworkService.GetParameter<NetworkService.ParamHeartBuy>().status);
 
-			Button(ok, 0);
+			PartsHost.Press(ok, 0);
 			PartsHost.Until(() => shop.gameObject.activeSelf);
 			Assert.False(heart.gameObject.activeSelf);
 		}

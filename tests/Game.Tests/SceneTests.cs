@@ -12,11 +12,6 @@ public class SceneTests
 		return (T)owner.GetType().GetField(name, Any).GetValue(owner);
 	}
 
-	static PopupItem Popup(string field)
-	{
-		return Field<PopupItem>(EngineHost.Find("PopupController").GetComponent<PopupController>(), field);
-	}
-
 	// Maid: the first maid's drop panel makes a maidrop: its make button, the confirmation, APIMaidropMake; the
 	// panel then shows the production time with the boost button.
 	[Fact]
@@ -37,13 +32,12 @@ public class SceneTests
 			Assert.True(make.gameObject.activeSelf);
 			Assert.False(make.disable);
 
-			PopupItem confirm = Popup("m_PopupItemMadeConfirm");
+			PopupItem confirm = PartsHost.Popup<PopupItem>("m_PopupItemMadeConfirm");
 			Assert.True(EngineHost.Send(PartsHost.PathOf(tool), "OnClickMake", PartsHost.PathOf(make)));
 			EngineHost.Frames(2);
 			Assert.True(confirm.gameObject.activeSelf);
 
-			var buttons = Field<ButtonSprite2D[]>(confirm, "m_Buttons");
-			Assert.True(EngineHost.Send(PartsHost.PathOf(confirm), "OnClickButtons", PartsHost.PathOf(buttons[0])));
+			PartsHost.Press(confirm, 0);
 			PartsHost.Until(() => Field<ButtonSprite2D>(tool, "m_Boost").gameObject.activeSelf);
 			Assert.False(make.gameObject.activeSelf);
 			Assert.True(Field<GameObject>(tool, "m_Time").activeSelf);
@@ -116,15 +110,15 @@ public class SceneTests
 			GridAnchor board = Field<GridAnchor>(gacha, "m_Items");
 			EngineHost.Send("TransisionController", "OnAnimeHidden", null);
 			EngineHost.Frames(3);
-			PopupItem ok = Popup("m_PopupItemOK");
-			PopupItem prize = Popup("m_PopupItemGacha");
+			PopupItem ok = PartsHost.Popup<PopupItem>("m_PopupItemOK");
+			PopupItem prize = PartsHost.Popup<PopupItem>("m_PopupItemGacha");
 
 			UIFooterGacha footer = Object.FindObjectsOfType<UIFooterGacha>()[0];
 			ButtonSprite2D start = Field<ButtonSprite2D[]>(footer, "m_Buttons")[0];
 			Assert.True(EngineHost.Send(PartsHost.PathOf(footer), "OnClickButtons", PartsHost.PathOf(start)));
 			EngineHost.Frames(2);
 			Assert.True(ok.gameObject.activeSelf);
-			EngineHost.Send(PartsHost.PathOf(ok), "OnClickButtons", PartsHost.PathOf(Field<ButtonSprite2D[]>(ok, "m_Buttons")[0]));
+			PartsHost.Press(ok, 0);
 
 			PartsHost.Until(() => prize.gameObject.activeSelf);
 			var lot = NetworkService.GetParameter<NetworkService.ParamGachaLot>();
@@ -135,11 +129,6 @@ public class SceneTests
 		}
 	}
 
-	static void Press(PopupItem popup, int index)
-	{
-		Assert.True(EngineHost.Send(PartsHost.PathOf(popup), "OnClickButtons", PartsHost.PathOf(Field<ButtonSprite2D[]>(popup, "m_Buttons")[index])));
-	}
-
 	// Title on a first start: tap, the terms, the content check, the user entry, login, the news, then the route:
 	// a player who has not seen the opening goes to the Opening scene.
 	[Fact]
@@ -147,21 +136,21 @@ public class SceneTests
 	{
 		using (new PartsHost("Title"))
 		{
-			PopupItem eula = Popup("m_PopupItemEULA");
-			PopupItem entry = Popup("m_PopupItemEntry");
-			PopupItem news = Popup("m_PopupItemInfomation");
+			PopupItem eula = PartsHost.Popup<PopupItem>("m_PopupItemEULA");
+			PopupItem entry = PartsHost.Popup<PopupItem>("m_PopupItemEntry");
+			PopupItem news = PartsHost.Popup<PopupItem>("m_PopupItemInfomation");
 			TextInput2D input = PartsHost.Part<TextInput2D>(entry, "Input");
 
 			Assert.True(EngineHost.Send("TitleScene", "OnClickTapStart", "TitleScene"));
 			PartsHost.Until(() => eula.gameObject.activeSelf);
-			Press(eula, 1);
+			PartsHost.Press(eula, 1);
 			// the content check and download run; login waits for a tap
 			PartsHost.Until(() => EngineHost.Send("TitleScene", "OnClickTapStart", "TitleScene") && entry.gameObject.activeSelf);
 			Assert.True(GlobalInstance.user.terms);
 
 			input.input = "amy";
 			input.formChanged(input);
-			Press(entry, 0);
+			PartsHost.Press(entry, 0);
 			PartsHost.Until(() => news.gameObject.activeSelf);
 			Assert.False(string.IsNullOrEmpty(GlobalInstance.user.id));
 			Assert.True(EngineHost.Send(PartsHost.PathOf(news), "OnClickClose", null));
