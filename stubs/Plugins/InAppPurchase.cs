@@ -150,13 +150,10 @@ public static class AndroidEventListener
 
 	public static event ActivityResultHandler onActivityResult;
 
-	public static bool listening { get; private set; }
-
-	public static void StartListening() { listening = true; }
+	public static void StartListening() { }
 
 	public static void Destroy()
 	{
-		listening = false;
 		onActivityResult = null;
 	}
 }

@@ -23,13 +23,11 @@ namespace NendUnityPlugin.Common
 	public class NendAdInterstitialShowEventArgs : EventArgs
 	{
 		public NendAdInterstitialShowResult ShowResult { get; set; }
-		public string SpotId { get; set; }
 	}
 
 	public class NendAdInterstitialClickEventArgs : EventArgs
 	{
 		public NendAdInterstitialClickType ClickType { get; set; }
-		public string SpotId { get; set; }
 	}
 }
 
@@ -59,12 +57,11 @@ namespace NendUnityPlugin.AD
 		{
 			bool loaded = m_Spots.Contains(spotId);
 			AdShown?.Invoke(this, new NendAdInterstitialShowEventArgs {
-				ShowResult = loaded ? NendAdInterstitialShowResult.AD_SHOW_SUCCESS : NendAdInterstitialShowResult.AD_LOAD_INCOMPLETE,
-				SpotId = spotId });
+				ShowResult = loaded ? NendAdInterstitialShowResult.AD_SHOW_SUCCESS : NendAdInterstitialShowResult.AD_LOAD_INCOMPLETE });
 			if (loaded)
 			{
 				AdClicked?.Invoke(this, new NendAdInterstitialClickEventArgs {
-					ClickType = NendAdInterstitialClickType.CLOSE, SpotId = spotId });
+					ClickType = NendAdInterstitialClickType.CLOSE });
 			}
 		}
 
