@@ -206,7 +206,7 @@ public sealed class GameServer
 		}
 
 		User u;
-		if (!m_Users.TryGetValue(a.Str("id"), out u) || u.token == null || u.token != a.Str("token")) return null == Known(api) ? null : Reply(Etcetera);
+		if (!m_Users.TryGetValue(a.Str("id"), out u) || u.token == null || u.token != a.Str("token")) return api.StartsWith("API", StringComparison.Ordinal) ? Reply(Etcetera) : null;
 		Hearts(u);
 		switch (api)
 		{
@@ -531,8 +531,6 @@ public sealed class GameServer
 		}
 		return null;
 	}
-
-	static string Known(string api) { return api.StartsWith("API", StringComparison.Ordinal) ? api : null; }
 
 	string Token(int length)
 	{
