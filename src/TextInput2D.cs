@@ -9,7 +9,6 @@ using UnityEngine.Events;
 public class TextInput2D : MonoBehaviour
 {
 	[SerializeField] private LabelText2D m_Label;
-	[SerializeField] private int m_Limit;
 	private string m_Input = string.Empty;
 	private Clickable m_Clickable;
 	private TouchScreenKeyboard m_Keyboard;
@@ -44,10 +43,6 @@ public class TextInput2D : MonoBehaviour
 		string __text = m_Keyboard.text;
 		if (__text != null && __text != m_Input)
 		{
-			if (m_Limit > 0 && __text.Length > m_Limit)
-			{
-				__text = __text.Substring(0, m_Limit);
-			}
 			input = __text;
 			if (formChanged != null) { formChanged(this); }
 		}
