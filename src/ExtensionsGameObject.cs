@@ -51,14 +51,14 @@ public static class ExtensionsGameObject
 			}
 			return null;
 		}
-		Transform __child = FindDescendant(gameObject.transform, name);
+		GameObject __child = HierarchyService.FindObject(gameObject, name);
 		if (__child == null)
 		{
 			return null;
 		}
 		if (typeof(T) == typeof(GameObject))
 		{
-			return __child.gameObject as T;
+			return __child as T;
 		}
 		if (typeof(Component).IsAssignableFrom(typeof(T)))
 		{
@@ -66,24 +66,5 @@ public static class ExtensionsGameObject
 		}
 		RawObject __childraw = __child.GetComponent<RawObject>();
 		return (__childraw != null) ? __childraw.Find<T>(null) : null;
-	}
-
-	// Depth first, in child order.
-	private static Transform FindDescendant(Transform parent, string name)
-	{
-		for (int i = 0; i < parent.childCount; ++i)
-		{
-			Transform __child = parent.GetChild(i);
-			if (__child.name == name)
-			{
-				return __child;
-			}
-			Transform __found = FindDescendant(__child, name);
-			if (__found != null)
-			{
-				return __found;
-			}
-		}
-		return null;
 	}
 }
