@@ -28,20 +28,10 @@ public class OutsideServicesTests : IDisposable
 		EngineHost.Reset();
 	}
 
-	static void Login()
-	{
-		NetworkService.APIEntry("amy");
-		PartsHost.Until(() => NetworkService.done);
-		var entry = NetworkService.GetParameter<NetworkService.ParamEntry>();
-		SaveService.Utility.Save(entry, "amy");
-		NetworkService.APILogin(entry.userid, entry.password);
-		PartsHost.Until(() => NetworkService.done);
-	}
-
 	[Fact]
 	public void APurchaseEndsUnpaidUnlessTheTestPaysAndAPaidOneIsReportedSavedAndConsumed()
 	{
-		Login();
+		PartsHost.Login();
 		Assert.True(PurchaseService.isSupport);
 		Assert.NotEmpty(PurchaseService.sku);
 		var jewels = GlobalInstance.currency.jewel;
@@ -79,7 +69,7 @@ public class OutsideServicesTests : IDisposable
 	public void PushRegistersWithTheServerThenUnregisters()
 	{
 		// The boot's push start registers once the session is there.
-		Login();
+		PartsHost.Login();
 		PartsHost.Until(() => GlobalInstance.user.pushstatus == 2);
 		Assert.NotEmpty(GlobalInstance.user.pushtoken);
 		Assert.True(PushService.IsRegisted());
