@@ -327,7 +327,6 @@ public class GamePuzzle : BaseBehaviour
         if(m_State.step >= 1)
         {
             m_State.timer += TimeService.deltaTime;
-            // float ends: the int overload of Lerp would jump from 0 to 1 and skip the ease.
             m_Maids.Standby(MathHelper.Lerp(MathHelper.Amount01(m_State.timer, 0.0f, 0.3f), 0.0f, 1.0f));
             m_Launch.Standby(MathHelper.Lerp(MathHelper.Amount01(m_State.timer, 0.0f, 0.6f), 0.0f, 1.0f));
             if(m_State.timer >= 0.7f && m_State.step >= 2)
