@@ -20,24 +20,24 @@ namespace UnityEngine.Advertisements
 	public static class Advertisement
 	{
 		public static bool isSupported { get { return true; } }
-		public static bool isInitialized { get; private set; }
+		private static bool s_Initialized;
 
 		/// <summary>The result the next Show reports (tests set it).</summary>
 		public static ShowResult nextResult = ShowResult.Finished;
 
 		public static void Initialize(string gameId, bool testMode)
 		{
-			isInitialized = true;
+			s_Initialized = true;
 		}
 
 		public static bool IsReady(string placementId)
 		{
-			return isInitialized;
+			return s_Initialized;
 		}
 
 		public static void Show(string placementId, ShowOptions showOptions)
 		{
-			var result = isInitialized ? nextResult : ShowResult.Failed;
+			var result = s_Initialized ? nextResult : ShowResult.Failed;
 			nextResult = ShowResult.Finished;
 			if (showOptions != null && showOptions.resultCallback != null)
 			{
@@ -48,7 +48,7 @@ namespace UnityEngine.Advertisements
 		/// <summary>For tests: not initialized, next result Finished.</summary>
 		public static void Reset()
 		{
-			isInitialized = false;
+			s_Initialized = false;
 			nextResult = ShowResult.Finished;
 		}
 	}
