@@ -17,6 +17,17 @@ public static partial class NetworkService
 	/// </summary>
 	public static string server = string.Empty;
 
+	private enum BusyMode
+	{
+		Auto,		// shown while a request is in flight
+		Manual,		// shown as the caller set it
+		Silent,		// never shown
+	}
+
+	// the game's files hold no busy indicator: the mode and state are kept for one.
+	private static BusyMode m_BusyMode = BusyMode.Auto;
+	private static bool m_Busy = false;
+
 	private static ServerTypes.Error m_Error = ServerTypes.Error.None;
 	private static Dictionary<Type, object> m_Parameters = new Dictionary<Type, object>();
 	private static Dictionary<string, string> m_Hints = new Dictionary<string, string>();
@@ -29,14 +40,21 @@ public static partial class NetworkService
 	//! 最後の通信が成功した
 	public static bool connected { get; private set; }
 
-	// the game's files hold no busy indicator (nothing shows or reads it), so the callers' busy settings
-	// have nothing to change.
 	//! 通信中表示を通信に合わせる
-	public static bool busyAuto { set { } }
+	public static bool busyAuto
+	{
+		set { if (value) { m_BusyMode = BusyMode.Auto; m_Busy = (m_Last != null && !done); } }
+	}
 	//! 通信中表示を手動で切り替える
-	public static bool busyManual { set { } }
+	public static bool busyManual
+	{
+		set { m_BusyMode = BusyMode.Manual; m_Busy = value; }
+	}
 	//! 通信中表示を出さない
-	public static bool busySilent { set { } }
+	public static bool busySilent
+	{
+		set { m_BusyMode = value ? BusyMode.Silent : BusyMode.Auto; m_Busy = false; }
+	}
 
 	//! 起動
 	public static void Ready()
@@ -49,6 +67,8 @@ public static partial class NetworkService
 		m_URLs.Clear();
 		m_Last = null;
 		m_Waiting.Clear();
+		m_BusyMode = BusyMode.Auto;
+		m_Busy = false;
 	}
 
 	//! 最後に受け取ったパラメータ
@@ -409,6 +429,7 @@ public static partial class NetworkService
 		m_Last = request;
 		done = false;
 		connected = false;
+		if (m_BusyMode == BusyMode.Auto) m_Busy = true;
 
 		Dictionary<string, object> body = new Dictionary<string, object>(request.args);
 		body["id"] = Hint("ID");
@@ -446,6 +467,7 @@ public static partial class NetworkService
 			connected = false;
 		}
 		done = true;
+		if (m_BusyMode == BusyMode.Auto) m_Busy = false;
 
 		UnityAction callback = connected ? request.success : request.failed;
 		if (callback != null) callback();
