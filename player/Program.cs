@@ -2,7 +2,7 @@
 // It sets the engine stand-in's folders and screen and the server URL, names the behaviour each scene holds,
 // builds the boot object (Control and the parts the code reaches by a fixed path, holding blank assets), loads
 // the first scene and runs frames. Host commands come one a line on standard input:
-//   send <object path> <method> [<object path>]   tap <x> <y>   type <text>   wait <frames>   quit
+//   send <object path> <method> [<object path>]   tap <x> <y>   type <text>   key <key>   wait <frames>   quit
 // (through a pipe or a file). With no input it runs --frames frames; after the input ends it runs on up to
 // --frames frames in all. Game types are looked up by name: one not in the build is skipped.
 using System;
@@ -221,6 +221,12 @@ public static class Player
 			{
 				bool ok = EngineHost.TypeText(line.Trim().Substring(4).Trim());
 				Console.WriteLine("type" + (ok ? ": typed" : ": no keyboard open"));
+				run += Run(1);
+				continue;
+			}
+			if (w[0] == "key" && w.Length == 2)
+			{
+				EngineHost.Key((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true));
 				run += Run(1);
 				continue;
 			}

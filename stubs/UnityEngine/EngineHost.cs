@@ -204,6 +204,12 @@ namespace UnityEngine
 			Input.HostTouch(x, y, pressed);
 		}
 
+		// Presses a key (the device's back button is Escape) for the next frame.
+		public static void Key(KeyCode key)
+		{
+			Input.HostKey(key);
+		}
+
 		// Types the text into the open on-screen keyboard (the last one opened), as the user would; false when none
 		// is open.
 		public static bool TypeText(string text)

@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine.Input, Touch, TouchPhase and KeyCode: one touch (mouse button 0 mirrors it)
 // fed by the host. HostTouch presses, moves or releases it; HostFrame, called at the start of each
 // frame, turns that into the frame's touch phase: Began on the frame pressed, Moved or Stationary while
-// held, Ended on the frame released, then no touch. No keyboard is fed: keys are never down.
+// held, Ended on the frame released, then no touch. HostKey presses a key (the device's back or menu
+// button): it is down on the next frame only.
 namespace UnityEngine
 {
 	public enum TouchPhase
@@ -33,6 +34,8 @@ namespace UnityEngine
 		static bool s_ReleaseSeen;
 		static bool s_Active;
 		static Touch s_Touch;
+		static KeyCode? s_KeyPending;
+		static KeyCode? s_KeyDown;
 
 		public static int touchCount { get { return s_Active ? 1 : 0; } }
 
@@ -46,7 +49,7 @@ namespace UnityEngine
 			return button == 0 && s_Active && s_Touch.phase != TouchPhase.Ended;
 		}
 
-		public static bool GetKeyDown(KeyCode key) { return false; }
+		public static bool GetKeyDown(KeyCode key) { return s_KeyDown == key; }
 
 		// Host side (not Unity API): press, move (pressed again) or release the touch at a screen point.
 		internal static void HostTouch(float x, float y, bool pressed)
@@ -62,6 +65,8 @@ namespace UnityEngine
 		// Host side: advances the touch to this frame's phase; the frame loop calls it first in a frame.
 		internal static void HostFrame()
 		{
+			s_KeyDown = s_KeyPending;
+			s_KeyPending = null;
 			bool held = s_Active && s_Touch.phase != TouchPhase.Ended;
 			if (held)
 			{
@@ -100,6 +105,13 @@ namespace UnityEngine
 			s_ReleaseSeen = false;
 			s_Active = false;
 			s_Touch = new Touch();
+			s_KeyPending = s_KeyDown = null;
+		}
+
+		// Host side: the key goes down on the next frame.
+		internal static void HostKey(KeyCode key)
+		{
+			s_KeyPending = key;
 		}
 	}
 }

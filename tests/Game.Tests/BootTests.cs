@@ -16,7 +16,7 @@ public class BootTests : IDisposable
 	}
 
 	[Fact]
-	public void BootRunsServicesInOrderAndUpdatesThemEachFrame()
+	public void BootRunsServicesInOrderUpdatesThemEachFrameAndEscapeQuits()
 	{
 		// A first run saves a name; a second boot on the same folder reads it back, which holds only when
 		// GlobalInstance is Ready before SaveService loads into it (registration order).
@@ -42,5 +42,11 @@ public class BootTests : IDisposable
 		EngineHost.Touch(100, 200, false);
 		EngineHost.Frames(2);
 		Assert.False(TouchpadService.stateDown);
+
+		// The device's back button (Escape) quits.
+		Assert.False(EngineHost.quit);
+		EngineHost.Key(KeyCode.Escape);
+		EngineHost.Frame();
+		Assert.True(EngineHost.quit);
 	}
 }
