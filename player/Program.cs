@@ -159,7 +159,8 @@ public static class Player
 	};
 
 	// Content/Builtin: name -> table type and the symbols the code reads (stage1-3 are left out: PuzzleStage
-	// falls back to its built-in levels).
+	// falls back to its built-in levels; the tutorial's stage, stage1's item 100, has no fall-back, so its board
+	// does not load here).
 	static readonly object[][] Builtin =
 	{
 		new object[] { "sprite", "UnityEngine.Material" }, new object[] { "effect", "UnityEngine.Material" },
