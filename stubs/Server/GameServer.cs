@@ -21,7 +21,11 @@ public sealed class GameServer
 	const int HeartMax = 5, HeartSeconds = 1800, HeartPrice = 5;
 	const int MakeSeconds = 7200, MakeNeed = 10, BoostPrice = 3, FormNeed = 10, RetryPrice = 100, ContinuePrice = 500;
 	const string Contents = "1";
-	static readonly string[] Packages = { "m0000.pkg", "s0000.pkg", "t0000.pkg" };
+	// the packaged forms a maid can open: maid * 100 + n (form 1 is the scene's own model); each has its
+	// layout (p), body (b) and face (f) package.
+	static readonly int[] Priforms = { 100, 101, 200, 201, 300, 301, 400, 401 };
+	static readonly string[] Packages = new[] { "m0000.pkg", "s0000.pkg", "t0000.pkg" }
+		.Concat(Priforms.SelectMany(f => new[] { "p", "b", "f" }.Select(k => k + f.ToString("D4") + ".pkg"))).ToArray();
 	static readonly int[] ShopProduct = { 1, 2, 3 }, ShopPrice = { 5, 20, 50 }, ShopNum = { 1000, 5000, 15000 };
 	static readonly int[] PurchaseJewel = { 10, 30, 60, 130, 280, 600 };
 	// one prize per panel of the gacha board (16: GachaScene.BuildItems reads one per panel)
@@ -31,16 +35,16 @@ public sealed class GameServer
 		new[] { 2, 400, 1 }, new[] { 2, 401, 1 }, new[] { 2, 402, 1 }, new[] { 2, 200, 1 } };
 	const int GachaPrice = 5;
 
-	class Maid { public int rank = 1, exp, pt, maidrop, pd = MakeNeed, boost; public long until; public List<int> forms = new List<int> { 0 }; }
+	class Maid { public int rank = 1, exp, pt, maidrop, pd = MakeNeed, boost; public long until; public List<int> forms = new List<int> { 1 }; }
 	class Item { public int num, drop = MakeNeed, boost; public long until; }
 	class Mail { public int id, type, read, itemid, itemnum; public bool deleted, received; public long time; public string message; }
 	class User
 	{
 		public string id, pass, name, token, backup, backuppass, gachatoken, roulettetoken;
-		public int level = 1, exp, jewel = 10, coin = 1000, heart = HeartMax, closet = 1, princess, tutorial, score;
+		public int level = 1, exp, jewel = 10, coin = 1000, heart = HeartMax, closet = 1, princess = 1, tutorial, score;
 		public long heartfrom;
-		// the red maid starts with the experience of her rank, ready to rank up
-		public Maid[] maids = { new Maid { exp = 100 }, new Maid(), new Maid(), new Maid() };
+		// the red maid starts with the experience of her rank and the points of a form, ready to rank up and to open it
+		public Maid[] maids = { new Maid { exp = 100, pt = FormNeed }, new Maid(), new Maid(), new Maid() };
 		public Item[] items = { new Item(), new Item(), new Item() };
 		public List<Mail> mails = new List<Mail>();
 	}
@@ -227,7 +231,7 @@ public sealed class GameServer
 			r["priitemtime"] = u.items.Select(i => Rest(i.until)).ToArray();
 			r["notifysetting"] = 0; r["notifygacha"] = 0;
 			r["mail"] = u.mails.Count(m => !m.deleted && m.read == 0);
-			r["ranking"] = 1; r["rankingprincess"] = new[] { u.closet }; r["rankingscore"] = new[] { u.score };
+			r["ranking"] = 1; r["rankingprincess"] = new[] { u.princess }; r["rankingscore"] = new[] { u.score };
 			r["rankingrank"] = new[] { 1 }; r["rankingname"] = new[] { u.name };
 			r["scroll"] = "Welcome to the server stand-in.";
 			return r;
@@ -358,11 +362,15 @@ public sealed class GameServer
 			r["result"] = 0; r["coin"] = u.coin; r["rank"] = maid.rank; r["exp"] = maid.exp; r["expnext"] = RankExp(maid); r["coinnext"] = RankPrice(maid);
 			return r;
 		case "APIMaidFormOpen":
-			if (maid == null) return Reply(Etcetera);
-			if (maid.pt < FormNeed) { r["result"] = 1; r["pt"] = maid.pt; r["ptnext"] = FormNeed; return r; }
-			maid.pt -= FormNeed; maid.forms.Add(maid.forms.Count);
-			r["result"] = 0; r["form"] = maid.forms.Count - 1; r["pt"] = maid.pt; r["ptnext"] = FormNeed;
-			return r;
+			{
+				if (maid == null) return Reply(Etcetera);
+				// the maid's next packaged form; result 1: too few points, or none left to open.
+				int form = a.Int("maid") * 100 + maid.forms.Count - 1;
+				if (maid.pt < FormNeed || !Priforms.Contains(form)) { r["result"] = 1; r["pt"] = maid.pt; r["ptnext"] = FormNeed; return r; }
+				maid.pt -= FormNeed; maid.forms.Add(form);
+				r["result"] = 0; r["form"] = form; r["pt"] = maid.pt; r["ptnext"] = FormNeed;
+				return r;
+			}
 		case "APIMaidFormList":
 			if (maid == null) return Reply(Etcetera);
 			r["list"] = maid.forms.Count; r["listform"] = maid.forms.ToArray();
@@ -538,10 +546,16 @@ public sealed class GameServer
 		return new string(Enumerable.Range(0, length).Select(i => chars[m_Random.Next(chars.Length)]).ToArray());
 	}
 
-	// A package's plain bytes, named after it and its version tag.
+	// A package's plain bytes (the engine stand-in's AssetBundle reads them): a line naming it and its version
+	// tag, then each asset's path and, indented by a tab, its lines (a text's lines, a model's named children).
+	// A form's layout names its body and face, numbered as the form.
 	static byte[] Package(string name, string tag)
 	{
-		return Encoding.UTF8.GetBytes("stand-in package " + name + " " + tag);
+		string text = "stand-in package " + name + " " + tag, id = int.Parse(name.Substring(1, 4)).ToString("D3");
+		if (name[0] == 'p') text += "\nPrincess/" + id + "/layout\n\t" + id + "\n\t" + id;
+		if (name[0] == 'b') text += "\nPrincessBody/" + id + "\n\t00head";
+		if (name[0] == 'f') text += "\nPrincessFace/" + id;
+		return Encoding.UTF8.GetBytes(text);
 	}
 
 	static string Catalog()
