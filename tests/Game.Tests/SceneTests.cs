@@ -160,4 +160,25 @@ public class SceneTests
 			PartsHost.Until(() => SceneService.activate == "Opening");
 		}
 	}
+
+	// Chara: a packaged form (an id of 100 and up) that the Title downloaded swaps in the body from its package,
+	// with the face on the body's head.
+	[Fact]
+	public void CharaShowsAPackagedForm()
+	{
+		using (new PartsHost("Title"))
+		{
+			// a player who has accepted the terms: a tap runs the content check and download
+			GlobalInstance.user.terms = true;
+			Assert.True(EngineHost.Send("TitleScene", "OnClickTapStart", "TitleScene"));
+			PartsHost.Until(() => NetworkService.Hint("DOWNLOADED") == "1");
+
+			CharaScene.Change(MaidType.Red, 100, true);
+			PartsHost.Until(() => Object.FindObjectsOfType<CharaScene>().Length == 1 && Field<GameObject>(Object.FindObjectsOfType<CharaScene>()[0], "m_PrincessModel").name == "100(Clone)");
+			CharaScene chara = Object.FindObjectsOfType<CharaScene>()[0];
+			Transform model = Field<GameObject>(chara, "m_PrincessModel").transform;
+			Assert.Same(Field<GameObject>(chara, "m_Princess").transform, model.parent);
+			Assert.NotNull(model.FindChild("00head/100(Clone)"));
+		}
+	}
 }
