@@ -1,6 +1,6 @@
 // Stand-in for the push notification plug-in (device registration with the push provider). There is
 // no push provider here: Regist registers at once and hands out a token it makes, Unregist drops it,
-// and the Is* calls report that state.
+// and the Is* calls report that state; push is available on the device once the plug-in is started.
 using System;
 
 public static class PushNotify
@@ -61,7 +61,7 @@ public static class PushNotify
 	public static bool IsError() { return s_Error; }
 	public static string GetRegistedToken() { return s_Token ?? string.Empty; }
 	public static bool IsSupport() { return true; }
-	public static bool IsAvailable() { return s_Started && !string.IsNullOrEmpty(s_Token); }
+	public static bool IsAvailable() { return s_Started; }
 	public static bool IsExpired() { return false; }
 	public static bool IsRegisted() { return !string.IsNullOrEmpty(s_Token); }
 

@@ -94,7 +94,7 @@ public sealed class GameServer
 		string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
 		byte[] bytes;
 		int status = 200;
-		string type = "application/json";
+		string type = "application/json", error = string.Empty;
 		if (context.Request.HttpMethod == "GET")
 		{
 			// the pages the URL list points at.
@@ -110,8 +110,9 @@ public sealed class GameServer
 			}
 			if (reply == null) { status = 404; reply = new Dictionary<string, object> { { "error", Etcetera } }; }
 			bytes = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(reply));
+			error = " error " + reply["error"];
 		}
-		Console.WriteLine("server: " + context.Request.HttpMethod + " /" + api + " -> " + status);
+		Console.WriteLine("server: " + context.Request.HttpMethod + " /" + api + " -> " + status + error);
 		context.Response.StatusCode = status;
 		context.Response.ContentType = type;
 		context.Response.OutputStream.Write(bytes, 0, bytes.Length);

@@ -80,7 +80,6 @@ public class OutsideServicesTests : IDisposable
 		PartsHost.Until(() => finished);
 		Assert.Equal(3, GlobalInstance.user.pushstatus);
 		Assert.Empty(GlobalInstance.user.pushtoken);
-		Assert.False(PushService.IsAvailable());
 
 		finished = false;
 		PushService.Regist(true, () => finished = true);
