@@ -19,7 +19,7 @@ public sealed class GameServer
 	// error codes of ServerTypes.Error
 	const int Etcetera = 1, JewelEmpty = 2, ItemEmpty = 5, HeartEmpty = 6, CoinEmpty = 7, GachaRefresh = 13;
 	const int HeartMax = 5, HeartSeconds = 1800, HeartPrice = 5;
-	const int MakeSeconds = 7200, MakeNeed = 10, BoostPrice = 3, FormNeed = 10, RetryPrice = 100, ContinuePrice = 500;
+	const int MakeSeconds = 7200, ItemSeconds = 21600, MakeNeed = 10, BoostPrice = 3, FormNeed = 10, RetryPrice = 100, ContinuePrice = 500;
 	const string Contents = "1";
 	static readonly string[] Packages = { "m0000.pkg", "s0000.pkg", "t0000.pkg" };
 	static readonly int[] ShopProduct = { 1, 2, 3 }, ShopPrice = { 5, 20, 50 }, ShopNum = { 1000, 5000, 15000 };
@@ -208,7 +208,7 @@ public sealed class GameServer
 
 		User u;
 		if (!m_Users.TryGetValue(a.Str("id"), out u) || u.token == null || u.token != a.Str("token")) return api.StartsWith("API", StringComparison.Ordinal) ? Reply(Etcetera) : null;
-		Hearts(u);
+		Hearts(u); Made(u);
 		switch (api)
 		{
 		case "APIBackupID":
@@ -224,7 +224,7 @@ public sealed class GameServer
 			r["priitemdrop"] = u.items.Select(i => i.drop).ToArray();
 			r["priitemboost"] = u.items.Select(i => i.boost).ToArray();
 			r["priitemprice"] = u.items.Select(i => MakeNeed).ToArray();
-			r["priitemstate"] = u.items.Select(i => State(i.until)).ToArray();
+			r["priitemstate"] = u.items.Select(i => State(i)).ToArray();
 			r["priitemtime"] = u.items.Select(i => Rest(i.until)).ToArray();
 			r["notifysetting"] = 0; r["notifygacha"] = 0;
 			r["mail"] = u.mails.Count(m => !m.deleted && m.read == 0);
@@ -405,13 +405,13 @@ public sealed class GameServer
 			r["itemdrop"] = u.items.Select(i => i.drop).ToArray();
 			r["itemboost"] = u.items.Select(i => i.boost).ToArray();
 			r["itemprice"] = u.items.Select(i => MakeNeed).ToArray();
-			r["itemstate"] = u.items.Select(i => State(i.until)).ToArray();
+			r["itemstate"] = u.items.Select(i => State(i)).ToArray();
 			r["itemtime"] = u.items.Select(i => Rest(i.until)).ToArray();
 			return r;
 		case "APIPrincessItemMake":
 			if (item == null) return Reply(Etcetera);
 			if (item.drop < MakeNeed || item.until != 0) { r["status"] = 3; return r; }
-			item.drop -= MakeNeed; item.until = Now() + MakeSeconds; item.boost = BoostPrice;
+			item.drop -= MakeNeed; item.until = Now() + ItemSeconds; item.boost = BoostPrice;
 			r["status"] = 0; r["jewel"] = u.jewel; r["drop"] = item.drop; r["boost"] = item.boost; r["time"] = Rest(item.until);
 			return r;
 		case "APIPrincessItemMakeBoost":
@@ -422,9 +422,9 @@ public sealed class GameServer
 			r["status"] = 2; r["jewel"] = u.jewel; r["item"] = item.num; r["boost"] = 0; r["time"] = 0L;
 			return r;
 		case "APIPrincessItemMakeComplete":
+			// status 2 finished (Made finishes a make whose time has passed), 0 not yet.
 			if (item == null) return Reply(Etcetera);
-			if (item.until == 0 || item.until > Now()) { r["status"] = 0; return r; }
-			item.until = 0; item.boost = 0; item.num++;
+			if (item.until != 0) { r["status"] = 0; return r; }
 			r["status"] = 2; r["item"] = item.num; r["boost"] = 0; r["time"] = 0L;
 			return r;
 		case "APIRouletteInfo":
@@ -442,8 +442,8 @@ public sealed class GameServer
 				r["complete"] = false; r["updateappli"] = false; r["updateasset"] = false; r["updatedate"] = false;
 				r["compbonus"] = 1; r["compbonusid"] = new[] { 100 }; r["compbonusnum"] = new[] { 5 }; r["compbonushave"] = new[] { u.jewel };
 				r["prize"] = 1; r["prizeid"] = new[] { 120 }; r["prizenum"] = new[] { 300 };
-				r["priitemstate"] = u.items.Select(i => State(i.until)).ToArray();
-				r["priitemprice"] = u.items.Select(i => i.num).ToArray();
+				r["priitemstate"] = u.items.Select(i => State(i)).ToArray();
+				r["priitemprice"] = u.items.Select(i => MakeNeed).ToArray();
 				r["priitemtime"] = u.items.Select(i => Rest(i.until)).ToArray();
 				return r;
 			}
@@ -567,9 +567,16 @@ public sealed class GameServer
 		u.heartfrom = u.heart >= HeartMax ? Now() : u.heartfrom + gained * HeartSeconds;
 	}
 
+	// a make whose time has passed is done.
+	static void Made(User u)
+	{
+		foreach (Item i in u.items) if (i.until != 0 && i.until <= Now()) { i.until = 0; i.boost = 0; i.num++; }
+	}
+
 	static int HeartTime(User u) { return u.heart >= HeartMax ? 0 : (int)(u.heartfrom + HeartSeconds - Now()); }
 	static long Rest(long until) { return until == 0 ? 0 : Math.Max(0, until - Now()); }
-	static int State(long until) { return until == 0 ? 0 : (until > Now() ? 2 : 3); }
+	// an item slot: 0 too few materials, 1 can make, 2 making.
+	static int State(Item i) { return i.until != 0 ? 2 : (i.drop >= MakeNeed ? 1 : 0); }
 	static int RankPrice(Maid m) { return m.rank * 1000; }
 	static int RankExp(Maid m) { return m.rank * 100; }
 
