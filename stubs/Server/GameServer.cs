@@ -24,8 +24,9 @@ public sealed class GameServer
 	static readonly string[] Packages = { "m0000.pkg", "s0000.pkg", "t0000.pkg" };
 	static readonly int[] ShopProduct = { 1, 2, 3 }, ShopPrice = { 5, 20, 50 }, ShopNum = { 1000, 5000, 15000 };
 	static readonly int[] PurchaseJewel = { 10, 30, 60, 130, 280, 600 };
-	// one prize per panel of the gacha board (16: GachaScene.BuildItems reads one per panel)
-	static readonly int[][] GachaPrizes = { new[] { 1, 120, 500 }, new[] { 1, 120, 1000 }, new[] { 1, 110, 1 }, new[] { 1, 110, 3 },
+	// one prize per panel of the gacha board (16: GachaScene.BuildItems reads one per panel); items only, as the
+	// client stores the prize as an inventory item (ParamGachaLot carries no coins)
+	static readonly int[][] GachaPrizes = { new[] { 1, 214, 5 }, new[] { 1, 216, 5 }, new[] { 1, 110, 1 }, new[] { 1, 110, 3 },
 		new[] { 1, 210, 5 }, new[] { 1, 211, 5 }, new[] { 1, 212, 5 }, new[] { 1, 213, 5 },
 		new[] { 2, 300, 3 }, new[] { 2, 301, 3 }, new[] { 2, 302, 3 }, new[] { 2, 303, 3 },
 		new[] { 2, 400, 1 }, new[] { 2, 401, 1 }, new[] { 2, 402, 1 }, new[] { 2, 200, 1 } };
