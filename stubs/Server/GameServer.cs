@@ -354,7 +354,8 @@ public sealed class GameServer
 			return r;
 		case "APIMaidRankUP":
 			if (maid == null) return Reply(Etcetera);
-			// result 0 ranked up, 4 not enough coins.
+			// result 0 ranked up, 2 too little exp, 4 not enough coins.
+			if (maid.exp < RankExp(maid)) { r["result"] = 2; return r; }
 			if (u.coin < RankPrice(maid)) { r["result"] = 4; return r; }
 			u.coin -= RankPrice(maid); maid.rank++; maid.exp = 0;
 			r["result"] = 0; r["coin"] = u.coin; r["rank"] = maid.rank; r["exp"] = maid.exp; r["expnext"] = RankExp(maid); r["coinnext"] = RankPrice(maid);
