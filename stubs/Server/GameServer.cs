@@ -39,7 +39,7 @@ public sealed class GameServer
 	{
 		public string id, pass, name, token, backup, backuppass, gachatoken, roulettetoken;
 		public int level = 1, exp, jewel = 10, coin = 1000, heart = HeartMax, closet = 1, princess, tutorial, score;
-		public long heartfrom;
+		public long heartfrom, loginday = -1;
 		// the red maid starts with the experience of her rank, ready to rank up
 		public Maid[] maids = { new Maid { exp = 100 }, new Maid(), new Maid(), new Maid() };
 		public Item[] items = { new Item(), new Item(), new Item() };
@@ -52,6 +52,8 @@ public sealed class GameServer
 	readonly object m_Lock = new object();
 
 	public string url { get; private set; }
+	// the operator's settings (the stand-in's options, see Program): the length of a day in seconds.
+	public int day = 86400;
 
 	// Starts listening on 127.0.0.1:port (0 takes a free port).
 	public static GameServer Start(int port)
@@ -121,6 +123,7 @@ public sealed class GameServer
 	}
 
 	static long Now() { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
+	long Day() { return Now() / day; }
 
 	// ---- requests
 	class Args
@@ -192,7 +195,9 @@ public sealed class GameServer
 					return r;
 				}
 				user.token = Token(16);
-				r["token"] = user.token; r["login"] = true; r["invalid"] = false;
+				// login: the day's first login.
+				r["token"] = user.token; r["login"] = user.loginday != Day(); r["invalid"] = false;
+				user.loginday = Day();
 				r["eventedwin"] = false; r["evented"] = 0; r["eventedmode"] = 0;
 				return r;
 			}
@@ -441,7 +446,7 @@ public sealed class GameServer
 				r["stageclear"] = new bool[12]; r["nextstageclear"] = new bool[12];
 				r["stagetiara"] = new uint[12]; r["nextstagetiara"] = new uint[12];
 				r["retryprice"] = RetryPrice; r["eventmode"] = 0; r["eventtime"] = 0L;
-				r["complete"] = false; r["updateappli"] = false; r["updateasset"] = false; r["updatedate"] = false;
+				r["complete"] = false; r["updateappli"] = false; r["updateasset"] = false; r["updatedate"] = u.loginday != Day();
 				r["compbonus"] = 1; r["compbonusid"] = new[] { 100 }; r["compbonusnum"] = new[] { 5 }; r["compbonushave"] = new[] { u.jewel };
 				r["prize"] = 1; r["prizeid"] = new[] { 120 }; r["prizenum"] = new[] { 300 };
 				r["priitemstate"] = u.items.Select(i => State(i)).ToArray();
@@ -461,7 +466,7 @@ public sealed class GameServer
 				}
 				int face = m_Random.Next(12);
 				r["stagerank"] = face % 3 + 1; r["stagenumber"] = face / 3 + 1;
-				r["hearttime"] = HeartTime(u); r["updatedate"] = false;
+				r["hearttime"] = HeartTime(u); r["updatedate"] = u.loginday != Day();
 				return r;
 			}
 		case "APIPuzzleStart":

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -41,6 +42,30 @@ public class RouletteTests
 			var game = (GameScene.Argument)SceneService.argument["Game"];
 			Assert.Equal(lot.stagenumber, game.stage);
 			Assert.Equal((lot.stagenumber - 1) * 3 + lot.stagerank, game.room);
+		}
+	}
+
+	// A new day (the server's day here lasts a second): the roulette's info brings the date popup, its button logs in
+	// again (MyroomScene.ChangeAsyncRelogin) and Myroom shows the day's first login with the news.
+	[Fact]
+	public void ANewDayBringsTheDatePopupThenMyroomsLoginPopups()
+	{
+		using (PartsHost host = new PartsHost("Test"))
+		{
+			host.server.day = 1;
+			PartsHost.Login();
+			// the entry saved, as the title's entry saves it
+			var entry = NetworkService.GetParameter<NetworkService.ParamEntry>();
+			GlobalInstance.user.id = entry.userid;
+			GlobalInstance.user.pass = entry.password;
+			Thread.Sleep(1000);
+			PlayScene.ChangeSync(ExtraMode.None, () => PlayScene.Change(), null);
+			PopupItem date = PartsHost.Popup<PopupItem>("m_PopupItemDate");
+			PartsHost.Until(() => date.gameObject.activeSelf);
+			PartsHost.Press(date, 0);
+			PartsHost.Until(() => TransisionController.visible);
+			EngineHost.Send("TransisionController", "OnAnimeShown", null);
+			PartsHost.Until(() => MyroomScene.IsActive() && PartsHost.Popup<PopupItem>("m_PopupItemInfomation").gameObject.activeSelf);
 		}
 	}
 }
