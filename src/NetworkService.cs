@@ -7,8 +7,9 @@ using System.Reflection;
 
 /// <summary>
 /// Talks to the game server. Each API is one POST to "server + API name" with its arguments as a
-/// JSON object (plus the session's id and token); the reply is a JSON object holding the fields
-/// of the API's Param class and an "error" code, 0 when the request was accepted.
+/// JSON object (plus the session's id and token and the contents downloaded); the reply is a JSON
+/// object holding the fields of the API's Param class and an "error" code, 0 when the request was
+/// accepted.
 /// </summary>
 public static partial class NetworkService
 {
@@ -434,6 +435,8 @@ public static partial class NetworkService
 		Dictionary<string, object> body = new Dictionary<string, object>(request.args);
 		body["id"] = Hint("ID");
 		body["token"] = Hint("TOKEN");
+		// the contents downloaded (the title sets it), by which the server tells that an asset update is due.
+		body["downloaded"] = Hint("DOWNLOADED");
 
 		// no timeout of our own: game time runs by frames, the connection gives up by itself.
 		HttpConnection http = HttpService.POST(server + request.api, body, (HttpConnection arg) => { Receive(request, arg); });

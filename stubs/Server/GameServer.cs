@@ -20,7 +20,6 @@ public sealed class GameServer
 	const int Etcetera = 1, JewelEmpty = 2, ItemEmpty = 5, HeartEmpty = 6, CoinEmpty = 7, GachaRefresh = 13;
 	const int HeartMax = 5, HeartSeconds = 1800, HeartPrice = 5;
 	const int MakeSeconds = 7200, ItemSeconds = 21600, MakeNeed = 10, BoostPrice = 3, FormNeed = 10, RetryPrice = 100, ContinuePrice = 500;
-	const string Contents = "1";
 	static readonly string[] Packages = { "m0000.pkg", "s0000.pkg", "t0000.pkg" };
 	static readonly int[] ShopProduct = { 1, 2, 3 }, ShopPrice = { 5, 20, 50 }, ShopNum = { 1000, 5000, 15000 };
 	static readonly int[] PurchaseJewel = { 10, 30, 60, 130, 280, 600 };
@@ -52,8 +51,11 @@ public sealed class GameServer
 	readonly object m_Lock = new object();
 
 	public string url { get; private set; }
-	// the operator's settings (the stand-in's options, see Program): the length of a day in seconds.
+	// the operator's settings (the stand-in's options, see Program): the length of a day in seconds; when an app
+	// update and an asset update are published, in seconds after the start (-1 never).
 	public int day = 86400;
+	public long updateappli = -1, updateasset = -1;
+	readonly long m_Start = Now();
 
 	// Starts listening on 127.0.0.1:port (0 takes a free port).
 	public static GameServer Start(int port)
@@ -175,7 +177,7 @@ public sealed class GameServer
 			r["package"] = Convert.ToBase64String(Package(a.Str("name"), a.Str("tag")));
 			return r;
 		case "APIRefresh":
-			r["updateappli"] = false; r["updateasset"] = false;
+			Updates(a, r);
 			return r;
 		case "APIEntry":
 			{
@@ -314,7 +316,7 @@ public sealed class GameServer
 			r["gachakind"] = GachaPrizes.Select(p => p[0]).ToArray();
 			r["gachaid"] = GachaPrizes.Select(p => p[1]).ToArray();
 			r["gachanum"] = GachaPrizes.Select(p => p[2]).ToArray();
-			r["updateappli"] = false; r["updateasset"] = false;
+			Updates(a, r);
 			return r;
 		case "APIGachaLot":
 			{
@@ -345,7 +347,7 @@ public sealed class GameServer
 			r["maidstate"] = u.maids.Select(m => m.exp >= RankExp(m) ? 1 : 0).ToArray(); // 0 not yet, 1 can rank up
 			r["maidropjewel"] = u.maids.Select(m => m.boost).ToArray();
 			r["maidroptimer"] = u.maids.Select(m => Rest(m.until)).ToArray();
-			r["updateappli"] = false; r["updateasset"] = false;
+			Updates(a, r);
 			return r;
 		}
 
@@ -446,7 +448,7 @@ public sealed class GameServer
 				r["stageclear"] = new bool[12]; r["nextstageclear"] = new bool[12];
 				r["stagetiara"] = new uint[12]; r["nextstagetiara"] = new uint[12];
 				r["retryprice"] = RetryPrice; r["eventmode"] = 0; r["eventtime"] = 0L;
-				r["complete"] = false; r["updateappli"] = false; r["updateasset"] = false; r["updatedate"] = u.loginday != Day();
+				r["complete"] = false; Updates(a, r); r["updatedate"] = u.loginday != Day();
 				r["compbonus"] = 1; r["compbonusid"] = new[] { 100 }; r["compbonusnum"] = new[] { 5 }; r["compbonushave"] = new[] { u.jewel };
 				r["prize"] = 1; r["prizeid"] = new[] { 120 }; r["prizenum"] = new[] { 300 };
 				r["priitemstate"] = u.items.Select(i => State(i)).ToArray();
@@ -552,7 +554,19 @@ public sealed class GameServer
 		return Encoding.UTF8.GetBytes("stand-in package " + name + " " + tag);
 	}
 
-	static string Catalog()
+	// the contents' version: raised by the asset update, so the packages are fetched again.
+	string Contents { get { return Published(updateasset) ? "2" : "1"; } }
+	bool Published(long at) { return at >= 0 && Now() - m_Start >= at; }
+
+	// an app update once published; an asset update while the contents the client downloaded (the session's
+	// "downloaded", when known) are older than the catalog's.
+	void Updates(Args a, Dictionary<string, object> r)
+	{
+		r["updateappli"] = Published(updateappli);
+		r["updateasset"] = a.Str("downloaded") != string.Empty && a.Str("downloaded") != Contents;
+	}
+
+	string Catalog()
 	{
 		StringBuilder xml = new StringBuilder();
 		xml.Append("<?xml version=\"1.0\" encoding=\"utf-8\"?><catalog><versions><version name=\"v").Append(Contents).Append("\" code=\"").Append(Contents).Append("\"/></versions>");

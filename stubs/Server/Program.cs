@@ -1,7 +1,9 @@
 // Stand-in of the game's server (see GameServer.cs): a console program on 127.0.0.1.
-// Usage: dotnet run --project stubs/Server -- [--port N] [--day SECONDS]
+// Usage: dotnet run --project stubs/Server -- [--port N] [--day SECONDS] [--update-app SECONDS] [--update-asset SECONDS]
 //   --port: default 8790, the player's default --server URL; --day: the length of a day (default 86400), after
-//   which the next roulette answers that the date changed and the next login is the day's first.
+//   which the next roulette answers that the date changed and the next login is the day's first; --update-app,
+//   --update-asset: an app update, an asset update (a new contents version) is published that many seconds after
+//   the start.
 using System;
 using System.Threading;
 
@@ -10,14 +12,17 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		int port = 8790, day = 86400;
+		long app = -1, asset = -1;
 		for (int i = 0; i < args.Length; ++i)
 		{
 			if (args[i] == "--port" && i + 1 < args.Length && int.TryParse(args[i + 1], out port)) ++i;
 			else if (args[i] == "--day" && i + 1 < args.Length && int.TryParse(args[i + 1], out day) && day > 0) ++i;
-			else { Console.Error.WriteLine("usage: Server [--port N] [--day SECONDS]"); return 2; }
+			else if (args[i] == "--update-app" && i + 1 < args.Length && long.TryParse(args[i + 1], out app)) ++i;
+			else if (args[i] == "--update-asset" && i + 1 < args.Length && long.TryParse(args[i + 1], out asset)) ++i;
+			else { Console.Error.WriteLine("usage: Server [--port N] [--day SECONDS] [--update-app SECONDS] [--update-asset SECONDS]"); return 2; }
 		}
 		GameServer server = GameServer.Start(port);
-		server.day = day;
+		server.day = day; server.updateappli = app; server.updateasset = asset;
 		Console.WriteLine("server stand-in listening on " + server.url + " (Ctrl+C stops it)");
 		ManualResetEvent stop = new ManualResetEvent(false);
 		Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
