@@ -3,7 +3,8 @@
 // object (and the session's "id"/"token"), replied with a JSON object of the fields the client reads plus
 // "error" (0 ok, else a ServerTypes.Error code). Replies are computed from the request and a small in-memory
 // state (accounts, currencies, hearts and their timer, maids, items and their timers, mail, news, coin shop,
-// gacha and roulette tokens); it also serves the URL list, a package catalog (XML) and plain package bytes.
+// gacha and roulette tokens, the roulette's faces cleared); it also serves the URL list, a package catalog (XML)
+// and plain package bytes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -33,6 +34,8 @@ public sealed class GameServer
 
 	class Maid { public int rank = 1, exp, pt, maidrop, pd = MakeNeed, boost; public long until; public List<int> forms = new List<int> { 0 }; }
 	class Item { public int num, drop = MakeNeed, boost; public long until; }
+	// a roulette's twelve faces, those cleared.
+	class Board { public bool[] cleared = new bool[12]; }
 	class Mail { public int id, type, read, itemid, itemnum; public bool deleted, received; public long time; public string message; }
 	class User
 	{
@@ -43,6 +46,9 @@ public sealed class GameServer
 		public Maid[] maids = { new Maid { exp = 100 }, new Maid(), new Maid(), new Maid() };
 		public Item[] items = { new Item(), new Item(), new Item() };
 		public List<Mail> mails = new List<Mail>();
+		// the roulette, and the face of its last draw, which a round cleared clears.
+		public Board board = new Board(), played;
+		public int face;
 	}
 
 	readonly HttpListener m_Listener = new HttpListener();
@@ -438,6 +444,9 @@ public sealed class GameServer
 			return r;
 		case "APIRouletteInfo":
 			{
+				// every face cleared: the completion's bonus, then a new board.
+				bool complete = u.board.cleared.All(c => c);
+				if (complete) Give(u, 100, 5);
 				Currency(u, r);
 				u.roulettetoken = Token(8);
 				// twelve faces: ranks 1-3, numbers 1-4 (the built-in stages).
@@ -445,15 +454,16 @@ public sealed class GameServer
 				int[] numbers = Enumerable.Range(0, 12).Select(i => i / 3 + 1).ToArray();
 				r["token"] = u.roulettetoken; r["stage"] = 12; r["nextstage"] = 12;
 				r["stagerank"] = ranks; r["stagenumber"] = numbers; r["nextstagerank"] = ranks; r["nextstagenumber"] = numbers;
-				r["stageclear"] = new bool[12]; r["nextstageclear"] = new bool[12];
+				r["stageclear"] = u.board.cleared; r["nextstageclear"] = new bool[12];
 				r["stagetiara"] = new uint[12]; r["nextstagetiara"] = new uint[12];
 				r["retryprice"] = RetryPrice; r["eventmode"] = 0; r["eventtime"] = 0L;
-				r["complete"] = false; Updates(a, r); r["updatedate"] = u.loginday != Day();
+				r["complete"] = complete; Updates(a, r); r["updatedate"] = u.loginday != Day();
 				r["compbonus"] = 1; r["compbonusid"] = new[] { 100 }; r["compbonusnum"] = new[] { 5 }; r["compbonushave"] = new[] { u.jewel };
 				r["prize"] = 1; r["prizeid"] = new[] { 120 }; r["prizenum"] = new[] { 300 };
 				r["priitemstate"] = u.items.Select(i => State(i)).ToArray();
 				r["priitemprice"] = u.items.Select(i => MakeNeed).ToArray();
 				r["priitemtime"] = u.items.Select(i => Rest(i.until)).ToArray();
+				if (complete) u.board = new Board();
 				return r;
 			}
 		case "APIRouletteLot":
@@ -466,7 +476,11 @@ public sealed class GameServer
 					u.coin -= RetryPrice;
 					r["coinnum"] = u.coin;
 				}
-				int face = m_Random.Next(12);
+				// a face not cleared yet.
+				int[] open = Enumerable.Range(0, 12).Where(i => !u.board.cleared[i]).ToArray();
+				if (open.Length == 0) open = Enumerable.Range(0, 12).ToArray();
+				int face = u.face = open[m_Random.Next(open.Length)];
+				u.played = u.board;
 				r["stagerank"] = face % 3 + 1; r["stagenumber"] = face / 3 + 1;
 				r["hearttime"] = HeartTime(u); r["updatedate"] = u.loginday != Day();
 				return r;
@@ -507,6 +521,8 @@ public sealed class GameServer
 			{
 				Args s = a.Obj("score");
 				Spend(u, s);
+				if (u.played != null) u.played.cleared[u.face] = true;
+				u.played = null;
 				int erase = s.Sum("erases"), fall = s.Sum("falls"), tiara = s.Sum("crowns");
 				int caught = s.Int("maid1drop") + s.Int("maid2drop") + s.Int("maid3drop") + s.Int("maid4drop");
 				int exp = erase + fall + tiara + caught, coin = exp * 10;

@@ -68,4 +68,34 @@ public class RouletteTests
 			PartsHost.Until(() => MyroomScene.IsActive() && PartsHost.Popup<PopupItem>("m_PopupItemInfomation").gameObject.activeSelf);
 		}
 	}
+
+	// Every face cleared: after the last round the roulette's info says complete, and Play, entered as after a round,
+	// shows the completion's popup with its bonus.
+	[Fact]
+	public void ClearingEveryFaceCompletesTheRoulette()
+	{
+		using (new PartsHost("Test"))
+		{
+			PartsHost.Login();
+			// twelve rounds cleared, each on the face the roulette drew, as the Play and Game scenes send them
+			GameScore score = new GameScore();
+			score.Clear();
+			for (int i = 0; i < 12; i++)
+			{
+				NetworkService.APIRouletteInfo(ExtraMode.None);
+				PartsHost.Until(() => NetworkService.done);
+				NetworkService.APIRouletteLot(0, NetworkService.GetParameter<NetworkService.ParamRouletteInfo>().token);
+				PartsHost.Until(() => NetworkService.done);
+				NetworkService.APIPuzzleResult(score);
+				PartsHost.Until(() => NetworkService.done);
+			}
+			GameResult result = new GameResult();
+			result.Set(0, NetworkService.GetParameter<NetworkService.ParamPuzzleResult>());
+			PlayScene.ChangeSync(ExtraMode.None, () => PlayScene.Change(1, ExtraMode.None, result), null);
+			PartsHost.Until(() => PartsHost.Popup<PopupItem>("m_PopupItemRouletteComplete").gameObject.activeSelf);
+			var info = NetworkService.GetParameter<NetworkService.ParamRouletteInfo>();
+			Assert.True(info.complete);
+			Assert.Equal(info.compbonushave[0], GlobalInstance.currency.jewel);
+		}
+	}
 }
