@@ -31,6 +31,12 @@ public sealed class GameServer
 		new[] { 2, 300, 3 }, new[] { 2, 301, 3 }, new[] { 2, 302, 3 }, new[] { 2, 303, 3 },
 		new[] { 2, 400, 1 }, new[] { 2, 401, 1 }, new[] { 2, 402, 1 }, new[] { 2, 200, 1 } };
 	const int GachaPrice = 5;
+	// an event's target in points (a round's exp), and the prizes on the way of a maid's event (its chests) and of the
+	// witch's: the points that reach it, item, count.
+	const int EventTarget = 100;
+	static readonly int[][] MaidPrizes = { new[] { 30, 120, 500 }, new[] { 60, 120, 1000 }, new[] { 100, 100, 5 } }, WitchPrizes = { new[] { 100, 100, 10 } };
+	// the events by their ExtraMode number, as --event names them.
+	public static readonly string[] Events = { "", "maidred", "maidblue", "maidgreen", "maidyellow", "trial", "witch" };
 
 	class Maid { public int rank = 1, exp, pt, maidrop, pd = MakeNeed, boost; public long until; public List<int> forms = new List<int> { 0 }; }
 	class Item { public int num, drop = MakeNeed, boost; public long until; }
@@ -46,9 +52,11 @@ public sealed class GameServer
 		public Maid[] maids = { new Maid { exp = 100 }, new Maid(), new Maid(), new Maid() };
 		public Item[] items = { new Item(), new Item(), new Item() };
 		public List<Mail> mails = new List<Mail>();
-		// the roulette, and the face of its last draw, which a round cleared clears.
-		public Board board = new Board(), played;
-		public int face;
+		// the roulette, the trial event's own, the one last shown, and the one and face of the last draw, which a round
+		// cleared clears; the event's points, and whether its end was told.
+		public Board board = new Board(), trial = new Board(), shown, played;
+		public int face, points;
+		public bool told;
 	}
 
 	readonly HttpListener m_Listener = new HttpListener();
@@ -57,10 +65,11 @@ public sealed class GameServer
 	readonly object m_Lock = new object();
 
 	public string url { get; private set; }
-	// the operator's settings (the stand-in's options, see Program): the length of a day in seconds; when an app
-	// update and an asset update are published, in seconds after the start (-1 never).
-	public int day = 86400;
-	public long updateappli = -1, updateasset = -1;
+	// the operator's settings (the stand-in's options, see Program): the length of a day in seconds; the event that
+	// runs (its ExtraMode number, 0 none) and its end, and when an app update and an asset update are published, in
+	// seconds after the start (-1 never).
+	public int day = 86400, eventmode;
+	public long eventend, updateappli = -1, updateasset = -1;
 	readonly long m_Start = Now();
 
 	// Starts listening on 127.0.0.1:port (0 takes a free port).
@@ -206,7 +215,10 @@ public sealed class GameServer
 				// login: the day's first login.
 				r["token"] = user.token; r["login"] = user.loginday != Day(); r["invalid"] = false;
 				user.loginday = Day();
-				r["eventedwin"] = false; r["evented"] = 0; r["eventedmode"] = 0;
+				// the event has ended: told once, at the next login (won: its target reached).
+				bool ended = eventmode != 0 && !Running() && !user.told;
+				r["evented"] = ended ? 1 : 0; r["eventedmode"] = ended ? Kind() : 0; r["eventedwin"] = ended && user.points >= EventTarget;
+				user.told |= ended;
 				return r;
 			}
 		case "APIBackupRestore":
@@ -444,8 +456,9 @@ public sealed class GameServer
 			return r;
 		case "APIRouletteInfo":
 			{
-				// every face cleared: the completion's bonus, then a new board.
-				bool complete = u.board.cleared.All(c => c);
+				// the trial event's roulette is a board of its own; every face cleared: the completion's bonus, then a new board.
+				Board board = u.shown = a.Int("extra") == 5 && Running() && eventmode == 5 ? u.trial : u.board;
+				bool complete = board.cleared.All(c => c);
 				if (complete) Give(u, 100, 5);
 				Currency(u, r);
 				u.roulettetoken = Token(8);
@@ -454,16 +467,16 @@ public sealed class GameServer
 				int[] numbers = Enumerable.Range(0, 12).Select(i => i / 3 + 1).ToArray();
 				r["token"] = u.roulettetoken; r["stage"] = 12; r["nextstage"] = 12;
 				r["stagerank"] = ranks; r["stagenumber"] = numbers; r["nextstagerank"] = ranks; r["nextstagenumber"] = numbers;
-				r["stageclear"] = u.board.cleared; r["nextstageclear"] = new bool[12];
+				r["stageclear"] = board.cleared; r["nextstageclear"] = new bool[12];
 				r["stagetiara"] = new uint[12]; r["nextstagetiara"] = new uint[12];
-				r["retryprice"] = RetryPrice; r["eventmode"] = 0; r["eventtime"] = 0L;
+				r["retryprice"] = RetryPrice; r["eventmode"] = Running() ? eventmode : 0; r["eventtime"] = Running() ? m_Start + eventend - Now() : 0L;
 				r["complete"] = complete; Updates(a, r); r["updatedate"] = u.loginday != Day();
 				r["compbonus"] = 1; r["compbonusid"] = new[] { 100 }; r["compbonusnum"] = new[] { 5 }; r["compbonushave"] = new[] { u.jewel };
 				r["prize"] = 1; r["prizeid"] = new[] { 120 }; r["prizenum"] = new[] { 300 };
 				r["priitemstate"] = u.items.Select(i => State(i)).ToArray();
 				r["priitemprice"] = u.items.Select(i => MakeNeed).ToArray();
 				r["priitemtime"] = u.items.Select(i => Rest(i.until)).ToArray();
-				if (complete) u.board = new Board();
+				if (complete) board.cleared = new bool[12];
 				return r;
 			}
 		case "APIRouletteLot":
@@ -477,10 +490,10 @@ public sealed class GameServer
 					r["coinnum"] = u.coin;
 				}
 				// a face not cleared yet.
-				int[] open = Enumerable.Range(0, 12).Where(i => !u.board.cleared[i]).ToArray();
+				int[] open = Enumerable.Range(0, 12).Where(i => !u.shown.cleared[i]).ToArray();
 				if (open.Length == 0) open = Enumerable.Range(0, 12).ToArray();
 				int face = u.face = open[m_Random.Next(open.Length)];
-				u.played = u.board;
+				u.played = u.shown;
 				r["stagerank"] = face % 3 + 1; r["stagenumber"] = face / 3 + 1;
 				r["hearttime"] = HeartTime(u); r["updatedate"] = u.loginday != Day();
 				return r;
@@ -521,6 +534,8 @@ public sealed class GameServer
 			{
 				Args s = a.Obj("score");
 				Spend(u, s);
+				// the event running counts the round (the trial's, a round on its own board).
+				bool counted = Running() && (eventmode != 5 || u.played == u.trial);
 				if (u.played != null) u.played.cleared[u.face] = true;
 				u.played = null;
 				int erase = s.Sum("erases"), fall = s.Sum("falls"), tiara = s.Sum("crowns");
@@ -530,6 +545,7 @@ public sealed class GameServer
 				int before = u.level;
 				u.coin += coin; u.exp += exp; u.score += exp;
 				while (u.exp >= u.level * 100) { u.exp -= u.level * 100; u.level++; }
+				Event(u, counted, exp, r);
 				r["coin"] = u.coin; r["heart"] = u.heart; r["hearttime"] = HeartTime(u);
 				r["maid"] = 4; r["maidid"] = new[] { 1, 2, 3, 4 }; r["maidrop"] = u.maids.Select(m => m.maidrop).ToArray();
 				r["resultdeletepd"] = erase; r["resultcatchpd"] = caught; r["resultfallpd"] = fall; r["resulttiara"] = tiara;
@@ -537,17 +553,20 @@ public sealed class GameServer
 				r["level"] = u.level; r["levelup"] = before; r["exp"] = u.exp; r["expnext"] = u.level * 100;
 				r["scoretotal"] = u.score; r["scoreget"] = exp; r["scorerank"] = 1;
 				r["bonus"] = 0; r["bonuslevel"] = new int[0]; r["bonusitemid"] = new int[0]; r["bonusitemnum"] = new int[0];
-				r["eventkind"] = 0; r["eventstatus"] = 0; r["eventbefore"] = 0; r["eventafter"] = 0; r["eventend"] = 0;
-				r["eventpresent"] = 0; r["eventpresenttarget"] = new int[0]; r["eventpresentid"] = new int[0]; r["eventpresentnum"] = new int[0];
-				r["eventget"] = 0; r["eventgetid"] = new int[0]; r["eventgetnum"] = new int[0];
 				return r;
 			}
 		case "APIEventInfo":
-			// no event running.
-			r["eventstatus"] = 0; r["maidnow"] = 0; r["maidtarget"] = 0; r["maidprize"] = 0;
-			r["maidprizetarget"] = new int[0]; r["maidprizeid"] = new int[0]; r["maidprizecnt"] = new int[0];
-			r["witchnow"] = 0; r["witchtarget"] = 0; r["witchsuccess"] = 0; r["witchsuccessid"] = new int[0]; r["witchsuccesscnt"] = new int[0];
-			return r;
+			{
+				// status 0 no event, 1 running, 2 its target reached; a maid's event reads the maid fields, the witch's
+				// the witch fields.
+				int[][] prizes = Running() ? Prizes() : new int[0][];
+				r["eventstatus"] = !Running() ? 0 : u.points >= EventTarget ? 2 : 1;
+				r["maidnow"] = r["witchnow"] = u.points; r["maidtarget"] = r["witchtarget"] = EventTarget;
+				r["maidprize"] = r["witchsuccess"] = prizes.Length; r["maidprizetarget"] = prizes.Select(p => p[0]).ToArray();
+				r["maidprizeid"] = r["witchsuccessid"] = prizes.Select(p => p[1]).ToArray();
+				r["maidprizecnt"] = r["witchsuccesscnt"] = prizes.Select(p => p[2]).ToArray();
+				return r;
+			}
 		case "APITutorialSequence":
 			u.tutorial = a.Int("sequence");
 			return r;
@@ -573,6 +592,26 @@ public sealed class GameServer
 	// the contents' version: raised by the asset update, so the packages are fetched again.
 	string Contents { get { return Published(updateasset) ? "2" : "1"; } }
 	bool Published(long at) { return at >= 0 && Now() - m_Start >= at; }
+	bool Running() { return eventmode != 0 && Now() - m_Start < eventend; }
+	// the event's kind, as a round's result and the login give it: 1 a maid's, 2 the trial, 3 the witch's.
+	int Kind() { return eventmode <= 4 ? 1 : eventmode - 3; }
+	int[][] Prizes() { return eventmode == 6 ? WitchPrizes : eventmode == 5 ? new int[0][] : MaidPrizes; }
+
+	// a round's part in the event: its points (the round's exp) and the prizes they reach, given; eventstatus 1 when
+	// this round reached the target.
+	void Event(User u, bool counted, int exp, Dictionary<string, object> r)
+	{
+		int before = u.points;
+		int[][] prizes = counted ? Prizes() : new int[0][];
+		if (counted) u.points += exp;
+		int[][] got = prizes.Where(p => before < p[0] && u.points >= p[0]).ToArray();
+		foreach (int[] p in got) Give(u, p[1], p[2]);
+		r["eventkind"] = counted ? Kind() : 0; r["eventstatus"] = counted && before < EventTarget && u.points >= EventTarget ? 1 : 0;
+		r["eventbefore"] = before; r["eventafter"] = u.points; r["eventend"] = counted ? EventTarget : 0;
+		r["eventpresent"] = prizes.Length; r["eventpresenttarget"] = prizes.Select(p => p[0]).ToArray();
+		r["eventpresentid"] = prizes.Select(p => p[1]).ToArray(); r["eventpresentnum"] = prizes.Select(p => p[2]).ToArray();
+		r["eventget"] = got.Length; r["eventgetid"] = got.Select(p => p[1]).ToArray(); r["eventgetnum"] = got.Select(p => p[2]).ToArray();
+	}
 
 	// an app update once published; an asset update while the contents the client downloaded (the session's
 	// "downloaded", when known) are older than the catalog's.

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -7,18 +8,18 @@ using Xunit;
 public class PuzzleTests
 {
 	// Loads "Game" for the room as the roulette's Enter does, with the player's scene data.
-	static GamePuzzle LoadGame(int room, int stage)
+	static GamePuzzle LoadGame(int room, int stage, ExtraMode extra = ExtraMode.None)
 	{
-		GameScene.Change(room, 1, stage, 0, ExtraMode.None, false);
+		GameScene.Change(room, 1, stage, 0, extra, extra != ExtraMode.None);
 		EngineHost.Frame();
 		return GameScene.instance.puzzle;
 	}
 
 	// A logged-in round played up to the first shot: the item popup's start button, then the start label.
-	static GamePuzzle Play(int room, int stage)
+	static GamePuzzle Play(int room, int stage, ExtraMode extra = ExtraMode.None)
 	{
 		PartsHost.Login();
-		GamePuzzle puzzle = LoadGame(room, stage);
+		GamePuzzle puzzle = LoadGame(room, stage, extra);
 		PartsHost.Until(() => PopupController.visible);
 		Assert.True(EngineHost.Send("PopupController/m_PopupItemPriItem", "OnClickButtons", "PopupController/m_PopupItemPriItem/m_Buttons0"));
 		PartsHost.Until(() => !puzzle.launcher.disable);
@@ -145,6 +146,41 @@ public class PuzzleTests
 			// the server's answer sets the continue price, offered after the round's 4 s
 			PartsHost.Until(() => PopupController.visible);
 			Assert.True(EngineHost.Find("PopupController/m_PopupItemContinue").activeSelf);
+		}
+	}
+
+	// A round cleared while the witch's event runs (the server's option): the result carries the round's points, the
+	// witch's gauge shows them after the result, and the roulette comes back with the event's button and timer.
+	[Fact]
+	public void ARoundInTheWitchsEventFillsItsGauge()
+	{
+		using (PartsHost host = new PartsHost("Test"))
+		{
+			host.server.eventmode = (int)ExtraMode.Witch;
+			host.server.eventend = 600;
+			GamePuzzle puzzle = Play(1, 1, ExtraMode.Witch);
+			for (int i = 0; i < 3; i++) GameScene.instance.score.Erased(1);
+			foreach (DropBehaviour d in Cells(puzzle.hexes)) d.SetIdentity(0);
+			PartsHost.Until(() => GameScene.instance.result.eventkind == 3);
+			Assert.Equal(3, GameScene.instance.result.eventafter - GameScene.instance.result.eventbefore);
+
+			// the result, then the high score, closed; the witch's gauge
+			PopupItem witch = PartsHost.Popup<PopupItem>("m_PopupItemEventWitch");
+			foreach (string popup in new[] { "m_PopupItemResult", "m_PopupItemHighScore" })
+			{
+				PartsHost.Until(() => PartsHost.Popup<PopupItem>(popup).gameObject.activeSelf);
+				Assert.True(EngineHost.Send("PopupController/" + popup, "OnClickClose", null));
+			}
+			PartsHost.Until(() => witch.gameObject.activeSelf);
+			Assert.True(EngineHost.Send("PopupController/m_PopupItemEventWitch", "OnClickClose", null));
+			PartsHost.Until(() => TransisionController.visible);
+			EngineHost.Send("TransisionController", "OnAnimeShown", null);
+			PartsHost.Until(() => PlayScene.IsActive());
+			EngineHost.Frames(2);
+			Assert.True(EngineHost.Find("PlayScene/m_Event").activeSelf);
+			var timers = (PlayScene.RouletteTimer[])typeof(PlayScene).GetField("m_EventTimers", BindingFlags.NonPublic | BindingFlags.Instance)
+				.GetValue(Object.FindObjectsOfType<PlayScene>()[0]);
+			Assert.True(timers[0].root.activeSelf);
 		}
 	}
 }
