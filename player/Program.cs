@@ -123,6 +123,7 @@ public static class Player
 	static readonly string[][] Prefabs =
 	{
 		new[] { "GamePuzzle", "m_Drop", "DropBehaviour" }, new[] { "PuzzleLaunch", "m_Tracer", "UnityEngine.SpriteRenderer" },
+		new[] { "PopupItemEventMaid", "m_JewelboxItem", "PopupItemEventGetItem" },
 	};
 
 	// One wired part's scene data, by the part's path. The item prefab of a grid: path, field, components (a

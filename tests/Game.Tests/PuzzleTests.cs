@@ -149,30 +149,28 @@ public class PuzzleTests
 		}
 	}
 
-	// A round cleared while the witch's event runs (the server's option): the result carries the round's points, the
-	// witch's gauge shows them after the result, and the roulette comes back with the event's button and timer.
+	// A round cleared while a maid's event runs (the server's option): the result carries the round's points, the
+	// maid's gauge shows them after the result and its first chest opens with the prize, and the roulette comes back
+	// with the event's button and timer.
 	[Fact]
-	public void ARoundInTheWitchsEventFillsItsGauge()
+	public void ARoundInAMaidsEventFillsItsGaugeAndOpensAChest()
 	{
 		using (PartsHost host = new PartsHost("Test"))
 		{
-			host.server.eventmode = (int)ExtraMode.Witch;
+			host.server.eventmode = (int)ExtraMode.MaidBlue;
 			host.server.eventend = 600;
-			GamePuzzle puzzle = Play(1, 1, ExtraMode.Witch);
-			for (int i = 0; i < 3; i++) GameScene.instance.score.Erased(1);
+			GamePuzzle puzzle = Play(1, 1, ExtraMode.MaidBlue);
+			for (int i = 0; i < 30; i++) GameScene.instance.score.Erased(1);
 			foreach (DropBehaviour d in Cells(puzzle.hexes)) d.SetIdentity(0);
-			PartsHost.Until(() => GameScene.instance.result.eventkind == 3);
-			Assert.Equal(3, GameScene.instance.result.eventafter - GameScene.instance.result.eventbefore);
+			PartsHost.Until(() => GameScene.instance.result.eventkind == 1);
+			Assert.Equal(30, GameScene.instance.result.eventafter - GameScene.instance.result.eventbefore);
 
-			// the result, then the high score, closed; the witch's gauge
-			PopupItem witch = PartsHost.Popup<PopupItem>("m_PopupItemEventWitch");
-			foreach (string popup in new[] { "m_PopupItemResult", "m_PopupItemHighScore" })
+			// the result, then the high score, closed; the maid's gauge, then the chest its 30 points reach
+			foreach (string popup in new[] { "m_PopupItemResult", "m_PopupItemHighScore", "m_PopupItemEventGet", "m_PopupItemEventMaid" })
 			{
 				PartsHost.Until(() => PartsHost.Popup<PopupItem>(popup).gameObject.activeSelf);
 				Assert.True(EngineHost.Send("PopupController/" + popup, "OnClickClose", null));
 			}
-			PartsHost.Until(() => witch.gameObject.activeSelf);
-			Assert.True(EngineHost.Send("PopupController/m_PopupItemEventWitch", "OnClickClose", null));
 			PartsHost.Until(() => TransisionController.visible);
 			EngineHost.Send("TransisionController", "OnAnimeShown", null);
 			PartsHost.Until(() => PlayScene.IsActive());
