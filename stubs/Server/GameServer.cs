@@ -3,8 +3,8 @@
 // object (and the session's "id"/"token"), replied with a JSON object of the fields the client reads plus
 // "error" (0 ok, else a ServerTypes.Error code). Replies are computed from the request and a small in-memory
 // state (accounts, currencies, hearts and their timer, maids, items and their timers, mail, news, coin shop,
-// gacha and roulette tokens, the roulette's faces cleared); it also serves the URL list, a package catalog (XML)
-// and plain package bytes.
+// gacha and roulette tokens, the roulette's faces cleared, the event's points) and the operator's options (the
+// events, updates and a day's length); it also serves the URL list, a package catalog (XML) and plain package bytes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -34,7 +34,8 @@ public sealed class GameServer
 	// an event's target in points (a round's exp), and the prizes on the way of a maid's event (its chests) and of the
 	// witch's: the points that reach it, item, count.
 	const int EventTarget = 100;
-	static readonly int[][] MaidPrizes = { new[] { 30, 120, 500 }, new[] { 60, 120, 1000 }, new[] { 100, 100, 5 } }, WitchPrizes = { new[] { 100, 100, 10 } };
+	static readonly int[][] MaidPrizes = { new[] { 30, 120, 500 }, new[] { 60, 120, 1000 }, new[] { 100, 100, 5 } };
+	static readonly int[][] WitchPrizes = { new[] { 100, 100, 10 } };
 	// the events by their ExtraMode number, as --event names them.
 	public static readonly string[] Events = { "", "maidred", "maidblue", "maidgreen", "maidyellow", "trial", "witch" };
 
