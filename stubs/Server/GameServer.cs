@@ -3,7 +3,8 @@
 // object (and the session's "id"/"token"), replied with a JSON object of the fields the client reads plus
 // "error" (0 ok, else a ServerTypes.Error code). Replies are computed from the request and a small in-memory
 // state (accounts, currencies, hearts and their timer, maids, items and their timers, mail, news, coin shop,
-// gacha and roulette tokens); it also serves the URL list, a package catalog (XML) and plain package bytes.
+// gacha and roulette tokens, the roulette's faces cleared, the event's points) and the operator's options (the
+// events, updates and a day's length); it also serves the URL list, a package catalog (XML) and plain package bytes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,8 +20,7 @@ public sealed class GameServer
 	// error codes of ServerTypes.Error
 	const int Etcetera = 1, JewelEmpty = 2, ItemEmpty = 5, HeartEmpty = 6, CoinEmpty = 7, GachaRefresh = 13;
 	const int HeartMax = 5, HeartSeconds = 1800, HeartPrice = 5;
-	const int MakeSeconds = 7200, MakeNeed = 10, BoostPrice = 3, FormNeed = 10, RetryPrice = 100, ContinuePrice = 500;
-	const string Contents = "1";
+	const int MakeSeconds = 7200, ItemSeconds = 21600, MakeNeed = 10, BoostPrice = 3, FormNeed = 10, RetryPrice = 100, ContinuePrice = 500;
 	// the packaged forms a maid can open: maid * 100 + n (form 1 is the scene's own model); each has its
 	// layout (p), body (b) and face (f) package.
 	static readonly int[] Priforms = { 100, 101, 200, 201, 300, 301, 400, 401 };
@@ -28,25 +28,40 @@ public sealed class GameServer
 		.Concat(Priforms.SelectMany(f => new[] { "p", "b", "f" }.Select(k => k + f.ToString("D4") + ".pkg"))).ToArray();
 	static readonly int[] ShopProduct = { 1, 2, 3 }, ShopPrice = { 5, 20, 50 }, ShopNum = { 1000, 5000, 15000 };
 	static readonly int[] PurchaseJewel = { 10, 30, 60, 130, 280, 600 };
-	// one prize per panel of the gacha board (16: GachaScene.BuildItems reads one per panel)
-	static readonly int[][] GachaPrizes = { new[] { 1, 120, 500 }, new[] { 1, 120, 1000 }, new[] { 1, 110, 1 }, new[] { 1, 110, 3 },
+	// one prize per panel of the gacha board (16: GachaScene.BuildItems reads one per panel); items only, as the
+	// client stores the prize as an inventory item (ParamGachaLot carries no coins)
+	static readonly int[][] GachaPrizes = { new[] { 1, 214, 5 }, new[] { 1, 216, 5 }, new[] { 1, 110, 1 }, new[] { 1, 110, 3 },
 		new[] { 1, 210, 5 }, new[] { 1, 211, 5 }, new[] { 1, 212, 5 }, new[] { 1, 213, 5 },
 		new[] { 2, 300, 3 }, new[] { 2, 301, 3 }, new[] { 2, 302, 3 }, new[] { 2, 303, 3 },
 		new[] { 2, 400, 1 }, new[] { 2, 401, 1 }, new[] { 2, 402, 1 }, new[] { 2, 200, 1 } };
 	const int GachaPrice = 5;
+	// an event's target in points (a round's exp), and the prizes on the way of a maid's event (its chests) and of the
+	// witch's: the points that reach it, item, count.
+	const int EventTarget = 100;
+	static readonly int[][] MaidPrizes = { new[] { 30, 120, 500 }, new[] { 60, 120, 1000 }, new[] { 100, 100, 5 } };
+	static readonly int[][] WitchPrizes = { new[] { 100, 100, 10 } };
+	// the events by their ExtraMode number, as --event names them.
+	public static readonly string[] Events = { "", "maidred", "maidblue", "maidgreen", "maidyellow", "trial", "witch" };
 
 	class Maid { public int rank = 1, exp, pt, maidrop, pd = MakeNeed, boost; public long until; public List<int> forms = new List<int> { 1 }; }
 	class Item { public int num, drop = MakeNeed, boost; public long until; }
+	// a roulette's twelve faces, those cleared.
+	class Board { public bool[] cleared = new bool[12]; }
 	class Mail { public int id, type, read, itemid, itemnum; public bool deleted, received; public long time; public string message; }
 	class User
 	{
 		public string id, pass, name, token, backup, backuppass, gachatoken, roulettetoken;
 		public int level = 1, exp, jewel = 10, coin = 1000, heart = HeartMax, closet = 1, princess = 1, tutorial, score;
-		public long heartfrom;
+		public long heartfrom, loginday = -1;
 		// the red maid starts with the experience of her rank and the points of a form, ready to rank up and to open it
 		public Maid[] maids = { new Maid { exp = 100, pt = FormNeed }, new Maid(), new Maid(), new Maid() };
 		public Item[] items = { new Item(), new Item(), new Item() };
 		public List<Mail> mails = new List<Mail>();
+		// the roulette, the trial event's own, the one last shown, and the one and face of the last draw, which a round
+		// cleared clears; the event's points, and whether its end was told.
+		public Board board = new Board(), trial = new Board(), shown, played;
+		public int face, points;
+		public bool told;
 	}
 
 	readonly HttpListener m_Listener = new HttpListener();
@@ -55,6 +70,12 @@ public sealed class GameServer
 	readonly object m_Lock = new object();
 
 	public string url { get; private set; }
+	// the operator's settings (the stand-in's options, see Program): the length of a day in seconds; the event that
+	// runs (its ExtraMode number, 0 none) and its end, and when an app update and an asset update are published, in
+	// seconds after the start (-1 never).
+	public int day = 86400, eventmode;
+	public long eventend, updateappli = -1, updateasset = -1;
+	readonly long m_Start = Now();
 
 	// Starts listening on 127.0.0.1:port (0 takes a free port).
 	public static GameServer Start(int port)
@@ -98,7 +119,7 @@ public sealed class GameServer
 		string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
 		byte[] bytes;
 		int status = 200;
-		string type = "application/json";
+		string type = "application/json", error = string.Empty;
 		if (context.Request.HttpMethod == "GET")
 		{
 			// the pages the URL list points at.
@@ -114,8 +135,9 @@ public sealed class GameServer
 			}
 			if (reply == null) { status = 404; reply = new Dictionary<string, object> { { "error", Etcetera } }; }
 			bytes = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(reply));
+			error = " error " + reply["error"];
 		}
-		Console.WriteLine("server: " + context.Request.HttpMethod + " /" + api + " -> " + status);
+		Console.WriteLine("server: " + context.Request.HttpMethod + " /" + api + " -> " + status + error);
 		context.Response.StatusCode = status;
 		context.Response.ContentType = type;
 		context.Response.OutputStream.Write(bytes, 0, bytes.Length);
@@ -123,6 +145,7 @@ public sealed class GameServer
 	}
 
 	static long Now() { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
+	long Day() { return Now() / day; }
 
 	// ---- requests
 	class Args
@@ -174,7 +197,7 @@ public sealed class GameServer
 			r["package"] = Convert.ToBase64String(Package(a.Str("name"), a.Str("tag")));
 			return r;
 		case "APIRefresh":
-			r["updateappli"] = false; r["updateasset"] = false;
+			Updates(a, r);
 			return r;
 		case "APIEntry":
 			{
@@ -194,8 +217,13 @@ public sealed class GameServer
 					return r;
 				}
 				user.token = Token(16);
-				r["token"] = user.token; r["login"] = true; r["invalid"] = false;
-				r["eventedwin"] = false; r["evented"] = 0; r["eventedmode"] = 0;
+				// login: the day's first login.
+				r["token"] = user.token; r["login"] = user.loginday != Day(); r["invalid"] = false;
+				user.loginday = Day();
+				// the event has ended: told once, at the next login (won: its target reached).
+				bool ended = eventmode != 0 && !Running() && !user.told;
+				r["evented"] = ended ? 1 : 0; r["eventedmode"] = ended ? Kind() : 0; r["eventedwin"] = ended && user.points >= EventTarget;
+				user.told |= ended;
 				return r;
 			}
 		case "APIBackupRestore":
@@ -211,7 +239,7 @@ public sealed class GameServer
 
 		User u;
 		if (!m_Users.TryGetValue(a.Str("id"), out u) || u.token == null || u.token != a.Str("token")) return api.StartsWith("API", StringComparison.Ordinal) ? Reply(Etcetera) : null;
-		Hearts(u);
+		Hearts(u); Made(u);
 		switch (api)
 		{
 		case "APIBackupID":
@@ -227,7 +255,7 @@ public sealed class GameServer
 			r["priitemdrop"] = u.items.Select(i => i.drop).ToArray();
 			r["priitemboost"] = u.items.Select(i => i.boost).ToArray();
 			r["priitemprice"] = u.items.Select(i => MakeNeed).ToArray();
-			r["priitemstate"] = u.items.Select(i => State(i.until)).ToArray();
+			r["priitemstate"] = u.items.Select(i => State(i)).ToArray();
 			r["priitemtime"] = u.items.Select(i => Rest(i.until)).ToArray();
 			r["notifysetting"] = 0; r["notifygacha"] = 0;
 			r["mail"] = u.mails.Count(m => !m.deleted && m.read == 0);
@@ -311,7 +339,7 @@ public sealed class GameServer
 			r["gachakind"] = GachaPrizes.Select(p => p[0]).ToArray();
 			r["gachaid"] = GachaPrizes.Select(p => p[1]).ToArray();
 			r["gachanum"] = GachaPrizes.Select(p => p[2]).ToArray();
-			r["updateappli"] = false; r["updateasset"] = false;
+			Updates(a, r);
 			return r;
 		case "APIGachaLot":
 			{
@@ -342,7 +370,7 @@ public sealed class GameServer
 			r["maidstate"] = u.maids.Select(m => m.exp >= RankExp(m) ? 1 : 0).ToArray(); // 0 not yet, 1 can rank up
 			r["maidropjewel"] = u.maids.Select(m => m.boost).ToArray();
 			r["maidroptimer"] = u.maids.Select(m => Rest(m.until)).ToArray();
-			r["updateappli"] = false; r["updateasset"] = false;
+			Updates(a, r);
 			return r;
 		}
 
@@ -356,7 +384,8 @@ public sealed class GameServer
 			return r;
 		case "APIMaidRankUP":
 			if (maid == null) return Reply(Etcetera);
-			// result 0 ranked up, 4 not enough coins.
+			// result 0 ranked up, 2 too little exp, 4 not enough coins.
+			if (maid.exp < RankExp(maid)) { r["result"] = 2; return r; }
 			if (u.coin < RankPrice(maid)) { r["result"] = 4; return r; }
 			u.coin -= RankPrice(maid); maid.rank++; maid.exp = 0;
 			r["result"] = 0; r["coin"] = u.coin; r["rank"] = maid.rank; r["exp"] = maid.exp; r["expnext"] = RankExp(maid); r["coinnext"] = RankPrice(maid);
@@ -412,13 +441,13 @@ public sealed class GameServer
 			r["itemdrop"] = u.items.Select(i => i.drop).ToArray();
 			r["itemboost"] = u.items.Select(i => i.boost).ToArray();
 			r["itemprice"] = u.items.Select(i => MakeNeed).ToArray();
-			r["itemstate"] = u.items.Select(i => State(i.until)).ToArray();
+			r["itemstate"] = u.items.Select(i => State(i)).ToArray();
 			r["itemtime"] = u.items.Select(i => Rest(i.until)).ToArray();
 			return r;
 		case "APIPrincessItemMake":
 			if (item == null) return Reply(Etcetera);
 			if (item.drop < MakeNeed || item.until != 0) { r["status"] = 3; return r; }
-			item.drop -= MakeNeed; item.until = Now() + MakeSeconds; item.boost = BoostPrice;
+			item.drop -= MakeNeed; item.until = Now() + ItemSeconds; item.boost = BoostPrice;
 			r["status"] = 0; r["jewel"] = u.jewel; r["drop"] = item.drop; r["boost"] = item.boost; r["time"] = Rest(item.until);
 			return r;
 		case "APIPrincessItemMakeBoost":
@@ -429,13 +458,17 @@ public sealed class GameServer
 			r["status"] = 2; r["jewel"] = u.jewel; r["item"] = item.num; r["boost"] = 0; r["time"] = 0L;
 			return r;
 		case "APIPrincessItemMakeComplete":
+			// status 2 finished (Made finishes a make whose time has passed), 0 not yet.
 			if (item == null) return Reply(Etcetera);
-			if (item.until == 0 || item.until > Now()) { r["status"] = 0; return r; }
-			item.until = 0; item.boost = 0; item.num++;
+			if (item.until != 0) { r["status"] = 0; return r; }
 			r["status"] = 2; r["item"] = item.num; r["boost"] = 0; r["time"] = 0L;
 			return r;
 		case "APIRouletteInfo":
 			{
+				// the trial event's roulette is a board of its own; every face cleared: the completion's bonus, then a new board.
+				Board board = u.shown = a.Int("extra") == 5 && Running() && eventmode == 5 ? u.trial : u.board;
+				bool complete = board.cleared.All(c => c);
+				if (complete) Give(u, 100, 5);
 				Currency(u, r);
 				u.roulettetoken = Token(8);
 				// twelve faces: ranks 1-3, numbers 1-4 (the built-in stages).
@@ -443,15 +476,16 @@ public sealed class GameServer
 				int[] numbers = Enumerable.Range(0, 12).Select(i => i / 3 + 1).ToArray();
 				r["token"] = u.roulettetoken; r["stage"] = 12; r["nextstage"] = 12;
 				r["stagerank"] = ranks; r["stagenumber"] = numbers; r["nextstagerank"] = ranks; r["nextstagenumber"] = numbers;
-				r["stageclear"] = new bool[12]; r["nextstageclear"] = new bool[12];
+				r["stageclear"] = board.cleared; r["nextstageclear"] = new bool[12];
 				r["stagetiara"] = new uint[12]; r["nextstagetiara"] = new uint[12];
-				r["retryprice"] = RetryPrice; r["eventmode"] = 0; r["eventtime"] = 0L;
-				r["complete"] = false; r["updateappli"] = false; r["updateasset"] = false; r["updatedate"] = false;
+				r["retryprice"] = RetryPrice; r["eventmode"] = Running() ? eventmode : 0; r["eventtime"] = Running() ? m_Start + eventend - Now() : 0L;
+				r["complete"] = complete; Updates(a, r); r["updatedate"] = u.loginday != Day();
 				r["compbonus"] = 1; r["compbonusid"] = new[] { 100 }; r["compbonusnum"] = new[] { 5 }; r["compbonushave"] = new[] { u.jewel };
 				r["prize"] = 1; r["prizeid"] = new[] { 120 }; r["prizenum"] = new[] { 300 };
-				r["priitemstate"] = u.items.Select(i => State(i.until)).ToArray();
-				r["priitemprice"] = u.items.Select(i => i.num).ToArray();
+				r["priitemstate"] = u.items.Select(i => State(i)).ToArray();
+				r["priitemprice"] = u.items.Select(i => MakeNeed).ToArray();
 				r["priitemtime"] = u.items.Select(i => Rest(i.until)).ToArray();
+				if (complete) board.cleared = new bool[12];
 				return r;
 			}
 		case "APIRouletteLot":
@@ -464,9 +498,13 @@ public sealed class GameServer
 					u.coin -= RetryPrice;
 					r["coinnum"] = u.coin;
 				}
-				int face = m_Random.Next(12);
+				// a face not cleared yet.
+				int[] open = Enumerable.Range(0, 12).Where(i => !u.shown.cleared[i]).ToArray();
+				if (open.Length == 0) open = Enumerable.Range(0, 12).ToArray();
+				int face = u.face = open[m_Random.Next(open.Length)];
+				u.played = u.shown;
 				r["stagerank"] = face % 3 + 1; r["stagenumber"] = face / 3 + 1;
-				r["hearttime"] = HeartTime(u); r["updatedate"] = false;
+				r["hearttime"] = HeartTime(u); r["updatedate"] = u.loginday != Day();
 				return r;
 			}
 		case "APIPuzzleStart":
@@ -505,6 +543,10 @@ public sealed class GameServer
 			{
 				Args s = a.Obj("score");
 				Spend(u, s);
+				// the event running counts the round (the trial's, a round on its own board).
+				bool counted = Running() && (eventmode != 5 || u.played == u.trial);
+				if (u.played != null) u.played.cleared[u.face] = true;
+				u.played = null;
 				int erase = s.Sum("erases"), fall = s.Sum("falls"), tiara = s.Sum("crowns");
 				int caught = s.Int("maid1drop") + s.Int("maid2drop") + s.Int("maid3drop") + s.Int("maid4drop");
 				int exp = erase + fall + tiara + caught, coin = exp * 10;
@@ -512,6 +554,7 @@ public sealed class GameServer
 				int before = u.level;
 				u.coin += coin; u.exp += exp; u.score += exp;
 				while (u.exp >= u.level * 100) { u.exp -= u.level * 100; u.level++; }
+				Event(u, counted, exp, r);
 				r["coin"] = u.coin; r["heart"] = u.heart; r["hearttime"] = HeartTime(u);
 				r["maid"] = 4; r["maidid"] = new[] { 1, 2, 3, 4 }; r["maidrop"] = u.maids.Select(m => m.maidrop).ToArray();
 				r["resultdeletepd"] = erase; r["resultcatchpd"] = caught; r["resultfallpd"] = fall; r["resulttiara"] = tiara;
@@ -519,17 +562,20 @@ public sealed class GameServer
 				r["level"] = u.level; r["levelup"] = before; r["exp"] = u.exp; r["expnext"] = u.level * 100;
 				r["scoretotal"] = u.score; r["scoreget"] = exp; r["scorerank"] = 1;
 				r["bonus"] = 0; r["bonuslevel"] = new int[0]; r["bonusitemid"] = new int[0]; r["bonusitemnum"] = new int[0];
-				r["eventkind"] = 0; r["eventstatus"] = 0; r["eventbefore"] = 0; r["eventafter"] = 0; r["eventend"] = 0;
-				r["eventpresent"] = 0; r["eventpresenttarget"] = new int[0]; r["eventpresentid"] = new int[0]; r["eventpresentnum"] = new int[0];
-				r["eventget"] = 0; r["eventgetid"] = new int[0]; r["eventgetnum"] = new int[0];
 				return r;
 			}
 		case "APIEventInfo":
-			// no event running.
-			r["eventstatus"] = 0; r["maidnow"] = 0; r["maidtarget"] = 0; r["maidprize"] = 0;
-			r["maidprizetarget"] = new int[0]; r["maidprizeid"] = new int[0]; r["maidprizecnt"] = new int[0];
-			r["witchnow"] = 0; r["witchtarget"] = 0; r["witchsuccess"] = 0; r["witchsuccessid"] = new int[0]; r["witchsuccesscnt"] = new int[0];
-			return r;
+			{
+				// status 0 no event, 1 running, 2 its target reached; a maid's event reads the maid fields, the witch's
+				// the witch fields.
+				int[][] prizes = Running() ? Prizes() : new int[0][];
+				r["eventstatus"] = !Running() ? 0 : u.points >= EventTarget ? 2 : 1;
+				r["maidnow"] = r["witchnow"] = u.points; r["maidtarget"] = r["witchtarget"] = EventTarget;
+				r["maidprize"] = r["witchsuccess"] = prizes.Length; r["maidprizetarget"] = prizes.Select(p => p[0]).ToArray();
+				r["maidprizeid"] = r["witchsuccessid"] = prizes.Select(p => p[1]).ToArray();
+				r["maidprizecnt"] = r["witchsuccesscnt"] = prizes.Select(p => p[2]).ToArray();
+				return r;
+			}
 		case "APITutorialSequence":
 			u.tutorial = a.Int("sequence");
 			return r;
@@ -558,7 +604,39 @@ public sealed class GameServer
 		return Encoding.UTF8.GetBytes(text);
 	}
 
-	static string Catalog()
+	// the contents' version: raised by the asset update, so the packages are fetched again.
+	string Contents { get { return Published(updateasset) ? "2" : "1"; } }
+	bool Published(long at) { return at >= 0 && Now() - m_Start >= at; }
+	bool Running() { return eventmode != 0 && Now() - m_Start < eventend; }
+	// the event's kind, as a round's result and the login give it: 1 a maid's, 2 the trial, 3 the witch's.
+	int Kind() { return eventmode <= 4 ? 1 : eventmode - 3; }
+	int[][] Prizes() { return eventmode == 6 ? WitchPrizes : eventmode == 5 ? new int[0][] : MaidPrizes; }
+
+	// a round's part in the event: its points (the round's exp) and the prizes they reach, given; eventstatus 1 when
+	// this round reached the target.
+	void Event(User u, bool counted, int exp, Dictionary<string, object> r)
+	{
+		int before = u.points;
+		int[][] prizes = counted ? Prizes() : new int[0][];
+		if (counted) u.points += exp;
+		int[][] got = prizes.Where(p => before < p[0] && u.points >= p[0]).ToArray();
+		foreach (int[] p in got) Give(u, p[1], p[2]);
+		r["eventkind"] = counted ? Kind() : 0; r["eventstatus"] = counted && before < EventTarget && u.points >= EventTarget ? 1 : 0;
+		r["eventbefore"] = before; r["eventafter"] = u.points; r["eventend"] = counted ? EventTarget : 0;
+		r["eventpresent"] = prizes.Length; r["eventpresenttarget"] = prizes.Select(p => p[0]).ToArray();
+		r["eventpresentid"] = prizes.Select(p => p[1]).ToArray(); r["eventpresentnum"] = prizes.Select(p => p[2]).ToArray();
+		r["eventget"] = got.Length; r["eventgetid"] = got.Select(p => p[1]).ToArray(); r["eventgetnum"] = got.Select(p => p[2]).ToArray();
+	}
+
+	// an app update once published; an asset update while the contents the client downloaded (the session's
+	// "downloaded", when known) are older than the catalog's.
+	void Updates(Args a, Dictionary<string, object> r)
+	{
+		r["updateappli"] = Published(updateappli);
+		r["updateasset"] = a.Str("downloaded") != string.Empty && a.Str("downloaded") != Contents;
+	}
+
+	string Catalog()
 	{
 		StringBuilder xml = new StringBuilder();
 		xml.Append("<?xml version=\"1.0\" encoding=\"utf-8\"?><catalog><versions><version name=\"v").Append(Contents).Append("\" code=\"").Append(Contents).Append("\"/></versions>");
@@ -580,9 +658,16 @@ public sealed class GameServer
 		u.heartfrom = u.heart >= HeartMax ? Now() : u.heartfrom + gained * HeartSeconds;
 	}
 
+	// a make whose time has passed is done.
+	static void Made(User u)
+	{
+		foreach (Item i in u.items) if (i.until != 0 && i.until <= Now()) { i.until = 0; i.boost = 0; i.num++; }
+	}
+
 	static int HeartTime(User u) { return u.heart >= HeartMax ? 0 : (int)(u.heartfrom + HeartSeconds - Now()); }
 	static long Rest(long until) { return until == 0 ? 0 : Math.Max(0, until - Now()); }
-	static int State(long until) { return until == 0 ? 0 : (until > Now() ? 2 : 3); }
+	// an item slot: 0 too few materials, 1 can make, 2 making.
+	static int State(Item i) { return i.until != 0 ? 2 : (i.drop >= MakeNeed ? 1 : 0); }
 	static int RankPrice(Maid m) { return m.rank * 1000; }
 	static int RankExp(Maid m) { return m.rank * 100; }
 

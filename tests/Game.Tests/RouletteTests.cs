@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -41,6 +42,60 @@ public class RouletteTests
 			var game = (GameScene.Argument)SceneService.argument["Game"];
 			Assert.Equal(lot.stagenumber, game.stage);
 			Assert.Equal((lot.stagenumber - 1) * 3 + lot.stagerank, game.room);
+		}
+	}
+
+	// A new day (the server's day here lasts a second): the roulette's info brings the date popup, its button logs in
+	// again (MyroomScene.ChangeAsyncRelogin) and Myroom shows the day's first login with the news.
+	[Fact]
+	public void ANewDayBringsTheDatePopupThenMyroomsLoginPopups()
+	{
+		using (PartsHost host = new PartsHost("Test"))
+		{
+			host.server.day = 1;
+			PartsHost.Login();
+			// the entry saved, as the title's entry saves it
+			var entry = NetworkService.GetParameter<NetworkService.ParamEntry>();
+			GlobalInstance.user.id = entry.userid;
+			GlobalInstance.user.pass = entry.password;
+			Thread.Sleep(1000);
+			PlayScene.ChangeSync(ExtraMode.None, () => PlayScene.Change(), null);
+			PopupItem date = PartsHost.Popup<PopupItem>("m_PopupItemDate");
+			PartsHost.Until(() => date.gameObject.activeSelf);
+			PartsHost.Press(date, 0);
+			PartsHost.Until(() => TransisionController.visible);
+			EngineHost.Send("TransisionController", "OnAnimeShown", null);
+			PartsHost.Until(() => MyroomScene.IsActive() && PartsHost.Popup<PopupItem>("m_PopupItemInfomation").gameObject.activeSelf);
+		}
+	}
+
+	// Every face cleared: after the last round the roulette's info says complete, and Play, entered as after a round,
+	// shows the completion's popup with its bonus.
+	[Fact]
+	public void ClearingEveryFaceCompletesTheRoulette()
+	{
+		using (new PartsHost("Test"))
+		{
+			PartsHost.Login();
+			// twelve rounds cleared, each on the face the roulette drew, as the Play and Game scenes send them
+			GameScore score = new GameScore();
+			score.Clear();
+			for (int i = 0; i < 12; i++)
+			{
+				NetworkService.APIRouletteInfo(ExtraMode.None);
+				PartsHost.Until(() => NetworkService.done);
+				NetworkService.APIRouletteLot(0, NetworkService.GetParameter<NetworkService.ParamRouletteInfo>().token);
+				PartsHost.Until(() => NetworkService.done);
+				NetworkService.APIPuzzleResult(score);
+				PartsHost.Until(() => NetworkService.done);
+			}
+			GameResult result = new GameResult();
+			result.Set(0, NetworkService.GetParameter<NetworkService.ParamPuzzleResult>());
+			PlayScene.ChangeSync(ExtraMode.None, () => PlayScene.Change(1, ExtraMode.None, result), null);
+			PartsHost.Until(() => PartsHost.Popup<PopupItem>("m_PopupItemRouletteComplete").gameObject.activeSelf);
+			var info = NetworkService.GetParameter<NetworkService.ParamRouletteInfo>();
+			Assert.True(info.complete);
+			Assert.Equal(info.compbonushave[0], GlobalInstance.currency.jewel);
 		}
 	}
 }
