@@ -28,7 +28,7 @@ public static class Player
 	// "Boot" scene, where Control brings up the overlays; the player is entered (once per --data, or anew when
 	// the server does not know the saved one) and logged in as the Title's user entry and login do; then the
 	// scene's own move starts: the ChangeAsync below (the transition's clip events then come by `send`), else
-	// the scene's Change() (GameScene.Change(): room 0, a stage drawn from PuzzleStage's built-in levels).
+	// the scene's Change() (GameScene.Change(): room 0, a stage drawn from the stage1 table).
 	static readonly System.Collections.Generic.Dictionary<string, Action> Entries = new System.Collections.Generic.Dictionary<string, Action>
 	{
 		{ "Myroom", () => MyroomScene.ChangeAsync(Control.instance, MyroomScene.Change, null) },
@@ -158,14 +158,14 @@ public static class Player
 		new[] { "Help/TutorialResource01", "SpriteResource", "0" }, new[] { "Help/TutorialResource02", "SpriteResource", "0" },
 	};
 
-	// Content/Builtin: name -> table type and the symbols the code reads (stage1-3 are left out: PuzzleStage
-	// falls back to its built-in levels; the tutorial's stage, stage1's item 100, has no fall-back, so its board
-	// does not load here).
+	// Content/Builtin: name -> table type and the symbols the code reads; stage1 and improper list the lines of
+	// their data files (stage2 and stage3 are left out: PuzzleStage falls back to its built-in levels).
 	static readonly object[][] Builtin =
 	{
 		new object[] { "sprite", "UnityEngine.Material" }, new object[] { "effect", "UnityEngine.Material" },
 		new object[] { "texts", "AssetResource" }, new object[] { "itemicon", "SpriteResource" },
 		new object[] { "lost", "PaletteResource" }, new object[] { "improper", "GlossaryResource" },
+		new object[] { "stage1", "AssetResource" },
 		new object[] { "princess", "SpriteResource", "form", "face", "dress" },
 		new object[] { "bomb", "SpriteResource", "0", "1", "2", "3", "4", "5", "6", "7", "8", "9", "10", "11", "12", "13", "14" },
 		new object[] { "tools", "SpriteResource", "0", "1", "2", "3", "4", "5", "6", "7", "8", "9", "10", "11" },
@@ -448,7 +448,8 @@ public static class Player
 	}
 
 	// A blank asset, or a table asset (m_Items of {symbol, value}) listing the given symbols with blank values
-	// (of the value field's type, or the given one).
+	// (of the value field's type, or the given one). A table shipped as a data file beside the game (<name>.txt)
+	// lists its lines instead, symbols "0", "1", ...: a word a line (improper), or a stage a line (stage1).
 	static object Table(string name, Type type, object[] entry, Type valueType = null)
 	{
 		if (type == null) return null;
@@ -457,18 +458,31 @@ public static class Player
 		table.name = name;
 		FieldInfo field = type.GetField("m_Items", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
 		Type itemType = field.FieldType.GetElementType();
-		Array items = Array.CreateInstance(itemType, entry.Length - 2);
-		for (int i = 2; i < entry.Length; i++)
+		string file = Path.Combine(AppContext.BaseDirectory, name + ".txt");
+		string[] lines = File.Exists(file) ? File.ReadAllLines(file) : null;
+		Array items = Array.CreateInstance(itemType, lines != null ? lines.Length : entry.Length - 2);
+		for (int i = 0; i < items.Length; i++)
 		{
 			object item = Activator.CreateInstance(itemType);
 			foreach (FieldInfo f in itemType.GetFields())
 			{
-				if (f.Name == "symbol") f.SetValue(item, entry[i]);
-				else if (typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)) f.SetValue(item, Resources.Load("Builtin/" + name + "/" + entry[i], valueType ?? f.FieldType));
+				if (f.Name == "symbol") f.SetValue(item, lines != null ? i.ToString() : entry[i + 2]);
+				else if (lines != null && f.FieldType == typeof(string)) f.SetValue(item, lines[i]);
+				else if (lines != null) f.SetValue(item, Stage(name + "/" + i, lines[i]));
+				else if (typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)) f.SetValue(item, Resources.Load("Builtin/" + name + "/" + entry[i + 2], valueType ?? f.FieldType));
 			}
-			items.SetValue(item, i - 2);
+			items.SetValue(item, i);
 		}
 		field.SetValue(table, items);
 		return table;
+	}
+
+	// A stage as PuzzleHexes.StageLoad reads it: its codes, eleven to a line of the board, separated by spaces or commas.
+	static StageDataResource Stage(string name, string codes)
+	{
+		StageDataResource stage = (StageDataResource)ScriptableObject.CreateInstance(typeof(StageDataResource));
+		stage.name = name;
+		SetMember(typeof(StageDataResource), stage, "m_Parameter", Array.ConvertAll(codes.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries), int.Parse));
+		return stage;
 	}
 }

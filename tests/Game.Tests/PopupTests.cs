@@ -110,15 +110,13 @@ public class PopupTests
 		}
 	}
 
-	// User entry: the name is corrected as typed (12 characters at most, no "@", no emoji), an empty or improper name
-	// keeps the button off, and a good one is sent by APIEntry.
+	// User entry: the name is corrected as typed (12 characters at most, no "@", no emoji), an empty name or one
+	// holding a word of the built-in improper list keeps the button off, and a good one is sent by APIEntry.
 	[Fact]
 	public void TheUserEntryNameRules()
 	{
 		using (new PartsHost("Test"))
 		{
-			var improper = new GlossaryResource.Items { symbol = "0", text = "baka" };
-			typeof(GlossaryResource).GetField("m_Items", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ContentService.improper, new[] { improper });
 			var entry = PartsHost.Popup<PopupItem>("m_PopupItemEntry");
 			var error = PartsHost.Part<LabelText2D>(entry, "Text (2)");
 			var input = PartsHost.Part<TextInput2D>(entry, "Input");
@@ -140,7 +138,7 @@ public class PopupTests
 			input.formChanged(input);
 			Assert.True(buttons[0].disable);
 
-			input.input = "mybaka";
+			input.input = "bigshit";
 			input.formChanged(input);
 			Assert.True(buttons[0].disable);
 			Assert.True(error.gameObject.activeSelf);
