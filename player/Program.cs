@@ -343,7 +343,7 @@ public static class Player
 
 	static string s_Shown;
 
-	// Prints what is on screen when it changes: the active scene, the popups shown and the music playing.
+	// Prints what is on screen when it changes: the active scene, the popups shown with their texts and the music playing.
 	static void Report()
 	{
 		string shown = "scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
@@ -351,7 +351,14 @@ public static class Player
 		for (int i = 0; popups != null && i < popups.transform.childCount; i++)
 		{
 			GameObject popup = popups.transform.GetChild(i).gameObject;
-			if (popup.activeSelf && popup.name.StartsWith("m_PopupItem")) shown += ", popup " + popup.name;
+			if (!popup.activeSelf || !popup.name.StartsWith("m_PopupItem")) continue;
+			shown += ", popup " + popup.name;
+			// the texts it shows (most are blank: the built-in text table is)
+			foreach (TextMesh text in popup.GetComponentsInChildren<TextMesh>())
+			{
+				string shows = (text.text ?? "").Trim();
+				if (shows != "") shown += " \"" + shows.Replace("\n", " / ") + "\"";
+			}
 		}
 		GameObject audio = EngineHost.Find("Control/Audio");
 		for (int i = 0; audio != null && i < audio.transform.childCount; i++)
