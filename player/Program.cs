@@ -92,8 +92,8 @@ public static class Player
 		new[] { "PopupController", "m_PopupItemOK", "close" },
 		new[] { "PopupController", "m_PopupItemEntry", "Text (2)", "LabelText2D" },
 		new[] { "PopupController", "m_PopupItemEntry", "Input", "TextInput2D", "UnityEngine.BoxCollider" },
-		new[] { "PopupController", "m_PopupItemBackupRestore", "ID/Input", "TextInput2D" },
-		new[] { "PopupController", "m_PopupItemBackupRestore", "Password/Input", "TextInput2D" },
+		new[] { "PopupController", "m_PopupItemBackupRestore", "ID/Input", "TextInput2D", "UnityEngine.BoxCollider" },
+		new[] { "PopupController", "m_PopupItemBackupRestore", "Password/Input", "TextInput2D", "UnityEngine.BoxCollider" },
 		new[] { "PopupController", "m_PopupItemBackupRestore", "ScrollArea", "ScrollArea" },
 		new[] { "PopupController", "m_PopupItemBackupStore", "id", "LabelText2D" },
 		new[] { "PopupController", "m_PopupItemBackupStore", "pw", "LabelText2D" },
@@ -137,7 +137,8 @@ public static class Player
 		new[] { "PopupController/m_PopupItemPrincessChange/m_Products", "m_Item", "ButtonSprite2D", "UnityEngine.BoxCollider", "PriformItem" },
 	};
 	// Inspector values: path, field, value. The gacha board's column and row counts (GachaScene indexes its 16
-	// panels); the code hides a grid's item prefab before it copies it, the grid shows the copies (m_ItemActivate).
+	// panels); the code hides a grid's item prefab before it copies it, the grid shows the copies (m_ItemActivate);
+	// the restore popup's rows, ID above Password (each field's tap opens its own keyboard).
 	static readonly object[][] Values =
 	{
 		new object[] { "GachaScene/m_Items", "m_Column", 4 }, new object[] { "GachaScene/m_Items", "m_Row", 4 },
@@ -146,6 +147,8 @@ public static class Player
 		new object[] { "PopupController/m_PopupItemJemBuy/m_Products", "m_ItemActivate", true },
 		new object[] { "PopupController/m_PopupItemJemTrade/m_Products", "m_ItemActivate", true },
 		new object[] { "PopupController/m_PopupItemPrincessChange/m_Products", "m_ItemActivate", true },
+		new object[] { "PopupController/m_PopupItemBackupRestore/ID", "localPosition", new Vector3(0, 100, 0) },
+		new object[] { "PopupController/m_PopupItemBackupRestore/Password", "localPosition", new Vector3(0, -100, 0) },
 	};
 
 	// Tables the code loads from Resources by path: path, table type, the symbols it indexes (each a blank asset).
@@ -402,7 +405,10 @@ public static class Player
 		camera.tag = "MainCamera";
 		camera.AddComponent<Camera>().orthographic = true;
 		Type viewport = Type("Viewport");
-		if (viewport != null) camera.AddComponent(viewport);
+		Component fit = viewport != null ? camera.AddComponent(viewport) : null;
+		// the game's design screen, 1080 by 1920, a unit a pixel: the places that the scene data gives are in its units
+		SetMember(viewport, fit, "m_Width", new Range(1080, 1080));
+		SetMember(viewport, fit, "m_Height", new Range(1920, 1920));
 
 		GameObject content = Child(control, "Content");
 		GameObject builtin = Child(content, "Builtin");

@@ -110,7 +110,8 @@ namespace UnityEngine
 		}
 
 		// An inspector value of one wired part, named by its path: the field holds it instead of its default (the
-		// column and row counts of a grid whose cells the code indexes).
+		// column and row counts of a grid whose cells the code indexes), or an engine component's property (the
+		// Transform's localPosition).
 		public static void SetValue(string path, string field, object value)
 		{
 			s_Values["/" + path + "." + field] = value;
@@ -648,6 +649,20 @@ namespace UnityEngine
 				roots.Add(go);
 			}
 			if (s_Boot != null) roots.InsertRange(0, s_Boot.Where(g => g != null));
+			// An engine part's inspector value, by the part's path: a property of one of its engine components (the
+			// Transform's localPosition).
+			foreach (GameObject g in roots.SelectMany(r => Subtree(r, false)))
+			{
+				string at = "/" + PathOf(g) + ".";
+				foreach (Component c in g.m_Components.Where(c => c.GetType().Assembly == typeof(Object).Assembly))
+				{
+					foreach (PropertyInfo p in c.GetType().GetProperties())
+					{
+						object value;
+						if (p.CanWrite && s_Values.TryGetValue(at + p.Name, out value)) p.SetValue(c, value);
+					}
+				}
+			}
 			List<MonoBehaviour> wake = new List<MonoBehaviour>();
 			foreach (GameObject go in roots)
 			{

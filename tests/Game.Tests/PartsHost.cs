@@ -15,6 +15,8 @@ public sealed class PartsHost : IDisposable
 	public PartsHost(string scene)
 	{
 		server = GameServer.Start(0);
+		// StorageService keeps the first folders it is given (a device's never change): forget them for this one
+		typeof(StorageService).GetField("_doc", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		Player.Host(scene, Path.Combine(Path.GetTempPath(), "parts-tests-" + Guid.NewGuid().ToString("N")), server.url);
 		EngineHost.Frames(5);
 	}

@@ -153,6 +153,52 @@ public class PopupTests
 		}
 	}
 
+	// Account restore: the code and password that the settings' backup shows, typed into the restore popup's ID and
+	// Password fields (a tap on each opens its keyboard), restore that account; a wrong password is refused.
+	[Fact]
+	public void ABackupCodeTypedIntoTheRestorePopupRestoresTheAccount()
+	{
+		using (new PartsHost("Test"))
+		{
+			PartsHost.Login();
+			string id = NetworkService.Hint("ID");
+			var store = PartsHost.Popup<PopupItem>("m_PopupItemBackupStore");
+			var restore = PartsHost.Popup<PopupItem>("m_PopupItemBackupRestore");
+			var ok = PartsHost.Popup<PopupItem>("m_PopupItemOK");
+			PopupController.ShowBackupStore();
+			PartsHost.Until(() => store.gameObject.activeSelf);
+			string code = PartsHost.Part<LabelText2D>(store, "id").text, pass = PartsHost.Part<LabelText2D>(store, "pw").text;
+			bool restored = false;
+
+			PopupController.ShowBackupRestore(() => restored = true);
+			EngineHost.Frames(2);
+			TapAndType(restore, "ID/Input", code);
+			TapAndType(restore, "Password/Input", "0");
+			PartsHost.Press(restore, 0);
+			PartsHost.Until(() => ok.gameObject.activeSelf);
+			PartsHost.Press(ok, 0);
+			Assert.True(restore.gameObject.activeSelf);
+			Assert.False(restored);
+
+			TapAndType(restore, "Password/Input", pass);
+			PartsHost.Press(restore, 0);
+			PartsHost.Until(() => restored);
+			Assert.Equal(id, GlobalInstance.user.id);
+		}
+	}
+
+	// A tap on the text field where the camera shows it, then the text typed on the keyboard that opened.
+	static void TapAndType(PopupItem popup, string field, string text)
+	{
+		Vector3 at = Camera.main.WorldToScreenPoint(PartsHost.Part<TextInput2D>(popup, field).transform.position);
+		EngineHost.Touch(at.x, at.y, true);
+		EngineHost.Frames(3);
+		EngineHost.Touch(at.x, at.y, false);
+		EngineHost.Frames(1);
+		Assert.True(EngineHost.TypeText(text));
+		EngineHost.Frames(1);
+	}
+
 	// A mail with an attachment: reading it receives the jewels once; delete removes it and closes.
 	[Fact]
 	public void AMailReadWithAnAttachmentGivesItAndIsDeleted()
