@@ -32,6 +32,8 @@ public static partial class NetworkService
 	private static Dictionary<Type, object> m_Parameters = new Dictionary<Type, object>();
 	private static Dictionary<string, string> m_Hints = new Dictionary<string, string>();
 	private static Dictionary<string, string> m_URLs = new Dictionary<string, string>();
+	// the URL list kept across starts: the Title asks for it only while the terms are not yet accepted.
+	private static SaveData m_URLSave;
 	private static Request m_Last = null;
 	private static List<Request> m_Waiting = new List<Request>();
 
@@ -65,6 +67,12 @@ public static partial class NetworkService
 		m_Parameters.Clear();
 		m_Hints.Clear();
 		m_URLs.Clear();
+		m_URLSave = new SaveData("urls");
+		m_URLSave.Load();
+		foreach (string key in new string[] { "license", "help", "credit" })
+		{
+			m_URLs[key] = m_URLSave.GetString(key, string.Empty);
+		}
 		m_Last = null;
 		m_Waiting.Clear();
 		m_BusyMode = BusyMode.Auto;
@@ -126,8 +134,9 @@ public static partial class NetworkService
 		{
 			foreach (string key in new string[] { "license", "help", "credit" })
 			{
-				if (json[key]) m_URLs[key] = json[key].stringValue;
+				if (json[key]) m_URLSave.SetString(key, m_URLs[key] = json[key].stringValue);
 			}
+			m_URLSave.Save();
 		});
 	}
 
