@@ -6,6 +6,7 @@ public static partial class NetworkService
 	#region Dialog
 	//========================================================================
 	// ダイアログ: 今のポップアップはUNDOに積み、閉じた後に戻す. コールバックは閉じた後.
+	// 今のポップアップがOK (確認) なら、ダイアログはそれを置き換える: 同じOKのポップアップには戻らない.
 	//========================================================================
 	public static void OpenFailed() { Open("NET_FAILED", null); }
 	public static void OpenFailed(UnityAction close) { Open("NET_FAILED", close); }
@@ -22,13 +23,13 @@ public static partial class NetworkService
 
 	private static void Open(string text, UnityAction close)
 	{
-		PopupController.UndoPoint();
+		if (!PopupController.visibleOK) PopupController.UndoPoint();
 		PopupController.ShowOK(ContentService.Utility.Text("NET_CAPTION"), ContentService.Utility.Text(text), () => { Later(close); });
 	}
 
 	private static void Open(string text, UnityAction yes, UnityAction no)
 	{
-		PopupController.UndoPoint();
+		if (!PopupController.visibleOK) PopupController.UndoPoint();
 		// OK does not close the dialog by itself; cancel closes it after its callback.
 		PopupController.ShowOK(ContentService.Utility.Text("NET_CAPTION"), ContentService.Utility.Text(text),
 			() => { PopupController.Hide(); Later(yes); }, () => { Later(no); });

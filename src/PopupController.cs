@@ -96,6 +96,13 @@ public class PopupController : BaseBehaviour
     }
   }
 
+  //! OKのポップアップが出ている (NetworkServiceのダイアログはそれを置き換える).
+  public static bool visibleOK {
+    get {
+      return (current != null && current == instance.m_PopupItemOK);
+    }
+  }
+
   private static PopupItem current {
     get {
       return _current;
