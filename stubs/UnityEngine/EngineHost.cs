@@ -710,6 +710,14 @@ namespace UnityEngine
 			{
 				object value;
 				if (at != null && Serialized(f) && s_Values.TryGetValue(at + f.Name, out value)) { f.SetValue(owner, value); continue; }
+				// An [ExecuteInEditMode] part woke in the editor too, and the scene keeps the hidden components that its
+				// Awake put on its object ([SerializeField, HideInInspector]: a label's TextMesh), before any wake-up here.
+				if (at != null && ownerType.IsDefined(typeof(ExecuteInEditMode), false) && f.IsDefined(typeof(HideInInspector), true)
+					&& f.IsDefined(typeof(SerializeField), true) && typeof(Component).IsAssignableFrom(f.FieldType) && f.GetValue(owner) == null)
+				{
+					f.SetValue(owner, host.gameObject.GetComponent(f.FieldType) ?? AddComponent(host.gameObject, f.FieldType, false));
+					continue;
+				}
 				if (!Serialized(f) || f.GetValue(owner) != null) continue;
 				Type ft = f.FieldType;
 				if (ft == typeof(string))
