@@ -28,7 +28,7 @@ public static class Player
 	// "Boot" scene, where Control brings up the overlays; the player is entered (once per --data, or anew when
 	// the server does not know the saved one) and logged in as the Title's user entry and login do; then the
 	// scene's own move starts: the ChangeAsync below (the transition's clip events then come by `send`), else
-	// the scene's Change() (GameScene.Change(): room 0, a stage drawn from PuzzleStage's built-in levels).
+	// the scene's Change() (GameScene.Change(): room 0, a stage drawn from the stage1 table).
 	static readonly System.Collections.Generic.Dictionary<string, Action> Entries = new System.Collections.Generic.Dictionary<string, Action>
 	{
 		{ "Myroom", () => MyroomScene.ChangeAsync(Control.instance, MyroomScene.Change, null) },
@@ -92,8 +92,8 @@ public static class Player
 		new[] { "PopupController", "m_PopupItemOK", "close" },
 		new[] { "PopupController", "m_PopupItemEntry", "Text (2)", "LabelText2D" },
 		new[] { "PopupController", "m_PopupItemEntry", "Input", "TextInput2D", "UnityEngine.BoxCollider" },
-		new[] { "PopupController", "m_PopupItemBackupRestore", "ID/Input", "TextInput2D" },
-		new[] { "PopupController", "m_PopupItemBackupRestore", "Password/Input", "TextInput2D" },
+		new[] { "PopupController", "m_PopupItemBackupRestore", "ID/Input", "TextInput2D", "UnityEngine.BoxCollider" },
+		new[] { "PopupController", "m_PopupItemBackupRestore", "Password/Input", "TextInput2D", "UnityEngine.BoxCollider" },
 		new[] { "PopupController", "m_PopupItemBackupRestore", "ScrollArea", "ScrollArea" },
 		new[] { "PopupController", "m_PopupItemBackupStore", "id", "LabelText2D" },
 		new[] { "PopupController", "m_PopupItemBackupStore", "pw", "LabelText2D" },
@@ -138,7 +138,8 @@ public static class Player
 		new[] { "PopupController/m_PopupItemPrincessChange/m_Products", "m_Item", "ButtonSprite2D", "UnityEngine.BoxCollider", "PriformItem" },
 	};
 	// Inspector values: path, field, value. The gacha board's column and row counts (GachaScene indexes its 16
-	// panels); the code hides a grid's item prefab before it copies it, the grid shows the copies (m_ItemActivate).
+	// panels); the code hides a grid's item prefab before it copies it, the grid shows the copies (m_ItemActivate);
+	// the restore popup's rows, ID above Password (each field's tap opens its own keyboard).
 	static readonly object[][] Values =
 	{
 		new object[] { "GachaScene/m_Items", "m_Column", 4 }, new object[] { "GachaScene/m_Items", "m_Row", 4 },
@@ -147,6 +148,8 @@ public static class Player
 		new object[] { "PopupController/m_PopupItemJemBuy/m_Products", "m_ItemActivate", true },
 		new object[] { "PopupController/m_PopupItemJemTrade/m_Products", "m_ItemActivate", true },
 		new object[] { "PopupController/m_PopupItemPrincessChange/m_Products", "m_ItemActivate", true },
+		new object[] { "PopupController/m_PopupItemBackupRestore/ID", "localPosition", new Vector3(0, 100, 0) },
+		new object[] { "PopupController/m_PopupItemBackupRestore/Password", "localPosition", new Vector3(0, -100, 0) },
 	};
 
 	// Tables the code loads from Resources by path: path, table type, the symbols it indexes (each a blank asset).
@@ -159,14 +162,14 @@ public static class Player
 		new[] { "Help/TutorialResource01", "SpriteResource", "0" }, new[] { "Help/TutorialResource02", "SpriteResource", "0" },
 	};
 
-	// Content/Builtin: name -> table type and the symbols the code reads (stage1-3 are left out: PuzzleStage
-	// falls back to its built-in levels; the tutorial's stage, stage1's item 100, has no fall-back, so its board
-	// does not load here).
+	// Content/Builtin: name -> table type and the symbols the code reads; stage1 and improper list the lines of
+	// their data files (stage2 and stage3 are left out: PuzzleStage falls back to its built-in levels).
 	static readonly object[][] Builtin =
 	{
 		new object[] { "sprite", "UnityEngine.Material" }, new object[] { "effect", "UnityEngine.Material" },
 		new object[] { "texts", "AssetResource" }, new object[] { "itemicon", "SpriteResource" },
 		new object[] { "lost", "PaletteResource" }, new object[] { "improper", "GlossaryResource" },
+		new object[] { "stage1", "AssetResource" },
 		new object[] { "princess", "SpriteResource", "form", "face", "dress" },
 		new object[] { "bomb", "SpriteResource", "0", "1", "2", "3", "4", "5", "6", "7", "8", "9", "10", "11", "12", "13", "14" },
 		new object[] { "tools", "SpriteResource", "0", "1", "2", "3", "4", "5", "6", "7", "8", "9", "10", "11" },
@@ -344,7 +347,7 @@ public static class Player
 
 	static string s_Shown;
 
-	// Prints what is on screen when it changes: the active scene, the popups shown and the music playing.
+	// Prints what is on screen when it changes: the active scene, the popups shown with their texts and the music playing.
 	static void Report()
 	{
 		string shown = "scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
@@ -352,7 +355,14 @@ public static class Player
 		for (int i = 0; popups != null && i < popups.transform.childCount; i++)
 		{
 			GameObject popup = popups.transform.GetChild(i).gameObject;
-			if (popup.activeSelf && popup.name.StartsWith("m_PopupItem")) shown += ", popup " + popup.name;
+			if (!popup.activeSelf || !popup.name.StartsWith("m_PopupItem")) continue;
+			shown += ", popup " + popup.name;
+			// the texts it shows (most are blank: the built-in text table is)
+			foreach (TextMesh text in popup.GetComponentsInChildren<TextMesh>())
+			{
+				string shows = (text.text ?? "").Trim();
+				if (shows != "") shown += " \"" + shows.Replace("\n", " / ") + "\"";
+			}
 		}
 		GameObject audio = EngineHost.Find("Control/Audio");
 		for (int i = 0; audio != null && i < audio.transform.childCount; i++)
@@ -396,7 +406,10 @@ public static class Player
 		camera.tag = "MainCamera";
 		camera.AddComponent<Camera>().orthographic = true;
 		Type viewport = Type("Viewport");
-		if (viewport != null) camera.AddComponent(viewport);
+		Component fit = viewport != null ? camera.AddComponent(viewport) : null;
+		// the game's design screen, 1080 by 1920, a unit a pixel: the places that the scene data gives are in its units
+		SetMember(viewport, fit, "m_Width", new Range(1080, 1080));
+		SetMember(viewport, fit, "m_Height", new Range(1920, 1920));
 
 		GameObject content = Child(control, "Content");
 		GameObject builtin = Child(content, "Builtin");
@@ -449,7 +462,8 @@ public static class Player
 	}
 
 	// A blank asset, or a table asset (m_Items of {symbol, value}) listing the given symbols with blank values
-	// (of the value field's type, or the given one).
+	// (of the value field's type, or the given one). A table shipped as a data file beside the game (<name>.txt)
+	// lists its lines instead, symbols "0", "1", ...: a word a line (improper), or a stage a line (stage1).
 	static object Table(string name, Type type, object[] entry, Type valueType = null)
 	{
 		if (type == null) return null;
@@ -458,18 +472,31 @@ public static class Player
 		table.name = name;
 		FieldInfo field = type.GetField("m_Items", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
 		Type itemType = field.FieldType.GetElementType();
-		Array items = Array.CreateInstance(itemType, entry.Length - 2);
-		for (int i = 2; i < entry.Length; i++)
+		string file = Path.Combine(AppContext.BaseDirectory, name + ".txt");
+		string[] lines = File.Exists(file) ? File.ReadAllLines(file) : null;
+		Array items = Array.CreateInstance(itemType, lines != null ? lines.Length : entry.Length - 2);
+		for (int i = 0; i < items.Length; i++)
 		{
 			object item = Activator.CreateInstance(itemType);
 			foreach (FieldInfo f in itemType.GetFields())
 			{
-				if (f.Name == "symbol") f.SetValue(item, entry[i]);
-				else if (typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)) f.SetValue(item, Resources.Load("Builtin/" + name + "/" + entry[i], valueType ?? f.FieldType));
+				if (f.Name == "symbol") f.SetValue(item, lines != null ? i.ToString() : entry[i + 2]);
+				else if (lines != null && f.FieldType == typeof(string)) f.SetValue(item, lines[i]);
+				else if (lines != null) f.SetValue(item, Stage(name + "/" + i, lines[i]));
+				else if (typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)) f.SetValue(item, Resources.Load("Builtin/" + name + "/" + entry[i + 2], valueType ?? f.FieldType));
 			}
-			items.SetValue(item, i - 2);
+			items.SetValue(item, i);
 		}
 		field.SetValue(table, items);
 		return table;
+	}
+
+	// A stage as PuzzleHexes.StageLoad reads it: its codes, eleven to a line of the board, separated by spaces or commas.
+	static StageDataResource Stage(string name, string codes)
+	{
+		StageDataResource stage = (StageDataResource)ScriptableObject.CreateInstance(typeof(StageDataResource));
+		stage.name = name;
+		SetMember(typeof(StageDataResource), stage, "m_Parameter", Array.ConvertAll(codes.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries), int.Parse));
+		return stage;
 	}
 }

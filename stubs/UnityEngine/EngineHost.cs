@@ -110,7 +110,8 @@ namespace UnityEngine
 		}
 
 		// An inspector value of one wired part, named by its path: the field holds it instead of its default (the
-		// column and row counts of a grid whose cells the code indexes).
+		// column and row counts of a grid whose cells the code indexes), or an engine component's property (the
+		// Transform's localPosition).
 		public static void SetValue(string path, string field, object value)
 		{
 			s_Values["/" + path + "." + field] = value;
@@ -648,6 +649,20 @@ namespace UnityEngine
 				roots.Add(go);
 			}
 			if (s_Boot != null) roots.InsertRange(0, s_Boot.Where(g => g != null));
+			// An engine part's inspector value, by the part's path: a property of one of its engine components (the
+			// Transform's localPosition).
+			foreach (GameObject g in roots.SelectMany(r => Subtree(r, false)))
+			{
+				string at = "/" + PathOf(g) + ".";
+				foreach (Component c in g.m_Components.Where(c => c.GetType().Assembly == typeof(Object).Assembly))
+				{
+					foreach (PropertyInfo p in c.GetType().GetProperties())
+					{
+						object value;
+						if (p.CanWrite && s_Values.TryGetValue(at + p.Name, out value)) p.SetValue(c, value);
+					}
+				}
+			}
 			List<MonoBehaviour> wake = new List<MonoBehaviour>();
 			foreach (GameObject go in roots)
 			{
@@ -695,6 +710,14 @@ namespace UnityEngine
 			{
 				object value;
 				if (at != null && Serialized(f) && s_Values.TryGetValue(at + f.Name, out value)) { f.SetValue(owner, value); continue; }
+				// An [ExecuteInEditMode] part woke in the editor too, and the scene keeps the hidden components that its
+				// Awake put on its object ([SerializeField, HideInInspector]: a label's TextMesh), before any wake-up here.
+				if (at != null && ownerType.IsDefined(typeof(ExecuteInEditMode), false) && f.IsDefined(typeof(HideInInspector), true)
+					&& f.IsDefined(typeof(SerializeField), true) && typeof(Component).IsAssignableFrom(f.FieldType) && f.GetValue(owner) == null)
+				{
+					f.SetValue(owner, host.gameObject.GetComponent(f.FieldType) ?? AddComponent(host.gameObject, f.FieldType, false));
+					continue;
+				}
 				if (!Serialized(f) || f.GetValue(owner) != null) continue;
 				Type ft = f.FieldType;
 				if (ft == typeof(string))
