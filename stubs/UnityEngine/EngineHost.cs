@@ -110,7 +110,8 @@ namespace UnityEngine
 		}
 
 		// An inspector value of one wired part, named by its path: the field holds it instead of its default (the
-		// column and row counts of a grid whose cells the code indexes).
+		// column and row counts of a grid whose cells the code indexes); a member of the engine's own parts of that
+		// object (its layer, its Transform's localPosition, a collider's size) is set the same way.
 		public static void SetValue(string path, string field, object value)
 		{
 			s_Values["/" + path + "." + field] = value;
@@ -685,8 +686,8 @@ namespace UnityEngine
 		// Fills the null wired fields of a scene-made part as the scene data would: a Component (or GameObject)
 		// field gets a blank child named after the field holding that component, recursively (a type is not made
 		// again below itself); arrays and lists get the host's count of parts (else none); strings and
-		// serializable plain classes are made non-null as Unity's serializer does (their parts hang under the
-		// component that holds them).
+		// serializable plain classes are made non-null as Unity's serializer does (their parts hang under an object
+		// named after the field, below the component that holds them).
 		static void Wire(object owner, HashSet<Type> above, Component host)
 		{
 			Type ownerType = owner.GetType();
@@ -791,8 +792,9 @@ namespace UnityEngine
 				}
 				if (parts != null)
 				{
-					foreach (KeyValuePair<string, Type[]> part in parts) AddPart(child, part.Key, part.Value, above);
+					foreach (KeyValuePair<string, Type[]> part in parts) AddPart(child, part.Key, part.Value, new HashSet<Type>(above.Concat(types)));
 				}
+				Place(child);
 				if (type == typeof(GameObject)) return child;
 				return made;
 			}
@@ -801,7 +803,13 @@ namespace UnityEngine
 			{
 				object plain = Activator.CreateInstance(type, true);
 				HashSet<Type> below = new HashSet<Type>(above) { type };
-				Wire(plain, below, host);
+				if (host == null) { Wire(plain, below, null); return plain; }
+				// An object left empty is dropped.
+				GameObject holder = new GameObject(name);
+				holder.transform.SetParent(host.transform, false);
+				Wire(plain, below, holder.transform);
+				if (holder.transform.childCount == 0) DestroyNow(holder);
+				else Place(holder);
 				return plain;
 			}
 			return null;
@@ -827,6 +835,20 @@ namespace UnityEngine
 				if (at.gameObject.GetComponent(type) != null) continue;
 				Component c = AddComponent(at.gameObject, type, false);
 				if (c != null) Wire(c, new HashSet<Type>(above) { type }, c);
+			}
+			Place(at.gameObject);
+		}
+
+		// The host's values for the engine's own parts of a made object: a property of the GameObject, its Transform
+		// or another engine component (the layer, localPosition, a collider's size or radius).
+		static void Place(GameObject go)
+		{
+			string at = "/" + PathOf(go) + ".";
+			foreach (KeyValuePair<string, object> value in s_Values.Where(v => v.Key.StartsWith(at)))
+			{
+				string member = value.Key.Substring(at.Length);
+				object target = new object[] { go }.Concat(go.m_Components).FirstOrDefault(o => o.GetType().Assembly == typeof(Object).Assembly && o.GetType().GetProperty(member) != null);
+				if (target != null) target.GetType().GetProperty(member).SetValue(target, value.Value);
 			}
 		}
 
