@@ -81,12 +81,21 @@ public static class Player
 		new object[] { "PaletteResource", "m_Items", 13 },
 		new object[] { "PlayScene", "m_RouletteTexture1", 2 }, new object[] { "PlayScene", "m_RouletteTexture2", 2 },
 		new object[] { "PlayScene", "m_RouletteTexture3", 2 }, new object[] { "PlayScene", "m_RouletteDrops", 12 },
-		new object[] { "PlayScene", "m_EventIcons", 7 },
+		new object[] { "PlayScene", "m_EventIcons", 7 }, new object[] { "PopupItemResult", "m_ResultGetTiara", 3 },
 	};
 
-	// Parts the code reaches by name or path below a wired part: owner type, field, path, the components.
+	// Parts the code reaches by name or path below a wired part (an empty path: the part itself): owner type, field,
+	// path, the components. The board's bounds (PuzzleBounds under the puzzle), a maid's trigger that a tap picks
+	// (PuzzleMaids.MaidTrigger), the Animators of the drop animations whose play the code reads or starts, the
+	// ScaleDirector that shows a crown won (PuzzleCrown.Show).
 	static readonly string[][] Parts =
 	{
+		new[] { "GameScene", "m_Puzzle", "PuzzleBounds", "PuzzleBounds" },
+		new[] { "PuzzleMaids+MaidData", "trigger", "", "UnityEngine.BoxCollider" },
+		new[] { "DropAnimation", "rock", "", "UnityEngine.Animator" }, new[] { "DropAnimation", "bomb01", "", "UnityEngine.Animator" },
+		new[] { "DropAnimation", "light01", "", "UnityEngine.Animator" }, new[] { "DropAnimation", "light02", "", "UnityEngine.Animator" },
+		new[] { "DropAnimation", "fire01", "", "UnityEngine.Animator" }, new[] { "DropAnimation", "fire02", "", "UnityEngine.Animator" },
+		new[] { "DropAnimation", "bumper", "", "UnityEngine.Animator" }, new[] { "PuzzleCrown", "m_Tiara", "", "ScaleDirector" },
 		new[] { "PopupController", "m_PopupItemOK", "title", "LabelText2D" },
 		new[] { "PopupController", "m_PopupItemOK", "text", "LabelText2D" },
 		new[] { "PopupController", "m_PopupItemOK", "close" },
@@ -113,10 +122,14 @@ public static class Player
 		new[] { "GamePuzzle", "m_LabelGameStart", "start", "AnimationHandling" },
 	};
 
-	// Wired parts the code finds by another name than their field's: owner type, field, name.
+	// Wired parts the code finds by another name than their field's: owner type, field, name. The board's walls,
+	// ceiling and floor and the maids' baskets, told apart by name (DropBehaviour.PhysicsSphereCast).
 	static readonly string[][] Names =
 	{
 		new[] { "DropBehaviour", "image", "sprite" },
+		new[] { "PuzzleBounds", "m_Left", "left" }, new[] { "PuzzleBounds", "m_Right", "right" },
+		new[] { "PuzzleBounds", "m_Top", "up" }, new[] { "PuzzleBounds", "m_Bottom", "down" },
+		new[] { "PuzzleMaids+MaidData", "kago1", "rebound" },
 	};
 
 	// Wired prefabs: owner type, field, the components the prefab's object holds.
@@ -135,6 +148,8 @@ public static class Player
 		new[] { "PopupController/m_PopupItemJemBuy/m_Products", "m_Item", "ButtonSprite2D", "UnityEngine.BoxCollider", "JemBuyItem" },
 		new[] { "PopupController/m_PopupItemJemTrade/m_Products", "m_Item", "ButtonSprite2D", "UnityEngine.BoxCollider", "JemTradeItem" },
 		new[] { "PopupController/m_PopupItemPrincessChange/m_Products", "m_Item", "ButtonSprite2D", "UnityEngine.BoxCollider", "PriformItem" },
+		new[] { "PopupController/m_PopupItemResult/m_Score", "m_Item", "PopupItemResultGain" },
+		new[] { "PopupController/m_PopupItemResult/m_Result", "m_Item", "PopupItemResultGain" },
 	};
 	// Inspector values: path, field, value. The gacha board's column and row counts (GachaScene indexes its 16
 	// panels); the code hides a grid's item prefab before it copies it, the grid shows the copies (m_ItemActivate).
@@ -146,6 +161,54 @@ public static class Player
 		new object[] { "PopupController/m_PopupItemJemBuy/m_Products", "m_ItemActivate", true },
 		new object[] { "PopupController/m_PopupItemJemTrade/m_Products", "m_ItemActivate", true },
 		new object[] { "PopupController/m_PopupItemPrincessChange/m_Products", "m_ItemActivate", true },
+		// The result's four score lines and two gains (PopupItemResult reads elements 0-3 and 0-1).
+		new object[] { "PopupController/m_PopupItemResult/m_Score", "m_Column", 1 }, new object[] { "PopupController/m_PopupItemResult/m_Score", "m_Row", 4 },
+		new object[] { "PopupController/m_PopupItemResult/m_Result", "m_Column", 1 }, new object[] { "PopupController/m_PopupItemResult/m_Result", "m_Row", 2 },
+		// The layout of the Game and Play scenes (members of the engine's parts: layer, localPosition, size...), in
+		// the units the code works in: the camera sees 1080 x 1920 about the origin (a pierce shot ends at x ±540).
+		// A drop's sphere is half its width (PuzzleHexes.DROPWIDTH 88). The board and its bounds sit 200 up, so that
+		// the ceiling (the top row at 538 plus half a drop) meets the launch code's ceiling line (780, 790). The side
+		// walls (51 wide and 1800 high as PuzzleBounds sizes them) touch the widest row (±440 plus half a drop) and
+		// reach up to the ceiling; the floor lies below the screen's bottom edge; the game-over line is 300 below the
+		// board's resting bottom row (538 - 300), where GameOverSpin turns slowest.
+		new object[] { "m_Drop/sphere", "radius", 44f },
+		new object[] { "GameScene/m_Puzzle/m_Hexes", "localPosition", new Vector3(0, 200, 0) },
+		new object[] { "GameScene/m_Puzzle/PuzzleBounds", "localPosition", new Vector3(0, 200, 0) },
+		new object[] { "GameScene/m_Puzzle/PuzzleBounds/left", "localPosition", new Vector3(-509.5f, -318, 0) },
+		new object[] { "GameScene/m_Puzzle/PuzzleBounds/right", "localPosition", new Vector3(509.5f, -318, 0) },
+		new object[] { "GameScene/m_Puzzle/PuzzleBounds/up", "localPosition", new Vector3(0, 632, 0) },
+		new object[] { "GameScene/m_Puzzle/PuzzleBounds/up", "size", new Vector3(1080, 100, 74) },
+		new object[] { "GameScene/m_Puzzle/PuzzleBounds/down", "localPosition", new Vector3(0, -1210, 0) },
+		new object[] { "GameScene/m_Puzzle/PuzzleBounds/down", "size", new Vector3(1080, 100, 74) },
+		new object[] { "GameScene/m_Puzzle/PuzzleBounds/left", "layer", LayerMask.NameToLayer("Bounds") },
+		new object[] { "GameScene/m_Puzzle/PuzzleBounds/right", "layer", LayerMask.NameToLayer("Bounds") },
+		new object[] { "GameScene/m_Puzzle/PuzzleBounds/up", "layer", LayerMask.NameToLayer("Bounds") },
+		new object[] { "GameScene/m_Puzzle/PuzzleBounds/down", "layer", LayerMask.NameToLayer("Bounds") },
+		new object[] { "GameScene/m_Puzzle/m_GameOver", "localPosition", new Vector3(0, 138, 0) },
+		// The four maids, two on each side of the launcher, in the aim band (PuzzleLaunch takes a press between -750
+		// and 780 unless it picks a maid's trigger) and in front of the camera's near plane, each with her basket and
+		// her trigger; drops falling between the baskets reach the floor.
+		new object[] { "GameScene/m_Puzzle/m_Maids/m_Red", "localPosition", new Vector3(-400, -600, 10) },
+		new object[] { "GameScene/m_Puzzle/m_Maids/m_Blue", "localPosition", new Vector3(-240, -600, 10) },
+		new object[] { "GameScene/m_Puzzle/m_Maids/m_Green", "localPosition", new Vector3(240, -600, 10) },
+		new object[] { "GameScene/m_Puzzle/m_Maids/m_Yellow", "localPosition", new Vector3(400, -600, 10) },
+		new object[] { "GameScene/m_Puzzle/m_Maids/m_Red/rebound", "layer", LayerMask.NameToLayer("Flips") },
+		new object[] { "GameScene/m_Puzzle/m_Maids/m_Blue/rebound", "layer", LayerMask.NameToLayer("Flips") },
+		new object[] { "GameScene/m_Puzzle/m_Maids/m_Green/rebound", "layer", LayerMask.NameToLayer("Flips") },
+		new object[] { "GameScene/m_Puzzle/m_Maids/m_Yellow/rebound", "layer", LayerMask.NameToLayer("Flips") },
+		new object[] { "GameScene/m_Puzzle/m_Maids/m_Red/rebound", "size", new Vector3(120, 40, 74) },
+		new object[] { "GameScene/m_Puzzle/m_Maids/m_Blue/rebound", "size", new Vector3(120, 40, 74) },
+		new object[] { "GameScene/m_Puzzle/m_Maids/m_Green/rebound", "size", new Vector3(120, 40, 74) },
+		new object[] { "GameScene/m_Puzzle/m_Maids/m_Yellow/rebound", "size", new Vector3(120, 40, 74) },
+		new object[] { "GameScene/m_Puzzle/m_Maids/m_Red/trigger", "size", new Vector3(160, 200, 1) },
+		new object[] { "GameScene/m_Puzzle/m_Maids/m_Blue/trigger", "size", new Vector3(160, 200, 1) },
+		new object[] { "GameScene/m_Puzzle/m_Maids/m_Green/trigger", "size", new Vector3(160, 200, 1) },
+		new object[] { "GameScene/m_Puzzle/m_Maids/m_Yellow/trigger", "size", new Vector3(160, 200, 1) },
+		// The roulette: the wheel faces the camera from in front of it, its collider as wide as the wheel, which
+		// turns about its centre.
+		new object[] { "PlayScene/m_RouletteCollider", "localPosition", new Vector3(0, 0, 100) },
+		new object[] { "PlayScene/m_RouletteCollider", "size", new Vector3(960, 960, 1) },
+		new object[] { "PlayScene/m_RouletteCenter", "localPosition", new Vector3(0, 0, 100) },
 	};
 
 	// Tables the code loads from Resources by path: path, table type, the symbols it indexes (each a blank asset).
@@ -301,15 +364,18 @@ public static class Player
 
 	static string s_Score;
 
-	// In the Game scene, the round's score as it changes: shots fired, drops erased by matches and fallen.
+	// In the Game scene, the round's score as it changes: shots fired, drops erased by matches, fallen to the floor
+	// and caught by the maids.
 	static void Score()
 	{
 		if (!GameScene.IsActive() || GameScene.instance == null) return;
 		GameScore score = GameScene.instance.score;
+		PuzzleMaids maids = GameScene.instance.puzzle.maids;
 		string text = "game: shots " + score.shoot + ", erased " + System.Linq.Enumerable.Sum(score.erases)
-			+ ", fallen " + System.Linq.Enumerable.Sum(score.falls);
+			+ ", fallen " + System.Linq.Enumerable.Sum(score.falls) + ", caught " + (maids.red + maids.blue + maids.green + maids.yellow);
 		if (text != s_Score) Console.WriteLine(s_Score = text);
 	}
+
 
 	static readonly System.Diagnostics.Stopwatch Clock = System.Diagnostics.Stopwatch.StartNew();
 	static double s_Next;
@@ -390,12 +456,18 @@ public static class Player
 		Type type = Type("Control");
 		if (type != null) control.AddComponent(type);
 
-		// The camera every scene of the game draws with, reached by its tag (Camera.main), fitted by the Viewport.
+		// The camera every scene of the game draws with, reached by its tag (Camera.main), fitted by the Viewport to
+		// the 1080 x 1920 view the game's layout is made for.
 		GameObject camera = Child(control, "Main Camera");
 		camera.tag = "MainCamera";
 		camera.AddComponent<Camera>().orthographic = true;
 		Type viewport = Type("Viewport");
-		if (viewport != null) camera.AddComponent(viewport);
+		if (viewport != null)
+		{
+			Component fit = camera.AddComponent(viewport);
+			SetMember(viewport, fit, "m_Width", new Range(1080, 1080));
+			SetMember(viewport, fit, "m_Height", new Range(1920, 1920));
+		}
 
 		GameObject content = Child(control, "Content");
 		GameObject builtin = Child(content, "Builtin");
