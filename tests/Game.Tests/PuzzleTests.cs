@@ -133,14 +133,61 @@ public class PuzzleTests
 	}
 
 	[Fact]
+	public void AnAngledShotBouncesOffTheSideWallAndLandsOnTheBoard()
+	{
+		using (new PartsHost("Test"))
+		{
+			GamePuzzle puzzle = Play(3, 1);
+			// fired from the launcher as PuzzleLaunch fires it, 60 degrees to the left
+			DropBehaviour shot = ((GameObject)Object.Instantiate(puzzle.drop)).GetComponent<DropBehaviour>();
+			shot.transform.position = puzzle.launcher.transform.position;
+			shot.SetIdentity(1);
+			shot.SetLaunch(60, shot.radius * 0.5f);
+			float left = 0, top = 0;
+			for (int i = 0; i < 120 && shot != null; i++)
+			{
+				left = Mathf.Min(left, shot.transform.position.x);
+				top = shot.transform.position.y;
+				EngineHost.Frame();
+			}
+			// it turned at the left wall (the shot's radius off its face, by the widest row of drops) and stuck to
+			// the board's bottom row
+			Assert.True(shot == null);
+			Assert.Equal(-440 - 44 + 22, left, 1);
+			Assert.InRange(top, puzzle.hexes.under - 88, puzzle.hexes.under + 88);
+		}
+	}
+
+	[Fact]
+	public void AFallingDropLandsInAMaidsBasketOrOnTheFloor()
+	{
+		using (new PartsHost("Test"))
+		{
+			GamePuzzle puzzle = Play(3, 1);
+			// one thrown up above the first maid's basket, one above the launcher between the baskets
+			float basket = EngineHost.Find("GameScene/m_Puzzle/m_Maids/m_Red/rebound").transform.position.x;
+			puzzle.fall.Entry(new DropCast { identity = 1, position = new Vector3(basket, 0, 0) }, new Vector3(basket, -100, 0));
+			puzzle.fall.Entry(new DropCast { identity = 1, position = Vector3.zero }, new Vector3(0, -100, 0));
+			PartsHost.Until(() => puzzle.fall.count == 0);
+			Assert.Equal(1, puzzle.maids.red);
+			Assert.Equal(1, GameScene.instance.score.falls[1]);
+		}
+	}
+
+	[Fact]
 	public void ALossSendsTheScoreAndOffersTheContinue()
 	{
 		using (new PartsHost("Test"))
 		{
 			GamePuzzle puzzle = Play(3, 1);
-			// the board reaches the line
-			EngineHost.Find("GameScene/m_Puzzle/m_GameOver").transform.position = new Vector3(0, puzzle.hexes.under + 1, 0);
-			PartsHost.Until(() => puzzle.gameover);
+			// missed shots lower the board a row every five, until its bottom row passes the line below it
+			for (int i = 0; i < 50 && !puzzle.gameover; i++)
+			{
+				DropCast[] matched, falled;
+				puzzle.hexes.Launched(null, out matched, out falled);
+				EngineHost.Frames(65);
+			}
+			Assert.True(puzzle.gameover);
 			Assert.True(puzzle.launcher.disable);
 			// the server's answer sets the continue price, offered after the round's 4 s
 			PartsHost.Until(() => PopupController.visible);
