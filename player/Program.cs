@@ -2,7 +2,8 @@
 // It sets the engine stand-in's folders and screen and the server URL, names the behaviour each scene holds,
 // builds the boot object (Control and the parts the code reaches by a fixed path, holding blank assets), loads
 // the first scene and runs frames. Host commands come one a line on standard input:
-//   send <object path> <method> [<object path>]   tap <x> <y>   type <text>   key <key>   wait <frames>   quit
+//   send <object path> <method> [<object path>]   tap <x> <y>   drag <x1> <y1> <x2> <y2> <frames>   type <text>
+//   key <key>   wait <frames>   quit
 // (through a pipe or a file). With no input it runs --frames frames; after the input ends it runs on up to
 // --frames frames in all. Game types are looked up by name: one not in the build is skipped.
 using System;
@@ -277,8 +278,7 @@ public static class Player
 			if (w[0] == "wait" && w.Length == 2) { run += Run(int.Parse(w[1])); Score(); continue; }
 			if (w[0] == "send" && w.Length >= 3)
 			{
-				bool ok = EngineHost.Send(w[1], w[2], w.Length > 3 ? w[3] : null);
-				Console.WriteLine("send " + w[1] + " " + w[2] + (ok ? ": delivered" : ": no such object or receiver"));
+				Console.WriteLine("send " + w[1] + " " + w[2] + ": " + Send(w[1], w[2], w.Length > 3 ? w[3] : null));
 				continue;
 			}
 			if (w[0] == "type" && w.Length >= 2)
@@ -304,12 +304,43 @@ public static class Player
 				Score();
 				continue;
 			}
+			if (w[0] == "drag" && w.Length == 6)
+			{
+				float[] p = Array.ConvertAll(w[1..5], v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture));
+				int steps = Math.Max(1, int.Parse(w[5]));
+				EngineHost.Touch(p[0], p[1], true);
+				run += Run(1);
+				for (int i = 1; i <= steps; i++)
+				{
+					EngineHost.Touch(p[0] + (p[2] - p[0]) * i / steps, p[1] + (p[3] - p[1]) * i / steps, true);
+					run += Run(1);
+				}
+				EngineHost.Touch(p[2], p[3], false);
+				run += Run(1);
+				Score();
+				continue;
+			}
 			Console.Error.WriteLine("unknown command: " + line);
 		}
 		if (line == null) run += Run(frames - run);
 		Console.WriteLine("ran " + run + " frames; scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name
 			+ (EngineHost.quit ? "; quit" : "") + "; exceptions logged: " + EngineHost.exceptions);
 		return 0;
+	}
+
+	// Delivers a button's wired response or a clip's event (EngineHost.Send) where a tap on the button would reach
+	// it: not to an inactive object nor to a disabled button (the argument's Clickable). Says what happened.
+	public static string Send(string path, string method, string argument)
+	{
+		GameObject target = EngineHost.Find(path), button = argument != null ? EngineHost.Find(argument) : null;
+		if (target == null || (argument != null && button == null)) return "no such object";
+		foreach (GameObject go in new[] { target, button })
+		{
+			if (go != null && !go.activeInHierarchy) return "refused, " + go.name + " is not active";
+		}
+		Clickable click = button != null ? button.GetComponent<Clickable>() : null;
+		if (click != null && click.disable) return "refused, " + button.name + " is disabled";
+		return EngineHost.Send(path, method, argument) ? "delivered" : "no receiver";
 	}
 
 	// The host's part up to the first scene: folders, screen, server URL, the scene table and the boot object.

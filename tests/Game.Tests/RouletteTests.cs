@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using Xunit;
 
@@ -20,21 +19,21 @@ public class RouletteTests
 			ButtonSprite2D enter = EngineHost.Find("PlayScene/m_Enter").GetComponent<ButtonSprite2D>();
 			PartsHost.Until(() => enter.disable);
 
-			// a flick: a drag round the wheel's centre, a quarter turn a frame (the wheel's collider stands in front of
-			// the camera, as the scene lays it out)
-			EngineHost.Find("PlayScene/m_RouletteCollider").transform.position = new Vector3(0, 0, 10);
-			for (int i = 0; i <= 4; i++)
+			// Enter is refused before the wheel has turned
+			Assert.Equal("refused, m_Enter is disabled", Player.Send("PlayScene", "OnClickButtons", "PlayScene/m_Enter"));
+
+			// a flick: a finger drawn across the wheel above its centre, clockwise
+			for (int i = 0; i <= 8; i++)
 			{
-				double a = -i * Math.PI / 2;
-				EngineHost.Touch(540 + (float)(0.3 * Math.Cos(a)), 960 + (float)(0.3 * Math.Sin(a)), true);
+				EngineHost.Touch(140 + 100 * i, 1160, true);
 				EngineHost.Frame();
 			}
-			EngineHost.Touch(540, 960, false);
+			EngineHost.Touch(940, 1160, false);
 			PartsHost.Until(() => !enter.disable);
 
 			// APIRouletteLot drew the face; Enter starts that stage once the cover is shown
 			var lot = NetworkService.GetParameter<NetworkService.ParamRouletteLot>();
-			Assert.True(EngineHost.Send("PlayScene", "OnClickButtons", "PlayScene/m_Enter"));
+			Assert.Equal("delivered", Player.Send("PlayScene", "OnClickButtons", "PlayScene/m_Enter"));
 			EngineHost.Frames(2);
 			EngineHost.Send("TransisionController", "OnAnimeShown", null);
 			PartsHost.Until(() => GameScene.IsActive());
