@@ -58,6 +58,8 @@ public static class Player
 		}
 		if (!NetworkService.connected) { Console.Error.WriteLine("login failed: is the server stand-in running at " + NetworkService.server + "?"); return run; }
 		SaveService.Utility.Save(NetworkService.GetParameter<NetworkService.ParamLogin>());
+		// the packages that a Title run downloaded to this --data folder's cache are bound, as the Title's reload does
+		AssetBundleService.LoadMaids(); AssetBundleService.LoadStages(); AssetBundleService.LoadTexts();
 		Console.WriteLine("logged in as " + GlobalInstance.user.id + "; entering " + scene);
 		Action change;
 		if (Entries.TryGetValue(scene, out change)) change();
@@ -193,10 +195,10 @@ public static class Player
 		// The four maids, two on each side of the launcher, in the aim band (PuzzleLaunch takes a press between -750
 		// and 780 unless it picks a maid's trigger) and in front of the camera's near plane, each with her basket and
 		// her trigger; drops falling between the baskets reach the floor.
-		new object[] { "GameScene/m_Puzzle/m_Maids/m_Red", "localPosition", new Vector3(-400, -600, 10) },
-		new object[] { "GameScene/m_Puzzle/m_Maids/m_Blue", "localPosition", new Vector3(-240, -600, 10) },
-		new object[] { "GameScene/m_Puzzle/m_Maids/m_Green", "localPosition", new Vector3(240, -600, 10) },
-		new object[] { "GameScene/m_Puzzle/m_Maids/m_Yellow", "localPosition", new Vector3(400, -600, 10) },
+		new object[] { "GameScene/m_Puzzle/m_Maids/m_Red", "localPosition", new Vector3(-370, -600, 10) },
+		new object[] { "GameScene/m_Puzzle/m_Maids/m_Blue", "localPosition", new Vector3(-130, -600, 10) },
+		new object[] { "GameScene/m_Puzzle/m_Maids/m_Green", "localPosition", new Vector3(130, -600, 10) },
+		new object[] { "GameScene/m_Puzzle/m_Maids/m_Yellow", "localPosition", new Vector3(370, -600, 10) },
 		new object[] { "GameScene/m_Puzzle/m_Maids/m_Red/rebound", "layer", LayerMask.NameToLayer("Flips") },
 		new object[] { "GameScene/m_Puzzle/m_Maids/m_Blue/rebound", "layer", LayerMask.NameToLayer("Flips") },
 		new object[] { "GameScene/m_Puzzle/m_Maids/m_Green/rebound", "layer", LayerMask.NameToLayer("Flips") },
@@ -205,10 +207,10 @@ public static class Player
 		new object[] { "GameScene/m_Puzzle/m_Maids/m_Blue/rebound", "size", new Vector3(120, 40, 74) },
 		new object[] { "GameScene/m_Puzzle/m_Maids/m_Green/rebound", "size", new Vector3(120, 40, 74) },
 		new object[] { "GameScene/m_Puzzle/m_Maids/m_Yellow/rebound", "size", new Vector3(120, 40, 74) },
-		new object[] { "GameScene/m_Puzzle/m_Maids/m_Red/trigger", "size", new Vector3(160, 200, 1) },
-		new object[] { "GameScene/m_Puzzle/m_Maids/m_Blue/trigger", "size", new Vector3(160, 200, 1) },
-		new object[] { "GameScene/m_Puzzle/m_Maids/m_Green/trigger", "size", new Vector3(160, 200, 1) },
-		new object[] { "GameScene/m_Puzzle/m_Maids/m_Yellow/trigger", "size", new Vector3(160, 200, 1) },
+		new object[] { "GameScene/m_Puzzle/m_Maids/m_Red/trigger", "size", new Vector3(200, 200, 1) },
+		new object[] { "GameScene/m_Puzzle/m_Maids/m_Blue/trigger", "size", new Vector3(200, 200, 1) },
+		new object[] { "GameScene/m_Puzzle/m_Maids/m_Green/trigger", "size", new Vector3(200, 200, 1) },
+		new object[] { "GameScene/m_Puzzle/m_Maids/m_Yellow/trigger", "size", new Vector3(200, 200, 1) },
 		// The roulette: the wheel faces the camera from in front of it, its collider as wide as the wheel, which
 		// turns about its centre.
 		new object[] { "PlayScene/m_RouletteCollider", "localPosition", new Vector3(0, 0, 100) },

@@ -592,15 +592,20 @@ public sealed class GameServer
 		return new string(Enumerable.Range(0, length).Select(i => chars[m_Random.Next(chars.Length)]).ToArray());
 	}
 
+	// A maid's parameters (MaidParamResource's fields), by rank: the drops her skill erases and the seconds it stays charged.
+	const string MaidParameter = "{\"m_MaidBomb\":[{\"drop\":5,\"time\":10},{\"drop\":6,\"time\":12},{\"drop\":8,\"time\":15}],\"m_MaidProfile\":[{\"rank\":1,\"text\":\"\"}]}";
+
 	// A package's plain bytes (the engine stand-in's AssetBundle reads them): a line naming it and its version
-	// tag, then each asset's path and, indented by a tab, its lines (a text's lines, a model's named children).
-	// A form's layout names its body and face, numbered as the form.
+	// tag, then each asset's path and, indented by a tab, its lines (a text's lines, a model's named children, a
+	// table's fields as JSON). A form's layout names its body and face, numbered as the form; the maid package
+	// holds the four maids' parameters.
 	static byte[] Package(string name, string tag)
 	{
 		string text = "stand-in package " + name + " " + tag, id = int.Parse(name.Substring(1, 4)).ToString("D3");
 		if (name[0] == 'p') text += "\nPrincess/" + id + "/layout\n\t" + id + "\n\t" + id;
 		if (name[0] == 'b') text += "\nPrincessBody/" + id + "\n\t00head";
 		if (name[0] == 'f') text += "\nPrincessFace/" + id;
+		if (name[0] == 'm') foreach (string maid in new[] { "Red", "Blue", "Green", "Yellow" }) text += "\nMaid/Maid_Parameter/Maid_" + maid + "\n\t" + MaidParameter;
 		return Encoding.UTF8.GetBytes(text);
 	}
 

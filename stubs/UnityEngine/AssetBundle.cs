@@ -2,13 +2,16 @@
 // this project's plain package format (what the server stand-in serves): UTF-8 text, a first line
 // "stand-in package <name> <tag>", then each asset's path on a line, followed by its lines, each indented by a tab.
 // A load gives only an asset the package lists: a TextAsset holds its lines as its text, a GameObject is a blank
-// model (an asset, out of the world) with a child named by each line, another type a blank placeholder; each is
-// named after the last part of its path. Other bytes give no bundle, and the game falls back to built-in content.
+// model (an asset, out of the world) with a child named by each line, another type a blank placeholder (a table
+// asset with its serialized fields set from its lines, a JSON object); each is named after the last part of its
+// path. Other bytes give no bundle, and the game falls back to built-in content.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -56,6 +59,15 @@ namespace UnityEngine
 				asset = model;
 			}
 			else asset = EngineHost.Blank(typeof(T), title);
+			// A table asset's lines hold its serialized fields as a JSON object, by field name.
+			if (asset is ScriptableObject && lines.Count > 0)
+			{
+				foreach (JsonProperty field in JsonDocument.Parse(string.Join("\n", lines)).RootElement.EnumerateObject())
+				{
+					FieldInfo f = typeof(T).GetField(field.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+					f?.SetValue(asset, field.Value.Deserialize(f.FieldType, new JsonSerializerOptions { IncludeFields = true }));
+				}
+			}
 			if (asset != null) m_Loaded.Add(asset);
 			return asset as T;
 		}
