@@ -175,6 +175,28 @@ public class PuzzleTests
 		}
 	}
 
+	// Five catches charge a maid; her skill (her trigger's response) takes as many drops off the board as the maid
+	// package that the Title downloads gives her rank, and ends the charge.
+	[Fact]
+	public void AChargedMaidsSkillTakesDropsOffTheBoard()
+	{
+		using (new PartsHost("Title"))
+		{
+			GlobalInstance.user.terms = true;
+			Assert.True(EngineHost.Send("TitleScene", "OnClickTapStart", "TitleScene"));
+			PartsHost.Until(() => NetworkService.Hint("DOWNLOADED") == "1");
+			GamePuzzle puzzle = Play(3, 1);
+			GameObject trigger = EngineHost.Find("GameScene/m_Puzzle/m_Maids/m_Red/trigger");
+			for (int i = 0; i < 5; i++) puzzle.maids.Gain((int)MaidType.MAID_FIRE, 1);
+			PartsHost.Until(() => trigger.activeSelf);
+			int before = Cells(puzzle.hexes).Count(c => c.identity != 0);
+			Assert.True(EngineHost.Send("GameScene/m_Puzzle/m_Maids", "OnMaidAttack", "GameScene/m_Puzzle/m_Maids/m_Red/root"));
+			EngineHost.Frames(2);
+			Assert.Equal(before - 5, Cells(puzzle.hexes).Count(c => c.identity != 0));
+			Assert.False(trigger.activeSelf);
+		}
+	}
+
 	[Fact]
 	public void ALossSendsTheScoreAndOffersTheContinue()
 	{
