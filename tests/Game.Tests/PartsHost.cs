@@ -49,6 +49,15 @@ public sealed class PartsHost : IDisposable
 		Assert.True(NetworkService.connected);
 	}
 
+	// On the Title, a player who has accepted the terms: a tap runs the content check, the download and the binding
+	// of the packages.
+	public static void Download()
+	{
+		GlobalInstance.user.terms = true;
+		Assert.True(EngineHost.Send("TitleScene", "OnClickTapStart", "TitleScene"));
+		Until(() => NetworkService.Hint("DOWNLOADED") == "1");
+	}
+
 	public static string PathOf(Component part)
 	{
 		string path = part.name;

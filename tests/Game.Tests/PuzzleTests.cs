@@ -182,9 +182,7 @@ public class PuzzleTests
 	{
 		using (new PartsHost("Title"))
 		{
-			GlobalInstance.user.terms = true;
-			Assert.True(EngineHost.Send("TitleScene", "OnClickTapStart", "TitleScene"));
-			PartsHost.Until(() => NetworkService.Hint("DOWNLOADED") == "1");
+			PartsHost.Download();
 			GamePuzzle puzzle = Play(3, 1);
 			GameObject trigger = EngineHost.Find("GameScene/m_Puzzle/m_Maids/m_Red/trigger");
 			for (int i = 0; i < 5; i++) puzzle.maids.Gain((int)MaidType.MAID_FIRE, 1);

@@ -168,10 +168,7 @@ public class SceneTests
 	{
 		using (new PartsHost("Title"))
 		{
-			// a player who has accepted the terms: a tap runs the content check and download
-			GlobalInstance.user.terms = true;
-			Assert.True(EngineHost.Send("TitleScene", "OnClickTapStart", "TitleScene"));
-			PartsHost.Until(() => NetworkService.Hint("DOWNLOADED") == "1");
+			PartsHost.Download();
 
 			CharaScene.Change(MaidType.Red, 100, true);
 			PartsHost.Until(() => Object.FindObjectsOfType<CharaScene>().Length == 1 && Field<GameObject>(Object.FindObjectsOfType<CharaScene>()[0], "m_PrincessModel").name == "100(Clone)");
