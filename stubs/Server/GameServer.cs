@@ -45,8 +45,8 @@ public sealed class GameServer
 
 	class Maid { public int rank = 1, exp, pt, maidrop, pd = MakeNeed, boost; public long until; public List<int> forms = new List<int> { 1 }; }
 	class Item { public int num, drop = MakeNeed, boost; public long until; }
-	// a roulette's twelve faces, those cleared.
-	class Board { public bool[] cleared = new bool[12]; }
+	// a roulette's twelve faces, those cleared, and whether its prize (the refresh's bonus) was given.
+	class Board { public bool[] cleared = new bool[12]; public bool prized; }
 	class Mail { public int id, type, read, itemid, itemnum; public bool deleted, received; public long time; public string message; }
 	class User
 	{
@@ -467,8 +467,11 @@ public sealed class GameServer
 			{
 				// the trial event's roulette is a board of its own; every face cleared: the completion's bonus, then a new board.
 				Board board = u.shown = a.Int("extra") == 5 && Running() && eventmode == 5 ? u.trial : u.board;
-				bool complete = board.cleared.All(c => c);
+				bool complete = board.cleared.All(c => c), prize = !board.prized;
 				if (complete) Give(u, 100, 5);
+				// a board's first showing gives its prize.
+				if (prize) Give(u, 120, 300);
+				board.prized = true;
 				Currency(u, r);
 				u.roulettetoken = Token(8);
 				// twelve faces: ranks 1-3, numbers 1-4 (the built-in stages).
@@ -481,11 +484,11 @@ public sealed class GameServer
 				r["retryprice"] = RetryPrice; r["eventmode"] = Running() ? eventmode : 0; r["eventtime"] = Running() ? m_Start + eventend - Now() : 0L;
 				r["complete"] = complete; Updates(a, r); r["updatedate"] = u.loginday != Day();
 				r["compbonus"] = 1; r["compbonusid"] = new[] { 100 }; r["compbonusnum"] = new[] { 5 }; r["compbonushave"] = new[] { u.jewel };
-				r["prize"] = 1; r["prizeid"] = new[] { 120 }; r["prizenum"] = new[] { 300 };
+				r["prize"] = prize ? 1 : 0; r["prizeid"] = new[] { 120 }; r["prizenum"] = new[] { 300 };
 				r["priitemstate"] = u.items.Select(i => State(i)).ToArray();
 				r["priitemprice"] = u.items.Select(i => MakeNeed).ToArray();
 				r["priitemtime"] = u.items.Select(i => Rest(i.until)).ToArray();
-				if (complete) board.cleared = new bool[12];
+				if (complete) { board.cleared = new bool[12]; board.prized = false; }
 				return r;
 			}
 		case "APIRouletteLot":
