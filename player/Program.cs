@@ -27,8 +27,8 @@ public static class Player
 	// A start in a scene other than Title reaches it as the game does (the scenes read the argument their
 	// ChangeAsync sets and need the UI overlay loaded: UIController.mode): the boot object wakes in the blank
 	// "Boot" scene, where Control brings up the overlays; the player is entered (once per --data, or anew when
-	// the server does not know the saved one) and logged in as the Title's user entry and login do; then the
-	// scene's own move starts: the ChangeAsync below (the transition's clip events then come by `send`), else
+	// the server does not know the saved one) and logged in as the Title's user entry and login do, and the user's
+	// info is fetched as the Title's way into Myroom does; then the scene's own move starts: the ChangeAsync below (the transition's clip events then come by `send`), else
 	// the scene's Change() (GameScene.Change(): room 0, a stage drawn from the stage1 table).
 	static readonly System.Collections.Generic.Dictionary<string, Action> Entries = new System.Collections.Generic.Dictionary<string, Action>
 	{
@@ -60,6 +60,10 @@ public static class Player
 		SaveService.Utility.Save(NetworkService.GetParameter<NetworkService.ParamLogin>());
 		// the packages that a Title run downloaded to this --data folder's cache are bound, as the Title's reload does
 		AssetBundleService.LoadMaids(); AssetBundleService.LoadStages(); AssetBundleService.LoadTexts();
+		// the user's info that the Title's way in fetches (MyroomScene.ChangeAsync), which the way back to Myroom reads
+		NetworkService.APIUserInfo();
+		while (!NetworkService.done && !EngineHost.quit) run += Run(1);
+		if (NetworkService.connected) SaveService.Utility.Save(NetworkService.GetParameter<NetworkService.ParamUserInfo>());
 		Console.WriteLine("logged in as " + GlobalInstance.user.id + "; entering " + scene);
 		Action change;
 		if (Entries.TryGetValue(scene, out change)) change();
