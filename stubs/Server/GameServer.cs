@@ -30,7 +30,7 @@ public sealed class GameServer
 	static readonly int[] PurchaseJewel = { 10, 30, 60, 130, 280, 600 };
 	// one prize per panel of the gacha board (16: GachaScene.BuildItems reads one per panel); items only, as the
 	// client stores the prize as an inventory item (ParamGachaLot carries no coins)
-	static readonly int[][] GachaPrizes = { new[] { 1, 214, 5 }, new[] { 1, 216, 5 }, new[] { 1, 110, 1 }, new[] { 1, 110, 3 },
+	static readonly int[][] GachaPrizes = { new[] { 1, 214, 5 }, new[] { 1, 216, 5 }, new[] { 1, 218, MakeNeed }, new[] { 1, 110, 3 },
 		new[] { 1, 210, 5 }, new[] { 1, 211, 5 }, new[] { 1, 212, 5 }, new[] { 1, 213, 5 },
 		new[] { 2, 300, 3 }, new[] { 2, 301, 3 }, new[] { 2, 302, 3 }, new[] { 2, 303, 3 },
 		new[] { 2, 400, 1 }, new[] { 2, 401, 1 }, new[] { 2, 402, 1 }, new[] { 2, 200, 1 } };
@@ -43,7 +43,8 @@ public sealed class GameServer
 	// the events by their ExtraMode number, as --event names them.
 	public static readonly string[] Events = { "", "maidred", "maidblue", "maidgreen", "maidyellow", "trial", "witch" };
 
-	class Maid { public int rank = 1, exp, pt, maidrop, pd = MakeNeed, boost; public long until; public List<int> forms = new List<int> { 1 }; }
+	// a maid's forms, and those opened and not worn yet (new)
+	class Maid { public int rank = 1, exp, pt, maidrop, pd = MakeNeed, boost; public long until; public List<int> forms = new List<int> { 1 }, unworn = new List<int>(); }
 	class Item { public int num, drop = MakeNeed, boost; public long until; }
 	// a roulette's twelve faces, those cleared, and whether its prize (the refresh's bonus) was given.
 	class Board { public bool[] cleared = new bool[12]; public bool prized; }
@@ -62,6 +63,8 @@ public sealed class GameServer
 		public Board board = new Board(), trial = new Board(), shown, played;
 		public int face, points;
 		public bool told;
+		// the gacha opened once (its board is no longer new to the account)
+		public bool gacha;
 	}
 
 	readonly HttpListener m_Listener = new HttpListener();
@@ -257,10 +260,17 @@ public sealed class GameServer
 			r["priitemprice"] = u.items.Select(i => MakeNeed).ToArray();
 			r["priitemstate"] = u.items.Select(i => State(i)).ToArray();
 			r["priitemtime"] = u.items.Select(i => Rest(i.until)).ToArray();
-			r["notifysetting"] = 0; r["notifygacha"] = 0;
+			// the settings' notice while the tutorial is done and no backup was made (the settings make it); the
+			// gacha's until the account first opens the gacha.
+			r["notifysetting"] = u.tutorial >= 1 && u.backuppass == null ? 1 : 0; r["notifygacha"] = u.gacha ? 0 : 1;
 			r["mail"] = u.mails.Count(m => !m.deleted && m.read == 0);
-			r["ranking"] = 1; r["rankingprincess"] = new[] { u.princess }; r["rankingscore"] = new[] { u.score };
-			r["rankingrank"] = new[] { 1 }; r["rankingname"] = new[] { u.name };
+			{
+				// the ranking by total score: row 0 the account's own (Myroom draws it in its own frame), then the
+				// other ranked accounts by place.
+				User[] rows = new[] { u }.Concat(m_Users.Values.Where(o => o != u && Place(o) < Unranked).OrderBy(Place)).ToArray();
+				r["ranking"] = rows.Length; r["rankingprincess"] = rows.Select(o => o.princess).ToArray(); r["rankingscore"] = rows.Select(o => o.score).ToArray();
+				r["rankingrank"] = rows.Select(Place).ToArray(); r["rankingname"] = rows.Select(o => o.name).ToArray();
+			}
 			r["scroll"] = "Welcome to the server stand-in.";
 			return r;
 		case "APIInfomation":
@@ -334,7 +344,7 @@ public sealed class GameServer
 			}
 		case "APIGachaInfo":
 			Profile(u, r); Currency(u, r);
-			u.gachatoken = Token(8);
+			u.gachatoken = Token(8); u.gacha = true;
 			r["price"] = GachaPrice; r["token"] = u.gachatoken;
 			r["gachakind"] = GachaPrizes.Select(p => p[0]).ToArray();
 			r["gachaid"] = GachaPrizes.Select(p => p[1]).ToArray();
@@ -396,18 +406,18 @@ public sealed class GameServer
 				// the maid's next packaged form; result 1: too few points, or none left to open.
 				int form = a.Int("maid") * 100 + maid.forms.Count - 1;
 				if (maid.pt < FormNeed || !Priforms.Contains(form)) { r["result"] = 1; r["pt"] = maid.pt; r["ptnext"] = FormNeed; return r; }
-				maid.pt -= FormNeed; maid.forms.Add(form);
+				maid.pt -= FormNeed; maid.forms.Add(form); maid.unworn.Add(form);
 				r["result"] = 0; r["form"] = form; r["pt"] = maid.pt; r["ptnext"] = FormNeed;
 				return r;
 			}
 		case "APIMaidFormList":
 			if (maid == null) return Reply(Etcetera);
 			r["list"] = maid.forms.Count; r["listform"] = maid.forms.ToArray();
-			r["listnew"] = maid.forms.Select((f, i) => i == maid.forms.Count - 1 && i > 0).ToArray();
+			r["listnew"] = maid.forms.Select(f => maid.unworn.Contains(f)).ToArray();
 			return r;
 		case "APIPriFormChange":
 			if (maid == null || !maid.forms.Contains(a.Int("form"))) return Reply(Etcetera);
-			u.closet = a.Int("maid"); u.princess = a.Int("form");
+			u.closet = a.Int("maid"); u.princess = a.Int("form"); maid.unworn.Remove(u.princess);
 			r["princess"] = u.princess; r["newstate"] = 0;
 			return r;
 		case "APIMaidropMake":
@@ -555,6 +565,8 @@ public sealed class GameServer
 				int exp = erase + fall + tiara + caught, coin = exp * 10;
 				for (int i = 0; i < 4; ++i) u.maids[i].pt += s.At("crowns", i);
 				int before = u.level;
+				// each maid's exp: the drops she took (GameScore.maidNdrop, bonus included)
+				for (int i = 0; i < 4; ++i) u.maids[i].exp += s.Int("maid" + (i + 1) + "drop");
 				u.coin += coin; u.exp += exp; u.score += exp;
 				while (u.exp >= u.level * 100) { u.exp -= u.level * 100; u.level++; }
 				Event(u, counted, exp, r);
@@ -563,7 +575,7 @@ public sealed class GameServer
 				r["resultdeletepd"] = erase; r["resultcatchpd"] = caught; r["resultfallpd"] = fall; r["resulttiara"] = tiara;
 				r["resultexp"] = exp; r["resultcoin"] = coin;
 				r["level"] = u.level; r["levelup"] = before; r["exp"] = u.exp; r["expnext"] = u.level * 100;
-				r["scoretotal"] = u.score; r["scoreget"] = exp; r["scorerank"] = 1;
+				r["scoretotal"] = u.score; r["scoreget"] = exp; r["scorerank"] = Place(u);
 				r["bonus"] = 0; r["bonuslevel"] = new int[0]; r["bonusitemid"] = new int[0]; r["bonusitemnum"] = new int[0];
 				return r;
 			}
@@ -676,6 +688,9 @@ public sealed class GameServer
 	static long Rest(long until) { return until == 0 ? 0 : Math.Max(0, until - Now()); }
 	// an item slot: 0 too few materials, 1 can make, 2 making.
 	static int State(Item i) { return i.until != 0 ? 2 : (i.drop >= MakeNeed ? 1 : 0); }
+	// an account's place by total score (accounts tied share it); Unranked: out of the ranking.
+	const int Unranked = 30;
+	int Place(User u) { return Math.Min(Unranked, 1 + m_Users.Values.Count(o => o.score > u.score)); }
 	static int RankPrice(Maid m) { return m.rank * 1000; }
 	static int RankExp(Maid m) { return m.rank * 100; }
 
