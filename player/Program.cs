@@ -463,6 +463,17 @@ public static class Player
 				if (shows != "") shown += " \"" + shows.Replace("\n", " / ") + "\"";
 			}
 		}
+		// Myroom's ranking rows as drawn (place, name, score; "own": the row in its own frame), and the notices lit (a
+		// dress form's new mark by its form)
+		foreach (MyroomRanker ranker in System.Linq.Enumerable.OrderBy(UnityEngine.Object.FindObjectsOfType<MyroomRanker>(), r => r.identity))
+			shown += ", ranker " + ranker.transform.FindChild("m_UserRanking").GetComponent<NumberSprite2D>().value + " \""
+				+ ranker.transform.FindChild("m_UserName").GetComponent<LabelText2D>().text + "\" " + ranker.transform.FindChild("m_UserScore").GetComponent<NumberSprite2D>().value
+				+ (ranker.transform.FindChild("m_MyFrame").gameObject.activeSelf ? " own" : "");
+		foreach (Transform notice in UnityEngine.Object.FindObjectsOfType<Transform>())
+		{
+			PriformItem form = notice.name.EndsWith("Notice") ? notice.parent.GetComponent<PriformItem>() : null;
+			if (notice.name.EndsWith("Notice")) shown += ", notice " + (form != null ? "form " + form.form : notice.parent.name + "/" + notice.name);
+		}
 		GameObject audio = EngineHost.Find("Control/Audio");
 		for (int i = 0; audio != null && i < audio.transform.childCount; i++)
 		{
