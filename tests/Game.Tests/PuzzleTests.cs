@@ -195,6 +195,34 @@ public class PuzzleTests
 		}
 	}
 
+	// A clear that leaves the account behind another by total score: its place is 2, and the result's second popup is
+	// the one for a place below the top (HighScoreNot).
+	[Fact]
+	public void AClearBehindAnotherAccountShowsTheSecondPlacePopup()
+	{
+		using (new PartsHost("Test"))
+		{
+			// another account's cleared round: 50 drops erased
+			PartsHost.Login();
+			GameScore ahead = new GameScore();
+			ahead.Clear();
+			for (int i = 0; i < 50; i++) ahead.Erased(1);
+			NetworkService.APIPuzzleStart(false, false, false);
+			PartsHost.Until(() => NetworkService.done);
+			NetworkService.APIPuzzleResult(ahead);
+			PartsHost.Until(() => NetworkService.done);
+
+			GamePuzzle puzzle = Play(5, 2);
+			for (int i = 0; i < 3; i++) GameScene.instance.score.Erased(1);
+			foreach (DropBehaviour d in Cells(puzzle.hexes)) d.SetIdentity(0);
+			PartsHost.Until(() => GameScene.instance.result.pointrank == 2);
+			PartsHost.Until(() => PartsHost.Popup<PopupItem>("m_PopupItemResult").gameObject.activeSelf);
+			Assert.True(EngineHost.Send("PopupController/m_PopupItemResult", "OnClickClose", null));
+			Assert.True(PartsHost.Popup<PopupItem>("m_PopupItemHighScoreNot").gameObject.activeSelf);
+			Assert.False(PartsHost.Popup<PopupItem>("m_PopupItemHighScore").gameObject.activeSelf);
+		}
+	}
+
 	[Fact]
 	public void ALossSendsTheScoreAndOffersTheContinue()
 	{

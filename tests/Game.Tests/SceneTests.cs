@@ -46,6 +46,38 @@ public class SceneTests
 		}
 	}
 
+	// Maid: the drops the blue maid took in a cleared round are her exp; with her rank's worth, her rank-up button, the
+	// confirmation and APIMaidRankUP raise her rank.
+	[Fact]
+	public void TheDropsAMaidTookInARoundRankHerUp()
+	{
+		using (new PartsHost("Test"))
+		{
+			PartsHost.Login();
+			GameScore score = new GameScore();
+			score.Clear();
+			score.maid2drop = 100;
+			NetworkService.APIPuzzleStart(false, false, false);
+			PartsHost.Until(() => NetworkService.done);
+			NetworkService.APIPuzzleResult(score);
+			PartsHost.Until(() => NetworkService.done);
+
+			MaidScene.ChangeAsync(Control.instance);
+			Assert.True(EngineHost.Send("TransisionController", "OnAnimeShown", null));
+			PartsHost.Until(() => SceneService.activate == "Maid" && Object.FindObjectsOfType<MaidSelect>().Length == 4);
+			EngineHost.Send("TransisionController", "OnAnimeHidden", null);
+			EngineHost.Frames(3);
+			MaidSelect blue = System.Array.Find(Object.FindObjectsOfType<MaidSelect>(), m => m.maid == MaidType.Blue);
+			ButtonSprite2D rank = Field<ButtonSprite2D>(blue, "m_RankButton");
+			Assert.False(rank.disable);
+			Assert.True(EngineHost.Send(PartsHost.PathOf(blue), "OnClickRank", PartsHost.PathOf(rank)));
+			EngineHost.Frames(2);
+			PartsHost.Press(PartsHost.Popup<PopupItem>("m_PopupItemMaidRankUP"), 0);
+			PartsHost.Until(() => GlobalInstance.maid.rank[1] == 2);
+			Assert.True(rank.disable);
+		}
+	}
+
 	// Transition: covering calls back once the cover is shown, uncovering once it is hidden (the clip's events).
 	[Fact]
 	public void TheTransitionCallsBackWhenShownAndHidden()
