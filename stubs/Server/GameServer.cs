@@ -29,7 +29,8 @@ public sealed class GameServer
 	static readonly int[] ShopProduct = { 1, 2, 3 }, ShopPrice = { 5, 20, 50 }, ShopNum = { 1000, 5000, 15000 };
 	static readonly int[] PurchaseJewel = { 10, 30, 60, 130, 280, 600 };
 	// one prize per panel of the gacha board (16: GachaScene.BuildItems reads one per panel); items only, as the
-	// client stores the prize as an inventory item (ParamGachaLot carries no coins)
+	// client stores the prize as an inventory item (ParamGachaLot carries no coins); the three items' materials (214,
+	// 216, 218), the third's a make's worth
 	static readonly int[][] GachaPrizes = { new[] { 1, 214, 5 }, new[] { 1, 216, 5 }, new[] { 1, 218, MakeNeed }, new[] { 1, 110, 3 },
 		new[] { 1, 210, 5 }, new[] { 1, 211, 5 }, new[] { 1, 212, 5 }, new[] { 1, 213, 5 },
 		new[] { 2, 300, 3 }, new[] { 2, 301, 3 }, new[] { 2, 302, 3 }, new[] { 2, 303, 3 },
@@ -565,7 +566,7 @@ public sealed class GameServer
 				int exp = erase + fall + tiara + caught, coin = exp * 10;
 				for (int i = 0; i < 4; ++i) u.maids[i].pt += s.At("crowns", i);
 				int before = u.level;
-				// each maid's exp: the drops she took (GameScore.maidNdrop, bonus included)
+				// each maid's exp: the drops she took (GameScore.maidNdrop: those of her colour her basket caught)
 				for (int i = 0; i < 4; ++i) u.maids[i].exp += s.Int("maid" + (i + 1) + "drop");
 				u.coin += coin; u.exp += exp; u.score += exp;
 				while (u.exp >= u.level * 100) { u.exp -= u.level * 100; u.level++; }
