@@ -446,7 +446,8 @@ public static class Player
 
 	static string s_Shown;
 
-	// Prints what is on screen when it changes: the active scene, the popups shown with their texts and the music playing.
+	// Prints what is on screen when it changes: the active scene, the popups shown with their texts, Myroom's ranking rows,
+	// the notices lit and the music playing.
 	static void Report()
 	{
 		string shown = "scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
