@@ -566,8 +566,8 @@ public sealed class GameServer
 				int exp = erase + fall + tiara + caught, coin = exp * 10;
 				for (int i = 0; i < 4; ++i) u.maids[i].pt += s.At("crowns", i);
 				int before = u.level;
-				// each maid's exp: the drops she took (GameScore.maidNdrop: those of her colour her basket caught)
-				for (int i = 0; i < 4; ++i) u.maids[i].exp += s.Int("maid" + (i + 1) + "drop");
+				// each maid's exp: the drops her basket took (GameScore.maidNdrop, her colour's, and maidNdrops, the others)
+				for (int i = 0; i < 4; ++i) u.maids[i].exp += s.Int("maid" + (i + 1) + "drop") + s.Int("maid" + (i + 1) + "drops");
 				u.coin += coin; u.exp += exp; u.score += exp;
 				while (u.exp >= u.level * 100) { u.exp -= u.level * 100; u.level++; }
 				Event(u, counted, exp, r);
@@ -693,7 +693,7 @@ public sealed class GameServer
 	const int Unranked = 30;
 	int Place(User u) { return Math.Min(Unranked, 1 + m_Users.Values.Count(o => o.score > u.score)); }
 	static int RankPrice(Maid m) { return m.rank * 1000; }
-	static int RankExp(Maid m) { return m.rank * 100; }
+	static int RankExp(Maid m) { return m.rank * 20; }
 
 	static void Profile(User u, Dictionary<string, object> r) { r["level"] = u.level; r["exp"] = u.exp; r["expnext"] = u.level * 100; }
 	static void Currency(User u, Dictionary<string, object> r) { r["jewel"] = u.jewel; r["coin"] = u.coin; r["heart"] = u.heart; r["hearttime"] = HeartTime(u); }
