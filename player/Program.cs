@@ -211,6 +211,11 @@ public static class Player
 		new object[] { "GameScene/m_Puzzle/m_Maids/m_Blue/trigger", "size", new Vector3(200, 200, 1) },
 		new object[] { "GameScene/m_Puzzle/m_Maids/m_Green/trigger", "size", new Vector3(200, 200, 1) },
 		new object[] { "GameScene/m_Puzzle/m_Maids/m_Yellow/trigger", "size", new Vector3(200, 200, 1) },
+		// The crowns a face already holds, shown at a round's start at the end of their ScaleDirector's curve (its last
+		// key's time): the crown's grow, from nothing to full size.
+		new object[] { "GameScene/m_Puzzle/m_Crown/m_Tiara0", "m_Curve", new AnimationCurve(new Keyframe(0, 0, 0, 0), new Keyframe(0.25f, 1, 0, 0)) },
+		new object[] { "GameScene/m_Puzzle/m_Crown/m_Tiara1", "m_Curve", new AnimationCurve(new Keyframe(0, 0, 0, 0), new Keyframe(0.25f, 1, 0, 0)) },
+		new object[] { "GameScene/m_Puzzle/m_Crown/m_Tiara2", "m_Curve", new AnimationCurve(new Keyframe(0, 0, 0, 0), new Keyframe(0.25f, 1, 0, 0)) },
 		// The roulette: the wheel faces the camera from in front of it, its collider as wide as the wheel, which
 		// turns about its centre.
 		new object[] { "PlayScene/m_RouletteCollider", "localPosition", new Vector3(0, 0, 100) },

@@ -45,8 +45,9 @@ public sealed class GameServer
 
 	class Maid { public int rank = 1, exp, pt, maidrop, pd = MakeNeed, boost; public long until; public List<int> forms = new List<int> { 1 }; }
 	class Item { public int num, drop = MakeNeed, boost; public long until; }
-	// a roulette's twelve faces, those cleared, and whether its prize (the refresh's bonus) was given.
-	class Board { public bool[] cleared = new bool[12]; public bool prized; }
+	// a roulette's twelve faces: their stage numbers (drawn at its first showing), those cleared, the bits of the crowns
+	// taken in their rounds (their tiaras), and whether its prize (the refresh's bonus) was given.
+	class Board { public int[] numbers; public bool[] cleared = new bool[12]; public uint[] tiaras = new uint[12]; public bool prized; }
 	class Mail { public int id, type, read, itemid, itemnum; public bool deleted, received; public long time; public string message; }
 	class User
 	{
@@ -67,6 +68,8 @@ public sealed class GameServer
 	readonly HttpListener m_Listener = new HttpListener();
 	readonly Dictionary<string, User> m_Users = new Dictionary<string, User>();
 	readonly Random m_Random = new Random();
+	// the roulette's draws (a board's numbers, the face a spin stops on), from a fixed seed: a fresh stand-in repeats them in order.
+	readonly Random m_Draws = new Random(1);
 	readonly object m_Lock = new object();
 
 	public string url { get; private set; }
@@ -468,19 +471,20 @@ public sealed class GameServer
 				// the trial event's roulette is a board of its own; every face cleared: the completion's bonus, then a new board.
 				Board board = u.shown = a.Int("extra") == 5 && Running() && eventmode == 5 ? u.trial : u.board;
 				bool complete = board.cleared.All(c => c), prize = !board.prized;
+				if (board.numbers == null) board.numbers = Numbers();
 				if (complete) Give(u, 100, 5);
 				// a board's first showing gives its prize.
 				if (prize) Give(u, 120, 300);
 				board.prized = true;
 				Currency(u, r);
 				u.roulettetoken = Token(8);
-				// twelve faces: ranks 1-3, numbers 1-4 (the built-in stages).
+				// twelve faces: ranks 1-3, the numbers drawn (Numbers); a completed board's next one is drawn anew.
 				int[] ranks = Enumerable.Range(0, 12).Select(i => i % 3 + 1).ToArray();
-				int[] numbers = Enumerable.Range(0, 12).Select(i => i / 3 + 1).ToArray();
+				int[] next = complete ? Numbers() : board.numbers;
 				r["token"] = u.roulettetoken; r["stage"] = 12; r["nextstage"] = 12;
-				r["stagerank"] = ranks; r["stagenumber"] = numbers; r["nextstagerank"] = ranks; r["nextstagenumber"] = numbers;
+				r["stagerank"] = ranks; r["stagenumber"] = board.numbers; r["nextstagerank"] = ranks; r["nextstagenumber"] = next;
 				r["stageclear"] = board.cleared; r["nextstageclear"] = new bool[12];
-				r["stagetiara"] = new uint[12]; r["nextstagetiara"] = new uint[12];
+				r["stagetiara"] = board.tiaras; r["nextstagetiara"] = new uint[12];
 				r["retryprice"] = RetryPrice; r["eventmode"] = Running() ? eventmode : 0; r["eventtime"] = Running() ? m_Start + eventend - Now() : 0L;
 				r["complete"] = complete; Updates(a, r); r["updatedate"] = u.loginday != Day();
 				r["compbonus"] = 1; r["compbonusid"] = new[] { 100 }; r["compbonusnum"] = new[] { 5 }; r["compbonushave"] = new[] { u.jewel };
@@ -488,7 +492,7 @@ public sealed class GameServer
 				r["priitemstate"] = u.items.Select(i => State(i)).ToArray();
 				r["priitemprice"] = u.items.Select(i => MakeNeed).ToArray();
 				r["priitemtime"] = u.items.Select(i => Rest(i.until)).ToArray();
-				if (complete) { board.cleared = new bool[12]; board.prized = false; }
+				if (complete) { board.numbers = next; board.cleared = new bool[12]; board.tiaras = new uint[12]; board.prized = false; }
 				return r;
 			}
 		case "APIRouletteLot":
@@ -504,9 +508,9 @@ public sealed class GameServer
 				// a face not cleared yet.
 				int[] open = Enumerable.Range(0, 12).Where(i => !u.shown.cleared[i]).ToArray();
 				if (open.Length == 0) open = Enumerable.Range(0, 12).ToArray();
-				int face = u.face = open[m_Random.Next(open.Length)];
+				int face = u.face = open[m_Draws.Next(open.Length)];
 				u.played = u.shown;
-				r["stagerank"] = face % 3 + 1; r["stagenumber"] = face / 3 + 1;
+				r["stagerank"] = face % 3 + 1; r["stagenumber"] = u.shown.numbers[face];
 				r["hearttime"] = HeartTime(u); r["updatedate"] = u.loginday != Day();
 				return r;
 			}
@@ -538,6 +542,7 @@ public sealed class GameServer
 			return r;
 		case "APIPuzzleGameover":
 			Spend(u, a.Obj("score"));
+			if (u.played != null) u.played.tiaras[u.face] |= Tiara(a.Obj("score"));
 			r["coin"] = u.coin; r["heart"] = u.heart; r["hearttime"] = HeartTime(u);
 			r["maid"] = 4; r["maidid"] = new[] { 1, 2, 3, 4 }; r["maidrop"] = u.maids.Select(m => m.maidrop).ToArray();
 			r["continueheart"] = 1; r["continuecoin"] = ContinuePrice;
@@ -548,7 +553,7 @@ public sealed class GameServer
 				Spend(u, s);
 				// the event running counts the round (the trial's, a round on its own board).
 				bool counted = Running() && (eventmode != 5 || u.played == u.trial);
-				if (u.played != null) u.played.cleared[u.face] = true;
+				if (u.played != null) { u.played.cleared[u.face] = true; u.played.tiaras[u.face] |= Tiara(s); }
 				u.played = null;
 				int erase = s.Sum("erases"), fall = s.Sum("falls"), tiara = s.Sum("crowns");
 				int caught = s.Int("maid1drop") + s.Int("maid2drop") + s.Int("maid3drop") + s.Int("maid4drop");
@@ -699,6 +704,29 @@ public sealed class GameServer
 	}
 
 	// the maid drops a round used.
+	// A board's stage numbers, over the levels the client has for a face's room: rooms 3, 6, 9 and 12 (faces 2, 5, 8, 11)
+	// read the stage1 table, whose stages 1-100 are the roulette's (its 101st is the tutorial's); the other rooms fall
+	// back to the 17 built-in levels. The client finds the face a spin stopped on by its rank and number, so a rank's
+	// four faces (i, i + 3, ...: rooms of one table) take four different numbers.
+	int[] Numbers()
+	{
+		int[] numbers = new int[12];
+		for (int rank = 0; rank < 3; ++rank)
+		{
+			int[] levels = Enumerable.Range(1, rank == 2 ? 100 : 17).OrderBy(n => m_Draws.Next()).ToArray();
+			for (int i = 0; i < 4; ++i) numbers[rank + i * 3] = levels[i];
+		}
+		return numbers;
+	}
+
+	// The crowns a round's score took (its crowns, by their number) as a tiara's bits.
+	static uint Tiara(Args score)
+	{
+		uint bits = 0;
+		for (int i = 0; i < 10; ++i) if (score.At("crowns", i) != 0) bits |= 1u << i;
+		return bits;
+	}
+
 	static void Spend(User u, Args score)
 	{
 		for (int i = 0; i < 4; ++i) u.maids[i].maidrop = Math.Max(0, u.maids[i].maidrop - score.At("maidrop", i));

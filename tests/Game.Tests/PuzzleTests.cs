@@ -114,6 +114,28 @@ public class PuzzleTests
 		}
 	}
 
+	// A room whose table is not shipped plays the built-in level by number: level 15 (LevelO) holds rocks. A shot that
+	// lands by a rock cracks it, a second breaks it.
+	[Fact]
+	public void TwoShotsLandingByARockBreakIt()
+	{
+		using (new PartsHost("Test"))
+		{
+			GamePuzzle puzzle = Play(1, 15);
+			PuzzleHexes hexes = puzzle.hexes;
+			DropBehaviour rock = Cells(hexes).First(c => c.identity == 15 && c.hex.node.Count(n => n != null && n.identity == 0) >= 2);
+			DropCast[] matched, falled;
+			for (int hit = 1; hit <= 2; hit++)
+			{
+				Assert.Equal(15, rock.identity);
+				DropBehaviour by = rock.hex.node.First(n => n != null && n.identity == 0);
+				Assert.True(hexes.Launched(Shot(puzzle, by, 9), out matched, out falled));
+				Assert.Equal(hit, rock.option);
+			}
+			Assert.Equal(0, rock.identity);
+		}
+	}
+
 	[Fact]
 	public void AClearSendsTheScoreAndBuildsTheResultFromTheServersAnswer()
 	{

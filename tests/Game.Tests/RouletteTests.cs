@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -40,8 +41,67 @@ public class RouletteTests
 			EngineHost.Send("TransisionController", "OnAnimeShown", null);
 			PartsHost.Until(() => GameScene.IsActive());
 			var game = (GameScene.Argument)SceneService.argument["Game"];
+			var info = NetworkService.GetParameter<NetworkService.ParamRouletteInfo>();
 			Assert.Equal(lot.stagenumber, game.stage);
-			Assert.Equal((lot.stagenumber - 1) * 3 + lot.stagerank, game.room);
+			Assert.Equal(lot.stagerank, info.stagerank[game.room - 1]);
+			Assert.Equal(lot.stagenumber, info.stagenumber[game.room - 1]);
+		}
+	}
+
+	// A round lost on a face of a stage1 room (rank 3) after its crowns were taken, the other faces cleared: the wheel
+	// stops on that face again and its stage places the crowns taken as plain drops.
+	[Fact]
+	public void TheCrownsTakenOnAFaceComeBackAsPlainDrops()
+	{
+		using (new PartsHost("Test"))
+		{
+			PartsHost.Login();
+			GameScore score = new GameScore();
+			score.Clear();
+			GameScore crowns = new GameScore();
+			crowns.Clear();
+			for (int i = 0; i < crowns.crowns.Length; i++) crowns.crowns[i] = 1;
+			int kept = -1, cleared = 0;
+			for (int i = 0; i < 100 && cleared < 11; i++)
+			{
+				NetworkService.APIRouletteInfo(ExtraMode.None);
+				PartsHost.Until(() => NetworkService.done);
+				var info = NetworkService.GetParameter<NetworkService.ParamRouletteInfo>();
+				NetworkService.APIRouletteLot(0, info.token);
+				PartsHost.Until(() => NetworkService.done);
+				var lot = NetworkService.GetParameter<NetworkService.ParamRouletteLot>();
+				if (kept < 0 && lot.stagerank == 3) kept = lot.stagenumber;
+				bool lost = lot.stagerank == 3 && lot.stagenumber == kept;
+				if (lost) NetworkService.APIPuzzleGameover(crowns); else { NetworkService.APIPuzzleResult(score); cleared++; }
+				PartsHost.Until(() => NetworkService.done);
+			}
+			bool entered = false;
+			PlayScene.ChangeSync(ExtraMode.None, () => { entered = true; PlayScene.Change(); }, null);
+			PartsHost.Until(() => entered);
+			ButtonSprite2D enter = EngineHost.Find("PlayScene/m_Enter").GetComponent<ButtonSprite2D>();
+			EngineHost.Frames(60);
+			for (int i = 0; i <= 8; i++)
+			{
+				EngineHost.Touch(140 + 100 * i, 1160, true);
+				EngineHost.Frame();
+			}
+			EngineHost.Touch(940, 1160, false);
+			PartsHost.Until(() => !enter.disable);
+			Assert.Equal("delivered", Player.Send("PlayScene", "OnClickButtons", "PlayScene/m_Enter"));
+			EngineHost.Frames(2);
+			EngineHost.Send("TransisionController", "OnAnimeShown", null);
+			PartsHost.Until(() => GameScene.IsActive());
+			var game = (GameScene.Argument)SceneService.argument["Game"];
+			Assert.Equal(kept, game.stage);
+			Assert.Equal(0x3ffu, game.tiara);
+			EngineHost.Frames(60);
+			EngineHost.Send("TransisionController", "OnAnimeHidden", null);
+			PartsHost.Until(() => PopupController.visible);
+			Assert.True(EngineHost.Send("PopupController/m_PopupItemPriItem", "OnClickButtons", "PopupController/m_PopupItemPriItem/m_Buttons0"));
+			PartsHost.Until(() => !GameScene.instance.puzzle.launcher.disable);
+			var drops = GameScene.instance.puzzle.hexes.gameObject.GetComponentsInChildren<DropBehaviour>().Select(d => d.identity).ToList();
+			Assert.Contains(28, drops);
+			Assert.DoesNotContain(36, drops);
 		}
 	}
 
