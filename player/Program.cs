@@ -404,10 +404,11 @@ public static class Player
 		EngineHost.Start(scene, Boot());
 	}
 
-	static string s_Score;
+	static string s_Score, s_Round;
 
 	// In the Game scene, the round's score as it changes: shots fired, drops erased by matches, fallen to the floor
-	// and caught by the maids.
+	// and caught by the maids; and the round's stage (the room, stage number and crowns held that the roulette's face
+	// gave) with the board's drops other than colours and maid drops (obstacles, items, crowns) by kind and count.
 	static void Score()
 	{
 		if (!GameScene.IsActive() || GameScene.instance == null) return;
@@ -416,6 +417,13 @@ public static class Player
 		string text = "game: shots " + score.shoot + ", erased " + System.Linq.Enumerable.Sum(score.erases)
 			+ ", fallen " + System.Linq.Enumerable.Sum(score.falls) + ", caught " + (maids.red + maids.blue + maids.green + maids.yellow);
 		if (text != s_Score) Console.WriteLine(s_Score = text);
+		GameScene.Argument round = SceneService.argument["Game"] as GameScene.Argument;
+		if (round == null) return;
+		var kinds = System.Linq.Enumerable.GroupBy(System.Linq.Enumerable.Where(GameScene.instance.puzzle.hexes.gameObject.GetComponentsInChildren<DropBehaviour>(),
+			d => d.name.Contains(":") && !d.name.StartsWith("change") && d.identity >= (int)DropBehaviour.Identity.Black), d => (DropBehaviour.Identity)d.identity);
+		text = "round: room " + round.room + ", stage " + round.stage + ", tiara " + round.tiara + "; board";
+		foreach (var kind in System.Linq.Enumerable.OrderBy(kinds, k => k.Key)) text += " " + kind.Key + " " + System.Linq.Enumerable.Count(kind);
+		if (text != s_Round) Console.WriteLine(s_Round = text);
 	}
 
 

@@ -69,7 +69,7 @@ public sealed class GameServer
 	readonly Dictionary<string, User> m_Users = new Dictionary<string, User>();
 	readonly Random m_Random = new Random();
 	// the roulette's draws (a board's numbers, the face a spin stops on), from a fixed seed: a fresh stand-in repeats them in order.
-	readonly Random m_Draws = new Random(1);
+	readonly Random m_Draws = new Random(458);
 	readonly object m_Lock = new object();
 
 	public string url { get; private set; }
