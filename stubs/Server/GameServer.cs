@@ -3,7 +3,7 @@
 // object (and the session's "id"/"token"), replied with a JSON object of the fields the client reads plus
 // "error" (0 ok, else a ServerTypes.Error code). Replies are computed from the request and a small in-memory
 // state (accounts, currencies, hearts and their timer, maids, items and their timers, mail, news, coin shop,
-// gacha and roulette tokens, the roulette's faces cleared, the event's points) and the operator's options (the
+// gacha and roulette tokens, the roulette's faces (stages, cleared, crowns), the event's points) and the operator's options (the
 // events, updates and a day's length); it also serves the URL list, a package catalog (XML) and plain package bytes.
 using System;
 using System.Collections.Generic;
