@@ -7,6 +7,24 @@ using Xunit;
 // The Play scene's roulette as the game enters it (PlayScene.ChangeSync: APIRouletteInfo), with the server stand-in.
 public class RouletteTests
 {
+	// A flick (a finger drawn across the wheel above its centre, clockwise) spins it (APIRouletteLot); once it stops,
+	// Enter starts the stage of the face it stopped on when the cover is shown.
+	static GameScene.Argument SpinAndEnter(ButtonSprite2D enter)
+	{
+		for (int i = 0; i <= 8; i++)
+		{
+			EngineHost.Touch(140 + 100 * i, 1160, true);
+			EngineHost.Frame();
+		}
+		EngineHost.Touch(940, 1160, false);
+		PartsHost.Until(() => !enter.disable);
+		Assert.Equal("delivered", Player.Send("PlayScene", "OnClickButtons", "PlayScene/m_Enter"));
+		EngineHost.Frames(2);
+		EngineHost.Send("TransisionController", "OnAnimeShown", null);
+		PartsHost.Until(() => GameScene.IsActive());
+		return (GameScene.Argument)SceneService.argument["Game"];
+	}
+
 	[Fact]
 	public void TheRoulettePicksTheStageTheServerDrew()
 	{
@@ -25,22 +43,9 @@ public class RouletteTests
 			// Enter is refused before the wheel has turned
 			Assert.Equal("refused, m_Enter is disabled", Player.Send("PlayScene", "OnClickButtons", "PlayScene/m_Enter"));
 
-			// a flick: a finger drawn across the wheel above its centre, clockwise
-			for (int i = 0; i <= 8; i++)
-			{
-				EngineHost.Touch(140 + 100 * i, 1160, true);
-				EngineHost.Frame();
-			}
-			EngineHost.Touch(940, 1160, false);
-			PartsHost.Until(() => !enter.disable);
-
-			// APIRouletteLot drew the face; Enter starts that stage once the cover is shown
+			// APIRouletteLot drew the face the wheel stops on
+			var game = SpinAndEnter(enter);
 			var lot = NetworkService.GetParameter<NetworkService.ParamRouletteLot>();
-			Assert.Equal("delivered", Player.Send("PlayScene", "OnClickButtons", "PlayScene/m_Enter"));
-			EngineHost.Frames(2);
-			EngineHost.Send("TransisionController", "OnAnimeShown", null);
-			PartsHost.Until(() => GameScene.IsActive());
-			var game = (GameScene.Argument)SceneService.argument["Game"];
 			var info = NetworkService.GetParameter<NetworkService.ParamRouletteInfo>();
 			Assert.Equal(lot.stagenumber, game.stage);
 			Assert.Equal(lot.stagerank, info.stagerank[game.room - 1]);
@@ -78,20 +83,8 @@ public class RouletteTests
 			bool entered = false;
 			PlayScene.ChangeSync(ExtraMode.None, () => { entered = true; PlayScene.Change(); }, null);
 			PartsHost.Until(() => entered);
-			ButtonSprite2D enter = EngineHost.Find("PlayScene/m_Enter").GetComponent<ButtonSprite2D>();
 			EngineHost.Frames(60);
-			for (int i = 0; i <= 8; i++)
-			{
-				EngineHost.Touch(140 + 100 * i, 1160, true);
-				EngineHost.Frame();
-			}
-			EngineHost.Touch(940, 1160, false);
-			PartsHost.Until(() => !enter.disable);
-			Assert.Equal("delivered", Player.Send("PlayScene", "OnClickButtons", "PlayScene/m_Enter"));
-			EngineHost.Frames(2);
-			EngineHost.Send("TransisionController", "OnAnimeShown", null);
-			PartsHost.Until(() => GameScene.IsActive());
-			var game = (GameScene.Argument)SceneService.argument["Game"];
+			var game = SpinAndEnter(EngineHost.Find("PlayScene/m_Enter").GetComponent<ButtonSprite2D>());
 			Assert.Equal(kept, game.stage);
 			Assert.Equal(0x3ffu, game.tiara);
 			EngineHost.Frames(60);
@@ -100,8 +93,8 @@ public class RouletteTests
 			Assert.True(EngineHost.Send("PopupController/m_PopupItemPriItem", "OnClickButtons", "PopupController/m_PopupItemPriItem/m_Buttons0"));
 			PartsHost.Until(() => !GameScene.instance.puzzle.launcher.disable);
 			var drops = GameScene.instance.puzzle.hexes.gameObject.GetComponentsInChildren<DropBehaviour>().Select(d => d.identity).ToList();
-			Assert.Contains(28, drops);
-			Assert.DoesNotContain(36, drops);
+			Assert.Contains((int)DropBehaviour.Identity.Item1, drops);
+			Assert.DoesNotContain(drops, d => d >= (int)DropBehaviour.Identity.Crown && d <= (int)DropBehaviour.Identity.Crowns);
 		}
 	}
 
