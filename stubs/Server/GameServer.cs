@@ -68,7 +68,8 @@ public sealed class GameServer
 	readonly HttpListener m_Listener = new HttpListener();
 	readonly Dictionary<string, User> m_Users = new Dictionary<string, User>();
 	readonly Random m_Random = new Random();
-	// the roulette's draws (a board's numbers, the face a spin stops on), from a fixed seed: a fresh stand-in repeats them in order.
+	// the roulette's draws (a board's numbers, the face a spin stops on), from a fixed seed: a fresh stand-in repeats them in
+	// order (the README gives its first board and spins).
 	readonly Random m_Draws = new Random(458);
 	readonly object m_Lock = new object();
 
@@ -703,7 +704,6 @@ public sealed class GameServer
 		return num;
 	}
 
-	// the maid drops a round used.
 	// A board's stage numbers, over the levels the client has for a face's room: rooms 3, 6, 9 and 12 (faces 2, 5, 8, 11)
 	// read the stage1 table, whose stages 1-100 are the roulette's (its 101st is the tutorial's); the other rooms fall
 	// back to the 17 built-in levels. The client finds the face a spin stopped on by its rank and number, so a rank's
@@ -727,6 +727,7 @@ public sealed class GameServer
 		return bits;
 	}
 
+	// the maid drops a round used.
 	static void Spend(User u, Args score)
 	{
 		for (int i = 0; i < 4; ++i) u.maids[i].maidrop = Math.Max(0, u.maids[i].maidrop - score.At("maidrop", i));
