@@ -215,6 +215,11 @@ public static class Player
 		new object[] { "GameScene/m_Puzzle/m_Maids/m_Blue/trigger", "size", new Vector3(200, 200, 1) },
 		new object[] { "GameScene/m_Puzzle/m_Maids/m_Green/trigger", "size", new Vector3(200, 200, 1) },
 		new object[] { "GameScene/m_Puzzle/m_Maids/m_Yellow/trigger", "size", new Vector3(200, 200, 1) },
+		// The crowns a face already holds, shown at a round's start at the end of their ScaleDirector's curve (its last
+		// key's time): the crown's grow, from nothing to full size.
+		new object[] { "GameScene/m_Puzzle/m_Crown/m_Tiara0", "m_Curve", new AnimationCurve(new Keyframe(0, 0, 0, 0), new Keyframe(0.25f, 1, 0, 0)) },
+		new object[] { "GameScene/m_Puzzle/m_Crown/m_Tiara1", "m_Curve", new AnimationCurve(new Keyframe(0, 0, 0, 0), new Keyframe(0.25f, 1, 0, 0)) },
+		new object[] { "GameScene/m_Puzzle/m_Crown/m_Tiara2", "m_Curve", new AnimationCurve(new Keyframe(0, 0, 0, 0), new Keyframe(0.25f, 1, 0, 0)) },
 		// The roulette: the wheel faces the camera from in front of it, its collider as wide as the wheel, which
 		// turns about its centre.
 		new object[] { "PlayScene/m_RouletteCollider", "localPosition", new Vector3(0, 0, 100) },
@@ -403,10 +408,11 @@ public static class Player
 		EngineHost.Start(scene, Boot());
 	}
 
-	static string s_Score;
+	static string s_Score, s_Round;
 
 	// In the Game scene, the round's score as it changes: shots fired, drops erased by matches, fallen to the floor
-	// and caught by the maids.
+	// and caught by the maids; and the round's stage (the room, stage number and crowns held that the roulette's face
+	// gave) with the board's drops other than colours and maid drops (obstacles, items, crowns) by kind and count.
 	static void Score()
 	{
 		if (!GameScene.IsActive() || GameScene.instance == null) return;
@@ -415,6 +421,13 @@ public static class Player
 		string text = "game: shots " + score.shoot + ", erased " + System.Linq.Enumerable.Sum(score.erases)
 			+ ", fallen " + System.Linq.Enumerable.Sum(score.falls) + ", caught " + (maids.red + maids.blue + maids.green + maids.yellow);
 		if (text != s_Score) Console.WriteLine(s_Score = text);
+		GameScene.Argument round = SceneService.argument["Game"] as GameScene.Argument;
+		if (round == null) return;
+		var kinds = System.Linq.Enumerable.GroupBy(System.Linq.Enumerable.Where(GameScene.instance.puzzle.hexes.gameObject.GetComponentsInChildren<DropBehaviour>(),
+			d => d.name.Contains(":") && !d.name.StartsWith("change") && d.identity >= (int)DropBehaviour.Identity.Black), d => (DropBehaviour.Identity)d.identity);
+		text = "round: room " + round.room + ", stage " + round.stage + ", tiara " + round.tiara + "; board";
+		foreach (var kind in System.Linq.Enumerable.OrderBy(kinds, k => k.Key)) text += " " + kind.Key + " " + System.Linq.Enumerable.Count(kind);
+		if (text != s_Round) Console.WriteLine(s_Round = text);
 	}
 
 

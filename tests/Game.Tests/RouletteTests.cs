@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -6,6 +7,24 @@ using Xunit;
 // The Play scene's roulette as the game enters it (PlayScene.ChangeSync: APIRouletteInfo), with the server stand-in.
 public class RouletteTests
 {
+	// A flick (a finger drawn across the wheel above its centre, clockwise) spins it (APIRouletteLot); once it stops,
+	// Enter starts the stage of the face it stopped on when the cover is shown.
+	static GameScene.Argument SpinAndEnter(ButtonSprite2D enter)
+	{
+		for (int i = 0; i <= 8; i++)
+		{
+			EngineHost.Touch(140 + 100 * i, 1160, true);
+			EngineHost.Frame();
+		}
+		EngineHost.Touch(940, 1160, false);
+		PartsHost.Until(() => !enter.disable);
+		Assert.Equal("delivered", Player.Send("PlayScene", "OnClickButtons", "PlayScene/m_Enter"));
+		EngineHost.Frames(2);
+		EngineHost.Send("TransisionController", "OnAnimeShown", null);
+		PartsHost.Until(() => GameScene.IsActive());
+		return (GameScene.Argument)SceneService.argument["Game"];
+	}
+
 	[Fact]
 	public void TheRoulettePicksTheStageTheServerDrew()
 	{
@@ -24,24 +43,58 @@ public class RouletteTests
 			// Enter is refused before the wheel has turned
 			Assert.Equal("refused, m_Enter is disabled", Player.Send("PlayScene", "OnClickButtons", "PlayScene/m_Enter"));
 
-			// a flick: a finger drawn across the wheel above its centre, clockwise
-			for (int i = 0; i <= 8; i++)
-			{
-				EngineHost.Touch(140 + 100 * i, 1160, true);
-				EngineHost.Frame();
-			}
-			EngineHost.Touch(940, 1160, false);
-			PartsHost.Until(() => !enter.disable);
-
-			// APIRouletteLot drew the face; Enter starts that stage once the cover is shown
+			// APIRouletteLot drew the face the wheel stops on
+			var game = SpinAndEnter(enter);
 			var lot = NetworkService.GetParameter<NetworkService.ParamRouletteLot>();
-			Assert.Equal("delivered", Player.Send("PlayScene", "OnClickButtons", "PlayScene/m_Enter"));
-			EngineHost.Frames(2);
-			EngineHost.Send("TransisionController", "OnAnimeShown", null);
-			PartsHost.Until(() => GameScene.IsActive());
-			var game = (GameScene.Argument)SceneService.argument["Game"];
+			var info = NetworkService.GetParameter<NetworkService.ParamRouletteInfo>();
 			Assert.Equal(lot.stagenumber, game.stage);
-			Assert.Equal((lot.stagenumber - 1) * 3 + lot.stagerank, game.room);
+			Assert.Equal(lot.stagerank, info.stagerank[game.room - 1]);
+			Assert.Equal(lot.stagenumber, info.stagenumber[game.room - 1]);
+		}
+	}
+
+	// A round lost on a face of a stage1 room (rank 3) after its crowns were taken, the other faces cleared: the wheel
+	// stops on that face again and its stage places the crowns taken as plain drops.
+	[Fact]
+	public void TheCrownsTakenOnAFaceComeBackAsPlainDrops()
+	{
+		using (new PartsHost("Test"))
+		{
+			PartsHost.Login();
+			GameScore score = new GameScore();
+			score.Clear();
+			GameScore crowns = new GameScore();
+			crowns.Clear();
+			for (int i = 0; i < crowns.crowns.Length; i++) crowns.crowns[i] = 1;
+			int kept = -1, cleared = 0;
+			for (int i = 0; i < 100 && cleared < 11; i++)
+			{
+				NetworkService.APIRouletteInfo(ExtraMode.None);
+				PartsHost.Until(() => NetworkService.done);
+				var info = NetworkService.GetParameter<NetworkService.ParamRouletteInfo>();
+				NetworkService.APIRouletteLot(0, info.token);
+				PartsHost.Until(() => NetworkService.done);
+				var lot = NetworkService.GetParameter<NetworkService.ParamRouletteLot>();
+				if (kept < 0 && lot.stagerank == 3) kept = lot.stagenumber;
+				bool lost = lot.stagerank == 3 && lot.stagenumber == kept;
+				if (lost) NetworkService.APIPuzzleGameover(crowns); else { NetworkService.APIPuzzleResult(score); cleared++; }
+				PartsHost.Until(() => NetworkService.done);
+			}
+			bool entered = false;
+			PlayScene.ChangeSync(ExtraMode.None, () => { entered = true; PlayScene.Change(); }, null);
+			PartsHost.Until(() => entered);
+			EngineHost.Frames(60);
+			var game = SpinAndEnter(EngineHost.Find("PlayScene/m_Enter").GetComponent<ButtonSprite2D>());
+			Assert.Equal(kept, game.stage);
+			Assert.Equal(0x3ffu, game.tiara);
+			EngineHost.Frames(60);
+			EngineHost.Send("TransisionController", "OnAnimeHidden", null);
+			PartsHost.Until(() => PopupController.visible);
+			Assert.True(EngineHost.Send("PopupController/m_PopupItemPriItem", "OnClickButtons", "PopupController/m_PopupItemPriItem/m_Buttons0"));
+			PartsHost.Until(() => !GameScene.instance.puzzle.launcher.disable);
+			var drops = GameScene.instance.puzzle.hexes.gameObject.GetComponentsInChildren<DropBehaviour>().Select(d => d.identity).ToList();
+			Assert.Contains((int)DropBehaviour.Identity.Item1, drops);
+			Assert.DoesNotContain(drops, d => d >= (int)DropBehaviour.Identity.Crown && d <= (int)DropBehaviour.Identity.Crowns);
 		}
 	}
 
