@@ -699,7 +699,7 @@ public sealed class GameServer
 	const int Unranked = 30;
 	int Place(User u) { return Math.Min(Unranked, 1 + m_Users.Values.Count(o => o.score > u.score)); }
 	static int RankPrice(Maid m) { return m.rank * 1000; }
-	static int RankExp(Maid m) { return m.rank * 20; }
+	static int RankExp(Maid m) { return m.rank * 5; }
 
 	static void Profile(User u, Dictionary<string, object> r) { r["level"] = u.level; r["exp"] = u.exp; r["expnext"] = u.level * 100; }
 	static void Currency(User u, Dictionary<string, object> r) { r["jewel"] = u.jewel; r["coin"] = u.coin; r["heart"] = u.heart; r["hearttime"] = HeartTime(u); }
