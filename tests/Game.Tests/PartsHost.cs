@@ -49,6 +49,15 @@ public sealed class PartsHost : IDisposable
 		Assert.True(NetworkService.connected);
 	}
 
+	// A round started and cleared with that score, as the Game scene sends them.
+	public static void Clear(GameScore score)
+	{
+		NetworkService.APIPuzzleStart(false, false, false);
+		Until(() => NetworkService.done);
+		NetworkService.APIPuzzleResult(score);
+		Until(() => NetworkService.done);
+	}
+
 	// On the Title, a player who has accepted the terms: a tap runs the content check, the download and the binding
 	// of the packages.
 	public static void Download()

@@ -229,10 +229,7 @@ public class PuzzleTests
 			GameScore ahead = new GameScore();
 			ahead.Clear();
 			for (int i = 0; i < 50; i++) ahead.Erased(1);
-			NetworkService.APIPuzzleStart(false, false, false);
-			PartsHost.Until(() => NetworkService.done);
-			NetworkService.APIPuzzleResult(ahead);
-			PartsHost.Until(() => NetworkService.done);
+			PartsHost.Clear(ahead);
 
 			GamePuzzle puzzle = Play(5, 2);
 			for (int i = 0; i < 3; i++) GameScene.instance.score.Erased(1);

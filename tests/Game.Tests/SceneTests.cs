@@ -57,10 +57,7 @@ public class SceneTests
 			GameScore score = new GameScore();
 			score.Clear();
 			score.maid2drop = 100;
-			NetworkService.APIPuzzleStart(false, false, false);
-			PartsHost.Until(() => NetworkService.done);
-			NetworkService.APIPuzzleResult(score);
-			PartsHost.Until(() => NetworkService.done);
+			PartsHost.Clear(score);
 
 			MaidScene.ChangeAsync(Control.instance);
 			Assert.True(EngineHost.Send("TransisionController", "OnAnimeShown", null));
