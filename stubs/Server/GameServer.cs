@@ -568,12 +568,14 @@ public sealed class GameServer
 				if (u.played != null) { u.played.cleared[u.face] = true; u.played.tiaras[u.face] |= Tiara(s); }
 				u.played = null;
 				int erase = s.Sum("erases"), fall = s.Sum("falls"), tiara = s.Sum("crowns");
-				int caught = s.Int("maid1drop") + s.Int("maid2drop") + s.Int("maid3drop") + s.Int("maid4drop");
+				// the drops each maid's basket took (GameScore.maidNdrop, her colour's, and maidNdrops, the others), as the
+				// client's own estimate counts them: each maid's exp
+				int[] took = Enumerable.Range(1, 4).Select(i => s.Int("maid" + i + "drop") + s.Int("maid" + i + "drops")).ToArray();
+				int caught = took.Sum();
 				int exp = erase + fall + tiara + caught, coin = exp * 10;
 				for (int i = 0; i < 4; ++i) u.maids[i].pt += s.At("crowns", i);
 				int before = u.level;
-				// each maid's exp: the drops her basket took (GameScore.maidNdrop, her colour's, and maidNdrops, the others)
-				for (int i = 0; i < 4; ++i) u.maids[i].exp += s.Int("maid" + (i + 1) + "drop") + s.Int("maid" + (i + 1) + "drops");
+				for (int i = 0; i < 4; ++i) u.maids[i].exp += took[i];
 				u.coin += coin; u.exp += exp; u.score += exp;
 				while (u.exp >= u.level * 100) { u.exp -= u.level * 100; u.level++; }
 				Event(u, counted, exp, r);
