@@ -566,6 +566,8 @@ public sealed class GameServer
 				// the event running counts the round (the trial's, a round on its own board).
 				bool counted = Running() && (eventmode != 5 || u.played == u.trial);
 				if (u.played != null) { u.played.cleared[u.face] = true; u.played.tiaras[u.face] |= Tiara(s); }
+				// the round's key colour (GameScene: by room, face + 1; room 0 red), whose maid the crowns taken are tiaras of
+				int key = u.played == null ? 0 : new[] { 2, 3, 1, 0 }[u.face % 4];
 				u.played = null;
 				int erase = s.Sum("erases"), fall = s.Sum("falls"), tiara = s.Sum("crowns");
 				// the drops each maid's basket took (GameScore.maidNdrop, her colour's, and maidNdrops, the others), as the
@@ -573,7 +575,7 @@ public sealed class GameServer
 				int[] took = Enumerable.Range(1, 4).Select(i => s.Int("maid" + i + "drop") + s.Int("maid" + i + "drops")).ToArray();
 				int caught = took.Sum();
 				int exp = erase + fall + tiara + caught, coin = exp * 10;
-				for (int i = 0; i < 4; ++i) u.maids[i].pt += s.At("crowns", i);
+				u.maids[key].pt += tiara;
 				int before = u.level;
 				for (int i = 0; i < 4; ++i) u.maids[i].exp += took[i];
 				u.coin += coin; u.exp += exp; u.score += exp;
