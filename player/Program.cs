@@ -489,8 +489,9 @@ public static class Player
 				+ (ranker.transform.FindChild("m_MyFrame").gameObject.activeSelf ? " own" : "");
 		foreach (Transform notice in UnityEngine.Object.FindObjectsOfType<Transform>())
 		{
-			PriformItem form = notice.name.EndsWith("Notice") ? notice.parent.GetComponent<PriformItem>() : null;
-			if (notice.name.EndsWith("Notice")) shown += ", notice " + (form != null ? "form " + form.form : notice.parent.name + "/" + notice.name);
+			if (!notice.name.EndsWith("Notice")) continue;
+			PriformItem form = notice.parent.GetComponent<PriformItem>();
+			shown += ", notice " + (form != null ? "form " + form.form : notice.parent.name + "/" + notice.name);
 		}
 		GameObject audio = EngineHost.Find("Control/Audio");
 		for (int i = 0; audio != null && i < audio.transform.childCount; i++)

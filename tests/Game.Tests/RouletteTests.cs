@@ -25,6 +25,16 @@ public class RouletteTests
 		return (GameScene.Argument)SceneService.argument["Game"];
 	}
 
+	// The roulette's info, then a spin's draw (as the Play scene sends them): the face the wheel stops on.
+	static NetworkService.ParamRouletteLot Lot()
+	{
+		NetworkService.APIRouletteInfo(ExtraMode.None);
+		PartsHost.Until(() => NetworkService.done);
+		NetworkService.APIRouletteLot(0, NetworkService.GetParameter<NetworkService.ParamRouletteInfo>().token);
+		PartsHost.Until(() => NetworkService.done);
+		return NetworkService.GetParameter<NetworkService.ParamRouletteLot>();
+	}
+
 	[Fact]
 	public void TheRoulettePicksTheStageTheServerDrew()
 	{
@@ -69,12 +79,7 @@ public class RouletteTests
 			int kept = -1, cleared = 0;
 			for (int i = 0; i < 100 && cleared < 11; i++)
 			{
-				NetworkService.APIRouletteInfo(ExtraMode.None);
-				PartsHost.Until(() => NetworkService.done);
-				var info = NetworkService.GetParameter<NetworkService.ParamRouletteInfo>();
-				NetworkService.APIRouletteLot(0, info.token);
-				PartsHost.Until(() => NetworkService.done);
-				var lot = NetworkService.GetParameter<NetworkService.ParamRouletteLot>();
+				var lot = Lot();
 				if (kept < 0 && lot.stagerank == 3) kept = lot.stagenumber;
 				bool lost = lot.stagerank == 3 && lot.stagenumber == kept;
 				if (lost) NetworkService.APIPuzzleGameover(crowns); else { NetworkService.APIPuzzleResult(score); cleared++; }
@@ -135,10 +140,7 @@ public class RouletteTests
 			score.Clear();
 			for (int i = 0; i < 12; i++)
 			{
-				NetworkService.APIRouletteInfo(ExtraMode.None);
-				PartsHost.Until(() => NetworkService.done);
-				NetworkService.APIRouletteLot(0, NetworkService.GetParameter<NetworkService.ParamRouletteInfo>().token);
-				PartsHost.Until(() => NetworkService.done);
+				Lot();
 				NetworkService.APIPuzzleResult(score);
 				PartsHost.Until(() => NetworkService.done);
 			}
