@@ -60,10 +60,12 @@ public static class Player
 		SaveService.Utility.Save(NetworkService.GetParameter<NetworkService.ParamLogin>());
 		// the packages that a Title run downloaded to this --data folder's cache are bound, as the Title's reload does
 		AssetBundleService.LoadMaids(); AssetBundleService.LoadStages(); AssetBundleService.LoadTexts();
-		// the user's info that the Title's way in fetches (MyroomScene.ChangeAsync), which the way back to Myroom reads
+		// the user's info that the Title's way in fetches, saves and hands to Myroom (MyroomScene.ChangeAsync), which the
+		// way back to Myroom reads
 		NetworkService.APIUserInfo();
 		while (!NetworkService.done && !EngineHost.quit) run += Run(1);
-		if (NetworkService.connected) SaveService.Utility.Save(NetworkService.GetParameter<NetworkService.ParamUserInfo>());
+		var info = NetworkService.GetParameter<NetworkService.ParamUserInfo>();
+		if (NetworkService.connected) { SaveService.Utility.Save(info); MyroomScene.SetArgument(0, info); }
 		Console.WriteLine("logged in as " + GlobalInstance.user.id + "; entering " + scene);
 		Action change;
 		if (Entries.TryGetValue(scene, out change)) change();
@@ -480,7 +482,15 @@ public static class Player
 				string shows = (text.text ?? "").Trim();
 				if (shows != "") shown += " \"" + shows.Replace("\n", " / ") + "\"";
 			}
+			// its numbers, and the lines it shows (a level-up's heart, coin and maid lines)
+			foreach (NumberSprite2D number in popup.GetComponentsInChildren<NumberSprite2D>()) shown += " " + number.name + " " + number.value;
+			foreach (Transform line in popup.transform) if (line.name.EndsWith("Root") && line.gameObject.activeSelf) shown += " " + line.name;
 		}
+		// the header's level and coins as drawn
+		GameObject header = EngineHost.Find("UIController/m_Header");
+		if (header != null && header.activeInHierarchy)
+			foreach (string number in new[] { "m_Rank", "m_CoinCount" })
+				shown += (number == "m_Rank" ? ", header " : " ") + number + " " + EngineHost.Find("UIController/m_Header/" + number).GetComponent<NumberSprite2D>().value;
 		// Myroom's ranking rows as drawn (place, name, score; "own": the row in its own frame), and the notices lit (a
 		// dress form's new mark by its form)
 		foreach (MyroomRanker ranker in System.Linq.Enumerable.OrderBy(UnityEngine.Object.FindObjectsOfType<MyroomRanker>(), r => r.identity))

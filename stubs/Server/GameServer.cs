@@ -20,7 +20,7 @@ public sealed class GameServer
 	// error codes of ServerTypes.Error
 	const int Etcetera = 1, JewelEmpty = 2, ItemEmpty = 5, HeartEmpty = 6, CoinEmpty = 7, GachaRefresh = 13;
 	const int HeartMax = 5, HeartSeconds = 1800, HeartPrice = 5;
-	const int MakeSeconds = 7200, ItemSeconds = 21600, MakeNeed = 10, BoostPrice = 3, FormNeed = 10, RetryPrice = 100, ContinuePrice = 500;
+	const int MakeSeconds = 7200, ItemSeconds = 21600, MakeNeed = 10, BoostPrice = 3, FormNeed = 10, RetryPrice = 100, ContinuePrice = 500, LevelCoin = 300;
 	// the packaged forms a maid can open: maid * 100 + n (form 1 is the scene's own model); each has its
 	// layout (p), body (b) and face (f) package.
 	static readonly int[] Priforms = { 100, 101, 200, 201, 300, 301, 400, 401 };
@@ -579,15 +579,19 @@ public sealed class GameServer
 				int before = u.level;
 				for (int i = 0; i < 4; ++i) u.maids[i].exp += took[i];
 				u.coin += coin; u.exp += exp; u.score += exp;
-				while (u.exp >= u.level * 100) { u.exp -= u.level * 100; u.level++; }
+				// each level reached: a bonus of coins (item 120), paid in; a level-up fills the hearts, as its popup says
+				var reached = new List<int>();
+				while (u.exp >= u.level * 100) { u.exp -= u.level * 100; u.level++; reached.Add(u.level); u.coin += LevelCoin; }
+				if (reached.Count > 0 && u.heart < HeartMax) { u.heart = HeartMax; Hearts(u); }
 				Event(u, counted, exp, r);
 				r["coin"] = u.coin; r["heart"] = u.heart; r["hearttime"] = HeartTime(u);
 				r["maid"] = 4; r["maidid"] = new[] { 1, 2, 3, 4 }; r["maidrop"] = u.maids.Select(m => m.maidrop).ToArray();
 				r["resultdeletepd"] = erase; r["resultcatchpd"] = caught; r["resultfallpd"] = fall; r["resulttiara"] = tiara;
 				r["resultexp"] = exp; r["resultcoin"] = coin;
-				r["level"] = u.level; r["levelup"] = before; r["exp"] = u.exp; r["expnext"] = u.level * 100;
+				r["level"] = before; r["levelup"] = u.level; r["exp"] = u.exp; r["expnext"] = u.level * 100;
 				r["scoretotal"] = u.score; r["scoreget"] = exp; r["scorerank"] = Place(u);
-				r["bonus"] = 0; r["bonuslevel"] = new int[0]; r["bonusitemid"] = new int[0]; r["bonusitemnum"] = new int[0];
+				r["bonus"] = reached.Count; r["bonuslevel"] = reached.ToArray();
+				r["bonusitemid"] = reached.Select(l => 120).ToArray(); r["bonusitemnum"] = reached.Select(l => LevelCoin).ToArray();
 				return r;
 			}
 		case "APIEventInfo":
