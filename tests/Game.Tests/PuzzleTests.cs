@@ -295,4 +295,36 @@ public class PuzzleTests
 			Assert.True(timers[0].root.activeSelf);
 		}
 	}
+
+	// A clear whose exp passes the stand-in's 100 of level 1: back in the Play scene the level-up popup shows the level
+	// reached with its coin line, and the header then shows that level and the coins the server paid.
+	[Fact]
+	public void AClearThatRaisesTheLevelShowsItsLevelUpInThePlayScene()
+	{
+		using (new PartsHost("Test"))
+		{
+			GamePuzzle puzzle = Play(2, 1);
+			for (int i = 0; i < 120; i++) GameScene.instance.score.Erased(1);
+			foreach (DropBehaviour d in Cells(puzzle.hexes)) d.SetIdentity(0);
+			PartsHost.Until(() => GameScene.instance.result.expnext == 200);
+			foreach (string popup in new[] { "m_PopupItemResult", "m_PopupItemHighScore" })
+			{
+				PartsHost.Until(() => PartsHost.Popup<PopupItem>(popup).gameObject.activeSelf);
+				Assert.True(EngineHost.Send("PopupController/" + popup, "OnClickClose", null));
+			}
+			PartsHost.Until(() => TransisionController.visible);
+			EngineHost.Send("TransisionController", "OnAnimeShown", null);
+			PartsHost.Until(() => PlayScene.IsActive());
+			EngineHost.Send("TransisionController", "OnAnimeHidden", null);
+			PopupItemLevelUP levelup = PartsHost.Popup<PopupItemLevelUP>("m_PopupItemLevelUP");
+			PartsHost.Until(() => levelup.gameObject.activeSelf);
+			Assert.Equal(2, PartsHost.Part<NumberSprite2D>(levelup, "m_Level").value);
+			Assert.True(PartsHost.Part<Transform>(levelup, "m_CoinRoot").gameObject.activeSelf);
+			Assert.True(EngineHost.Send("PopupController/m_PopupItemLevelUP", "OnClickClose", null));
+			EngineHost.Frames(120);
+			Assert.Equal(2, EngineHost.Find("UIController/m_Header/m_Rank").GetComponent<NumberSprite2D>().value);
+			// the server's coins in its latest answer (the roulette's info)
+			Assert.Equal(NetworkService.GetParameter<NetworkService.ParamRouletteInfo>().coin, EngineHost.Find("UIController/m_Header/m_CoinCount").GetComponent<NumberSprite2D>().value);
+		}
+	}
 }
