@@ -482,9 +482,12 @@ public static class Player
 				string shows = (text.text ?? "").Trim();
 				if (shows != "") shown += " \"" + shows.Replace("\n", " / ") + "\"";
 			}
-			// its numbers, and the lines it shows (a level-up's heart, coin and maid lines)
-			foreach (NumberSprite2D number in popup.GetComponentsInChildren<NumberSprite2D>()) shown += " " + number.name + " " + number.value;
-			foreach (Transform line in popup.transform) if (line.name.EndsWith("Root") && line.gameObject.activeSelf) shown += " " + line.name;
+			// its own numbers, and the lines it shows (a level-up's heart, coin and maid lines)
+			foreach (Transform part in popup.transform)
+			{
+				NumberSprite2D number = part.GetComponent<NumberSprite2D>();
+				if (part.gameObject.activeSelf && (number != null || part.name.EndsWith("Root"))) shown += " " + part.name + (number != null ? " " + number.value : "");
+			}
 		}
 		// the header's level and coins as drawn
 		GameObject header = EngineHost.Find("UIController/m_Header");
