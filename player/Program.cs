@@ -492,8 +492,11 @@ public static class Player
 		// the header's level and coins as drawn
 		GameObject header = EngineHost.Find("UIController/m_Header");
 		if (header != null && header.activeInHierarchy)
+		{
+			shown += ", header";
 			foreach (string number in new[] { "m_Rank", "m_CoinCount" })
-				shown += (number == "m_Rank" ? ", header " : " ") + number + " " + EngineHost.Find("UIController/m_Header/" + number).GetComponent<NumberSprite2D>().value;
+				shown += " " + number + " " + header.transform.FindChild(number).GetComponent<NumberSprite2D>().value;
+		}
 		// Myroom's ranking rows as drawn (place, name, score; "own": the row in its own frame), and the notices lit (a
 		// dress form's new mark by its form)
 		foreach (MyroomRanker ranker in System.Linq.Enumerable.OrderBy(UnityEngine.Object.FindObjectsOfType<MyroomRanker>(), r => r.identity))

@@ -26,6 +26,19 @@ public class PuzzleTests
 		return puzzle;
 	}
 
+	// After a round: each popup in turn shown and closed, then the transition's clip shown into the Play scene.
+	static void BackToPlay(params string[] popups)
+	{
+		foreach (string popup in popups)
+		{
+			PartsHost.Until(() => PartsHost.Popup<PopupItem>(popup).gameObject.activeSelf);
+			Assert.True(EngineHost.Send("PopupController/" + popup, "OnClickClose", null));
+		}
+		PartsHost.Until(() => TransisionController.visible);
+		EngineHost.Send("TransisionController", "OnAnimeShown", null);
+		PartsHost.Until(() => PlayScene.IsActive());
+	}
+
 	// The board's cells: the drops shown and the empty cells next to them.
 	static List<DropBehaviour> Cells(PuzzleHexes hexes)
 	{
@@ -280,14 +293,7 @@ public class PuzzleTests
 			Assert.Equal(30, GameScene.instance.result.eventafter - GameScene.instance.result.eventbefore);
 
 			// the result, then the high score, closed; the maid's gauge, then the chest its 30 points reach
-			foreach (string popup in new[] { "m_PopupItemResult", "m_PopupItemHighScore", "m_PopupItemEventGet", "m_PopupItemEventMaid" })
-			{
-				PartsHost.Until(() => PartsHost.Popup<PopupItem>(popup).gameObject.activeSelf);
-				Assert.True(EngineHost.Send("PopupController/" + popup, "OnClickClose", null));
-			}
-			PartsHost.Until(() => TransisionController.visible);
-			EngineHost.Send("TransisionController", "OnAnimeShown", null);
-			PartsHost.Until(() => PlayScene.IsActive());
+			BackToPlay("m_PopupItemResult", "m_PopupItemHighScore", "m_PopupItemEventGet", "m_PopupItemEventMaid");
 			EngineHost.Frames(2);
 			Assert.True(EngineHost.Find("PlayScene/m_Event").activeSelf);
 			var timers = (PlayScene.RouletteTimer[])typeof(PlayScene).GetField("m_EventTimers", BindingFlags.NonPublic | BindingFlags.Instance)
@@ -307,14 +313,7 @@ public class PuzzleTests
 			for (int i = 0; i < 120; i++) GameScene.instance.score.Erased(1);
 			foreach (DropBehaviour d in Cells(puzzle.hexes)) d.SetIdentity(0);
 			PartsHost.Until(() => GameScene.instance.result.expnext == 200);
-			foreach (string popup in new[] { "m_PopupItemResult", "m_PopupItemHighScore" })
-			{
-				PartsHost.Until(() => PartsHost.Popup<PopupItem>(popup).gameObject.activeSelf);
-				Assert.True(EngineHost.Send("PopupController/" + popup, "OnClickClose", null));
-			}
-			PartsHost.Until(() => TransisionController.visible);
-			EngineHost.Send("TransisionController", "OnAnimeShown", null);
-			PartsHost.Until(() => PlayScene.IsActive());
+			BackToPlay("m_PopupItemResult", "m_PopupItemHighScore");
 			EngineHost.Send("TransisionController", "OnAnimeHidden", null);
 			PopupItemLevelUP levelup = PartsHost.Popup<PopupItemLevelUP>("m_PopupItemLevelUP");
 			PartsHost.Until(() => levelup.gameObject.activeSelf);
