@@ -159,7 +159,7 @@ public static class AssetBundleService
 			var arguments = new object[] { id, resource, assets };
 			AssetBundleLoader.Bind(handle, _LoadPriformModel, arguments);
 		}
-		return (GameObject)assets[id].subdata;
+		return assets.ContainsKey(id) ? (GameObject)assets[id].subdata : null;
 	}
 	private static void _LoadPriformModel(int bind, object argument)
 	{
@@ -349,7 +349,8 @@ public static class AssetBundleService
 		public static Sprite Priform(int id)
 		{
 			if (id >= 100 && AssetBundleService.priform1 != null
-					&& AssetBundleService.priform1.ContainsKey(id)) {
+					&& AssetBundleService.priform1.ContainsKey(id)
+					&& AssetBundleService.priform1[id].sprite != null) {
 				return AssetBundleService.priform1[id].sprite;
 			}
 			// Falls back to built-in sprites, so ContentService.Ready must have run first.
