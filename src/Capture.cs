@@ -62,6 +62,7 @@ public class ViewportCapture : MonoBehaviour
 				cam.cullingMask = m_CullingMask;
 				cam.targetTexture = m_TargetTexture;
 				cam.orthographic = camera.orthographic;
+				cam.orthographicSize = camera.orthographicSize;
 				cam.fieldOfView = camera.fieldOfView;
 				cam.nearClipPlane = camera.nearClipPlane;
 				cam.farClipPlane = camera.farClipPlane;
