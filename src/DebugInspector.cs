@@ -42,7 +42,7 @@ public static class DebugInspector {
 		}
 		set {
 			m_Position = value;
-			if( m_Root != null ) m_Root.transform.localPosition = new Vector3 ( value.x, value.y, 5.0f );
+			if( m_Root != null ) m_Root.transform.localPosition = new Vector3 ( value.x, value.y, 0f );
 		}
 	}
 
