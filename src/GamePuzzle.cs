@@ -626,7 +626,7 @@ public class GamePuzzle : BaseBehaviour
                 });
             }
             else
-            switch(SingletonBehaviour<GameScene>.instance.extra)
+            switch(SingletonBehaviour<GameScene>.instance.extraplaying ? SingletonBehaviour<GameScene>.instance.extra : ExtraMode.None)
             {
             case ExtraMode.MaidRed:
             case ExtraMode.MaidBlue:
