@@ -103,7 +103,7 @@ class GaugeSprite2D : HUDBehaviour
                 DestroyImmediate(m_Renderer.sprite);
             }
 
-            Sprite sprite = Sprite.Create(m_Texture, rect, SpritePivot(m_Anchor), 1f);
+            Sprite sprite = Sprite.Create(m_Texture, rect, SpritePivot(m_Anchor), m_Sprite.pixelsPerUnit);
             if (sprite != null)
             {
                 // The generated sprite is never written into the scene or a build; it is rebuilt

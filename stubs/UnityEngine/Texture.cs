@@ -150,6 +150,7 @@ namespace UnityEngine
 			name = "";
 			this.texture = texture;
 			this.rect = rect;
+			this.pixelsPerUnit = pixelsPerUnit;
 			// Unity's pivot is in pixels from the rect's bottom-left corner; Create takes it normalised.
 			this.pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
 			float left = -this.pivot.x / pixelsPerUnit, bottom = -this.pivot.y / pixelsPerUnit;
@@ -177,6 +178,7 @@ namespace UnityEngine
 		public Vector4 border { get { return Vector4.zero; } }
 		public Vector2 pivot { get; private set; }
 		public Bounds bounds { get; private set; }
+		public float pixelsPerUnit { get; private set; }
 		public Vector2[] vertices { get { return (Vector2[])m_Vertices.Clone(); } }
 		public Vector2[] uv { get { return (Vector2[])m_UV.Clone(); } }
 		public ushort[] triangles { get { return (ushort[])m_Triangles.Clone(); } }
