@@ -164,7 +164,7 @@ class GridAnchor : HUDBehaviour, IEnumerable
 
     public GameObject element(int r, int c)
     {
-        Transform transform = this[r, c];
+        Transform transform = this[c, r];
         if (transform != null && transform.childCount > 0)
         {
             return transform.GetChild(0).gameObject;
@@ -282,7 +282,7 @@ class GridAnchor : HUDBehaviour, IEnumerable
                         // overlapping ones are kept.
                         if (j >= m_Column || i >= m_Row)
                         {
-                            if (temps[j, i] != null)
+                            if (j < m_CellColumn && i < m_CellRow && temps[j, i] != null)
                             {
                                 DestroyImmediate(temps[j, i]);
                             }
