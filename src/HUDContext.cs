@@ -174,14 +174,13 @@ class HUDContext : HUDBehaviour
             Bounds bounds = new Bounds();
             UsingCache(() =>
             {
-                if (m_Caches.Count >= 1)
+                if (m_CacheIndex >= 1)
                 {
-                    // Assumes each cached entry has a HUDBehaviour; an entry with only a
-                    // SpriteRenderer would throw here.
-                    bounds = m_Caches[0].hud.bounds;
-                    for (int i = 1, m = m_Caches.Count; i < m; ++i)
+                    // An entry with only a SpriteRenderer contributes the renderer's bounds.
+                    bounds = m_Caches[0].hud != null ? m_Caches[0].hud.bounds : m_Caches[0].sprites.bounds;
+                    for (int i = 1, m = m_CacheIndex; i < m; ++i)
                     {
-                        bounds.Encapsulate(m_Caches[i].hud.bounds);
+                        bounds.Encapsulate(m_Caches[i].hud != null ? m_Caches[i].hud.bounds : m_Caches[i].sprites.bounds);
                     }
                 }
                 else
