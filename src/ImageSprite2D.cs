@@ -358,12 +358,13 @@ public class ImageSprite2D : HUDBehaviour
 			return 1;
 		}
 		
-		if (_sprite == sprite)
+		if (_sprite == sprite && float.IsNaN(_width))
 		{
 			return _spritetrianglesLength;
 		}
 
 		_sprite=sprite;
+		_width=_height=float.NaN;
 		
 		// Tight sprites use one mesh unit per triangle in the sprite's own geometry.
 		return (_spritetrianglesLength = sprite.triangles.Length / 3);
