@@ -79,6 +79,8 @@ public class LabelResource : ScriptableObject
 
 	private static int _cachedindex;
 
+	private static LabelResource _cachedowner;
+
 	private string GetLocaleText()
 	{
 		if (m_Items.Length == 0)
@@ -91,9 +93,8 @@ public class LabelResource : ScriptableObject
 			return m_Items[0].text;
 		}
 
-		// The index check keeps a cache written by a label with more entries from reading past the
-		// end of this one.
-		if (_cachedlocale != null && _cachedindex < m_Items.Length)
+		// The cache serves only the label that wrote it, and only while its entry still exists.
+		if (_cachedlocale != null && _cachedowner == this && _cachedindex < m_Items.Length)
 		{
 			string currentlo = defaultLocale;
 			if (currentlo == _localizelocale && _cachedlocale == m_Items[_cachedindex].locale)
@@ -106,6 +107,7 @@ public class LabelResource : ScriptableObject
 		
 		int index = GetLocaleIndex(defaultLocale);
 		_cachedindex = index;
+		_cachedowner = this;
 		_cachedlocale = m_Items[index].locale;
 		return m_Items[index].text;
 	}
