@@ -93,7 +93,7 @@ public class MaidScene : BaseBehaviour
 		m_State.Start(1);
 
 		// アプリケーションアップデートの必要がある場合.
-		if (m_Argument.info.updateappli)
+		if (m_Argument.info != null && m_Argument.info.updateappli)
 		{
 			PopupController.ShowVersion(
 				() => {
@@ -101,7 +101,7 @@ public class MaidScene : BaseBehaviour
 				});
 		}
 		// 利用アセットの更新が必要な場合.
-		else if (m_Argument.info.updateasset)
+		else if (m_Argument.info != null && m_Argument.info.updateasset)
 		{
 			PopupController.ShowDownload(
 				() => {
