@@ -162,10 +162,10 @@ public class NumberDirector : MonoBehaviour
 					else if (m_CountupType == CountType.Time)
 					{
 						// Time mode lerps from the start value over m_CountupValue seconds; min
-						// stays fixed, so the reached end is detected only when a later frame sets
-						// min.
+						// stays fixed until the time is up, then it is set to the end value.
 						float amount = MathHelper.Amount01(m_State.timer, 0f, m_CountupValue);
 						float lerpval = MathHelper.Lerp(amount, m_Value.min, m_Value.max);
+						if (amount >= 1f) lerpval = m_Value.min = m_Value.max;
 						NumberSprite2D.Utility.ForcedApply(number, (int)lerpval);
 					}
 					else if (m_CountupType == CountType.StepUp)
@@ -320,8 +320,9 @@ public class NumberDirector : MonoBehaviour
 			NumberSprite2D.Utility.ForcedApply(number, end);
 
 			//初期化された場合Updateが動き遅延処理を開始するように変更されます
-			if (m_State.step == 0)
+			if (m_State.step == 0 || m_State.step == 3)
 			{
+				m_State.timer = 0f;
 				m_State.step = 1;
 				// Applies the Hide rule immediately instead of waiting for the first Update.
 				number.visible = visible;//数値の表示をNumberDirectorの取り決める値に変更
