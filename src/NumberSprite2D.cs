@@ -86,7 +86,7 @@ public class NumberSprite2D : HUDBehaviour
 	public override Color color
 	{
 		get { return m_Color; }
-		set { m_Color = value; Apply(); }
+		set { m_Color = value; m_Dirty = true; Apply(); }
 	}
 
 	public bool visible
