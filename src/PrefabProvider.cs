@@ -91,7 +91,10 @@ public class PrefabProvider : MonoBehaviour
 		if (onDispose != null)
 			onDispose(this);
 		
-		Destroy(m_Source);
+		if (Application.isPlaying)
+			Destroy(m_Source);
+		else
+			DestroyImmediate(m_Source);
 		
 		m_Source = null;
 		m_Instantiate = null;
