@@ -1441,12 +1441,12 @@ public class PuzzleHexes : MonoBehaviour
 		DropBehaviour node3 = gear.hex.node[3];
 		DropBehaviour node4 = gear.hex.node[4];
 		DropBehaviour node5 = gear.hex.node[5];
-		bool norh = (node0 != null && node1 == null) || (node0 != null && node0.identity == 18);
-		bool east = (node1 != null && node3 == null) || (node1 != null && node1.identity == 18);
-		bool nwes = (node2 != null && node0 == null) || (node2 != null && node2.identity == 18);
-		bool sowe = (node3 != null && node5 == null) || (node3 != null && node3.identity == 18);
-		bool swes = (node4 != null && node2 == null) || (node4 != null && node4.identity == 18);
-		bool soth = (node5 != null && node4 == null) || (node5 != null && node5.identity == 18);
+		bool norh = node0 == null || node1 == null || node0.identity == 18;
+		bool east = node1 == null || node3 == null || node1.identity == 18;
+		bool nwes = node2 == null || node0 == null || node2.identity == 18;
+		bool sowe = node3 == null || node5 == null || node3.identity == 18;
+		bool swes = node4 == null || node2 == null || node4.identity == 18;
+		bool soth = node5 == null || node4 == null || node5.identity == 18;
 		// 経路行列を作る。
 		if (rot >= 0)
 		{
