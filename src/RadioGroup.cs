@@ -22,7 +22,7 @@ public class RadioGroup : MonoBehaviour
 	private bool isAwaked;
 
 	// Property: 当前节点，获取当前激活的节点对象数组
-	public GameObject[] current { get { return (m_Group != null) ? m_Group[activate].items : null; } }
+	public GameObject[] current { get { int index = activate; return (m_Group != null && index >= 0) ? m_Group[index].items : null; } }
 
 	// Property: 激活节点，设置/获取激活的节点对象
 	public int activate
