@@ -12,7 +12,7 @@ public class RadioObject : MonoBehaviour
 	private bool isAwaked;
 
 	// Property: 当前节点，获取当前激活的节点对象
-	public GameObject current { get { return (m_Group != null) ? m_Group[activate] : null; } }
+	public GameObject current { get { int index = activate; return (m_Group != null && index >= 0) ? m_Group[index] : null; } }
 
 	// Property: 激活节点，设置/获取激活的节点对象
 	public int activate
