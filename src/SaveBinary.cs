@@ -116,7 +116,7 @@ public class SaveBinary : ISave
         get
         {
             // This is true once the read position reaches the end, or after any Get call has run
-            // short. The latched flag is never cleared in the code shown.
+            // short. The latched flag is cleared when Load reads fresh data.
             return m_Stream.Position >= m_Stream.Length || _passed;
         }
 
@@ -216,9 +216,9 @@ public class SaveBinary : ISave
             byte[] buffer = null;
             if (encrypt != null)
             {
-                // MemoryStream.ToArray and GetBuffer still work after Close, so the stream is
-                // closed first and its bytes are read out afterwards.
-                m_Stream.Close();
+                // MemoryStream.ToArray and GetBuffer work on an open stream, so the stream is
+                // flushed first and its bytes are read out afterwards.
+                m_Stream.Flush();
                 buffer = Encryption.Encrypt(m_Stream.ToArray(), encrypt.password, encrypt.iteration);
                 rlength = buffer.Length;
             }
@@ -226,7 +226,7 @@ public class SaveBinary : ISave
             {
                 //暗号化せずに保存
                 rlength = m_Stream.Length;
-                m_Stream.Close();
+                m_Stream.Flush();
                 // GetBuffer returns the whole backing array, which can be longer than the data
                 // written, so only the first rlength bytes are passed to the write.
                 buffer = m_Stream.GetBuffer();
@@ -316,6 +316,7 @@ public class SaveBinary : ISave
                 m_Stream.Write(buffer, 0, buffer.Length);
                 // Rewinding to zero makes the next Get call read from the first saved value.
                 m_Stream.Position = 0;
+                passed = false;
                 m_Dirty = false;
             }
             else
