@@ -490,7 +490,7 @@ public class SaveData : ISave
     {
         // Whatever type is stored under the key is returned as its ToString text.
         if (m_Saves.ContainsKey(key))
-            return m_Saves[key].ToString();
+            return m_Saves[key] == null ? null : m_Saves[key].ToString();
         return defaultvalue;
     }
 
