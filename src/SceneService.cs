@@ -26,9 +26,12 @@ public static class SceneService
 		}
 		set
 		{
-			// SetActiveScene is called before the name is stored, so a scene that is not loaded
-			// yet is still recorded as current even though Unity keeps the old active scene.
-			SceneLevel.ActiveScene(value);
+			// SetActiveScene is called only for a loaded scene, so a scene that is not loaded yet is
+			// still recorded as current even though Unity keeps the old active scene.
+			if (SceneManager.GetSceneByName(value).isLoaded)
+			{
+				SceneLevel.ActiveScene(value);
+			}
 			m_SceneName = value;
 			if(m_SceneStack.Contains(value))
 			{
