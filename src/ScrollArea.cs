@@ -394,9 +394,8 @@ public class ScrollArea : HUDBehaviour
 	public void ScrollH(float h)
 	{
 		var value = m_FlickValue;
-		// The requested position doubles as this frame's delta, so Update subtracts it once more
-		// before clamping.
-		m_FlickDelta = new Vector2(h, m_FlickDelta.y);
+		// The horizontal delta is cleared, so Update only clamps the requested position.
+		m_FlickDelta = new Vector2(0f, m_FlickDelta.y);
 		m_FlickValue = new Vector2(h, m_FlickValue.y);
 		Update();
 		if(value != m_FlickValue)
@@ -408,7 +407,7 @@ public class ScrollArea : HUDBehaviour
 	public void ScrollV(float v)
 	{
 		var value = m_FlickValue;
-		m_FlickDelta = new Vector2(m_FlickDelta.x, v);
+		m_FlickDelta = new Vector2(m_FlickDelta.x, 0f);
 		m_FlickValue = new Vector2(m_FlickValue.x, v);
 		Update();
 		if(value != m_FlickValue)
