@@ -88,9 +88,8 @@ public static class TouchpadService
 			int cnt = 0;
 			m_MultiTouch.SafeIterate((i, it) =>
 			{
-				// This counts slots that are both unused and Free, so it gives free capacity, not
-				// active touches.
-				if (!it.able && it.state == InputState.Free)
+				// This counts slots that are in use, so it gives the number of active touches.
+				if (it.able)
 				{
 					cnt++;
 				}
@@ -121,10 +120,9 @@ public static class TouchpadService
 	[UnityEngine.Scripting.Preserve]
 	static void Update()
 	{
-		float timestamp = Time.time;
-		// The pick caches are cleared once per distinct Time.time, so each camera raycasts at most
-		// once per frame. When timeScale is 0, Time.time does not advance, so cached picks persist
-		// while paused.
+		float timestamp = Time.frameCount;
+		// The pick caches are cleared once per distinct frame, so each camera raycasts at most
+		// once per frame. The frame count advances even when timeScale is 0.
 		if (m_Touched.timestamp != timestamp)
 		{
 			m_Touched.timestamp = timestamp;

@@ -16,6 +16,8 @@ namespace UnityEngine
 
 		public static float realtimeSinceStartup { get { return s_Real; } }
 
+		public static int frameCount { get { return s_FrameCount; } }
+
 		public static float timeScale
 		{
 			get { return s_TimeScale; }
