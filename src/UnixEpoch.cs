@@ -100,6 +100,6 @@ public static class UnixEpoch
 	{
 		DateTime time = UnixEpoch.ElapsedSeconds( elapseSeconds );
 		// The offset is taken at that instant, so daylight saving for that date is applied.
-		return time + TimeZone.CurrentTimeZone.GetUtcOffset( time );
+		return time + TimeZoneInfo.Local.GetUtcOffset( time );
 	}
 }
