@@ -332,7 +332,7 @@ public class Viewport : MonoBehaviour
 				gameObject.transform.parent = root.transform;
 				// Sprites go near the far plane so they sit behind anything else this camera could
 				// see.
-				gameObject.transform.position = new Vector3((float)i * (float)image.width - pixelRect.width, (float)j * (float)image.height - pixelRect.height, root.transform.localPosition.z + component.farClipPlane - 1f);
+				gameObject.transform.localPosition = new Vector3((float)i * (float)image.width - pixelRect.width, (float)j * (float)image.height - pixelRect.height, root.transform.localPosition.z + component.farClipPlane - 1f);
 				// Pixels per unit of 1 makes one sprite unit equal one texture pixel; the cast
 				// needs a Texture2D.
 				spriteRenderer.sprite = Sprite.Create((Texture2D)image, new Rect(0f, 0f, (float)image.width, (float)image.height), Vector2.zero, 1f);
