@@ -8,18 +8,18 @@ using Xunit;
 public class PuzzleTests
 {
 	// Loads "Game" for the room as the roulette's Enter does, with the player's scene data.
-	static GamePuzzle LoadGame(int room, int stage, ExtraMode extra = ExtraMode.None)
+	static GamePuzzle LoadGame(int room, int stage, ExtraMode extra = ExtraMode.None, bool declined = false)
 	{
-		GameScene.Change(room, 1, stage, 0, extra, extra != ExtraMode.None);
+		GameScene.Change(room, 1, stage, 0, extra, extra != ExtraMode.None && !declined);
 		EngineHost.Frame();
 		return GameScene.instance.puzzle;
 	}
 
 	// A logged-in round played up to the first shot: the item popup's start button, then the start label.
-	static GamePuzzle Play(int room, int stage, ExtraMode extra = ExtraMode.None)
+	static GamePuzzle Play(int room, int stage, ExtraMode extra = ExtraMode.None, bool declined = false)
 	{
 		PartsHost.Login();
-		GamePuzzle puzzle = LoadGame(room, stage, extra);
+		GamePuzzle puzzle = LoadGame(room, stage, extra, declined);
 		PartsHost.Until(() => PopupController.visible);
 		Assert.True(EngineHost.Send("PopupController/m_PopupItemPriItem", "OnClickButtons", "PopupController/m_PopupItemPriItem/m_Buttons0"));
 		PartsHost.Until(() => !puzzle.launcher.disable);
@@ -299,6 +299,46 @@ public class PuzzleTests
 			var timers = (PlayScene.RouletteTimer[])typeof(PlayScene).GetField("m_EventTimers", BindingFlags.NonPublic | BindingFlags.Instance)
 				.GetValue(Object.FindObjectsOfType<PlayScene>()[0]);
 			Assert.True(timers[0].root.activeSelf);
+		}
+	}
+
+	// The maid's event declined in the Play scene: its mode comes along, the round is a plain one, and no event popup
+	// follows the result.
+	[Fact]
+	public void ARoundWithTheMaidsEventDeclinedShowsNoEventPopup()
+	{
+		using (PartsHost host = new PartsHost("Test"))
+		{
+			host.server.eventmode = (int)ExtraMode.MaidBlue;
+			host.server.eventend = 600;
+			GamePuzzle puzzle = Play(1, 1, ExtraMode.MaidBlue, true);
+			for (int i = 0; i < 30; i++) GameScene.instance.score.Erased(1);
+			foreach (DropBehaviour d in Cells(puzzle.hexes)) d.SetIdentity(0);
+			BackToPlay("m_PopupItemResult", "m_PopupItemHighScore");
+			Assert.False(PartsHost.Popup<PopupItem>("m_PopupItemEventMaid").gameObject.activeSelf);
+		}
+	}
+
+	// A gear on the board's top row has no neighbours above it: a landing shot turns the rest of its ring.
+	[Fact]
+	public void AGearOnTheTopRowTurnsTheNeighboursItHas()
+	{
+		using (new PartsHost("Test"))
+		{
+			GamePuzzle puzzle = LoadGame(5, 2);
+			PuzzleHexes hexes = puzzle.hexes;
+			hexes.Load();
+			DropBehaviour gear = Cells(hexes).First(c => c.hex.node[0] == null && c.hex.node[1] == null
+				&& c.hex.node.Skip(2).All(n => n != null));
+			gear.SetIdentity(18);
+			gear.hex.node[3].SetIdentity(9);
+			gear.hex.node[5].SetIdentity(0);
+			DropBehaviour lone = Cells(hexes).First(c => c.identity == 0 && c.hex.node.All(n => n == null || n.identity != 8)
+				&& !gear.hex.node.Contains(c) && c != gear);
+			DropCast[] matched, falled;
+			Assert.True(hexes.Launched(Shot(puzzle, lone, 8), out matched, out falled));
+			Assert.Equal(60f, gear.hex.gearspin);
+			Assert.Equal(9, gear.hex.node[5].identity);
 		}
 	}
 
