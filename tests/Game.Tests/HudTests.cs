@@ -254,5 +254,14 @@ public class HudTests
 		EngineHost.Frames(10);
 		Assert.Equal(10, NumberSprite2D.Utility.GetInternalValue(number));
 		Assert.True(counting.finish);
+
+		// A later value counts again, here over a quarter of a second (Time), and ends there.
+		Wire(counting, "m_CountupType", NumberDirector.CountType.Time);
+		Wire(counting, "m_CountupValue", 0.25f);
+		number.value = 20;
+		Assert.False(counting.finish);
+		EngineHost.Frames(20);
+		Assert.Equal(20, NumberSprite2D.Utility.GetInternalValue(number));
+		Assert.True(counting.finish);
 	}
 }
