@@ -331,16 +331,16 @@ public class PuzzleHexes : MonoBehaviour
 			}
 		}
 		// 前準備を判定する。
-		float downStan = 0;
+		float shakeAmount = 0;
 		if (m_DownCount >= borderCount - 2f)
 		{
-			downStan = 0.75f;
+			shakeAmount = 0.75f;
 		}
 		if (m_DownCount >= borderCount - 1f)
 		{
-			downStan = 2f;
+			shakeAmount = 2f;
 		}
-		if (downStan == 0)
+		if (shakeAmount == 0)
 		{
 			m_DownShakeTime = 0;
 			m_DownShakeValue = 0f;
@@ -351,11 +351,11 @@ public class PuzzleHexes : MonoBehaviour
 			m_DownShakeTime = (m_DownShakeTime + TimeService.deltaTimeMS) % 100;
 			if (m_DownShakeTime < 50)
 			{
-				m_DownShakeValue = downStan;
+				m_DownShakeValue = shakeAmount;
 			}
 			else if (m_DownShakeTime < 100)
 			{
-				m_DownShakeValue = -downStan;
+				m_DownShakeValue = -shakeAmount;
 			}
 		}
 	}
@@ -1189,7 +1189,7 @@ public class PuzzleHexes : MonoBehaviour
 			if (it != null)
 			{
 				// 周囲に特殊ドロップ以外がある場合。
-				if (!this._CheckSpecialRecursive(it, del))
+				if (!this._IsSurroundedBySpecials(it, del))
 				{
 					cmb = true;
 				}
@@ -1243,7 +1243,7 @@ public class PuzzleHexes : MonoBehaviour
 		}
 	}
 
-	bool _CheckSpecialRecursive(DropBehaviour iterator, List<DropBehaviour> del)
+	bool _IsSurroundedBySpecials(DropBehaviour iterator, List<DropBehaviour> del)
 	{
 		// 周囲を反復する。
 		if (iterator.hex.node[0] != null && iterator.hex.node[0].identity != 0 && !this.IsSpecial(iterator.hex.node[0].identity))
@@ -1691,9 +1691,9 @@ public class PuzzleHexes : MonoBehaviour
 				continue;
 			}
 			// 色を更新する。
-			int interval = 10;
+			int retries = 10;
 			int lot = LotColor(change.change.lot);
-			while ((--interval) >= 0)
+			while ((--retries) >= 0)
 			{
 				if (this.IsColors(lot))
 				{
@@ -1701,7 +1701,7 @@ public class PuzzleHexes : MonoBehaviour
 				}
 				lot = LotColor(change.change.lot);
 			}
-			if (lot > 0 && change.change.lot != lot && interval >= 0)
+			if (lot > 0 && change.change.lot != lot && retries >= 0)
 			{
 				// 色を更新する。
 				if (change.change.lot != 0)
@@ -1866,8 +1866,8 @@ public class PuzzleHexes : MonoBehaviour
 				{
 					gargs.stage = 1 + RandomService.Next(collection.count);
 				}
-				int compass = MathHelper.Clamp(gargs.stage, 1, collection.count);
-				levels = this.StageLoad((StageDataResource)collection[compass - 1], gargs.tiara);
+				int stage = MathHelper.Clamp(gargs.stage, 1, collection.count);
+				levels = this.StageLoad((StageDataResource)collection[stage - 1], gargs.tiara);
 			}
 			else
 			{
@@ -2163,10 +2163,10 @@ public class PuzzleHexes : MonoBehaviour
 	private void _LaunchedRecursive(List<Hex> erase, List<DropCast> match, List<DropCast> fall)
 	{
 		// 特殊消去と落下を繰り返す。
-		bool cappucino = false;
+		bool changed = false;
 		do
 		{
-			cappucino = false;
+			changed = false;
 			// 特殊ドロップを判定する。
 			DropBehaviour[] _special = this.CheckSpecial();
 			if (_special != null)
@@ -2189,7 +2189,7 @@ public class PuzzleHexes : MonoBehaviour
 				}
 				this.DropsErase(_special);
 				// further.
-				cappucino = true;
+				changed = true;
 			}
 			// ドロップを判定する。
 			DropBehaviour[] _fall = this.CheckFall();
@@ -2213,9 +2213,9 @@ public class PuzzleHexes : MonoBehaviour
 				}
 				this.DropsErase(_fall);
 				// further.
-				cappucino = true;
+				changed = true;
 			}
-		} while (cappucino);
+		} while (changed);
 	}
 
 	/// <summary>
@@ -2289,13 +2289,13 @@ public class PuzzleHexes : MonoBehaviour
 			if (this.CastHit(explode, out castR, out castC))
 			{
 				// 開始位置に爆破物をめり込ませる。
-				DropBehaviour toleload = m_Drops[castR, castC];
-				toleload.SetIdentity(11);
+				DropBehaviour i_explode = m_Drops[castR, castC];
+				i_explode.SetIdentity(11);
 				List<DropBehaviour> all = new List<DropBehaviour>();
-				all.Add(toleload);
+				all.Add(i_explode);
 				for (int i = 0; i < 6; i++)
 				{
-					DropBehaviour hex = toleload.hex.node[i];
+					DropBehaviour hex = i_explode.hex.node[i];
 					if (hex != null && hex.identity != 0)
 					{
 						all.Add(hex);
@@ -2563,7 +2563,7 @@ public class PuzzleHexes : MonoBehaviour
 		{
 			// 爆破するために、落下リセットを呼び出す。
 			m_IsShooted = true;
-			bool purp = false;
+			bool descentPushed = false;
 			DropBehaviour fire = (DropBehaviour)arguments[0];
 			// 開始位置を検索する。
 			int castR, castC;
@@ -2578,12 +2578,12 @@ public class PuzzleHexes : MonoBehaviour
 					if (hex != null && hex.identity == 22)
 					{
 						this.DropPush(hex, hex);
-						purp = true;
+						descentPushed = true;
 					}
 				}
 			}
 			// 降下ドロップ。
-			if (!purp && m_LateDownDecent)
+			if (!descentPushed && m_LateDownDecent)
 			{
 				m_DownDecent = true;
 			}
@@ -2687,8 +2687,8 @@ public class PuzzleHexes : MonoBehaviour
 					for (int i = 0; i < targets.Length; i++)
 					{
 						float distance = (drops[targets[i]].transform.position - i_flash.transform.position).magnitude;
-						float flash2 = MathHelper.Lerp(MathHelper.Amount01(distance, 0f, 1000f), 1f, 0.7f);
-						GameScene.instance.puzzle.effects.Entry(new DropCast(i_flash), drops[targets[i]], i_flash, flash2);
+						float speedFactor = MathHelper.Lerp(MathHelper.Amount01(distance, 0f, 1000f), 1f, 0.7f);
+						GameScene.instance.puzzle.effects.Entry(new DropCast(i_flash), drops[targets[i]], i_flash, speedFactor);
 					}
 				}
 				// イベント適用中。
@@ -2751,7 +2751,7 @@ public class PuzzleHexes : MonoBehaviour
 		{
 			// 乗り換えリセットを呼び出す。
 			m_IsShooted = true;
-			bool purp = false;
+			bool descentPushed = false;
 			DropBehaviour flash = (DropBehaviour)arguments[0];
 			// 開始位置を検索する。
 			int castR, castC;
@@ -2766,12 +2766,12 @@ public class PuzzleHexes : MonoBehaviour
 					if (hex != null && hex.identity == 22)
 					{
 						this.DropPush(hex, hex);
-						purp = true;
+						descentPushed = true;
 					}
 				}
 			}
 			// 降下ドロップ。
-			if (!purp && m_LateDownDecent)
+			if (!descentPushed && m_LateDownDecent)
 			{
 				m_DownDecent = true;
 			}
@@ -2819,18 +2819,18 @@ public class PuzzleHexes : MonoBehaviour
 			if (toErase != null)
 			{
 				// 落下を記録する。
-				List<DropCast> mitches = new List<DropCast>();
+				List<DropCast> erases = new List<DropCast>();
 				List<DropCast> falling = new List<DropCast>();
-				mitches.Add(new DropCast(toErase[0]));
+				erases.Add(new DropCast(toErase[0]));
 				// 消去する。
 				this.DropsErase(toErase.ToArray());
 				// 落下を判定する。
-				this._LaunchedRecursive(null, mitches, falling);
+				this._LaunchedRecursive(null, erases, falling);
 				// エフェクト。
-				if (mitches.Count > 0)
+				if (erases.Count > 0)
 				{
-					DropCast[] mitched = mitches.ToArray();
-					GameScene.instance.puzzle.effects.Entry(mitched);
+					DropCast[] erased = erases.ToArray();
+					GameScene.instance.puzzle.effects.Entry(erased);
 				}
 				// 落下を発生させる。
 				if (falling.Count > 0)
@@ -2845,10 +2845,10 @@ public class PuzzleHexes : MonoBehaviour
 		if (method == "rock reflesh")
 		{
 			// 消去扱いにして、次でリフレッシュするように物体を止める。
-			DropBehaviour minimin = (DropBehaviour)arguments[0];
-			DropCast minierase = new DropCast(minimin);
-			this.DropsErase(new DropBehaviour[] { minimin });
-			GameScene.instance.puzzle.effects.Entry(minierase);
+			DropBehaviour rock = (DropBehaviour)arguments[0];
+			DropCast rockCast = new DropCast(rock);
+			this.DropsErase(new DropBehaviour[] { rock });
+			GameScene.instance.puzzle.effects.Entry(rockCast);
 			// 通常終了。
 			return true;
 		}
@@ -2951,17 +2951,17 @@ public class PuzzleHexes : MonoBehaviour
 			if (toErase != null)
 			{
 				// 落下を記録する。
-				List<DropCast> mitches = new List<DropCast>();
+				List<DropCast> erases = new List<DropCast>();
 				List<DropCast> falling = new List<DropCast>();
-				this._LaunchedRecursive(null, mitches, falling);
+				this._LaunchedRecursive(null, erases, falling);
 				PuzzleFall falled = GameScene.instance.puzzle.fall;
 				PuzzleEffects effects = GameScene.instance.puzzle.effects;
 				// エフェクト。
-				if (mitches.Count > 0)
+				if (erases.Count > 0)
 				{
-					DropCast[] mitched = mitches.ToArray();
-					effects.Entry(mitched);
-					falled.Entry(mitched, bomb.transform.position);
+					DropCast[] erased = erases.ToArray();
+					effects.Entry(erased);
+					falled.Entry(erased, bomb.transform.position);
 				}
 				// 落下を発生させる。
 				if (falling.Count > 0)
@@ -3008,18 +3008,18 @@ public class PuzzleHexes : MonoBehaviour
 			if (toErase != null)
 			{
 				// 落下を記録する。
-				List<DropCast> mitches = new List<DropCast>();
+				List<DropCast> erases = new List<DropCast>();
 				List<DropCast> falling = new List<DropCast>();
-				mitches.Add(new DropCast(toErase[0]));
+				erases.Add(new DropCast(toErase[0]));
 				// 消去する。
 				this.DropsErase(toErase.ToArray());
 				// 落下を判定する。
-				this._LaunchedRecursive(null, mitches, falling);
+				this._LaunchedRecursive(null, erases, falling);
 				// エフェクト。
-				if (mitches.Count > 0)
+				if (erases.Count > 0)
 				{
-					DropCast[] mitched = mitches.ToArray();
-					GameScene.instance.puzzle.effects.Entry(mitched);
+					DropCast[] erased = erases.ToArray();
+					GameScene.instance.puzzle.effects.Entry(erased);
 				}
 				// 落下を発生させる。
 				if (falling.Count > 0)
@@ -3087,17 +3087,17 @@ public class PuzzleHexes : MonoBehaviour
 			DropBehaviour pushed = (DropBehaviour)arguments[0];
 			GameScene.instance.score.Erased(pushed.identity);
 			this.DropsErase(pushed);
-			List<DropCast> mitches = new List<DropCast>();
+			List<DropCast> erases = new List<DropCast>();
 			List<DropCast> falling = new List<DropCast>();
-			this._LaunchedRecursive(null, mitches, falling);
+			this._LaunchedRecursive(null, erases, falling);
 			PuzzleFall falled = GameScene.instance.puzzle.fall;
 			PuzzleEffects effects = GameScene.instance.puzzle.effects;
 			// エフェクト。
-			if (mitches.Count > 0)
+			if (erases.Count > 0)
 			{
-				DropCast[] mitched = mitches.ToArray();
-				effects.Entry(mitched);
-				falled.Entry(mitched);
+				DropCast[] erased = erases.ToArray();
+				effects.Entry(erased);
+				falled.Entry(erased);
 			}
 			// 落下を発生させる。
 			if (falling.Count > 0)
@@ -3114,17 +3114,17 @@ public class PuzzleHexes : MonoBehaviour
 			DropBehaviour pushed = (DropBehaviour)arguments[0];
 			GameScene.instance.score.Erased(pushed.identity);
 			this.DropsErase(pushed);
-			List<DropCast> mitches = new List<DropCast>();
+			List<DropCast> erases = new List<DropCast>();
 			List<DropCast> falling = new List<DropCast>();
-			this._LaunchedRecursive(null, mitches, falling);
+			this._LaunchedRecursive(null, erases, falling);
 			PuzzleFall falled = GameScene.instance.puzzle.fall;
 			PuzzleEffects effects = GameScene.instance.puzzle.effects;
 			// エフェクト。
-			if (mitches.Count > 0)
+			if (erases.Count > 0)
 			{
-				DropCast[] mitched = mitches.ToArray();
-				effects.Entry(mitched);
-				falled.Entry(mitched);
+				DropCast[] erased = erases.ToArray();
+				effects.Entry(erased);
+				falled.Entry(erased);
 			}
 			// 落下を発生させる。
 			if (falling.Count > 0)
@@ -3255,24 +3255,24 @@ public class PuzzleHexes : MonoBehaviour
 				{
 					drops.RemoveRange(count, drops.Count - count);
 				}
-				List<DropCast> mitches = new List<DropCast>();
+				List<DropCast> erases = new List<DropCast>();
 				List<DropCast> falling = new List<DropCast>();
 				foreach (DropBehaviour drop in drops)
 				{
-					mitches.Add(new DropCast(drop));
+					erases.Add(new DropCast(drop));
 				}
 				// 消去する。
 				this.DropsErase(drops.ToArray());
 				// 落下を判定する。
-				this._LaunchedRecursive(null, mitches, falling);
+				this._LaunchedRecursive(null, erases, falling);
 				// 落下を発生させる。
 				PuzzleFall _falled = GameScene.instance.puzzle.fall;
 				PuzzleEffects _effects = GameScene.instance.puzzle.effects;
-				if (mitches.Count > 0)
+				if (erases.Count > 0)
 				{
-					DropCast[] _mitched = mitches.ToArray();
-					_effects.Entry(_mitched);
-					_falled.Entry(_mitched);
+					DropCast[] _erased = erases.ToArray();
+					_effects.Entry(_erased);
+					_falled.Entry(_erased);
 				}
 				if (falling.Count > 0)
 				{
