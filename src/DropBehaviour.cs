@@ -635,10 +635,10 @@ public class DropBehaviour : MonoBehaviour
 					// touched bumper centres serves as the reflection normal.
 					float radian = launch.angle * Mathf.Deg2Rad; Vector3 back = new Vector3(Mathf.Sin(-radian), Mathf.Cos(radian), 0.0f);
 					Vector3 backwall = distance / bumper; backwall.z = 0.0f;
-					Vector3 angle = Intersect.Reflection(back, backwall);
+					Vector3 reflected = Intersect.Reflection(back, backwall);
 					// Subtracting 90 converts the math angle (0 = +x) back to this file's heading
 					// convention (0 = up).
-					launch.angle = Mathf.Atan2(angle.y, angle.x) * Mathf.Rad2Deg - 90.0f;
+					launch.angle = Mathf.Atan2(reflected.y, reflected.x) * Mathf.Rad2Deg - 90.0f;
 					// These two checks keep the stored heading within about ±180 degrees.
 					if (launch.angle > 180.0f) launch.angle = 360.0f - launch.angle;
 					if (launch.angle < -180.0f) launch.angle = 360.0f + launch.angle;
@@ -794,8 +794,8 @@ public class DropBehaviour : MonoBehaviour
 						{
 							float radian = launch.angle * Mathf.Deg2Rad; Vector3 back = new Vector3(Mathf.Sin(-radian), Mathf.Cos(radian), 0.0f);
 							Vector3 backwall = distance / bumper; backwall.z = 0.0f;
-							Vector3 angle = Intersect.Reflection(back, backwall);
-							launch.angle = Mathf.Atan2(angle.y, angle.x) * Mathf.Rad2Deg - 90.0f;
+							Vector3 reflected = Intersect.Reflection(back, backwall);
+							launch.angle = Mathf.Atan2(reflected.y, reflected.x) * Mathf.Rad2Deg - 90.0f;
 							if (launch.angle > 180.0f) launch.angle = 360.0f - launch.angle;
 							if (launch.angle < -180.0f) launch.angle = 360.0f + launch.angle;
 							radian = launch.angle * Mathf.Deg2Rad;
@@ -874,8 +874,8 @@ public class DropBehaviour : MonoBehaviour
 						{
 							float radian = launch.angle * Mathf.Deg2Rad; Vector3 back = new Vector3(Mathf.Sin(-radian), Mathf.Cos(radian), 0.0f);
 							Vector3 backwall = distance / bumper; backwall.z = 0.0f;
-							Vector3 angle = Intersect.Reflection(back, backwall);
-							launch.angle = Mathf.Atan2(angle.y, angle.x) * Mathf.Rad2Deg - 90.0f;
+							Vector3 reflected = Intersect.Reflection(back, backwall);
+							launch.angle = Mathf.Atan2(reflected.y, reflected.x) * Mathf.Rad2Deg - 90.0f;
 							if (launch.angle > 180.0f) launch.angle = 360.0f - launch.angle;
 							if (launch.angle < -180.0f) launch.angle = 360.0f + launch.angle;
 							radian = launch.angle * Mathf.Deg2Rad;
@@ -949,8 +949,8 @@ public class DropBehaviour : MonoBehaviour
 						{
 							float radian = launch.angle * Mathf.Deg2Rad; Vector3 back = new Vector3(Mathf.Sin(-radian), Mathf.Cos(radian), 0.0f);
 							Vector3 backwall = distance / bumper; backwall.z = 0.0f;
-							Vector3 angle = Intersect.Reflection(back, backwall);
-							launch.angle = Mathf.Atan2(angle.y, angle.x) * Mathf.Rad2Deg - 90.0f;
+							Vector3 reflected = Intersect.Reflection(back, backwall);
+							launch.angle = Mathf.Atan2(reflected.y, reflected.x) * Mathf.Rad2Deg - 90.0f;
 							if (launch.angle > 180.0f) launch.angle = 360.0f - launch.angle;
 							if (launch.angle < -180.0f) launch.angle = 360.0f + launch.angle;
 							radian = launch.angle * Mathf.Deg2Rad;
