@@ -578,29 +578,29 @@ public class PuzzleLaunch : MonoBehaviour
 
          for ( int index = 0; index < m_Traces.Count; index++ ) {
             var trace = m_Traces[index];
-            var timer = index * space * scale + m_TraceTimer * space;
+            var distance = index * space * scale + m_TraceTimer * space;
 
             // Dots within 120 units of the launcher are hidden, and so are dots past the end of
             // the path.
-            if ( timer < 120.0f || maximum < timer ) {
+            if ( distance < 120.0f || maximum < distance ) {
                trace.gameObject.SetActive( false );
             } else {
 
                trace.gameObject.SetActive( true );
-               var position = Line3.LerpLength( m_TraceLine, timer );
+               var position = Line3.LerpLength( m_TraceLine, distance );
                position.z += 25.0f;
                trace.transform.position = position;
 
                // The last 30 units fade to transparent, for example 15 units left gives half
                // alpha.
-               if ( maximum - timer <= 30.0f ) {
+               if ( maximum - distance <= 30.0f ) {
 
-                  var scheme = MathHelper.Amount01( maximum - timer, 0.0f, 30.0f );
+                  var fade = MathHelper.Amount01( maximum - distance, 0.0f, 30.0f );
                   trace.color = new Color(
                                    m_TraceColor.r,
                                    m_TraceColor.g,
                                    m_TraceColor.b,
-                                   m_TraceColor.a * scheme );
+                                   m_TraceColor.a * fade );
                }
                else {
                   trace.color = m_TraceColor;
@@ -693,15 +693,15 @@ public class PuzzleLaunch : MonoBehaviour
    /// </summary>
    public int LotReplace( int drop )
    {
-      var root = m_Next1.identity;
+      var previous = m_Next1.identity;
 
-      if ( root == drop && root != m_Color1 ) {
+      if ( previous == drop && previous != m_Color1 ) {
          DropID( m_Next1, m_Color1 );
       } else {
          DropID( m_Next1, drop );
       }
 
-      return root;
+      return previous;
    }
 
    #endregion
