@@ -43,30 +43,30 @@ public class PuzzleMaids : MonoBehaviour
 
    void OnMaidAttack( GameObject item )
    {
-      // Fallback is red with gain 5 when the item matches no maid root.
+      // Fallback is red (DROP_FIRE) when the item matches no maid root.
       MaidData maid = m_Red;
-      int gain = BombGained;
+      int color = (int)DropIdentity.DROP_FIRE;
 
       if ( item == m_Red.root ) {
          maid = m_Red;
-         gain = BombGained;
+         color = (int)DropIdentity.DROP_FIRE;
       }
       if ( item == m_Blue.root ) {
          maid = m_Blue;
-         gain = 1;
+         color = (int)DropIdentity.DROP_WATER;
       }
       if ( item == m_Green.root ) {
          maid = m_Green;
-         gain = 2;
+         color = (int)DropIdentity.DROP_EARTH;
       }
       if ( item == m_Yellow.root ) {
          maid = m_Yellow;
-         gain = 6;
+         color = (int)DropIdentity.DROP_WIND;
       }
 
       // Only fires while the charge timer runs, and only if the board accepts the event. On
       // success the charge ends at once.
-      if ( maid.timer > 0 && m_Parent.hexes.Events( "maid attack", gain, maid.parambombeffect ) ) {
+      if ( maid.timer > 0 && m_Parent.hexes.Events( "maid attack", color, maid.parambombeffect ) ) {
          maid.gauge1.value = maid.timer = 0;
          MaidBombFlash( maid );
       }
@@ -219,10 +219,10 @@ public class PuzzleMaids : MonoBehaviour
       }
       if ( maid.state.step == 11 ) {
          if ( maid.timer > 0 ) {
-            int dt = maid.timer - TimeService.deltaTimeMS;
+            int remaining = maid.timer - TimeService.deltaTimeMS;
             // Clamped at zero so step 11 reliably hits timer == 0 and leaves.
-            if ( dt < 0 ) { dt = 0; }
-            maid.gauge1.value = maid.timer = dt;
+            if ( remaining < 0 ) { remaining = 0; }
+            maid.gauge1.value = maid.timer = remaining;
          }
          if ( maid.timer == 0 ) {
             MaidBombGain( maid, -BombGained );
