@@ -32,7 +32,7 @@ public class DropCast {
         rotate = 0f;
         // Identity 18 copies the negated gear spin of its hex as the rotation; all other drops use
         // 0.
-        if(drop.identity == 18) {
+        if(drop.identity == (int)DropBehaviour.Identity.Gear) {
             rotate = -(drop.hex.gearspin);
         }
     }

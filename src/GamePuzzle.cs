@@ -712,7 +712,7 @@ public class GamePuzzle : BaseBehaviour
         // SetIdentity(0) above has deactivated the copy, so its renderers are looked up inactive too.
         SpriteRenderer effect = drop.GetComponentInChildren<SpriteRenderer>(true);
         // 43 matches the size of the per-drop arrays in GameScore.
-        for(int i = 0; i < 43; i++)
+        for(int i = 0; i < (int)DropBehaviour.Identity.Length; i++)
         {
             drophere.SetIdentity(i);
             drophere.SetEffect();

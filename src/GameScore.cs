@@ -50,13 +50,13 @@ public class GameScore
         droporange = 0;
         dropcyan = 0;
         dropwhite = 0;
-        falls = new int[43];
-        erases = new int[43];
+        falls = new int[(int)DropBehaviour.Identity.Length];
+        erases = new int[(int)DropBehaviour.Identity.Length];
         crowns = new int[10];
         coinfall = 0;
         coinerase = 0;
         obstracle = 0;
-        maidrop = new int[43];
+        maidrop = new int[(int)DropBehaviour.Identity.Length];
     }
 
     public void Shooted()
@@ -82,7 +82,7 @@ public class GameScore
             return;
         }
 
-        if(36 <= drop && drop <= 42)
+        if((int)DropBehaviour.Identity.Crown <= drop && drop <= (int)DropBehaviour.Identity.Crowns)
         {
             // option indexes crowns, which has 10 slots; it is a flag, so repeats of the same
             // option count once.
@@ -238,7 +238,7 @@ public class GameScore
             return;
         }
 
-        if(36 <= drop && drop <= 42)
+        if((int)DropBehaviour.Identity.Crown <= drop && drop <= (int)DropBehaviour.Identity.Crowns)
         {
             crowns[option] = 1;
             return;
@@ -269,7 +269,7 @@ public class GameScore
     /// </summary>
     public void Maidrops(int drop)
     {
-        if(10 <= drop && drop <= 13)
+        if((int)DropBehaviour.Identity.Pierce <= drop && drop <= (int)DropBehaviour.Identity.Maidrops)
         {
             maidrop[drop]++;
         }

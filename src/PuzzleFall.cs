@@ -80,11 +80,11 @@ public class PuzzleFall : MonoBehaviour
 	bool IsFall(int identity)
 	{
 		// Identities 10–13, 26 and 27 never get a fall animation.
-		if (identity >= 10 && identity <= 13)
+		if (identity >= (int)DropBehaviour.Identity.Pierce && identity <= (int)DropBehaviour.Identity.Maidrops)
 		{
 			return false;
 		}
-		else if (identity == 26 || identity == 27)
+		else if (identity == (int)DropBehaviour.Identity.PlusNode || identity == (int)DropBehaviour.Identity.PlusRoot)
 		{
 			return false;
 		}
@@ -101,17 +101,17 @@ public class PuzzleFall : MonoBehaviour
 		}
 		// Identities 16, 19 and 24 are handed to the board's event handlers instead of pooled
 		// pieces.
-		if (fall.identity == 16)
+		if (fall.identity == (int)DropBehaviour.Identity.Clowd)
 		{
 			m_Parent.hexes.Events("clowd fall", new object[] { fall });
 			return;
 		}
-		else if (fall.identity == 19)
+		else if (fall.identity == (int)DropBehaviour.Identity.Bumper)
 		{
 			m_Parent.hexes.Events("bumper fall", new object[] { fall });
 			return;
 		}
-		else if (fall.identity == 24)
+		else if (fall.identity == (int)DropBehaviour.Identity.Strom)
 		{
 			m_Parent.hexes.Events("strom fall", new object[] { fall });
 			return;
@@ -122,7 +122,7 @@ public class PuzzleFall : MonoBehaviour
 		var option = fall.option;
 		// For identities 1–9, SetIdentity gets option 0, but SetOption still gets the original
 		// option.
-		if ((1 <= fall.identity) && (fall.identity <= 9))
+		if (((int)DropBehaviour.Identity.Blue <= fall.identity) && (fall.identity <= (int)DropBehaviour.Identity.Color))
 		{
 			option = 0;
 		}
@@ -137,19 +137,19 @@ public class PuzzleFall : MonoBehaviour
 		{
 			return;
 		}
-		if (fall.identity == 16)
+		if (fall.identity == (int)DropBehaviour.Identity.Clowd)
 		{
 			// Only the "clowd fall" event receives the target point; the other two events get the
 			// piece alone.
 			m_Parent.hexes.Events("clowd fall", new object[] { fall, point });
 			return;
 		}
-		else if (fall.identity == 19)
+		else if (fall.identity == (int)DropBehaviour.Identity.Bumper)
 		{
 			m_Parent.hexes.Events("bumper fall", new object[] { fall });
 			return;
 		}
-		else if (fall.identity == 24)
+		else if (fall.identity == (int)DropBehaviour.Identity.Strom)
 		{
 			m_Parent.hexes.Events("strom fall", new object[] { fall });
 			return;
@@ -157,7 +157,7 @@ public class PuzzleFall : MonoBehaviour
 		var behaviour = GetCache();
 		behaviour.transform.position = new Vector3(fall.position.x, fall.position.y, fall.position.z - 2.0f);
 		var option = (int)fall.option;
-		if ((1 <= fall.identity) && (fall.identity <= 9))
+		if (((int)DropBehaviour.Identity.Blue <= fall.identity) && (fall.identity <= (int)DropBehaviour.Identity.Color))
 		{
 			option = 0;
 		}

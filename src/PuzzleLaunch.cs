@@ -247,7 +247,7 @@ public class PuzzleLaunch : MonoBehaviour
                drop.SetLaunch( angle, m_LaunchRadius );
 
                //トゥーメンメイド利用時はSE変更
-               if ( drop.identity == 10 ) {
+               if ( drop.identity == (int)DropBehaviour.Identity.Pierce ) {
                   AudioService.Play( AudioLabel.SeMaidropPierce );
                } else {
                   AudioService.Play( AudioLabel.SeDropLaunch );
@@ -258,7 +258,7 @@ public class PuzzleLaunch : MonoBehaviour
                GameScene.instance.score.Shooted();
 
                // Identities 10 to 13 are counted as maid drops for the score.
-               if ( 10 <= drop.identity && drop.identity <= 13 ) {
+               if ( (int)DropBehaviour.Identity.Pierce <= drop.identity && drop.identity <= (int)DropBehaviour.Identity.Maidrops ) {
                   GameScene.instance.score.Maidrops( drop.identity );
                }
 
@@ -554,7 +554,7 @@ public class PuzzleLaunch : MonoBehaviour
 
                // Identity 10 stops at its first hit of any kind, so its guide never shows a
                // bounce.
-               if ( m_TraceIdentity == 10 ) {
+               if ( m_TraceIdentity == (int)DropBehaviour.Identity.Pierce ) {
                   maximum = 0.0f;
                }else if ( name == "left" || name == "right" ) {
                   // Only colliders named "left" and "right" reflect the path; mirroring the angle
