@@ -118,7 +118,7 @@ public class PuzzleHexes : MonoBehaviour
 					return;
 				}
 				// パズルヘックスボードの位置か？
-				if (it.identity != 36 && it.identity != 38)
+				if (it.identity != (int)DropBehaviour.Identity.Crown && it.identity != (int)DropBehaviour.Identity.CrownRoot)
 				{
 					return;
 				}
@@ -220,7 +220,7 @@ public class PuzzleHexes : MonoBehaviour
 					return;
 				}
 				// 不定値か？
-				if (it.identity != 16 && this.IsObstacle(it.identity))
+				if (it.identity != (int)DropBehaviour.Identity.Clowd && this.IsObstacle(it.identity))
 				{
 					return;
 				}
@@ -466,12 +466,12 @@ public class PuzzleHexes : MonoBehaviour
 
 	bool IsColors(int identity)
 	{
-		return (0 < identity && identity <= 9);
+		return (0 < identity && identity <= (int)DropBehaviour.Identity.Color);
 	}
 
 	bool IsObstacle(int identity)
 	{
-		return (14 <= identity && identity <= 27);
+		return ((int)DropBehaviour.Identity.Black <= identity && identity <= (int)DropBehaviour.Identity.Obstacle);
 	}
 
 	#region special
@@ -481,7 +481,7 @@ public class PuzzleHexes : MonoBehaviour
 	/// </summary>
 	bool IsSpecial(int identity)
 	{
-		return (28 <= identity && identity <= 42);
+		return ((int)DropBehaviour.Identity.Item1 <= identity && identity <= (int)DropBehaviour.Identity.Crowns);
 	}
 
 	#endregion
@@ -853,7 +853,7 @@ public class PuzzleHexes : MonoBehaviour
 	void PaletteCreate(DropBehaviour.Identity basecolor)
 	{
 		// パレットを作る。
-		m_Palette = new int[43];
+		m_Palette = new int[(int)DropBehaviour.Identity.Length];
 		m_Palette[0] = 0;
 		int[] polys = new int[] { 5, 1, 2, 6 };
 		int[] lotPolys = RandomService.Utility.Nexts(RandomService.Utility.Algorism.Heap, 4, 0, 4);
@@ -1345,7 +1345,7 @@ public class PuzzleHexes : MonoBehaviour
 			{
 				return;
 			}
-			if (it.identity != 18)
+			if (it.identity != (int)DropBehaviour.Identity.Gear)
 			{
 				return;
 			}
@@ -1406,7 +1406,7 @@ public class PuzzleHexes : MonoBehaviour
 
 	void _InvokeGearRecursive(List<DropBehaviour> gears, DropBehaviour gear)
 	{
-		if (gear.identity != 18)
+		if (gear.identity != (int)DropBehaviour.Identity.Gear)
 		{
 			return;
 		}
@@ -1421,7 +1421,7 @@ public class PuzzleHexes : MonoBehaviour
 		for (int i = 0; i < 6; i++)
 		{
 			DropBehaviour node = gear.hex.node[i];
-			if (node != null && node.identity == 18 && node.state == DropBehaviour.State.Hex)
+			if (node != null && node.identity == (int)DropBehaviour.Identity.Gear && node.state == DropBehaviour.State.Hex)
 			{
 				this._InvokeGearRecursive(gears, node);
 			}
@@ -1441,12 +1441,12 @@ public class PuzzleHexes : MonoBehaviour
 		DropBehaviour node3 = gear.hex.node[3];
 		DropBehaviour node4 = gear.hex.node[4];
 		DropBehaviour node5 = gear.hex.node[5];
-		bool norh = node0 == null || node1 == null || node0.identity == 18;
-		bool east = node1 == null || node3 == null || node1.identity == 18;
-		bool nwes = node2 == null || node0 == null || node2.identity == 18;
-		bool sowe = node3 == null || node5 == null || node3.identity == 18;
-		bool swes = node4 == null || node2 == null || node4.identity == 18;
-		bool soth = node5 == null || node4 == null || node5.identity == 18;
+		bool norh = node0 == null || node1 == null || node0.identity == (int)DropBehaviour.Identity.Gear;
+		bool east = node1 == null || node3 == null || node1.identity == (int)DropBehaviour.Identity.Gear;
+		bool nwes = node2 == null || node0 == null || node2.identity == (int)DropBehaviour.Identity.Gear;
+		bool sowe = node3 == null || node5 == null || node3.identity == (int)DropBehaviour.Identity.Gear;
+		bool swes = node4 == null || node2 == null || node4.identity == (int)DropBehaviour.Identity.Gear;
+		bool soth = node5 == null || node4 == null || node5.identity == (int)DropBehaviour.Identity.Gear;
 		// 経路行列を作る。
 		if (rot >= 0)
 		{
@@ -1945,7 +1945,7 @@ public class PuzzleHexes : MonoBehaviour
 				comp.SetOption(option);
 				m_Drops[r, c] = comp;
 				// ドロップ ジェル ドロップを生成する。
-				if (identity == 17)
+				if (identity == (int)DropBehaviour.Identity.Gel)
 				{
 					// オブジェクトを作る。
 					obj = (GameObject)Instantiate(m_Parent.drop);
@@ -1959,7 +1959,7 @@ public class PuzzleHexes : MonoBehaviour
 					gels.Add(comp);
 				}
 				// ドロップ コンバータ ドロップを生成する。
-				if (identity == 23)
+				if (identity == (int)DropBehaviour.Identity.Change)
 				{
 					// オブジェクトを作る。
 					obj = (GameObject)Instantiate(m_Parent.drop);
@@ -1973,7 +1973,7 @@ public class PuzzleHexes : MonoBehaviour
 					changes.Add(comp);
 				}
 				// クラウン判定する。
-				if (identity == 36)
+				if (identity == (int)DropBehaviour.Identity.Crown)
 				{
 					crowns.Add(comp);
 				}
@@ -2230,7 +2230,7 @@ public class PuzzleHexes : MonoBehaviour
 			GameScene.instance.puzzle.launcher.disable = true;
 			DropBehaviour pierce = (DropBehaviour)arguments[0];
 			// 降下ドロップの場合は降下を発生。
-			if (pierce.identity == 22)
+			if (pierce.identity == (int)DropBehaviour.Identity.Descent)
 			{
 				m_DownDecent = true;
 			}
@@ -2336,20 +2336,20 @@ public class PuzzleHexes : MonoBehaviour
 						{
 							DropBehaviour exploded = (DropBehaviour)args[0];
 							// 押されるドロップ。
-							if (exploded.identity == 15)
+							if (exploded.identity == (int)DropBehaviour.Identity.Rock)
 							{
 								this.DropPush(exploded, exploded);
 								exploded.Apply();
 							}
 							// 降下ドロップ。
-							else if (exploded.identity == 22)
+							else if (exploded.identity == (int)DropBehaviour.Identity.Descent)
 							{
 								m_LateDownDecent = true;
 								GameScene.instance.score.Erased(exploded.identity);
 								this.DropsErase(exploded);
 							}
 							// 耐久ドロップ。
-							else if (exploded.identity == 24)
+							else if (exploded.identity == (int)DropBehaviour.Identity.Strom)
 							{
 								exploded.count++;
 								if (exploded.count >= 3)
@@ -2519,20 +2519,20 @@ public class PuzzleHexes : MonoBehaviour
 						{
 							DropBehaviour fired = (DropBehaviour)args[0];
 							// 押されるドロップ。
-							if (fired.identity == 16)
+							if (fired.identity == (int)DropBehaviour.Identity.Clowd)
 							{
 								fired.hex.pushed = true;
 							}
 							// 燃えないドロップ。
-							else if (fired.identity == 14
-								|| fired.identity == 15
-								|| fired.identity == 18
-								|| fired.identity == 19)
+							else if (fired.identity == (int)DropBehaviour.Identity.Black
+								|| fired.identity == (int)DropBehaviour.Identity.Rock
+								|| fired.identity == (int)DropBehaviour.Identity.Gear
+								|| fired.identity == (int)DropBehaviour.Identity.Bumper)
 							{
 								// NOP.
 							}
 							// 降下ドロップ。
-							else if (fired.identity == 22)
+							else if (fired.identity == (int)DropBehaviour.Identity.Descent)
 							{
 								m_LateDownDecent = true;
 								GameScene.instance.score.Erased(fired.identity);
