@@ -1874,7 +1874,7 @@ public class PuzzleHexes : MonoBehaviour
 				// 引数にステージ番号指定が無い場合はランダムにする。
 				if (gargs.stage == 0)
 				{
-					gargs.stage = RandomService.Range(1, 17);
+					gargs.stage = RandomService.Range(1, PuzzleStage.LevelCount);
 				}
 				switch (gargs.stage)
 				{
