@@ -235,7 +235,7 @@ public class DropBehaviour : MonoBehaviour
 				if (offset.sqrMagnitude <= 0.000001f) { hex.offset = Vector2.zero; hex.gear = 0.0f; }
 			}
 			// PlusRoot (27) and CrownRoot (38) are drawn slightly in front of neighbouring drops.
-			float z = 0.0f; if (identity == 38 || identity == 27) z = -0.01f;
+			float z = 0.0f; if (identity == (int)Identity.CrownRoot || identity == (int)Identity.PlusRoot) z = -0.01f;
 			// The grid-wide shake is applied on x only, on top of each drop's own offset.
 			image.transform.localPosition = new Vector3(hex.offset.x+SingletonBehaviour<GameScene>.instance.puzzle.hexes.shake, hex.offset.y, z);
 			anime.transform.localPositionSetX(hex.offset.x + SingletonBehaviour<GameScene>.instance.puzzle.hexes.shake);
@@ -262,19 +262,19 @@ public class DropBehaviour : MonoBehaviour
 			hex.offset += offset;
 			if (offset.sqrMagnitude <= 0.000001f) { hex.offset = Vector2.zero; hex.gear = 0.0f; }
 		}
-		float z = 0.0f; if (identity == 38 || identity == 27) z = -0.01f;
+		float z = 0.0f; if (identity == (int)Identity.CrownRoot || identity == (int)Identity.PlusRoot) z = -0.01f;
 		image.transform.localPosition = new Vector3(hex.offset.x + SingletonBehaviour<GameScene>.instance.puzzle.hexes.shake, hex.offset.y, z);
 		anime.transform.localPositionSetX(hex.offset.x + SingletonBehaviour<GameScene>.instance.puzzle.hexes.shake);
 		anime.transform.localPositionSetY(hex.offset.y);
 		if (bright != null) bright.transform.localPosition = new Vector3(hex.offset.x + SingletonBehaviour<GameScene>.instance.puzzle.hexes.shake, hex.offset.y, z - 0.1f);
 		// Identity bands used throughout: up to 9 are colours, 10..13 are shot specials, 14..27
 		// are obstacles, 28..35 are items, and 36..42 are crowns.
-		if (identity <= 9)
+		if (identity <= (int)Identity.Color)
 		{
 			this.image.transform.localScale = Vector3.one;
 			this.image.transform.localEulerAngles = Vector3.zero;
 		}
-		else if (identity <= 27)
+		else if (identity <= (int)Identity.Obstacle)
 		{
 			switch (identity)
 			{
@@ -390,7 +390,7 @@ public class DropBehaviour : MonoBehaviour
 					break;
 			}
 		}
-		else if (identity <= 35)
+		else if (identity <= (int)Identity.Sozai)
 		{
 			if (pushed)
 			{
@@ -400,7 +400,7 @@ public class DropBehaviour : MonoBehaviour
 				this.image.transform.localPositionSetZ(0.0f);
 			}
 		}
-		else if (identity <= 42 && identity != 37 && pushed)
+		else if (identity <= (int)Identity.Crowns && identity != (int)Identity.CrownNode && pushed)
 		{
 			AudioService.Play(AudioLabel.SeDropTiara, AudioPlay.IsStopped);
 			SingletonBehaviour<GameScene>.instance.puzzle.effects.Entry(new DropCast() { identity = identity, position = transform.position });
@@ -513,7 +513,7 @@ public class DropBehaviour : MonoBehaviour
 			gel.from = transform.localPosition;
 			// The identity is set early without changing the image, so other code already sees Gel
 			// while the slide plays.
-			gel.parasite.identity = 17;
+			gel.parasite.identity = (int)Identity.Gel;
 			count = 1;
 		}
 		if(count == 1)
@@ -533,7 +533,7 @@ public class DropBehaviour : MonoBehaviour
 		}
 		if(count == 2)
 		{
-			gel.parasite.SetIdentity(17);
+			gel.parasite.SetIdentity((int)Identity.Gel);
 			gel.parasite.image.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 			count = 3;
 		}
@@ -619,8 +619,8 @@ public class DropBehaviour : MonoBehaviour
 					if (drop == null) continue;
 					// The break stops scanning the remaining hits, so one Strom hit ends the whole
 					// shot.
-					if(drop.identity == 24) { normal = false; count = -1; SingletonBehaviour<GameScene>.instance.puzzle.effects.Entry(new DropCast(drop), this, drop); drop.option += 1; break; }
-					if(drop.identity == 19)
+					if(drop.identity == (int)Identity.Strom) { normal = false; count = -1; SingletonBehaviour<GameScene>.instance.puzzle.effects.Entry(new DropCast(drop), this, drop); drop.option += 1; break; }
+					if(drop.identity == (int)Identity.Bumper)
 					{
 						++bumper;
 						Vector3 substep = transform.position-drop.transform.position;
@@ -987,7 +987,7 @@ public class DropBehaviour : MonoBehaviour
         if (count == 0)
 		{
 			// Item1 (28) and all crowns play the erase sound once, when the fall begins.
-			if ((identity == 28) || (36 <= identity && identity <= 42)) AudioService.Play(AudioLabel.SeDropErase6);
+			if ((identity == (int)Identity.Item1) || ((int)Identity.Crown <= identity && identity <= (int)Identity.Crowns)) AudioService.Play(AudioLabel.SeDropErase6);
 			count = 1;
 		}
         if (count == 1)
@@ -1048,7 +1048,7 @@ public class DropBehaviour : MonoBehaviour
 		}
 		// Crown drops (36..42) add their option value to the crown tally before the object is
 		// deactivated. The object is deactivated, not destroyed.
-		if(count == 2) { if(36 <= identity && identity <= 42) SingletonBehaviour<GameScene>.instance.puzzle.crown.Gain(option); gameObject.SetActive(false); }
+		if(count == 2) { if((int)Identity.Crown <= identity && identity <= (int)Identity.Crowns) SingletonBehaviour<GameScene>.instance.puzzle.crown.Gain(option); gameObject.SetActive(false); }
 	}
 	private void UpdateEffect()
 	{
