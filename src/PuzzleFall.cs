@@ -156,13 +156,13 @@ public class PuzzleFall : MonoBehaviour
 		}
 		var behaviour = GetCache();
 		behaviour.transform.position = new Vector3(fall.position.x, fall.position.y, fall.position.z - 2.0f);
-		var option = (int)fall.option;
+		var option = fall.option;
 		if (((int)DropBehaviour.Identity.Blue <= fall.identity) && (fall.identity <= (int)DropBehaviour.Identity.Color))
 		{
 			option = 0;
 		}
 		behaviour.SetIdentity(fall.identity, option);
-		behaviour.SetOption((int)fall.option);
+		behaviour.SetOption(fall.option);
 		// Unlike the overload above, this one sends the fall toward the given point rather than
 		// the piece's own position.
 		behaviour.SetFall(m_Radius, point, (int)fall.rotate);

@@ -972,7 +972,7 @@ public class PuzzleHexes : MonoBehaviour
 				{
 					continue;
 				}
-				GameObject obj = (GameObject)Instantiate(m_Parent.drop);
+				GameObject obj = Instantiate(m_Parent.drop);
 				obj.name = r + ":" + c;
 				obj.transform.parent = m_Root.transform;
 				// Example: r=-5 on an even column gives x=-440, and r=5 gives x=440. Odd columns
@@ -1649,7 +1649,7 @@ public class PuzzleHexes : MonoBehaviour
 	void _InvokeGelCreate(DropBehaviour parasite)
 	{
 		// ジェル ロケータを作る。
-		GameObject obj = (GameObject)Instantiate(m_Parent.drop);
+		GameObject obj = Instantiate(m_Parent.drop);
 		obj.name = "gel" + (m_Gels.Count + 1);
 		obj.transform.parent = m_Root.transform;
 		obj.transform.localPosition = new Vector3(parasite.transform.localPosition.x, parasite.transform.localPosition.y, -1f);
@@ -1920,7 +1920,7 @@ public class PuzzleHexes : MonoBehaviour
 					continue;
 				}
 				// オブジェクトを作る。
-				GameObject obj = (GameObject)Instantiate(m_Parent.drop);
+				GameObject obj = Instantiate(m_Parent.drop);
 				obj.name = r + ":" + c;
 				obj.transform.parent = m_Root.transform;
 				float basex = -(DROPWIDTH * 5f) + ((r - m_Drops.offsetR) * DROPWIDTH) + (UnityEngine.Mathf.Abs(c % 2) * DROPWIDTH / 2f);
@@ -1948,7 +1948,7 @@ public class PuzzleHexes : MonoBehaviour
 				if (identity == (int)DropBehaviour.Identity.Gel)
 				{
 					// オブジェクトを作る。
-					obj = (GameObject)Instantiate(m_Parent.drop);
+					obj = Instantiate(m_Parent.drop);
 					obj.name = "gel" + (gels.Count + 1);
 					obj.transform.parent = m_Root.transform;
 					obj.transform.localPosition = new Vector3(basex, basey, -1f);
@@ -1962,7 +1962,7 @@ public class PuzzleHexes : MonoBehaviour
 				if (identity == (int)DropBehaviour.Identity.Change)
 				{
 					// オブジェクトを作る。
-					obj = (GameObject)Instantiate(m_Parent.drop);
+					obj = Instantiate(m_Parent.drop);
 					obj.name = "change " + r + ":" + c;
 					obj.transform.parent = m_Root.transform;
 					obj.transform.localPosition = new Vector3(basex, basey, -1f);

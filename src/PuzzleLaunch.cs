@@ -46,17 +46,17 @@ public class PuzzleLaunch : MonoBehaviour
 
       // 次に使う玉
 
-      GameObject next1 = Object.Instantiate( m_Parent.drop ) as GameObject;
+      GameObject next1 = Object.Instantiate( m_Parent.drop );
       next1.transform.parent = m_NextRoot1.transform;
       next1.transform.localPosition = Vector3.zero;
       m_Next1 = next1.GetComponent<DropBehaviour>();
 
-      GameObject next2 = Object.Instantiate( m_Parent.drop ) as GameObject;
+      GameObject next2 = Object.Instantiate( m_Parent.drop );
       next2.transform.parent = m_NextRoot2.transform;
       next2.transform.localPosition = Vector3.zero;
       m_Next2 = next2.GetComponent<DropBehaviour>();
 
-      GameObject next3 = Object.Instantiate( m_Parent.drop ) as GameObject;
+      GameObject next3 = Object.Instantiate( m_Parent.drop );
       next3.transform.parent = m_NextRoot3.transform;
       next3.transform.localPosition = Vector3.zero;
       m_Next3 = next3.GetComponent<DropBehaviour>();
@@ -235,7 +235,7 @@ public class PuzzleLaunch : MonoBehaviour
 
             if ( !clip ) {
 
-               GameObject go = Object.Instantiate( m_Parent.drop ) as GameObject;
+               GameObject go = Object.Instantiate( m_Parent.drop );
                go.transform.parent = m_Shoot.transform;
                // The fired drop is a new object at the front queue slot; m_Next1 stays in place
                // and is recoloured by the reload.
