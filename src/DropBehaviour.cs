@@ -623,8 +623,7 @@ public class DropBehaviour : MonoBehaviour
 					if(drop.identity == (int)Identity.Bumper)
 					{
 						++bumper;
-						Vector3 substep = transform.position-drop.transform.position;
-						distance += substep;
+						distance += transform.position-drop.transform.position;
 						SingletonBehaviour<GameScene>.instance.puzzle.hexes.Events("bumper", drop);
 					}
 					else normal = true;
@@ -864,8 +863,7 @@ public class DropBehaviour : MonoBehaviour
 							if (drop.identity == 19)
 							{
 								++bumper;
-								Vector3 substep = transform.position - drop.transform.position;
-								distance += substep;
+								distance += transform.position - drop.transform.position;
 								SingletonBehaviour<GameScene>.instance.puzzle.hexes.Events("bumper", drop);
 							}
 							else normal = true;
@@ -939,8 +937,7 @@ public class DropBehaviour : MonoBehaviour
 							if (drop.identity == 19)
 							{
 								++bumper;
-								Vector3 substep = transform.position - drop.transform.position;
-								distance += substep;
+								distance += transform.position - drop.transform.position;
 								SingletonBehaviour<GameScene>.instance.puzzle.hexes.Events("bumper", drop);
 							}
 							else normal = true;
@@ -1093,8 +1090,7 @@ public class DropBehaviour : MonoBehaviour
 						object[] argument = (object[])effect.argument;
 						if (argument != null && argument.Length >= 2)
 						{
-							float timer = (float)argument[1];
-							effect.value = timer;
+							effect.value = (float)argument[1];
 							count = 1;
 						}
 						else count = 3;
