@@ -786,7 +786,7 @@ public class DropBehaviour : MonoBehaviour
 							if (collider == null) continue;
 							DropBehaviour drop = collider.transform.parent.GetComponent<DropBehaviour>();
 							if (drop == null) continue;
-							if (drop.identity == 24) { normal = false; count = -1; SingletonBehaviour<GameScene>.instance.puzzle.effects.Entry(new DropCast(drop), this, drop); drop.option += 1; break; }
+							if (drop.identity == (int)Identity.Strom) { normal = false; count = -1; SingletonBehaviour<GameScene>.instance.puzzle.effects.Entry(new DropCast(drop), this, drop); drop.option += 1; break; }
 							normal = true;
 						}
 						if (bumper > 0)
@@ -859,8 +859,8 @@ public class DropBehaviour : MonoBehaviour
 							if (collider == null) continue;
 							DropBehaviour drop = collider.transform.parent.GetComponent<DropBehaviour>();
 							if (drop == null) continue;
-							if (drop.identity == 24) { normal = false; count = -1; SingletonBehaviour<GameScene>.instance.puzzle.effects.Entry(new DropCast(drop), this, drop); drop.option += 1; break; }
-							if (drop.identity == 19)
+							if (drop.identity == (int)Identity.Strom) { normal = false; count = -1; SingletonBehaviour<GameScene>.instance.puzzle.effects.Entry(new DropCast(drop), this, drop); drop.option += 1; break; }
+							if (drop.identity == (int)Identity.Bumper)
 							{
 								++bumper;
 								distance += transform.position - drop.transform.position;
@@ -933,8 +933,8 @@ public class DropBehaviour : MonoBehaviour
 							if (collider == null) continue;
 							DropBehaviour drop = collider.transform.parent.GetComponent<DropBehaviour>();
 							if (drop == null) continue;
-							if (drop.identity == 24) { normal = false; count = -1; SingletonBehaviour<GameScene>.instance.puzzle.effects.Entry(new DropCast(drop), this, drop); drop.option += 1; break; }
-							if (drop.identity == 19)
+							if (drop.identity == (int)Identity.Strom) { normal = false; count = -1; SingletonBehaviour<GameScene>.instance.puzzle.effects.Entry(new DropCast(drop), this, drop); drop.option += 1; break; }
+							if (drop.identity == (int)Identity.Bumper)
 							{
 								++bumper;
 								distance += transform.position - drop.transform.position;
