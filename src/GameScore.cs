@@ -1,8 +1,8 @@
 using UnityEngine.Events;
 
 /// <summary>
-/// Per-round tallies sent to the server and used for the local result; arrays are indexed by drop
-/// identity 0..42.
+/// Per-round tallies sent to the server and used for the local result; falls, erases and maidrop are
+/// indexed by drop identity 0..42, crowns by the crown's option 0..9.
 /// </summary>
 public class GameScore
 {
