@@ -418,8 +418,7 @@ public class Viewport : MonoBehaviour
 					component2.nearClipPlane = component.nearClipPlane;
 					component2.farClipPlane = component.farClipPlane;
 					component2.depth = m_WindowSetting.depth;
-					WindowBoxBehaviour component3 = m_WindowBox.GetComponent<WindowBoxBehaviour>();
-					component3.Load(this);
+					m_WindowBox.GetComponent<WindowBoxBehaviour>().Load(this);
 					calcWindowBoxTexCoords();
 					if (m_WindowSetting.spriteMode)
 					{
