@@ -185,13 +185,13 @@ public class Viewport : MonoBehaviour
 	{
 		get
 		{
-			float num = (float)Screen.width / width;
-			float num2 = (float)Screen.height / height;
+			float densityX = (float)Screen.width / width;
+			float densityY = (float)Screen.height / height;
 			if (fullScreen)
 			{
-				return (num + num2) / 2f;
+				return (densityX + densityY) / 2f;
 			}
-			return Mathf.Min(num, num2);
+			return Mathf.Min(densityX, densityY);
 		}
 	}
 
@@ -213,14 +213,14 @@ public class Viewport : MonoBehaviour
 	{
 		get
 		{
-			float num = (float)Screen.width / width;
-			float num2 = (float)Screen.height / height;
+			float densityX = (float)Screen.width / width;
+			float densityY = (float)Screen.height / height;
 			if (fullScreen)
 			{
-				return new Vector2(num, num2);
+				return new Vector2(densityX, densityY);
 			}
-			float num3 = Mathf.Min(num, num2);
-			return new Vector2(num3, num3);
+			float fitDensity = Mathf.Min(densityX, densityY);
+			return new Vector2(fitDensity, fitDensity);
 		}
 	}
 
@@ -235,9 +235,9 @@ public class Viewport : MonoBehaviour
 		// Ranges are normalized before any min/max comparison below relies on them.
 		m_Width.Normalize();
 		m_Height.Normalize();
-		Camera component = GetComponent<Camera>();
-		m_NearFar.min = component.nearClipPlane;
-		m_NearFar.max = component.farClipPlane;
+		Camera viewCamera = GetComponent<Camera>();
+		m_NearFar.min = viewCamera.nearClipPlane;
+		m_NearFar.max = viewCamera.farClipPlane;
 		resetViewport();
 	}
 
@@ -273,8 +273,8 @@ public class Viewport : MonoBehaviour
 	{
 		if (m_WindowBox != null && m_WindowSetting != null && m_WindowSetting.image != null && m_WindowSetting.type != Viewport.WindowImageType.None)
 		{
-			Camera component = GetComponent<Camera>();
-			if (Screen.width == component.pixelWidth && Screen.height == component.pixelHeight)
+			Camera viewCamera = GetComponent<Camera>();
+			if (Screen.width == viewCamera.pixelWidth && Screen.height == viewCamera.pixelHeight)
 			{
 				m_WindowSetting.ltPosition = new Rect(0f, 0f, 0f, 0f);
 				m_WindowSetting.ltCoords = new Rect(0f, 0f, 0f, 0f);
@@ -286,16 +286,16 @@ public class Viewport : MonoBehaviour
 				// Bar thickness is half the unused pixels; on an axis with no gap it spans the
 				// full screen, e.g. 1280 screen and 960 camera width give two 160-pixel bars of
 				// full height.
-				float num = (Screen.width != component.pixelWidth) ? ((float)(Screen.width - component.pixelWidth) / 2f) : ((float)Screen.width);
-				float num2 = (Screen.height != component.pixelHeight) ? ((float)(Screen.height - component.pixelHeight) / 2f) : ((float)Screen.height);
+				float barWidth = (Screen.width != viewCamera.pixelWidth) ? ((float)(Screen.width - viewCamera.pixelWidth) / 2f) : ((float)Screen.width);
+				float barHeight = (Screen.height != viewCamera.pixelHeight) ? ((float)(Screen.height - viewCamera.pixelHeight) / 2f) : ((float)Screen.height);
 				// For tiling, texture coords above 1 repeat the image, e.g. a 160-pixel bar with a
 				// 64-pixel image gives 2.5.
-				float num3 = (m_WindowSetting.type != Viewport.WindowImageType.Stretch) ? (num / (float)m_WindowSetting.image.width) : 1f;
-				float num4 = (m_WindowSetting.type != Viewport.WindowImageType.Stretch) ? (num2 / (float)m_WindowSetting.image.height) : 1f;
-				m_WindowSetting.ltPosition = new Rect(0f, 0f, num, num2);
-				m_WindowSetting.ltCoords = new Rect(0f, 0f, num3, num4);
-				m_WindowSetting.rbPosition = new Rect((float)Screen.width - num, (float)Screen.height - num2, num, num2);
-				m_WindowSetting.rbCoords = new Rect(0f, 0f, num3, num4);
+				float tileU = (m_WindowSetting.type != Viewport.WindowImageType.Stretch) ? (barWidth / (float)m_WindowSetting.image.width) : 1f;
+				float tileV = (m_WindowSetting.type != Viewport.WindowImageType.Stretch) ? (barHeight / (float)m_WindowSetting.image.height) : 1f;
+				m_WindowSetting.ltPosition = new Rect(0f, 0f, barWidth, barHeight);
+				m_WindowSetting.ltCoords = new Rect(0f, 0f, tileU, tileV);
+				m_WindowSetting.rbPosition = new Rect((float)Screen.width - barWidth, (float)Screen.height - barHeight, barWidth, barHeight);
+				m_WindowSetting.rbCoords = new Rect(0f, 0f, tileU, tileV);
 			}
 		}
 	}
@@ -306,33 +306,33 @@ public class Viewport : MonoBehaviour
 		{
 			HierarchyService.ClearChild(root);
 		}
-		Camera component = root.GetComponent<Camera>();
-		Rect pixelRect = component.pixelRect;
+		Camera borderCamera = root.GetComponent<Camera>();
+		Rect pixelRect = borderCamera.pixelRect;
 		root.layer = LayerMask.NameToLayer(layer);
-		component.cullingMask = LayerMask.GetMask(new string[]
+		borderCamera.cullingMask = LayerMask.GetMask(new string[]
 		{
 			layer
 		});
 		// Twice the camera pixel size per axis, in image-sized tiles, so tiles starting at minus
 		// that size cover the whole view.
-		int num = (int)MathHelper.Ceil(pixelRect.width * 2f / (float)image.width);
-		int num2 = (int)MathHelper.Ceil(pixelRect.height * 2f / (float)image.height);
-		for (int i = 0; i < num; i++)
+		int tilesX = (int)MathHelper.Ceil(pixelRect.width * 2f / (float)image.width);
+		int tilesY = (int)MathHelper.Ceil(pixelRect.height * 2f / (float)image.height);
+		for (int i = 0; i < tilesX; i++)
 		{
-			for (int j = 0; j < num2; j++)
+			for (int j = 0; j < tilesY; j++)
 			{
-				GameObject gameObject = new GameObject(string.Concat(new object[]
+				GameObject tile = new GameObject(string.Concat(new object[]
 				{
 					i,
 					":",
 					j
 				}));
-				SpriteRenderer spriteRenderer = gameObject.AddComponent<SpriteRenderer>();
-				gameObject.layer = root.layer;
-				gameObject.transform.parent = root.transform;
+				SpriteRenderer spriteRenderer = tile.AddComponent<SpriteRenderer>();
+				tile.layer = root.layer;
+				tile.transform.parent = root.transform;
 				// Sprites go near the far plane so they sit behind anything else this camera could
 				// see.
-				gameObject.transform.localPosition = new Vector3((float)i * (float)image.width - pixelRect.width, (float)j * (float)image.height - pixelRect.height, root.transform.localPosition.z + component.farClipPlane - 1f);
+				tile.transform.localPosition = new Vector3((float)i * (float)image.width - pixelRect.width, (float)j * (float)image.height - pixelRect.height, root.transform.localPosition.z + borderCamera.farClipPlane - 1f);
 				// Pixels per unit of 1 makes one sprite unit equal one texture pixel; the cast
 				// needs a Texture2D.
 				spriteRenderer.sprite = Sprite.Create((Texture2D)image, new Rect(0f, 0f, (float)image.width, (float)image.height), Vector2.zero, 1f);
@@ -351,12 +351,12 @@ public class Viewport : MonoBehaviour
 
 	private void internalApplyAndroid()
 	{
-		Camera component = GetComponent<Camera>();
+		Camera viewCamera = GetComponent<Camera>();
 		if (m_FullScreen)
 		{
-			component.aspect = aspect;
-			component.rect = new Rect(0f, 0f, 1f, 1f);
-			lcdScreen = component.pixelRect;
+			viewCamera.aspect = aspect;
+			viewCamera.rect = new Rect(0f, 0f, 1f, 1f);
+			lcdScreen = viewCamera.pixelRect;
 			if (m_WindowBox != null)
 			{
 				UnityEngine.Object.Destroy(m_WindowBox);
@@ -365,35 +365,35 @@ public class Viewport : MonoBehaviour
 		}
 		else
 		{
-			// num2 is screen aspect over target aspect; below 1 the screen is taller, so bars go
+			// aspectRatio is screen aspect over target aspect; below 1 the screen is taller, so bars go
 			// top and bottom, otherwise left and right.
-			float num = (float)Screen.width / (float)Screen.height;
-			Rect rect = component.rect;
-			float num2 = num / aspect;
-			float num3 = 1f / num2;
-			if (num2 < 1f)
+			float screenAspect = (float)Screen.width / (float)Screen.height;
+			Rect rect = viewCamera.rect;
+			float aspectRatio = screenAspect / aspect;
+			float inverseRatio = 1f / aspectRatio;
+			if (aspectRatio < 1f)
 			{
 				rect.width = 1f;
-				rect.height = num2;
+				rect.height = aspectRatio;
 				rect.x = 0f;
-				// Centers the view, e.g. num2 0.75 leaves 0.125 of the height above and below.
-				rect.y = (1f - num2) / 2f;
+				// Centers the view, e.g. aspectRatio 0.75 leaves 0.125 of the height above and below.
+				rect.y = (1f - aspectRatio) / 2f;
 			}
 			else
 			{
-				rect.width = num3;
+				rect.width = inverseRatio;
 				rect.height = 1f;
-				rect.x = (1f - num3) / 2f;
+				rect.x = (1f - inverseRatio) / 2f;
 				rect.y = 0f;
 			}
-			component.rect = rect;
+			viewCamera.rect = rect;
 			rect.width = (float)Screen.width * rect.width;
 			rect.height = (float)Screen.height * rect.height;
 			rect.x = (float)Screen.width * rect.x;
 			rect.y = (float)Screen.height * rect.y;
 			lcdScreen = rect;
 			// Bars exist only when aspects differ; otherwise any old border object is destroyed.
-			if (num2 != 1f || num3 != 1f)
+			if (aspectRatio != 1f || inverseRatio != 1f)
 			{
 				if (m_WindowSetting != null)
 				{
@@ -407,17 +407,17 @@ public class Viewport : MonoBehaviour
 						m_WindowBox.AddComponent<Camera>();
 						m_WindowBox.AddComponent<WindowBoxBehaviour>();
 					}
-					Camera component2 = m_WindowBox.GetComponent<Camera>();
-					component2.clearFlags = CameraClearFlags.SolidColor;
-					component2.backgroundColor = m_WindowSetting.color;
+					Camera borderCamera = m_WindowBox.GetComponent<Camera>();
+					borderCamera.clearFlags = CameraClearFlags.SolidColor;
+					borderCamera.backgroundColor = m_WindowSetting.color;
 					// Culls nothing, so the border camera only clears to the border color before
 					// drawing.
-					component2.cullingMask = 0;
-					component2.orthographic = true;
-					component2.orthographicSize = component.orthographicSize;
-					component2.nearClipPlane = component.nearClipPlane;
-					component2.farClipPlane = component.farClipPlane;
-					component2.depth = m_WindowSetting.depth;
+					borderCamera.cullingMask = 0;
+					borderCamera.orthographic = true;
+					borderCamera.orthographicSize = viewCamera.orthographicSize;
+					borderCamera.nearClipPlane = viewCamera.nearClipPlane;
+					borderCamera.farClipPlane = viewCamera.farClipPlane;
+					borderCamera.depth = m_WindowSetting.depth;
 					m_WindowBox.GetComponent<WindowBoxBehaviour>().Load(this);
 					calcWindowBoxTexCoords();
 					if (m_WindowSetting.spriteMode)
@@ -448,31 +448,31 @@ public class Viewport : MonoBehaviour
 		m_FillStretch = 1f;
 		if (m_PriorAspect)
 		{
-			float num = (float)Screen.width / (float)Screen.height;
+			float screenAspect = (float)Screen.width / (float)Screen.height;
 			// Widest and narrowest aspects the ranges allow, e.g. width 960..1280 and height
 			// 640..720 give 1.333 to 2.
-			float num2 = m_Width.min / m_Height.max;
-			float num3 = m_Width.max / m_Height.min;
-			if (num2 <= num && num <= num3)
+			float minAspect = m_Width.min / m_Height.max;
+			float maxAspect = m_Width.max / m_Height.min;
+			if (minAspect <= screenAspect && screenAspect <= maxAspect)
 			{
 				// Prefers the screen height clamped to range, then derives width from the screen
 				// aspect; falls back to width first if that width is out of range.
-				float num4 = MathHelper.Clamp((float)Screen.height, m_Height.min, m_Height.max);
-				float num5 = num4 * num;
-				if (m_Width.min <= num5 && num5 <= m_Width.max)
+				float fitHeight = MathHelper.Clamp((float)Screen.height, m_Height.min, m_Height.max);
+				float fitWidth = fitHeight * screenAspect;
+				if (m_Width.min <= fitWidth && fitWidth <= m_Width.max)
 				{
-					width = MathHelper.Clamp(num5, m_Width.min, m_Width.max);
-					height = MathHelper.Clamp(num4, m_Height.min, m_Height.max);
+					width = MathHelper.Clamp(fitWidth, m_Width.min, m_Width.max);
+					height = MathHelper.Clamp(fitHeight, m_Height.min, m_Height.max);
 				}
 				else
 				{
-					num5 = MathHelper.Inside((float)Screen.width, m_Width.min, m_Width.max);
-					num4 = num5 / num;
-					width = MathHelper.Clamp(num5, m_Width.min, m_Width.max);
-					height = MathHelper.Clamp(num4, m_Height.min, m_Height.max);
+					fitWidth = MathHelper.Inside((float)Screen.width, m_Width.min, m_Width.max);
+					fitHeight = fitWidth / screenAspect;
+					width = MathHelper.Clamp(fitWidth, m_Width.min, m_Width.max);
+					height = MathHelper.Clamp(fitHeight, m_Height.min, m_Height.max);
 				}
 			}
-			else if (num < num2)
+			else if (screenAspect < minAspect)
 			{
 				width = m_Width.min;
 				height = m_Height.max;
@@ -491,52 +491,52 @@ public class Viewport : MonoBehaviour
 		}
 		else
 		{
-			float num6 = 1f;
-			float num7 = 1f;
+			float scaleX = 1f;
+			float scaleY = 1f;
 			if ((float)Screen.width < m_Width.min)
 			{
-				num6 = m_Width.min / (float)Screen.width;
+				scaleX = m_Width.min / (float)Screen.width;
 			}
 			if ((float)Screen.width > m_Width.max)
 			{
-				num6 = m_Width.max / (float)Screen.width;
+				scaleX = m_Width.max / (float)Screen.width;
 			}
 			if ((float)Screen.height < m_Height.min)
 			{
-				num7 = m_Height.min / (float)Screen.height;
+				scaleY = m_Height.min / (float)Screen.height;
 			}
 			if ((float)Screen.height > m_Height.max)
 			{
-				num7 = m_Height.max / (float)Screen.height;
+				scaleY = m_Height.max / (float)Screen.height;
 			}
 			// Without aspect priority the axis needing the larger scale drives the other, then
 			// both are clamped.
-			if (num6 > num7)
+			if (scaleX > scaleY)
 			{
 				width = MathHelper.Clamp((float)Screen.width, m_Width.min, m_Width.max);
-				height = MathHelper.Clamp((float)Screen.height * num6, m_Height.min, m_Height.max);
+				height = MathHelper.Clamp((float)Screen.height * scaleX, m_Height.min, m_Height.max);
 			}
 			else
 			{
-				width = MathHelper.Clamp((float)Screen.width * num7, m_Width.min, m_Width.max);
+				width = MathHelper.Clamp((float)Screen.width * scaleY, m_Width.min, m_Width.max);
 				height = MathHelper.Clamp((float)Screen.height, m_Height.min, m_Height.max);
 			}
 		}
 		// The aspect computed here is applied to the camera by internalApplyAndroid below.
 		aspect = width / height;
 		lcdScreen = new Rect(0f, 0f, (float)Screen.width, (float)Screen.height);
-		Camera component = GetComponent<Camera>();
+		Camera viewCamera = GetComponent<Camera>();
 		if (m_FillStretch > 1f)
 		{
-			component.orthographicSize = height / 2f / m_FillStretch;
-			component.nearClipPlane = m_NearFar.min / m_FillStretch;
-			component.farClipPlane = m_NearFar.max / m_FillStretch;
+			viewCamera.orthographicSize = height / 2f / m_FillStretch;
+			viewCamera.nearClipPlane = m_NearFar.min / m_FillStretch;
+			viewCamera.farClipPlane = m_NearFar.max / m_FillStretch;
 		}
 		else
 		{
-			component.orthographicSize = height / 2f;
-			component.nearClipPlane = m_NearFar.min;
-			component.farClipPlane = m_NearFar.max;
+			viewCamera.orthographicSize = height / 2f;
+			viewCamera.nearClipPlane = m_NearFar.min;
+			viewCamera.farClipPlane = m_NearFar.max;
 		}
 		// All platforms use this path here; it also rebuilds the border camera.
 		internalApplyAndroid();
