@@ -50,18 +50,18 @@ public class Viewport : MonoBehaviour
 	/// </summary>
 	private class WindowBoxBehaviour : MonoBehaviour
 	{
-		private Viewport thiz;
+		private Viewport m_Viewport;
 
 		public void Load(Viewport viewport)
 		{
-			thiz = viewport;
+			m_Viewport = viewport;
 		}
 
 		private void OnPostRender()
 		{
-			if (thiz.m_WindowBox != null && thiz.m_WindowSetting != null && thiz.m_WindowSetting.image != null && thiz.m_WindowSetting.type != Viewport.WindowImageType.None)
+			if (m_Viewport.m_WindowBox != null && m_Viewport.m_WindowSetting != null && m_Viewport.m_WindowSetting.image != null && m_Viewport.m_WindowSetting.type != Viewport.WindowImageType.None)
 			{
-				if (thiz.m_WindowSetting.spriteMode)
+				if (m_Viewport.m_WindowSetting.spriteMode)
 				{
 					// In sprite mode the border is made of tiled sprites instead, so nothing is
 					// drawn here.
@@ -71,8 +71,8 @@ public class Viewport : MonoBehaviour
 				// Pixel matrix with y flipped so the Rects from calcWindowBoxTexCoords are
 				// top-left based screen pixels.
 				GL.LoadPixelMatrix(0f, Screen.width, Screen.height, 0f);
-				Graphics.DrawTexture(thiz.m_WindowSetting.ltPosition, thiz.m_WindowSetting.image, thiz.m_WindowSetting.ltCoords, 0, 0, 0, 0);
-				Graphics.DrawTexture(thiz.m_WindowSetting.rbPosition, thiz.m_WindowSetting.image, thiz.m_WindowSetting.rbCoords, 0, 0, 0, 0);
+				Graphics.DrawTexture(m_Viewport.m_WindowSetting.ltPosition, m_Viewport.m_WindowSetting.image, m_Viewport.m_WindowSetting.ltCoords, 0, 0, 0, 0);
+				Graphics.DrawTexture(m_Viewport.m_WindowSetting.rbPosition, m_Viewport.m_WindowSetting.image, m_Viewport.m_WindowSetting.rbCoords, 0, 0, 0, 0);
 				GL.PopMatrix();
 			}
 		}
