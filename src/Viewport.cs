@@ -185,8 +185,8 @@ public class Viewport : MonoBehaviour
 	{
 		get
 		{
-			float densityX = (float)Screen.width / width;
-			float densityY = (float)Screen.height / height;
+			float densityX = Screen.width / width;
+			float densityY = Screen.height / height;
 			if (fullScreen)
 			{
 				return (densityX + densityY) / 2f;
@@ -213,8 +213,8 @@ public class Viewport : MonoBehaviour
 	{
 		get
 		{
-			float densityX = (float)Screen.width / width;
-			float densityY = (float)Screen.height / height;
+			float densityX = Screen.width / width;
+			float densityY = Screen.height / height;
 			if (fullScreen)
 			{
 				return new Vector2(densityX, densityY);
@@ -255,11 +255,11 @@ public class Viewport : MonoBehaviour
 		{
 			return true;
 		}
-		if ((float)Screen.width != m_UpdateSize.x)
+		if (Screen.width != m_UpdateSize.x)
 		{
 			return true;
 		}
-		if ((float)Screen.height != m_UpdateSize.y)
+		if (Screen.height != m_UpdateSize.y)
 		{
 			return true;
 		}
@@ -286,15 +286,15 @@ public class Viewport : MonoBehaviour
 				// Bar thickness is half the unused pixels; on an axis with no gap it spans the
 				// full screen, e.g. 1280 screen and 960 camera width give two 160-pixel bars of
 				// full height.
-				float barWidth = (Screen.width != viewCamera.pixelWidth) ? ((float)(Screen.width - viewCamera.pixelWidth) / 2f) : ((float)Screen.width);
-				float barHeight = (Screen.height != viewCamera.pixelHeight) ? ((float)(Screen.height - viewCamera.pixelHeight) / 2f) : ((float)Screen.height);
+				float barWidth = (Screen.width != viewCamera.pixelWidth) ? ((Screen.width - viewCamera.pixelWidth) / 2f) : Screen.width;
+				float barHeight = (Screen.height != viewCamera.pixelHeight) ? ((Screen.height - viewCamera.pixelHeight) / 2f) : Screen.height;
 				// For tiling, texture coords above 1 repeat the image, e.g. a 160-pixel bar with a
 				// 64-pixel image gives 2.5.
-				float tileU = (m_WindowSetting.type != Viewport.WindowImageType.Stretch) ? (barWidth / (float)m_WindowSetting.image.width) : 1f;
-				float tileV = (m_WindowSetting.type != Viewport.WindowImageType.Stretch) ? (barHeight / (float)m_WindowSetting.image.height) : 1f;
+				float tileU = (m_WindowSetting.type != Viewport.WindowImageType.Stretch) ? (barWidth / m_WindowSetting.image.width) : 1f;
+				float tileV = (m_WindowSetting.type != Viewport.WindowImageType.Stretch) ? (barHeight / m_WindowSetting.image.height) : 1f;
 				m_WindowSetting.ltPosition = new Rect(0f, 0f, barWidth, barHeight);
 				m_WindowSetting.ltCoords = new Rect(0f, 0f, tileU, tileV);
-				m_WindowSetting.rbPosition = new Rect((float)Screen.width - barWidth, (float)Screen.height - barHeight, barWidth, barHeight);
+				m_WindowSetting.rbPosition = new Rect(Screen.width - barWidth, Screen.height - barHeight, barWidth, barHeight);
 				m_WindowSetting.rbCoords = new Rect(0f, 0f, tileU, tileV);
 			}
 		}
@@ -315,8 +315,8 @@ public class Viewport : MonoBehaviour
 		});
 		// Twice the camera pixel size per axis, in image-sized tiles, so tiles starting at minus
 		// that size cover the whole view.
-		int tilesX = (int)MathHelper.Ceil(pixelRect.width * 2f / (float)image.width);
-		int tilesY = (int)MathHelper.Ceil(pixelRect.height * 2f / (float)image.height);
+		int tilesX = (int)MathHelper.Ceil(pixelRect.width * 2f / image.width);
+		int tilesY = (int)MathHelper.Ceil(pixelRect.height * 2f / image.height);
 		for (int i = 0; i < tilesX; i++)
 		{
 			for (int j = 0; j < tilesY; j++)
@@ -335,7 +335,7 @@ public class Viewport : MonoBehaviour
 				tile.transform.localPosition = new Vector3((float)i * (float)image.width - pixelRect.width, (float)j * (float)image.height - pixelRect.height, root.transform.localPosition.z + borderCamera.farClipPlane - 1f);
 				// Pixels per unit of 1 makes one sprite unit equal one texture pixel; the cast
 				// needs a Texture2D.
-				spriteRenderer.sprite = Sprite.Create((Texture2D)image, new Rect(0f, 0f, (float)image.width, (float)image.height), Vector2.zero, 1f);
+				spriteRenderer.sprite = Sprite.Create((Texture2D)image, new Rect(0f, 0f, image.width, image.height), Vector2.zero, 1f);
 			}
 		}
 	}
@@ -387,10 +387,10 @@ public class Viewport : MonoBehaviour
 				rect.y = 0f;
 			}
 			viewCamera.rect = rect;
-			rect.width = (float)Screen.width * rect.width;
-			rect.height = (float)Screen.height * rect.height;
-			rect.x = (float)Screen.width * rect.x;
-			rect.y = (float)Screen.height * rect.y;
+			rect.width = Screen.width * rect.width;
+			rect.height = Screen.height * rect.height;
+			rect.x = Screen.width * rect.x;
+			rect.y = Screen.height * rect.y;
 			lcdScreen = rect;
 			// Bars exist only when aspects differ; otherwise any old border object is destroyed.
 			if (aspectRatio != 1f || inverseRatio != 1f)
@@ -440,8 +440,8 @@ public class Viewport : MonoBehaviour
 		// Update does not retry every frame.
 		if (m_Width.IsEmpty() || m_Height.IsEmpty())
 		{
-			m_UpdateSize.x = (float)Screen.width;
-			m_UpdateSize.y = (float)Screen.height;
+			m_UpdateSize.x = Screen.width;
+			m_UpdateSize.y = Screen.height;
 			m_Dirty = false;
 			return;
 		}
@@ -466,7 +466,7 @@ public class Viewport : MonoBehaviour
 				}
 				else
 				{
-					fitWidth = MathHelper.Inside((float)Screen.width, m_Width.min, m_Width.max);
+					fitWidth = MathHelper.Inside(Screen.width, m_Width.min, m_Width.max);
 					fitHeight = fitWidth / screenAspect;
 					width = MathHelper.Clamp(fitWidth, m_Width.min, m_Width.max);
 					height = MathHelper.Clamp(fitHeight, m_Height.min, m_Height.max);
@@ -484,47 +484,47 @@ public class Viewport : MonoBehaviour
 			}
 			// When the screen is smaller than the view on both axes, the stretch factor shrinks
 			// orthographic size and clip planes by the same ratio.
-			if (m_PriorFillRate && (float)Screen.width < width && (float)Screen.height < height)
+			if (m_PriorFillRate && Screen.width < width && Screen.height < height)
 			{
-				m_FillStretch = Mathf.Max(width / (float)Screen.width, height / (float)Screen.height);
+				m_FillStretch = Mathf.Max(width / Screen.width, height / Screen.height);
 			}
 		}
 		else
 		{
 			float scaleX = 1f;
 			float scaleY = 1f;
-			if ((float)Screen.width < m_Width.min)
+			if (Screen.width < m_Width.min)
 			{
-				scaleX = m_Width.min / (float)Screen.width;
+				scaleX = m_Width.min / Screen.width;
 			}
-			if ((float)Screen.width > m_Width.max)
+			if (Screen.width > m_Width.max)
 			{
-				scaleX = m_Width.max / (float)Screen.width;
+				scaleX = m_Width.max / Screen.width;
 			}
-			if ((float)Screen.height < m_Height.min)
+			if (Screen.height < m_Height.min)
 			{
-				scaleY = m_Height.min / (float)Screen.height;
+				scaleY = m_Height.min / Screen.height;
 			}
-			if ((float)Screen.height > m_Height.max)
+			if (Screen.height > m_Height.max)
 			{
-				scaleY = m_Height.max / (float)Screen.height;
+				scaleY = m_Height.max / Screen.height;
 			}
 			// Without aspect priority the axis needing the larger scale drives the other, then
 			// both are clamped.
 			if (scaleX > scaleY)
 			{
 				width = MathHelper.Clamp((float)Screen.width, m_Width.min, m_Width.max);
-				height = MathHelper.Clamp((float)Screen.height * scaleX, m_Height.min, m_Height.max);
+				height = MathHelper.Clamp(Screen.height * scaleX, m_Height.min, m_Height.max);
 			}
 			else
 			{
-				width = MathHelper.Clamp((float)Screen.width * scaleY, m_Width.min, m_Width.max);
+				width = MathHelper.Clamp(Screen.width * scaleY, m_Width.min, m_Width.max);
 				height = MathHelper.Clamp((float)Screen.height, m_Height.min, m_Height.max);
 			}
 		}
 		// The aspect computed here is applied to the camera by internalApplyAndroid below.
 		aspect = width / height;
-		lcdScreen = new Rect(0f, 0f, (float)Screen.width, (float)Screen.height);
+		lcdScreen = new Rect(0f, 0f, Screen.width, Screen.height);
 		Camera viewCamera = GetComponent<Camera>();
 		if (m_FillStretch > 1f)
 		{
@@ -540,8 +540,8 @@ public class Viewport : MonoBehaviour
 		}
 		// All platforms use this path here; it also rebuilds the border camera.
 		internalApplyAndroid();
-		m_UpdateSize.x = (float)Screen.width;
-		m_UpdateSize.y = (float)Screen.height;
+		m_UpdateSize.x = Screen.width;
+		m_UpdateSize.y = Screen.height;
 		m_Dirty = false;
 	}
 
