@@ -170,24 +170,23 @@ public class ViewportStretch : MonoBehaviour
 		}
 		else if(camera != null && camera.orthographic)
 		{
-			var sc = camera;
 			var range = m_SourceViewport.range;
 			// Example: orthographicSize 5 and aspect 1.6 give width 16 and height 10, before
 			// clamping to the viewport range.
-			m_SourceWidth = Mathf.Round((sc.orthographicSize * sc.aspect) * 2.0f);
-			m_SourceHeight = Mathf.Round(sc.orthographicSize * 2.0f);
+			m_SourceWidth = Mathf.Round((camera.orthographicSize * camera.aspect) * 2.0f);
+			m_SourceHeight = Mathf.Round(camera.orthographicSize * 2.0f);
 			m_SourceWidth = MathHelper.Clamp(m_SourceWidth, range.xMin, range.xMax);
 			m_SourceHeight = MathHelper.Clamp(m_SourceHeight, range.yMin, range.yMax);
 
 			if(m_TargetCamera != null && m_TargetCamera.orthographic)
 			{
-				if(m_TargetCamera.rect != sc.rect) {
+				if(m_TargetCamera.rect != camera.rect) {
 					change = true;
 				}
-				if(m_TargetCamera.aspect != sc.aspect) {
+				if(m_TargetCamera.aspect != camera.aspect) {
 					change = true;
 				}
-				if(m_TargetCamera.orthographicSize != sc.orthographicSize) {
+				if(m_TargetCamera.orthographicSize != camera.orthographicSize) {
 					change = true;
 				}
 			}
