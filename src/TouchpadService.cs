@@ -138,9 +138,9 @@ public static class TouchpadService
 		{
 			// editer 特殊獨占，只可以有一個按壓
 			var mt = m_MultiTouch[0];
-			Vector2 nmpos = HardwareService.InputCursor();
-			bool nmdownorup = HardwareService.InputPush();//按下 ？ ： 放開
-			UpdateTouch(mt, nmdownorup, nmpos);
+			Vector2 cursor = HardwareService.InputCursor();
+			bool down = HardwareService.InputPush();//按下 ？ ： 放開
+			UpdateTouch(mt, down, cursor);
 			if (mt.state != InputState.Release
 				&& mt.state != InputState.Free)
 			{
@@ -163,20 +163,20 @@ public static class TouchpadService
 		{
 			for (int i = 0; i < Input.touches.Length; i++)
 			{
-				var tid = Input.touches[i].fingerId;
-				var tpos = Input.touches[i].position;
-				var tphe = Input.touches[i].phase;
-				var nmstate = (tphe == TouchPhase.Began || tphe == TouchPhase.Moved || tphe == TouchPhase.Stationary);
+				var fingerId = Input.touches[i].fingerId;
+				var touchPosition = Input.touches[i].position;
+				var phase = Input.touches[i].phase;
+				var down = (phase == TouchPhase.Began || phase == TouchPhase.Moved || phase == TouchPhase.Stationary);
 
 				int find = -1;
 				for (int m = 0; m < m_MultiTouch.Length; m++)
 				{
 					if (m_MultiTouch[m].able)
 					{
-						if (m_MultiTouch[m].id == tid)
+						if (m_MultiTouch[m].id == fingerId)
 						{
 							m_MultiTouch[m].run = true;
-							UpdateTouch(m_MultiTouch[m], nmstate, tpos);
+							UpdateTouch(m_MultiTouch[m], down, touchPosition);
 							// Resetting find stops a matched touch from also claiming a free slot.
 							find = -1;
 							break;
@@ -191,8 +191,8 @@ public static class TouchpadService
 				{
 					m_MultiTouch[find].able = true;
 					m_MultiTouch[find].run = true;
-					m_MultiTouch[find].id = tid;
-					UpdateTouch(m_MultiTouch[find], nmstate, tpos);
+					m_MultiTouch[find].id = fingerId;
+					UpdateTouch(m_MultiTouch[find], down, touchPosition);
 				}
 			}
 		}
