@@ -364,7 +364,7 @@ internal static class HierarchyService
 		// ワイルドカードか名前による正規表現絞り込みか
 		bool match_any = string.IsNullOrEmpty(match);
 
-		int loop = 0;
+		int matched = 0;
 		// Targets are collected first and destroyed afterwards, so the child collection is never
 		// changed while it is being enumerated.
 		foreach (Transform child in root.transform)
@@ -372,12 +372,12 @@ internal static class HierarchyService
 			if (match_any)
 			{
 				destroys.Add(child.gameObject);
-				loop++;
+				matched++;
 			}
 			else if ((child.gameObject.name == match) || (Regex.IsMatch(child.gameObject.name, match)))
 			{
 				destroys.Add(child.gameObject);
-				loop++;
+				matched++;
 			}
 		}
 
@@ -387,7 +387,7 @@ internal static class HierarchyService
 		}
 
 		// True only when at least one child matched.
-		return (loop > 0) ? true : false;
+		return (matched > 0) ? true : false;
 	}
 	//================================================================================
 	/// <summary>
