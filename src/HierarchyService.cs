@@ -54,7 +54,7 @@ internal static class HierarchyService
 	{
 		// The transform is copied explicitly after Instantiate so the copy sits beside the source
 		// under the same parent with the same local placement.
-		GameObject destination = Object.Instantiate(source) as GameObject;
+		GameObject destination = Object.Instantiate(source);
 		destination.transform.parent = source.transform.parent;
 		destination.transform.localPosition = source.transform.localPosition;
 		destination.transform.localScale = source.transform.localScale;
@@ -323,7 +323,7 @@ internal static class HierarchyService
 		{
 			return go.GetComponent(typeof(T)) as T;
 		}
-		return (T)(object)null;
+		return null;
 	}
 	/// <summary>
 	/// オブジェクト配下にある子オブジェクトを名前で検索して返します。
@@ -336,7 +336,7 @@ internal static class HierarchyService
 		{
 			return go.GetComponent(typeof(T)) as T;
 		}
-		return (T)(object)null;
+		return null;
 	}
 	/// <summary>
 	/// オブジェクトの直下の子オブジェクトを全て破棄する
@@ -434,7 +434,7 @@ internal static class HierarchyService
 		List<GameObject> roots = new List<GameObject>();
 		// FindObjectsOfTypeAll also returns assets and prefabs; the valid-scene check below keeps
 		// only objects that live in a loaded scene.
-		GameObject[] objects = Resources.FindObjectsOfTypeAll<GameObject>() as GameObject[];
+		GameObject[] objects = Resources.FindObjectsOfTypeAll<GameObject>();
 		foreach (GameObject go in objects)
 		{
 			if (go.transform.parent == null)
