@@ -78,8 +78,7 @@ internal static class HierarchyService
 			// Names are prepended while walking up, so a child C of B under root A gives "/A/B/C";
 			// the result always starts with '/'.
 			fullpath = "/" + transform.gameObject.name + fullpath;
-			Transform parent = transform.parent;
-			transform = parent;
+			transform = transform.parent;
 		}
 		while ((null != transform));
 		return fullpath;
@@ -414,8 +413,7 @@ internal static class HierarchyService
 					// The path is built up to root but not including it, and root's name is added
 					// once when it is logged.
 					hierarchy = "/" + temp.name + hierarchy;
-					Transform parent = temp.parent;
-					temp = parent;
+					temp = temp.parent;
 				}
 				while ((null != temp) && (root != temp.gameObject));
 				Debug.Log("/" + root.name + hierarchy);
