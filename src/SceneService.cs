@@ -55,8 +55,8 @@ public static class SceneService
 	}
 	
 	/// <summary>
-	/// Preserve keeps this static method through code stripping, since nothing in the shown code
-	/// calls it by name.
+	/// ApplicationService calls this static method by name through reflection ("Awake", as
+	/// registered in ApplicationBehaviour), so Preserve keeps it through code stripping.
 	/// </summary>
 	[UnityEngine.Scripting.Preserve]
 	static void Awake()
