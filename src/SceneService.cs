@@ -296,14 +296,14 @@ public static class SceneService
 	/// <returns></returns>
 	public static GameObject[] GetRoots()
 	{
-		var blist = new List<GameObject>();
+		var roots = new List<GameObject>();
 		var sceneCount = SceneManager.sceneCount;
 		for (var i = 0; i < sceneCount; i++)
 		{
 			var scene = SceneManager.GetSceneAt(i);
-			blist.AddRange(scene.GetRootGameObjects());
+			roots.AddRange(scene.GetRootGameObjects());
 		}
-		return blist.ToArray();
+		return roots.ToArray();
 	}
 	/// <summary>
 	/// 取得指定場景的根物件
