@@ -136,52 +136,52 @@ public static class ExtensionsTransform
     /* localEulerAngles */
     public static Vector3 localEulerAngles180(this Transform transform)
     {
-        Vector3 luler = transform.localEulerAngles;
+        Vector3 euler = transform.localEulerAngles;
         // Exact 360 is folded to 0 before the >180 step, which would otherwise turn it into 0
         // anyway.
-        if(luler.x == 360)
+        if(euler.x == 360)
         {
-            luler.x = 0;
+            euler.x = 0;
         }
-        if(luler.y == 360)
+        if(euler.y == 360)
         {
-            luler.y = 0;
+            euler.y = 0;
         }
-        if(luler.z == 360)
+        if(euler.z == 360)
         {
-            luler.z = 0;
+            euler.z = 0;
         }
-        if(luler.x > 180)
+        if(euler.x > 180)
         {
-            luler.x = luler.x - 360;
+            euler.x = euler.x - 360;
         }
-        if (luler.y > 180)
+        if (euler.y > 180)
         {
-            luler.y = luler.y - 360;
+            euler.y = euler.y - 360;
         }
-        if (luler.z > 180)
+        if (euler.z > 180)
         {
-            luler.z = luler.z - 360;
+            euler.z = euler.z - 360;
         }
-        return luler;
+        return euler;
     }
     public static void localEulerAnglesSetX(this Transform transform, float x)
     {
-        Vector3 luler = transform.localEulerAngles;
-        luler.x = x;
-        transform.localEulerAngles = luler;
+        Vector3 euler = transform.localEulerAngles;
+        euler.x = x;
+        transform.localEulerAngles = euler;
     }
     public static void localEulerAnglesSetY(this Transform transform, float y)
     {
-        Vector3 luler = transform.localEulerAngles;
-        luler.y = y;
-        transform.localEulerAngles = luler;
+        Vector3 euler = transform.localEulerAngles;
+        euler.y = y;
+        transform.localEulerAngles = euler;
     }
     public static void localEulerAnglesSetZ(this Transform transform, float z)
     {
-        Vector3 luler = transform.localEulerAngles;
-        luler.z = z;
-        transform.localEulerAngles = luler;
+        Vector3 euler = transform.localEulerAngles;
+        euler.z = z;
+        transform.localEulerAngles = euler;
     }
     /* localScale */
     public static void localScaleSetX(this Transform transform, float x)
