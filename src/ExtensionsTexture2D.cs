@@ -20,13 +20,13 @@ public static class ExtensionsTexture2D
         byte[] heights = BitConverter.GetBytes(texture.height);
 
         byte[] datas = texture.GetRawTextureData();
-        using (MemoryStream mss = new MemoryStream(12 + datas.Length))
+        using (MemoryStream stream = new MemoryStream(12 + datas.Length))
         {
-            mss.Write(headers, 0, headers.Length);
-            mss.Write(widths, 0, widths.Length);
-            mss.Write(heights, 0, heights.Length);
-            mss.Write(datas, 0, datas.Length);
-            return mss.ToArray();
+            stream.Write(headers, 0, headers.Length);
+            stream.Write(widths, 0, widths.Length);
+            stream.Write(heights, 0, heights.Length);
+            stream.Write(datas, 0, datas.Length);
+            return stream.ToArray();
         }
     }
     public static Texture2D ToTexture2D(this RenderTexture texture)
