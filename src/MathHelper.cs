@@ -79,7 +79,7 @@ public static class MathHelper {
 	public static float Amount(float lerp, float start, float end) {
 		float sub1 = lerp - start;
 		float sub2 = end - start;
-		return (sub2 == 0) ? 0 : (float) sub1 / sub2;
+		return (sub2 == 0) ? 0 : sub1 / sub2;
 	}
 	/// <summary>
 	/// 指定値がstartからendの間にあるときの割合を返す。startからendの外だった場合はstart又はendに補正され、
@@ -88,7 +88,7 @@ public static class MathHelper {
 	public static float Amount01(float lerp, float start, float end) {
 		float sub1 = lerp - start;
 		float sub2 = end - start;
-		return (sub2 == 0) ? 0 : Clamp01((float) sub1 / sub2);
+		return (sub2 == 0) ? 0 : Clamp01(sub1 / sub2);
 	}
 
 	/// <summary>値を加算して、min未満だった場合はmin、max超過はmaxの値を返す。</summary>
