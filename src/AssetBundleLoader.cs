@@ -455,7 +455,7 @@ public static class AssetBundleLoader
                     T __asset = m_Bundles[key].LoadAsset<T>(__path);
                     if( __asset is T )
                     {
-                        __assets.Add( __asset as T );
+                        __assets.Add( __asset );
                     }
                 }
                 else
