@@ -52,8 +52,8 @@ class GridAnchor : HUDBehaviour, IEnumerable
                 if (first != null && first.GetComponent<IBounds>() != null)
                 {
                     Bounds bounds = first.GetComponent<IBounds>().bounds;
-                    int res = count;
-                    for (int i = 1; i < res; ++i)
+                    int cellCount = count;
+                    for (int i = 1; i < cellCount; ++i)
                     {
                         IBounds bound = element(i).GetComponent<IBounds>();
                         if (bound != null)
