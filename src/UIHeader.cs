@@ -260,8 +260,8 @@ public class UIHeader : BaseBehaviour
                 // count is the number of whole 30-minute slots left, and margin rounds up a
                 // partial slot. reply is the number of hearts still missing. For example, 4000 s
                 // left gives 2 + 1 = 3 missing, so 2 are available.
-                var count = (int)(elapsed / 1800L);
-                var margin = (elapsed % 1800L != 0) ? 1 : 0;
+                var count = (int)(elapsed / (long)ConstTime.HeartTime);
+                var margin = (elapsed % (long)ConstTime.HeartTime != 0) ? 1 : 0;
                 var reply = count + margin;
                 // 9000 s is all 5 slots. At or above it, the countdown shows time minus the 4
                 // later slots. For example, 9000 s shows 1800 s = 30:00, and 9500 s shows 2300 s =
@@ -277,7 +277,7 @@ public class UIHeader : BaseBehaviour
                     // Below 9000 s, only the time left in the current slot is shown. For example,
                     // 4000 s becomes 400 s = 06:40, and an exact multiple such as 3600 s becomes
                     // 00:00.
-                    elapsed %= 1800L;
+                    elapsed %= (long)ConstTime.HeartTime;
                     min = (int)(elapsed / 60L);
                     sec = (int)(elapsed % 60L);
                 }
@@ -286,12 +286,12 @@ public class UIHeader : BaseBehaviour
                 min = Mathf.Clamp(min, 0, 99);
                 sec = Mathf.Clamp(sec, 0, 59);
 
-                return Mathf.Max(5 - reply, 0);
+                return Mathf.Max((int)ConstValue.HeartMax - reply, 0);
             }
         }
 
         min = 0; sec = 0;
-        return 5;
+        return (int)ConstValue.HeartMax;
     }
 
     /// <summary>
@@ -300,10 +300,10 @@ public class UIHeader : BaseBehaviour
     /// </summary>
     void HeartCount(int heart, out int disp, out int stock)
     {
-        if (heart <= 5)
+        if (heart <= (int)ConstValue.HeartMax)
         { disp = heart; stock = 0; }
         else
-        { disp = 5; stock = heart - 5; }
+        { disp = (int)ConstValue.HeartMax; stock = heart - (int)ConstValue.HeartMax; }
     }
 
     /// <summary>
