@@ -88,12 +88,12 @@ public class UIHeader : BaseBehaviour
         if (m_HeartTime != null)
         {
             int min, sec;
-            int send = HeartTimer(GlobalInstance.currency.hearttime, out min, out sec);
+            int regenerated = HeartTimer(GlobalInstance.currency.hearttime, out min, out sec);
             // Only ever raises the stored heart count to the regenerated amount. Hearts above the
             // regen level are never lowered here.
-            if (send > GlobalInstance.currency.heart)
+            if (regenerated > GlobalInstance.currency.heart)
             {
-                GlobalInstance.currency.heart = send;
+                GlobalInstance.currency.heart = regenerated;
                 update = true;
             }
 
@@ -258,11 +258,11 @@ public class UIHeader : BaseBehaviour
             if (elapsed >= 0)
             {
                 // count is the number of whole 30-minute slots left, and margin rounds up a
-                // partial slot. reply is the number of hearts still missing. For example, 4000 s
+                // partial slot. missing is the number of hearts still missing. For example, 4000 s
                 // left gives 2 + 1 = 3 missing, so 2 are available.
                 var count = (int)(elapsed / (long)ConstTime.HeartTime);
                 var margin = (elapsed % (long)ConstTime.HeartTime != 0) ? 1 : 0;
-                var reply = count + margin;
+                var missing = count + margin;
                 // 9000 s is all 5 slots. At or above it, the countdown shows time minus the 4
                 // later slots. For example, 9000 s shows 1800 s = 30:00, and 9500 s shows 2300 s =
                 // 38:20.
@@ -286,7 +286,7 @@ public class UIHeader : BaseBehaviour
                 min = Mathf.Clamp(min, 0, 99);
                 sec = Mathf.Clamp(sec, 0, 59);
 
-                return Mathf.Max((int)ConstValue.HeartMax - reply, 0);
+                return Mathf.Max((int)ConstValue.HeartMax - missing, 0);
             }
         }
 
