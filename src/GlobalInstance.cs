@@ -100,10 +100,10 @@ public static class GlobalInstance
 		{
 			// Each missing heart below 5 adds 30 minutes. With now = 2 and time = 600, next is
 			// 2*1800+600, which is 4200 s from now.
-			int space = 5 - now;
+			int space = (int)ConstValue.HeartMax - now;
 			if(space > 0)
 			{
-				int next = (space - 1) * 30 * 60 + time;
+				int next = (space - 1) * (int)ConstTime.HeartTime + time;
 				return UnixEpoch.nowSeconds + next;
 			}
 			// When the hearts are full, time is returned unchanged rather than as an absolute

@@ -783,7 +783,7 @@ public class PopupController : BaseBehaviour
   //=========================================================
   public static void ShowHeartBuy() {
     // Five hearts is treated as full, and the purchase dialog is not opened at that count.
-    if (GlobalInstance.currency.heart >= 5) {
+    if (GlobalInstance.currency.heart >= (int)ConstValue.HeartMax) {
       ShowOK(ContentService.Utility.Text("POP_CAPTION8"), ContentService.Utility.Text("NET_HEARTFULL"));
       return;
     }
