@@ -251,7 +251,7 @@ public class MaidSelect : MonoBehaviour
 			m_DropStep = -1;
 
 			// ドロップ生産確認を表示する.
-			PopupController.ShowMadeConfirm(ServerTypes.FromMaidropAsMaidType(maid), 7200, () => {
+			PopupController.ShowMadeConfirm(ServerTypes.FromMaidropAsMaidType(maid), (long)ConstTime.MadeMaidrop, () => {
 				NetworkService.APIMaidropMake(maid, () => {
 					var param = NetworkService.GetParameter<NetworkService.ParamMaidropMake>();
 					SaveService.Utility.Save(param, maid); // in-app-cache.
@@ -537,7 +537,7 @@ public class MaidSelect : MonoBehaviour
 		m_DropPush = false;
 		m_DropPrice = need;
 		m_DropBoost = boostprice;
-		m_Drop.DropTime(item, timer, 7200);
+		m_Drop.DropTime(item, timer, (long)ConstTime.MadeMaidrop);
 		m_Drop.MakeBoost(maid);
 		// In timer mode, a drop triggers the boost request, and the press is handled in
 		// UpdateDropTime.
