@@ -287,7 +287,7 @@ public class MaidSelect : MonoBehaviour
 		// The remaining time is read from the global factory data, which the save call updates,
 		// rather than from the timer given to SetDrop.
 		var endtime = GlobalInstance.factory.maidroptime[(int)maid - 1];
-		var leftseconds = endtime - (long)UnixEpoch.nowSeconds;
+		var leftseconds = endtime - UnixEpoch.nowSeconds;
 		// Expiry only moves the state to completion when no other action is pending, so it never
 		// interrupts an open boost popup.
 		if (leftseconds < 0 && m_DropStep == 0)
