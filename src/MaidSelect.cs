@@ -217,7 +217,7 @@ public class MaidSelect : MonoBehaviour
 			return;
 		}
 
-		// 加速で時間短縮モード.
+		// 生産開始モード.
 		if (m_DropMode == 1)
 		{
 			// Mode 1 is idle with enough items to start (press, confirm, make), mode 2 is a
@@ -232,7 +232,7 @@ public class MaidSelect : MonoBehaviour
 	}
 
 	/// <summary>
-	/// ドロップ生産加速モード.
+	/// ドロップ生産開始モード.
 	/// </summary>
 	private void UpdateDropWait()
 	{
@@ -310,7 +310,7 @@ public class MaidSelect : MonoBehaviour
 		{
 			m_DropStep = -1;
 
-			// ドロップ生産確認を表示する.
+			// ドロップ生産加速確認を表示する.
 			PopupController.ShowMadeBoost(ServerTypes.FromMaidropAsMaidType(maid), m_DropBoost, () => {
 				NetworkService.APIMaidropMakeBoost(maid, () => {
 					var param = NetworkService.GetParameter<NetworkService.ParamMaidropMakeBoost>();
