@@ -83,7 +83,7 @@ public class PopupItemUseToolItem : MonoBehaviour
 			m_Step = -1;
 			PopupController.UndoPoint ();
 			// 21600 seconds, which is six hours, matches the timemax used for the craft timer.
-			PopupController.ShowMadeConfirm (ServerTypes.FromPriItem (m_Item), 21600, delegate {
+			PopupController.ShowMadeConfirm (ServerTypes.FromPriItem (m_Item), (long)ConstTime.MadePriItem, delegate {
 				NetworkService.APIPrincessItemMake (m_Item, delegate {
 					NetworkService.ParamPrincessItemMake param = NetworkService.GetParameter<NetworkService.ParamPrincessItemMake> ();
 					SaveService.Utility.Save (param, m_Item);
@@ -255,7 +255,7 @@ public class PopupItemUseToolItem : MonoBehaviour
 	public void Make(PriItem item, int price, int boost, long rest)
 	{
 		int invHave = GlobalInstance.Utility.InventoryGetItem (item);
-		long timemax = 21600L;
+		long timemax = (long)ConstTime.MadePriItem;
 		stop = false;
 		m_Mode = 2;
 		m_Step = 0;
@@ -306,7 +306,7 @@ public class PopupItemUseToolItem : MonoBehaviour
 	{
 		int invHave = GlobalInstance.Utility.InventoryGetItem (item);
 		int sozHave = GlobalInstance.Utility.InventoryGetItem ((PriItemSozai)item);
-		long timemax = 21600L;
+		long timemax = (long)ConstTime.MadePriItem;
 		stop = false;
 		m_Mode = 3;
 		m_Step = 0;
