@@ -225,7 +225,7 @@ public class PopupItemUseToolItem : MonoBehaviour
 		int sozHave = GlobalInstance.Utility.InventoryGetItem ((PriItemSozai)item);
 		// Crafting is also disabled when the held material is below the price; for example price 5
 		// with 3 held is disabled.
-		disable = disable || sozHave < (int)price;
+		disable = disable || sozHave < price;
 		stop = false;
 		m_Mode = 1;
 		m_Step = 0;
