@@ -136,7 +136,7 @@ public class MyroomPriItem : MonoBehaviour
 	{
 		// One cycle is 6 hours, or 21600 seconds, and it sets the gauge maximum; span.Hours has no
 		// days part, so a remaining time of 25h shows as 1h.
-		var tick = (long)6 * 60 * 60;
+		var tick = (long)ConstTime.MadePriItem;
 		m_Item = item;
 		m_Sozai = (PriItemSozai)item;
 		m_Price = price;
