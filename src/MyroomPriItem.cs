@@ -83,7 +83,7 @@ public class MyroomPriItem : MonoBehaviour
 		if (m_Mode == 1)
 		{
 			var endtime = GlobalInstance.factory.priitemtime[(int)m_Item - 1];
-			var leftseconds = endtime - (long)UnixEpoch.nowSeconds;
+			var leftseconds = endtime - UnixEpoch.nowSeconds;
 			// When the time runs out, the widget switches back to count mode, which also stops
 			// this branch.
 			if (leftseconds > 0)
