@@ -121,7 +121,7 @@ public class GameResult
         {
             // Item id 120 entries are summed as bonus coins; e.g. two such entries of 50 and 30
             // give 80.
-            if(result.bonusitemid[i] == 120)
+            if(result.bonusitemid[i] == ServerTypes.ITEM_COIN)
             {
                 bonuscoin += result.bonusitemnum[i];
             }
