@@ -436,17 +436,17 @@ public static partial class SaveService
 			for (int loop = 0; loop < param.receive; ++loop)
 			{
 				// jewel(100):밀레늄, heart(110):하트, coin(120):코인
-				if (param.receiveitemid[loop] == 100)
+				if (param.receiveitemid[loop] == ServerTypes.ITEM_DIA)
 				{
 					GlobalInstance.currency.jewel = param.receiveitemnum[loop];
 				}
-				else if (param.receiveitemid[loop] == 110)
+				else if (param.receiveitemid[loop] == ServerTypes.ITEM_HEART)
 				{
 					// The heart time is not worked out again here, unlike the other paths that set
 					// hearts.
 					GlobalInstance.currency.heart = param.receiveitemnum[loop];
 				}
-				else if (param.receiveitemid[loop] == 120)
+				else if (param.receiveitemid[loop] == ServerTypes.ITEM_COIN)
 				{
 					GlobalInstance.currency.coin = param.receiveitemnum[loop];
 				}
