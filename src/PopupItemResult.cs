@@ -161,9 +161,9 @@ public class PopupItemResult : PopupItem
             m_ResultGetTiara[ 1 ].gameObject.SetActive( result.ptscore >= 2);
             m_ResultGetTiara[ 2 ].gameObject.SetActive( result.ptscore >= 3);
             // The tiara sprite id is 200 plus the key color.
-            m_ResultGetTiara[ 0 ].sprite = ContentService.Utility.ItemImage( 200 + result.keycolor );
-            m_ResultGetTiara[ 1 ].sprite = ContentService.Utility.ItemImage( 200 + result.keycolor );
-            m_ResultGetTiara[ 2 ].sprite = ContentService.Utility.ItemImage( 200 + result.keycolor );
+            m_ResultGetTiara[ 0 ].sprite = ContentService.Utility.ItemImage( ServerTypes.ITEM_PT_R + result.keycolor );
+            m_ResultGetTiara[ 1 ].sprite = ContentService.Utility.ItemImage( ServerTypes.ITEM_PT_R + result.keycolor );
+            m_ResultGetTiara[ 2 ].sprite = ContentService.Utility.ItemImage( ServerTypes.ITEM_PT_R + result.keycolor );
         }
 
         // clear
