@@ -521,23 +521,23 @@ public class NumberSprite2D : HUDBehaviour
 			if(m_Option[2] != null && drawvalue > 0)
 			{
 				float size_w = DigitSizeWidth(m_Option[2]);
-				DigitDisplaying(m_Option[2], m_Display[9 + 2], 9 + 2, numend - size_w / 2, 0);
+				DigitDisplaying(m_Option[2], m_Display[DIGIT + 2], DIGIT + 2, numend - size_w / 2, 0);
 				numend = numend - size_w;
 			}
 			else
 			{
-				DigitDisplaying(null, m_Display[9 + 2], -1, 0, 0);
+				DigitDisplaying(null, m_Display[DIGIT + 2], -1, 0, 0);
 			}
 
 			if(m_Option[3] != null && drawvalue < 0)
 			{
 				float size_w = DigitSizeWidth(m_Option[3]);
-				DigitDisplaying(m_Option[3], m_Display[9 + 3], 9 + 3, numend - size_w / 2, 0);
+				DigitDisplaying(m_Option[3], m_Display[DIGIT + 3], DIGIT + 3, numend - size_w / 2, 0);
 				numend = numend - size_w;
 			}
 			else
 			{
-				DigitDisplaying(null, m_Display[9 + 3], -1, 0, 0);
+				DigitDisplaying(null, m_Display[DIGIT + 3], -1, 0, 0);
 			}
 
 			// Option 0 sits to the left of any sign and option 1 to the right of the ones digit;
@@ -545,21 +545,21 @@ public class NumberSprite2D : HUDBehaviour
 			if(m_Option[0] != null)
 			{
 				float size_w = DigitSizeWidth(m_Option[0]);
-				DigitDisplaying(m_Option[0], m_Display[9 + 0], 9 + 0, numend - size_w / 2, 0);
+				DigitDisplaying(m_Option[0], m_Display[DIGIT + 0], DIGIT + 0, numend - size_w / 2, 0);
 			}
 			else
 			{
-				DigitDisplaying(null, m_Display[9 + 0], -1, 0, 0);
+				DigitDisplaying(null, m_Display[DIGIT + 0], -1, 0, 0);
 			}
 
 			if(m_Option[1] != null)
 			{
 				float size_w = DigitSizeWidth(m_Option[1]);
-				DigitDisplaying(m_Option[1], m_Display[9 + 1], 9 + 1, numstart + size_w / 2, 0);
+				DigitDisplaying(m_Option[1], m_Display[DIGIT + 1], DIGIT + 1, numstart + size_w / 2, 0);
 			}
 			else
 			{
-				DigitDisplaying(null, m_Display[9 + 1], -1, 0, 0);
+				DigitDisplaying(null, m_Display[DIGIT + 1], -1, 0, 0);
 			}
 		}
 	}
@@ -650,7 +650,7 @@ public class NumberSprite2D : HUDBehaviour
 		{
 			if(m_Option[i0] == null) continue;
 
-			Display display = m_Display[9 + i0];
+			Display display = m_Display[DIGIT + i0];
 			if(display.v >= 0)
 			{
 				Vector3 world_max = new Vector3(display.x + display.w / 2, display.y + display.h / 2);
@@ -661,7 +661,7 @@ public class NumberSprite2D : HUDBehaviour
 				//
 				MeshFactory.PlaneColors(mesh_C, mesh_vc, m_Color, m_Color, m_Color, m_Color);
 				//
-				Sprite sprite = m_Option[display.v - 9];
+				Sprite sprite = m_Option[display.v - DIGIT];
 				// UGUI Sprite.
 				Vector2 sprite_size = new Vector2(sprite.texture.width, sprite.texture.height);
 				Vector2 sprite_max = sprite.rect.max;
