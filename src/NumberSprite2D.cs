@@ -293,7 +293,7 @@ public class NumberSprite2D : HUDBehaviour
 		{
 			return true;
 		}
-		// aspect ratio.
+		// quad count.
 		if(m_MeshCount != GetMeshCount())
 		{
 			return true;
