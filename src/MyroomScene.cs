@@ -234,36 +234,36 @@ public class MyroomScene : BaseBehaviour
 	{
 		var priitem = item.GetComponent<PopupItemUseToolItem>();
 
-		MyroomPriItem w = m_PriItem1;
+		MyroomPriItem slot = m_PriItem1;
 
 		if (priitem.index == 0)
-			w = m_PriItem1;
+			slot = m_PriItem1;
 
 		if (priitem.index == 1)
-			w = m_PriItem2;
+			slot = m_PriItem2;
 
 		if (priitem.index == 2)
-			w = m_PriItem3;
+			slot = m_PriItem3;
 
-		w.SetTime(priitem.item, priitem.dropprice, priitem.tickrest);
+		slot.SetTime(priitem.item, priitem.dropprice, priitem.tickrest);
 	}
 
 	void OnMakeFinish(GameObject item)
 	{
 		var priitem = item.GetComponent<PopupItemUseToolItem>();
 
-		MyroomPriItem w = m_PriItem1;
+		MyroomPriItem slot = m_PriItem1;
 
 		if (priitem.index == 0)
-			w = m_PriItem1;
+			slot = m_PriItem1;
 
 		if (priitem.index == 1)
-			w = m_PriItem2;
+			slot = m_PriItem2;
 
 		if (priitem.index == 2)
-			w = m_PriItem3;
+			slot = m_PriItem3;
 
-		w.SetCount(priitem.item, priitem.dropprice);
+		slot.SetCount(priitem.item, priitem.dropprice);
 
 		UIController.Notificate(HeaderNotice.Refresh);
 	}
@@ -367,25 +367,25 @@ public class MyroomScene : BaseBehaviour
 			BuildRanking();
 
 			// priitem
-			var priitem1count = userinfo.priitemprice[0];
+			var priitem1price = userinfo.priitemprice[0];
 			// A state below 2 shows a count. State 2 or more shows a running timer using the
 			// matching priitemtime entry.
 			if (userinfo.priitemstate[0] < 2)
-				m_PriItem1.SetCount(PriItem.LongGuide, priitem1count);
+				m_PriItem1.SetCount(PriItem.LongGuide, priitem1price);
 			else
-				m_PriItem1.SetTime(PriItem.LongGuide, priitem1count, userinfo.priitemtime[0]);
+				m_PriItem1.SetTime(PriItem.LongGuide, priitem1price, userinfo.priitemtime[0]);
 
-			var priitem2count = userinfo.priitemprice[1];
+			var priitem2price = userinfo.priitemprice[1];
 			if (userinfo.priitemstate[1] < 2)
-				m_PriItem2.SetCount(PriItem.PlusStock, priitem2count);
+				m_PriItem2.SetCount(PriItem.PlusStock, priitem2price);
 			else
-				m_PriItem2.SetTime(PriItem.PlusStock, priitem2count, userinfo.priitemtime[1]);
+				m_PriItem2.SetTime(PriItem.PlusStock, priitem2price, userinfo.priitemtime[1]);
 
-			var priitem3count = userinfo.priitemprice[2];
+			var priitem3price = userinfo.priitemprice[2];
 			if (userinfo.priitemstate[2] < 2)
-				m_PriItem3.SetCount(PriItem.SlowDown, priitem3count);
+				m_PriItem3.SetCount(PriItem.SlowDown, priitem3price);
 			else
-				m_PriItem3.SetTime(PriItem.SlowDown, priitem3count, userinfo.priitemtime[2]);
+				m_PriItem3.SetTime(PriItem.SlowDown, priitem3price, userinfo.priitemtime[2]);
 
 			// marquee
 			m_MarqueeText.text = userinfo.scroll;
