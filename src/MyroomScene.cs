@@ -393,14 +393,11 @@ public class MyroomScene : BaseBehaviour
 		else
 		{
 			// Without user info, every slot shows a count of 300.
-			var priitem1count = 300;
-			m_PriItem1.SetCount(PriItem.LongGuide, priitem1count);
+			m_PriItem1.SetCount(PriItem.LongGuide, 300);
 
-			var priitem2count = 300;
-			m_PriItem2.SetCount(PriItem.PlusStock, priitem2count);
+			m_PriItem2.SetCount(PriItem.PlusStock, 300);
 
-			var priitem3count = 300;
-			m_PriItem3.SetCount(PriItem.SlowDown, priitem3count);
+			m_PriItem3.SetCount(PriItem.SlowDown, 300);
 		}
 
 		// marquee
