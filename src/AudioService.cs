@@ -91,9 +91,9 @@ public static class AudioService
 	public static void Volume(AudioLabel label, float volume)
 	{
 		if (m_Player != null && label != AudioLabel.None) {
-			var ii = IsBGM(label) ? bgmVolume : seVolume;
+			var settingVolume = IsBGM(label) ? bgmVolume : seVolume;
 			// The given volume is scaled by the setting. With music off, 0.5 still gives 0.
-			m_Player.Volume(m_Labels[(int)label], ii * volume);
+			m_Player.Volume(m_Labels[(int)label], settingVolume * volume);
 		}
 	}
 	public static bool IsPlaying(AudioLabel label)
