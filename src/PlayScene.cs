@@ -220,14 +220,14 @@ public class PlayScene : BaseBehaviour
             return;
         }
 
-        float oldying = m_RouletteRing.transform.localEulerAngles.y;
+        float oldDegree = m_RouletteRing.transform.localEulerAngles.y;
         m_State.Invoke();
         // m_Speed is the ring's signed turn this frame, measured around the state update so every
         // state that moves the ring feeds the spring effect and the flick reading alike.
-        m_Speed = MathHelper.DegreeSubtract(oldying, m_RouletteRing.transform.localEulerAngles.y);
+        m_Speed = MathHelper.DegreeSubtract(oldDegree, m_RouletteRing.transform.localEulerAngles.y);
         // Runs after the state update so the face crossing is judged on the ring angle the state
         // just set.
-        RouletteSpring(oldying, m_RouletteRing.transform.localEulerAngles.y);
+        RouletteSpring(oldDegree, m_RouletteRing.transform.localEulerAngles.y);
 
         if (m_ExtraMode == ExtraMode.MaidRed ||
             m_ExtraMode == ExtraMode.MaidBlue ||
@@ -702,15 +702,15 @@ public class PlayScene : BaseBehaviour
             // Step -1 holds the state until the popup callback moves it to step 2.
             m_State.step = -1;
 
-            int complete = 0;
+            int compitem = 0;
             int comnum = 0;
             if (m_Argument.info != null && m_Argument.info.compbonus >= 1) {
                 // Only the first completion bonus entry is shown; zero id and count when there is
                 // none.
-                complete = m_Argument.info.compbonusid[0];
+                compitem = m_Argument.info.compbonusid[0];
                 comnum = m_Argument.info.compbonusnum[0];
             }
-            PopupController.ShowRouletteComplete(complete, comnum, delegate {
+            PopupController.ShowRouletteComplete(compitem, comnum, delegate {
                 m_State.step = 2;
             });
         }
@@ -795,13 +795,13 @@ public class PlayScene : BaseBehaviour
 
             m_State.step = -1;
 
-            int complete = 0;
+            int compitem = 0;
             int comnum = 0;
             if (m_Argument.info != null && m_Argument.info.compbonus >= 1) {
-                complete = m_Argument.info.compbonusid[0];
+                compitem = m_Argument.info.compbonusid[0];
                 comnum = m_Argument.info.compbonusnum[0];
             }
-            PopupController.ShowRouletteComplete(complete, comnum, delegate {
+            PopupController.ShowRouletteComplete(compitem, comnum, delegate {
                 m_State.step = 2;
             });
         }
@@ -923,25 +923,25 @@ public class PlayScene : BaseBehaviour
                 bool extraplayswitch = m_IsExtraPlay ? false : true;
                 bool extraplaycomplete = false;
                 NetworkService.APIRouletteInfo(extraplayswitch ? ExtraMode.Trial : ExtraMode.None, delegate {
-                    NetworkService.ParamRouletteInfo rlt = NetworkService.GetParameter<NetworkService.ParamRouletteInfo>();
+                    NetworkService.ParamRouletteInfo info = NetworkService.GetParameter<NetworkService.ParamRouletteInfo>();
 
                     // An update popup stops the flow; the transition stays shown because the popup
                     // leads to another scene.
-                    if (CheckRefresh(rlt)) {
+                    if (CheckRefresh(info)) {
                         return;
                     }
 
-                    if (rlt.complete && extraplayswitch) {
+                    if (info.complete && extraplayswitch) {
                         extraplaycomplete = true;
                     }
 
                     if (!extraplayswitch) {
-                        m_Argument.info = rlt;
+                        m_Argument.info = info;
                         m_Argument.next = null;
                         Build();
                         m_IsExtraPlay = extraplayswitch;
                         m_IsExtraComplete = extraplaycomplete;
-                        RouletteEvent(4, rlt.eventtime);
+                        RouletteEvent(4, info.eventtime);
                         RouletteModel(m_ExtraMode, false);
                         m_State.Start(State.Wait);
                         TransisionController.Hide();
@@ -949,16 +949,16 @@ public class PlayScene : BaseBehaviour
                     else {
                         // Entering Trial draws the stage at once with a spin count of zero, so the
                         // wheel opens already fixed on it.
-                        NetworkService.APIRouletteLot(0, rlt.token, delegate {
+                        NetworkService.APIRouletteLot(0, info.token, delegate {
                             var lot = NetworkService.GetParameter<NetworkService.ParamRouletteLot>();
-                            m_Argument.info = rlt;
+                            m_Argument.info = info;
                             m_Argument.next = lot;
                             Build();
                             m_IsExtraPlay = extraplayswitch;
                             m_IsExtraComplete = extraplaycomplete;
-                            RouletteEvent(5, rlt.eventtime);
+                            RouletteEvent(5, info.eventtime);
                             RouletteModel(m_ExtraMode, true);
-                            RouletteStopFix(rlt, lot);
+                            RouletteStopFix(info, lot);
                             m_State.Start(State.Fixed);
                             TransisionController.Hide();
                         }, delegate {
@@ -1001,8 +1001,8 @@ public class PlayScene : BaseBehaviour
         
         UIController.Notificate(HeaderNotice.Refresh);
 
-        NetworkService.ParamRouletteInfo rtt = m_Argument.info;
-        if (rtt != null) {
+        NetworkService.ParamRouletteInfo info = m_Argument.info;
+        if (info != null) {
             BuildRoulette();
             BuildPriItem();
             BuildExtra();
@@ -1014,17 +1014,17 @@ public class PlayScene : BaseBehaviour
     /// </summary>
     private void BuildRoulette()
     {
-        NetworkService.ParamRouletteInfo rtt = m_Argument.info;
-        if (rtt == null) {
+        NetworkService.ParamRouletteInfo info = m_Argument.info;
+        if (info == null) {
             return;
         }
 
-        UIController.Notificate(FooterNotice.RoulettePrice, rtt.retryprice);
+        UIController.Notificate(FooterNotice.RoulettePrice, info.retryprice);
 
-        // Faces past rtt.stage keep their last materials; stage must not exceed m_RouletteDrops or
+        // Faces past info.stage keep their last materials; stage must not exceed m_RouletteDrops or
         // the info arrays.
-        for (int i = 0; i < rtt.stage; ++i) {
-            RouletteDrop(i, rtt.stageclear[i], rtt.stagetiara[i]);
+        for (int i = 0; i < info.stage; ++i) {
+            RouletteDrop(i, info.stageclear[i], info.stagetiara[i]);
         }
     }
 
@@ -1033,20 +1033,20 @@ public class PlayScene : BaseBehaviour
     /// </summary>
     private void BuildRouletteNext()
     {
-        NetworkService.ParamRouletteInfo rtt = m_Argument.info;
-        if (rtt == null) {
+        NetworkService.ParamRouletteInfo info = m_Argument.info;
+        if (info == null) {
             return;
         }
 
-        // The next board overwrites the current one in place in m_Argument.info; rtt.nextstage
+        // The next board overwrites the current one in place in m_Argument.info; info.nextstage
         // entries are copied, and both sets of arrays must hold that many.
-        Array.Copy(rtt.nextstagerank, rtt.stagerank, rtt.nextstage);
-        Array.Copy(rtt.nextstagenumber, rtt.stagenumber, rtt.nextstage);
-        Array.Copy(rtt.nextstageclear, rtt.stageclear, rtt.nextstage);
-        Array.Copy(rtt.nextstagetiara, rtt.stagetiara, rtt.nextstage);
+        Array.Copy(info.nextstagerank, info.stagerank, info.nextstage);
+        Array.Copy(info.nextstagenumber, info.stagenumber, info.nextstage);
+        Array.Copy(info.nextstageclear, info.stageclear, info.nextstage);
+        Array.Copy(info.nextstagetiara, info.stagetiara, info.nextstage);
 
-        for (int i = 0; i < rtt.stage; ++i) {
-            RouletteDrop(i, rtt.stageclear[i], rtt.stagetiara[i]);
+        for (int i = 0; i < info.stage; ++i) {
+            RouletteDrop(i, info.stageclear[i], info.stagetiara[i]);
         }
     }
 
@@ -1055,31 +1055,31 @@ public class PlayScene : BaseBehaviour
     /// </summary>
     private void BuildPriItem()
     {
-        NetworkService.ParamRouletteInfo rtt = m_Argument.info;
-        if (rtt == null) {
+        NetworkService.ParamRouletteInfo info = m_Argument.info;
+        if (info == null) {
             return;
         }
 
         // A state under 2 shows a price; 2 or more shows a running timer with its remaining time.
-        if (rtt.priitemstate[0] < 2) {
-            m_PriItems[0].SetCount(PriItem.LongGuide, rtt.priitemprice[0]);
+        if (info.priitemstate[0] < 2) {
+            m_PriItems[0].SetCount(PriItem.LongGuide, info.priitemprice[0]);
         }
         else {
-            m_PriItems[0].SetTime(PriItem.LongGuide, rtt.priitemprice[0], rtt.priitemtime[0]);
+            m_PriItems[0].SetTime(PriItem.LongGuide, info.priitemprice[0], info.priitemtime[0]);
         }
 
-        if (rtt.priitemstate[1] < 2) {
-            m_PriItems[1].SetCount(PriItem.PlusStock, rtt.priitemprice[1]);
+        if (info.priitemstate[1] < 2) {
+            m_PriItems[1].SetCount(PriItem.PlusStock, info.priitemprice[1]);
         }
         else {
-            m_PriItems[1].SetTime(PriItem.PlusStock, rtt.priitemprice[1], rtt.priitemtime[1]);
+            m_PriItems[1].SetTime(PriItem.PlusStock, info.priitemprice[1], info.priitemtime[1]);
         }
 
-        if (rtt.priitemstate[2] < 2) {
-            m_PriItems[2].SetCount(PriItem.SlowDown, rtt.priitemprice[2]);
+        if (info.priitemstate[2] < 2) {
+            m_PriItems[2].SetCount(PriItem.SlowDown, info.priitemprice[2]);
         }
         else {
-            m_PriItems[2].SetTime(PriItem.SlowDown, rtt.priitemprice[2], rtt.priitemtime[2]);
+            m_PriItems[2].SetTime(PriItem.SlowDown, info.priitemprice[2], info.priitemtime[2]);
         }
     }
 
@@ -1088,42 +1088,42 @@ public class PlayScene : BaseBehaviour
     /// </summary>
     private void BuildExtra()
     {
-        NetworkService.ParamRouletteInfo rtt = m_Argument.info;
-        if (rtt == null) {
+        NetworkService.ParamRouletteInfo info = m_Argument.info;
+        if (info == null) {
             return;
         }
 
-        if (rtt.eventmode == 1) {
+        if (info.eventmode == 1) {
             m_ExtraMode = ExtraMode.MaidRed;
             m_IsExtraPlay = true;
-            RouletteEvent(0, rtt.eventtime);
+            RouletteEvent(0, info.eventtime);
         }
-        else if (rtt.eventmode == 2) {
+        else if (info.eventmode == 2) {
             m_ExtraMode = ExtraMode.MaidBlue;
             m_IsExtraPlay = true;
-            RouletteEvent(1, rtt.eventtime);
+            RouletteEvent(1, info.eventtime);
         }
-        else if (rtt.eventmode == 3) {
+        else if (info.eventmode == 3) {
             m_ExtraMode = ExtraMode.MaidGreen;
             m_IsExtraPlay = true;
-            RouletteEvent(2, rtt.eventtime);
+            RouletteEvent(2, info.eventtime);
         }
-        else if (rtt.eventmode == 4) {
+        else if (info.eventmode == 4) {
             m_ExtraMode = ExtraMode.MaidYellow;
             m_IsExtraPlay = true;
-            RouletteEvent(3, rtt.eventtime);
+            RouletteEvent(3, info.eventtime);
         }
-        else if (rtt.eventmode == 5) {
+        else if (info.eventmode == 5) {
             m_ExtraMode = ExtraMode.Trial;
             // Trial starts off; it is switched on only from the event button or after a Trial
             // clear.
             m_IsExtraPlay = false;
-            RouletteEvent(4, rtt.eventtime);
+            RouletteEvent(4, info.eventtime);
         }
-        else if (rtt.eventmode == 6) {
+        else if (info.eventmode == 6) {
             m_ExtraMode = ExtraMode.Witch;
             m_IsExtraPlay = true;
-            RouletteEvent(6, rtt.eventtime);
+            RouletteEvent(6, info.eventtime);
         }
         else {
             m_ExtraMode = ExtraMode.None;
