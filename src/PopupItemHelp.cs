@@ -65,15 +65,15 @@ public class PopupItemHelp : PopupItem
 		{
 			if (TouchpadService.state == InputState.Push)
 			{
-				Vector3 pp = PickupService.ToWorldFromLCD(Camera.main, TouchpadService.position, 0f);
+				Vector3 worldPoint = PickupService.ToWorldFromLCD(Camera.main, TouchpadService.position, 0f);
 				RaycastHit raycastHit = new RaycastHit();
-				if (Physics.Raycast(new Ray(pp, Vector3.forward), out raycastHit, 10000f) == true &&
+				if (Physics.Raycast(new Ray(worldPoint, Vector3.forward), out raycastHit, 10000f) == true &&
 					raycastHit.collider == m_PageSend)
 				{
-					float xx = raycastHit.point.x - m_PageSend.transform.position.x;
+					float offsetX = raycastHit.point.x - m_PageSend.transform.position.x;
 					// A press right of the collider's centre waits for a leftward flick (next
 					// page). A press on the left waits for a rightward flick (previous page).
-					m_State.step = xx > 0f ? 1 : 2;
+					m_State.step = offsetX > 0f ? 1 : 2;
 				}
 			}
 		}
@@ -157,13 +157,13 @@ public class PopupItemHelp : PopupItem
 		m_PageNext.disable = m_Page >= m_HelpResource.count - 1;
 
 		// ヘルプ画像.
-		Sprite o = m_PageImage.sprite;
+		Sprite oldSprite = m_PageImage.sprite;
 		m_PageImage.sprite = m_HelpResource[m_Page];
 		// The old page texture is unloaded only when the sprite actually changed, so reselecting
 		// the same page does not free the texture in use.
-		if (o != null && o != m_PageImage.sprite)
+		if (oldSprite != null && oldSprite != m_PageImage.sprite)
 		{
-			Resources.UnloadAsset(o.texture);
+			Resources.UnloadAsset(oldSprite.texture);
 		}
 	}
 
