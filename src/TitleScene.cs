@@ -109,8 +109,8 @@ public class TitleScene : BaseBehaviour
 			// server returns a full catalog.
 			foreach(KeyValuePair<string, int> each in m_DownloadList)
 			{
-				string tmp = each.Key[0] + "/" + each.Key;
-				if(StorageService.FileExists(tmp, StorageDocument.Cache) == false)
+				string filename = each.Key[0] + "/" + each.Key;
+				if(StorageService.FileExists(filename, StorageDocument.Cache) == false)
 				{
 					GlobalInstance.download.version = "0";
 					break;
@@ -147,11 +147,11 @@ public class TitleScene : BaseBehaviour
 						if(m_DownloadList.ContainsKey(each.name) == false) download = true;
 						else
 						{
-							string tmp = each.name[0] + "/" + each.name;
+							string filename = each.name[0] + "/" + each.name;
 							// A package is fetched when it is new, its version code differs from
 							// the recorded one, or its cache file is missing.
 							if(m_DownloadList[each.name] != each.version.code) download = true;
-							else if(StorageService.FileExists(tmp, StorageDocument.Cache) == false) download = true;
+							else if(StorageService.FileExists(filename, StorageDocument.Cache) == false) download = true;
 						}
 
 						if(download)
