@@ -269,10 +269,9 @@ public class TitleScene : BaseBehaviour
 			m_State.step = 6;
 			m_Download.amount = 1;
 			// Asset tables are reloaded after any download so the scene uses the new packages.
-			IEnumerator ie = OnUpdateVerifyAssetReload(
+			StartCoroutine(OnUpdateVerifyAssetReload(
 			() => { m_State.step = 7; },
-			() => { m_State.step = -1; NetworkService.OpenFileCollapse(() => { m_Download.Hide(); }); });
-			StartCoroutine(ie);
+			() => { m_State.step = -1; NetworkService.OpenFileCollapse(() => { m_Download.Hide(); }); }));
 		}
 		if(m_State.step == 6) { }
 		if(m_State.step == 7)
