@@ -13,18 +13,18 @@ using UnityEngine;
 public static class StorageService
 {
 	static string _doc;
-	static string _che;
+	static string _cache;
 
 	static string InternalLocation(StorageDocument document)
 	{
-		if (string.IsNullOrEmpty(_doc) || string.IsNullOrEmpty(_che))
+		if (string.IsNullOrEmpty(_doc) || string.IsNullOrEmpty(_cache))
 		{
 			// Both roots are cached on the first call and reused after that, so later changes to
 			// the platform paths are not picked up.
 			_doc = Application.persistentDataPath;
 			// Cache files sit under an extra "app" subfolder, so clearing that folder leaves other
 			// cache contents alone.
-			_che = Application.temporaryCachePath + "/app";
+			_cache = Application.temporaryCachePath + "/app";
 		}
 		if (document == StorageDocument.Persistent
 			|| document == default(StorageDocument))
@@ -33,7 +33,7 @@ public static class StorageService
 		}
 		else if (document == StorageDocument.Cache)
 		{
-			return _che;
+			return _cache;
 		}
 		// Any other document value gives an empty root, so the path becomes relative to the
 		// working directory.
