@@ -158,11 +158,11 @@ public class PopupItemEventMaid : PopupItem
 			// m_PointGain is added once per frame regardless of deltaTime. The gauge stops exactly
 			// at m_PointGained.
 			m_PointNow += m_PointGain;
-			bool c = false;
+			bool reached = false;
 			if (m_PointNow > m_PointGained)
 			{
 				m_PointNow = m_PointGained;
-				c = true;
+				reached = true;
 			}
 
 			bool existNext = false;
@@ -189,7 +189,7 @@ public class PopupItemEventMaid : PopupItem
 				m_State.step = 5;
 				m_State.timer = 0f;
 			}
-			else if (c == true)
+			else if (reached == true)
 			{
 				m_State.step = 0;
 				m_State.timer = 0f;

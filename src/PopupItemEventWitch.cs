@@ -145,11 +145,11 @@ public class PopupItemEventWitch : PopupItem
 			// One m_PointGain step is added per frame, independent of frame time, and the value
 			// stops at m_PointGained.
 			m_PointNow += m_PointGain;
-			bool c = false;
+			bool reached = false;
 			if (m_PointNow > m_PointGained)
 			{
 				m_PointNow = m_PointGained;
-				c = true;
+				reached = true;
 			}
 
 			bool existNext = false;
@@ -174,7 +174,7 @@ public class PopupItemEventWitch : PopupItem
 				m_State.step = 5;
 				m_State.timer = 0f;
 			}
-			else if (c == true)
+			else if (reached == true)
 			{
 				m_State.step = 0;
 				m_State.timer = 0f;
