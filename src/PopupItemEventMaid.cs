@@ -274,7 +274,7 @@ public class PopupItemEventMaid : PopupItem
 	/// </summary>
 	private void BuildPresent(int point, int itemid, int itemcnt)
 	{
-		GameObject target = GameObject.Instantiate(m_JewelboxItem) as GameObject;
+		GameObject target = GameObject.Instantiate(m_JewelboxItem);
 		target.SetActive(true);
 		ExtensionsTransform.Identity(target.transform, m_Jewelbox.transform);
 		PopupItemEventGetItem jewelbox = target.GetComponent<PopupItemEventGetItem>();

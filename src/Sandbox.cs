@@ -14,7 +14,7 @@ public class Sandbox : BaseBehaviour {
         if(TouchpadService.state == InputState.Push) {
             GameObject go = GameObject.Find("Sandbox/debug/sprite");
             if(go != null) {
-                var clone = GameObject.Instantiate(go) as GameObject;
+                var clone = GameObject.Instantiate(go);
                 clone.transform.position = PickupService.ToWorldFromLCD(Camera.main, TouchpadService.position, 10.0f);
             }
         }
