@@ -70,8 +70,7 @@ public class PopupItemEventGetItem : MonoBehaviour
 	{
 		// With already set, the open clip starts at its end, so the chest appears open without
 		// replaying the animation.
-		float i = already ? 1f : 0f;
-		ExtensionsAnimator.PlayFrom(m_Anime, "jewelbox_open", i);
+		ExtensionsAnimator.PlayFrom(m_Anime, "jewelbox_open", already ? 1f : 0f);
 		m_Anime.enabled = true;
 		this.opened = true;
 	}
