@@ -63,19 +63,19 @@ public class PopupItemInfomation : PopupItem
 
 		// The scale is reset before the text size is read and compared with the clip bounds.
 		transform.localScale = Vector3.one;
-		var label = m_Message.textSize;
-		var clip = m_Clip.bounds.size;
-		float s = 0f;
+		var labelSize = m_Message.textSize;
+		var clipSize = m_Clip.bounds.size;
+		float scrollRange = 0f;
 		// The scroll range is the overflow plus 15 of padding. For example, a 500-high text in a
 		// 300-high clip gives 215. Text that fits gives 0, so nothing scrolls.
-		if (label.y >= clip.y)
+		if (labelSize.y >= clipSize.y)
 		{
-			s = label.y - clip.y + 15f;
+			scrollRange = labelSize.y - clipSize.y + 15f;
 		}
 
 		// 紐付け.
 		m_Scroll.control.transform.localPosition = Vector3.zero;
-		m_Scroll.control.verticalTo = s;
+		m_Scroll.control.verticalTo = scrollRange;
 		m_Scroll.Clear();
 	}
 }
