@@ -93,10 +93,10 @@ public class LabelText2D : HUDBehaviour
 			}
 
 			//全体のサイズから文字の大きさ、全体のサイズには全体のオフセットが含まれていない
-			Vector3 t = bounds.extents * 2.0f;
+			Vector3 size = bounds.extents * 2.0f;
 			// Bounds are world-space; dividing by lossy scale gives local text size, e.g. extents
 			// 2 at scale 0.5 yields 8.
-			return new Vector2(t.x / scale.x, t.y / scale.y);
+			return new Vector2(size.x / scale.x, size.y / scale.y);
 		}
 	}
 
