@@ -128,8 +128,7 @@ public class LabelDirector : MonoBehaviour
 				// that position.
 				if (endhtmlwrite == false)
 				{
-					string text = label.text;
-					label.text = text.Insert(m_Index, c.ToString());
+					label.text = label.text.Insert(m_Index, c.ToString());
 				}
 				
 				m_Timer -= m_Speed;
@@ -141,8 +140,7 @@ public class LabelDirector : MonoBehaviour
 					{
 						if (string.IsNullOrEmpty(endhtml) == false)
 						{
-							string text = label.text;
-							label.text = text.Insert(m_Index, endhtml);
+							label.text = label.text.Insert(m_Index, endhtml);
 						}
 						
 						inhtml = 0;
