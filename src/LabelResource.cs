@@ -57,8 +57,8 @@ public class LabelResource : ScriptableObject
 
 		// "zh-TW" without an exact entry falls back to the first locale containing "zh", and then
 		// to entry 0.
-		string[] methods = locale.Split(new string[] { "-" }, StringSplitOptions.None);
-		string language = (methods.Length >= 1) ? methods[0] : null;
+		string[] parts = locale.Split(new string[] { "-" }, StringSplitOptions.None);
+		string language = (parts.Length >= 1) ? parts[0] : null;
 
 		if (!string.IsNullOrEmpty(language))
 		{
