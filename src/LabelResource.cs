@@ -96,8 +96,7 @@ public class LabelResource : ScriptableObject
 		// The cache serves only the label that wrote it, and only while its entry still exists.
 		if (_cachedlocale != null && _cachedowner == this && _cachedindex < m_Items.Length)
 		{
-			string currentlo = defaultLocale;
-			if (currentlo == _localizelocale && _cachedlocale == m_Items[_cachedindex].locale)
+			if (defaultLocale == _localizelocale && _cachedlocale == m_Items[_cachedindex].locale)
 			{
 				return m_Items[_cachedindex].text;
 			}
