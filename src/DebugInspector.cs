@@ -285,11 +285,11 @@ public static class DebugInspector {
 			_AddWindow( paramkey, text );
 		}
 		else {
-			bool	b1 = paramvalue is System.Collections.IEnumerable;
-			bool	b2 = paramvalue is string;
+			bool	isEnumerable = paramvalue is System.Collections.IEnumerable;
+			bool	isString = paramvalue is string;
 			// Strings are also IEnumerable and are excluded so they print whole, not as
 			// characters.
-			if( b1 && b2 == false  ) {
+			if( isEnumerable && isString == false  ) {
 
 				// 각 value 마다 단어 하나씩을 표현한다.
 				// - , 단위로 구분하여 표현한다.
