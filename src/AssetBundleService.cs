@@ -54,14 +54,14 @@ public static class AssetBundleService
 	{
 		// Zero means the package could not be bound, so the empty array from Ready is kept.
 		if (bind != 0) {
-			const string hr = "Maid/Maid_Parameter/";
+			const string folder = "Maid/Maid_Parameter/";
 			// Order fixes the lookup index: Utility reads maids[(int)maid - 1], so entry i must
 			// match the MaidType whose value is i + 1.
 			maids = new MaidParamResource[]{
-				AssetBundleLoader.Load<MaidParamResource>(bind, hr + "Maid_Red"),
-				AssetBundleLoader.Load<MaidParamResource>(bind, hr + "Maid_Blue"),
-				AssetBundleLoader.Load<MaidParamResource>(bind, hr + "Maid_Green"),
-				AssetBundleLoader.Load<MaidParamResource>(bind, hr + "Maid_Yellow"),
+				AssetBundleLoader.Load<MaidParamResource>(bind, folder + "Maid_Red"),
+				AssetBundleLoader.Load<MaidParamResource>(bind, folder + "Maid_Blue"),
+				AssetBundleLoader.Load<MaidParamResource>(bind, folder + "Maid_Green"),
+				AssetBundleLoader.Load<MaidParamResource>(bind, folder + "Maid_Yellow"),
 			};
 			// The loaded resources are held in the array, so the package is released right away.
 			AssetBundleLoader.Unbind(bind);
@@ -99,12 +99,12 @@ public static class AssetBundleService
 	private static void _LoadTexts(int bind, object argument)
 	{
 		if (bind != 0) {
-			const string hr = "Text/";
+			const string folder = "Text/";
 			const string mail = "Mail";
 			// Utility.MailCategory reads index 0 and MailTitle reads index 1, so keep this order.
 			texts = new GlossaryResource[]{
-				AssetBundleLoader.Load<GlossaryResource>(bind, hr + mail + "Category"),
-				AssetBundleLoader.Load<GlossaryResource>(bind, hr + mail + "Title"),
+				AssetBundleLoader.Load<GlossaryResource>(bind, folder + mail + "Category"),
+				AssetBundleLoader.Load<GlossaryResource>(bind, folder + mail + "Title"),
 			};
 			AssetBundleLoader.Unbind(bind);
 		}
@@ -133,9 +133,9 @@ public static class AssetBundleService
 			var id = (int)argument;
 			// The layout text holds the body number on its first line and the face number on its
 			// second.
-			const string hr = "Princess/{0:D3}/layout";
+			const string layoutFormat = "Princess/{0:D3}/layout";
 			var tex = AssetBundleLoader.Load<TextAsset>
-				(bind, string.Format(hr, id));
+				(bind, string.Format(layoutFormat, id));
 			var lines = tex.text.SplitLines(StringSplitOptions.None);
 			var body = lines[0].ToInt(0);
 			var face = lines[1].ToInt(0);
