@@ -119,9 +119,8 @@ public static class AssetBundleService
 			var name = string.Format("p/p{0:D4}.pkg", id);
 			var handle = Hdl(name);
 			if (loader != null) {
-				var ret = AssetBundleLoader.BindAsync(
+				return AssetBundleLoader.BindAsync(
 					loader, handle, _LoadPriform, id);
-				return ret;
 			}
 			AssetBundleLoader.Bind(handle, _LoadPriform, id);
 		}
@@ -201,9 +200,8 @@ public static class AssetBundleService
 			var name = string.Format("p/p{0:D4}a.pkg", id);
 			var handle = Hdl(name);
 			if (loader != null) {
-				var ret = AssetBundleLoader.BindAsync(
+				return AssetBundleLoader.BindAsync(
 					loader, handle, _LoadPriformFace, id);
-				return ret;
 			}
 			AssetBundleLoader.Bind(handle, _LoadPriformFace, id);
 		}
@@ -238,9 +236,8 @@ public static class AssetBundleService
 			var name = string.Format("p/p{0:D4}b.pkg", id);
 			var handle = Hdl(name);
 			if (loader != null) {
-				var ret = AssetBundleLoader.BindAsync(
+				return AssetBundleLoader.BindAsync(
 					loader, handle, _LoadPriformDress, id);
-				return ret;
 			}
 			AssetBundleLoader.Bind(handle, _LoadPriformDress, id);
 		}
