@@ -78,11 +78,11 @@ public class AssetBundleCatalog
     public string platform { get { return m_Platform; } }
     //! [get] versions
     public VersionInfo[] versions { get { return m_Versions; } }
-    //! [get] version by index
+    //! [get] version by version code
     public VersionInfo version(int versioncode) { return m_VersionHash[versioncode]; }
     //! [get] packages
     public PackageInfo[] packages { get { return m_Packages; } }
-    //! [get] package by index
+    //! [get] package by name
     public PackageInfo package(string packagename) { return m_PackageHash[packagename]; }
     #endregion
 
