@@ -108,8 +108,7 @@ public class AssetBundleCatalog
      */
     public void Load(string xml)
     {
-        RuntimePlatform __platform = Application.platform;
-        Load(xml, __platform);
+        Load(xml, Application.platform);
     }
 
     //! xmlからの構築
