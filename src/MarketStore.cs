@@ -12,7 +12,6 @@ public static class MarketStore
 	public static void Open()
 	{
 		// Platform.StoreURI chooses between the package name and the App ID.
-		string uri = Platform.StoreURI(Package, AppID);
-		HardwareService.OpenURL(uri);
+		HardwareService.OpenURL(Platform.StoreURI(Package, AppID));
 	}
 }
