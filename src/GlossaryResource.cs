@@ -30,7 +30,7 @@ public class GlossaryResource : ScriptableObject
 	// 加载内部哈希表
 	private void HashLoad()
 	{
-		if (_hash == null) { _hash = m_Items.SafeHashTable(it => ((Items)it).symbol); }
+		if (_hash == null) { _hash = m_Items.SafeHashTable(it => it.symbol); }
 	}
 
 	// 根据名称查找内部哈希表
