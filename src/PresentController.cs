@@ -53,16 +53,14 @@ public class PresentController : BaseBehaviour
 	public static void Show()
 	{
 		if (PresentController.activate) {
-			PresentController i = PresentController.instance;
-			i.m_Root.SetActive (true);
+			instance.m_Root.SetActive (true);
 		}
 	}
 
 	public static void Hide()
 	{
 		if (PresentController.activate) {
-			PresentController i = PresentController.instance;
-			i.m_Root.SetActive (false);
+			instance.m_Root.SetActive (false);
 		}
 	}
 }
