@@ -907,8 +907,7 @@ public class PopupController : BaseBehaviour
       popup.close = Hide;
       var text = popup.gameObject.raw<LabelText2D>("text");
       // The message contains literal backslash-n sequences, and these become real line breaks.
-      var message = param.message.Replace("\\n", "\n");
-      text.text = message;
+      text.text = param.message.Replace("\\n", "\n");
       return;
     }, delegate () {
       NetworkService.OpenFailed();
