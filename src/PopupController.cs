@@ -1061,7 +1061,7 @@ public class PopupController : BaseBehaviour
         if (param.result == 0) {
           rankupped.SafeInvoke(maid.gameObject);
           PopupController.ShowMaidGradeUP(maid);
-        } else if (param.result == 4) {   //! 4は魔晶石不足エラー.
+        } else if (param.result == 4) {   //! 4はコイン不足エラー.
           NetworkService.OpenCoinEmpty(delegate () {
             UndoPoint();
             ShowJemTrade();
