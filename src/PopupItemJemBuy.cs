@@ -35,8 +35,8 @@ public class PopupItemJemBuy : PopupItem
         {
             m_State = new StateMachine();
             m_State.Regist(0, UpdateStart); // Open
-            m_State.Regist(1, UpdateWait); // Wait Close
-            m_State.Regist(2, UpdatePurchase); // Selecting
+            m_State.Regist(1, UpdateWait); // Wait Selecting
+            m_State.Regist(2, UpdatePurchase); // Purchase
             m_State.Regist(3, UpdateConsume); // Consume Common
             m_State.Regist(-1, UpdateError); // Failed
         }
