@@ -25,7 +25,7 @@ public class MyroomRanker : MonoBehaviour
 	private SpriteRenderer m_Background;
 
 	/// <summary>
-	/// 背景.
+	/// 薔薇.
 	/// </summary>
 	[SerializeField]
 	private SpriteRenderer m_Rose;
@@ -61,7 +61,7 @@ public class MyroomRanker : MonoBehaviour
 	private Color[] m_BgColors;
 
 	/// <summary>
-	/// 背景色.
+	/// 薔薇の色.
 	/// </summary>
 	[SerializeField]
 	private Color[] m_RoseColors;
