@@ -163,9 +163,9 @@ class GaugeSprite2D : HUDBehaviour
 
         switch (anchor)
         {
-            //   7 8 9
-            //   4 5 6
             //   1 2 3
+            //   4 5 6
+            //   7 8 9
             case 1: horizon = true; vertical = true; break;
             case 2: horizon = false; vertical = true; break;
             case 3: horizon = true; vertical = true; break;
@@ -236,9 +236,9 @@ class GaugeSprite2D : HUDBehaviour
     {
         switch (anchor)
         {
-            //   7 8 9
-            //   4 5 6
             //   1 2 3
+            //   4 5 6
+            //   7 8 9
             case 1: return new Vector2(0.0f, 1.0f);
             case 2: return new Vector2(0.5f, 1.0f);
             case 3: return new Vector2(1.0f, 1.0f);
