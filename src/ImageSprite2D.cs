@@ -328,14 +328,14 @@ public class ImageSprite2D : HUDBehaviour
 			float h=Mathf.Abs(m_Height);
 
 			// Distance that the area extends past the sprite on each side, with the pivot held
-			// fixed. Example: width 100, pivot.x 10, rect.width 40 gives left -15 and right 30.
+			// fixed. Example: width 100, pivot.x 10, rect.width 40 gives left -15 and right 45.
 			float left = sprite.pivot.x - w * (sprite.pivot.x / sprite.rect.width);
 			float right = sprite.pivot.x + w * (1f - sprite.pivot.x / sprite.rect.width) - sprite.rect.width;
 			float bottom = sprite.pivot.y - h * (sprite.pivot.y / sprite.rect.height);
 			float top = sprite.pivot.y + h * (1f - sprite.pivot.y / sprite.rect.height) - sprite.rect.height;
 			
 			// Each overhanging side adds one full tile per whole rect plus one partial tile. In
-			// the example above: hcnt = 1 + (0+1) + (0+1) = 3.
+			// the example above: hcnt = 1 + (1+1) + (0+1) = 4.
 			if (right > 0) hcnt += (int)Mathf.Abs(right / sprite.rect.width) + (right == sprite.rect.width ? 0 : 1);
 			if (left < 0) hcnt += (int)Mathf.Abs(left / sprite.rect.width) + (left == sprite.rect.width ? 0 : 1);
 
