@@ -33,7 +33,7 @@ public class PopupItemResult : PopupItem
             {
                 m_Timer = 0f;
                 // Even steps are timer ticks and odd steps show an entry. Each reveal then
-                // increments again, so an entry appears every 0.8 seconds.
+                // increments again, so an entry appears every 0.4 seconds.
                 m_Step++;
             }
             // 스킵
