@@ -115,7 +115,7 @@ public static class MeshFactory
 	}
 
 	/// <summary>
-	/// 平面メッシュを作る（左上、右上、左下、右下）の順で点を作成する
+	/// 平面メッシュを作る（右上、左下、左上、右下）の順で点を作成する
 	/// </summary>
 	/// <param name="size">メッシュ数</param>
 	/// <returns>新規に作成したメッシュ</returns>
