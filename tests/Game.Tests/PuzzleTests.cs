@@ -155,7 +155,7 @@ public class PuzzleTests
 		using (new PartsHost("Test"))
 		{
 			GamePuzzle puzzle = Play(5, 2);
-			// three red drops erased in the round so far
+			// three blue drops erased in the round so far
 			for (int i = 0; i < 3; i++) GameScene.instance.score.Erased(1);
 			// only obstacles left: the stage clears and the score goes to the server
 			foreach (DropBehaviour d in Cells(puzzle.hexes)) d.SetIdentity(0);
