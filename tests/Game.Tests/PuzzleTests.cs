@@ -54,9 +54,9 @@ public class PuzzleTests
 
 	static int Colour(DropBehaviour cell)
 	{
-		DropBehaviour n = cell.hex.node.FirstOrDefault(n => n != null && n.identity >= 1 && n.identity <= 9
+		DropBehaviour neighbour = cell.hex.node.FirstOrDefault(n => n != null && n.identity >= 1 && n.identity <= 9
 			&& n.hex.node.Any(m => m != null && m != cell && m.identity == n.identity));
-		return n == null ? 0 : n.identity;
+		return neighbour == null ? 0 : neighbour.identity;
 	}
 
 	// A shot of that colour at the empty cell's place.
