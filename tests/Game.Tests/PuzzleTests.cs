@@ -54,7 +54,7 @@ public class PuzzleTests
 
 	static int Colour(DropBehaviour cell)
 	{
-		DropBehaviour neighbour = cell.hex.node.FirstOrDefault(n => n != null && n.identity >= 1 && n.identity <= 9
+		DropBehaviour neighbour = cell.hex.node.FirstOrDefault(n => n != null && n.identity >= (int)DropBehaviour.Identity.Blue && n.identity <= (int)DropBehaviour.Identity.Color
 			&& n.hex.node.Any(m => m != null && m != cell && m.identity == n.identity));
 		return neighbour == null ? 0 : neighbour.identity;
 	}
@@ -107,10 +107,10 @@ public class PuzzleTests
 
 			// a colour none of its neighbours has stays where it lands
 			DropBehaviour lone = Cells(hexes).First(c => c.identity == 0 && c.hex.node.Any(n => n != null && n.identity != 0)
-				&& c.hex.node.All(n => n == null || n.identity != 9));
-			Assert.True(hexes.Launched(Shot(puzzle, lone, 9), out matched, out falled));
+				&& c.hex.node.All(n => n == null || n.identity != (int)DropBehaviour.Identity.White));
+			Assert.True(hexes.Launched(Shot(puzzle, lone, (int)DropBehaviour.Identity.White), out matched, out falled));
 			Assert.Null(matched);
-			Assert.Equal(9, lone.identity);
+			Assert.Equal((int)DropBehaviour.Identity.White, lone.identity);
 
 			// a match that cuts drops off from the rest drops them too: the board is reloaded until a target does
 			for (int i = 0; falled == null && i < 20; i++)
@@ -136,13 +136,13 @@ public class PuzzleTests
 		{
 			GamePuzzle puzzle = Play(1, 15);
 			PuzzleHexes hexes = puzzle.hexes;
-			DropBehaviour rock = Cells(hexes).First(c => c.identity == 15 && c.hex.node.Count(n => n != null && n.identity == 0) >= 2);
+			DropBehaviour rock = Cells(hexes).First(c => c.identity == (int)DropBehaviour.Identity.Rock && c.hex.node.Count(n => n != null && n.identity == 0) >= 2);
 			DropCast[] matched, falled;
 			for (int hit = 1; hit <= 2; hit++)
 			{
-				Assert.Equal(15, rock.identity);
+				Assert.Equal((int)DropBehaviour.Identity.Rock, rock.identity);
 				DropBehaviour by = rock.hex.node.First(n => n != null && n.identity == 0);
-				Assert.True(hexes.Launched(Shot(puzzle, by, 9), out matched, out falled));
+				Assert.True(hexes.Launched(Shot(puzzle, by, (int)DropBehaviour.Identity.White), out matched, out falled));
 				Assert.Equal(hit, rock.option);
 			}
 			Assert.Equal(0, rock.identity);
@@ -330,15 +330,15 @@ public class PuzzleTests
 			hexes.Load();
 			DropBehaviour gear = Cells(hexes).First(c => c.hex.node[0] == null && c.hex.node[1] == null
 				&& c.hex.node.Skip(2).All(n => n != null));
-			gear.SetIdentity(18);
-			gear.hex.node[3].SetIdentity(9);
+			gear.SetIdentity((int)DropBehaviour.Identity.Gear);
+			gear.hex.node[3].SetIdentity((int)DropBehaviour.Identity.White);
 			gear.hex.node[5].SetIdentity(0);
-			DropBehaviour lone = Cells(hexes).First(c => c.identity == 0 && c.hex.node.All(n => n == null || n.identity != 8)
+			DropBehaviour lone = Cells(hexes).First(c => c.identity == 0 && c.hex.node.All(n => n == null || n.identity != (int)DropBehaviour.Identity.Cyan)
 				&& !gear.hex.node.Contains(c) && c != gear);
 			DropCast[] matched, falled;
-			Assert.True(hexes.Launched(Shot(puzzle, lone, 8), out matched, out falled));
+			Assert.True(hexes.Launched(Shot(puzzle, lone, (int)DropBehaviour.Identity.Cyan), out matched, out falled));
 			Assert.Equal(60f, gear.hex.gearspin);
-			Assert.Equal(9, gear.hex.node[5].identity);
+			Assert.Equal((int)DropBehaviour.Identity.White, gear.hex.node[5].identity);
 		}
 	}
 
