@@ -62,7 +62,7 @@ public class PuzzleTests
 	// A shot of that colour at the empty cell's place.
 	static DropBehaviour Shot(GamePuzzle puzzle, DropBehaviour cell, int identity)
 	{
-		DropBehaviour shot = ((GameObject)Object.Instantiate(puzzle.drop)).GetComponent<DropBehaviour>();
+		DropBehaviour shot = Object.Instantiate(puzzle.drop).GetComponent<DropBehaviour>();
 		shot.SetIdentity(identity);
 		shot.transform.position = cell.transform.position;
 		return shot;
@@ -175,7 +175,7 @@ public class PuzzleTests
 		{
 			GamePuzzle puzzle = Play(3, 1);
 			// fired from the launcher as PuzzleLaunch fires it, 60 degrees to the left
-			DropBehaviour shot = ((GameObject)Object.Instantiate(puzzle.drop)).GetComponent<DropBehaviour>();
+			DropBehaviour shot = Object.Instantiate(puzzle.drop).GetComponent<DropBehaviour>();
 			shot.transform.position = puzzle.launcher.transform.position;
 			shot.SetIdentity(1);
 			shot.SetLaunch(60, shot.radius * 0.5f);
