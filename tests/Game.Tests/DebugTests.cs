@@ -8,7 +8,7 @@ using Xunit;
 // launcher's trace path on Line3.
 public class DebugTests
 {
-	// A caller's handler: "speed [rate <float>] [times <int>]" answers the values read, other lines nothing.
+	// A caller's handler: "speed [rate <float>] [times <int>] [mode <word>]" answers the values read, other lines nothing.
 	class SpeedPrompt : IDebugPrompt
 	{
 		public object Command(string command)
