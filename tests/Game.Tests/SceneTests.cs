@@ -111,13 +111,13 @@ public class SceneTests
 			UIController.Show();
 			GlobalInstance.currency.heart = 0;
 			// full in 3 slots and 10 s: four hearts are missing, the next comes in 10 s
-			GlobalInstance.currency.hearttime = UnixEpoch.nowSeconds + 3 * 1800 + 10;
+			GlobalInstance.currency.hearttime = UnixEpoch.nowSeconds + 3 * (int)ConstTime.HeartTime + 10;
 			EngineHost.Frames(2);
 			Assert.Equal(1, GlobalInstance.currency.heart);
 			Assert.Equal("00:10", time.text);
 			Assert.True(time.gameObject.activeSelf);
 
-			GlobalInstance.currency.hearttime = UnixEpoch.nowSeconds + 1800 + 600;
+			GlobalInstance.currency.hearttime = UnixEpoch.nowSeconds + (int)ConstTime.HeartTime + 600;
 			EngineHost.Frames(2);
 			Assert.Equal(3, GlobalInstance.currency.heart);
 			Assert.Equal("10:00", time.text);
