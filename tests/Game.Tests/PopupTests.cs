@@ -242,7 +242,7 @@ public class PopupTests
 				NetworkService.APICoinBuy(1);
 				PartsHost.Until(() => NetworkService.done);
 			}
-			Assert.True(GlobalInstance.currency.heart < 5);
+			Assert.True(GlobalInstance.currency.heart < (int)ConstValue.HeartMax);
 			InAppPurchase.Testing.Reset();
 			PurchaseService.Ready();
 			var heart = PartsHost.Popup<PopupItem>("m_PopupItemHeartBuy");
