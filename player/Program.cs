@@ -582,7 +582,7 @@ public static class Player
 		Type player = Type("AudioPlayer"), itemType = Type("AudioItem"), labels = Type("AudioLabel");
 		if (player != null && itemType != null && labels != null)
 		{
-			Component ap = audio.AddComponent(player);
+			Component audioPlayer = audio.AddComponent(player);
 			string[] names = Array.FindAll(Enum.GetNames(labels), n => (int)Enum.Parse(labels, n) >= 0);
 			Array items = Array.CreateInstance(itemType, names.Length);
 			foreach (string n in names)
@@ -597,7 +597,7 @@ public static class Player
 				SetMember(itemType, item, "source", source);
 				items.SetValue(item, (int)Enum.Parse(labels, n));
 			}
-			SetMember(player, ap, "m_Items", items);
+			SetMember(player, audioPlayer, "m_Items", items);
 		}
 		return control;
 	}
