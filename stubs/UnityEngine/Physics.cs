@@ -174,9 +174,9 @@ namespace UnityEngine
 			float inside = 0f;
 			for (int i = 0; i < 3; i++)
 			{
-				float out_ = Math.Abs(o[i]) - h[i];
-				if (out_ > 0f)
-					inside += out_ * out_;
+				float outside = Math.Abs(o[i]) - h[i];
+				if (outside > 0f)
+					inside += outside * outside;
 			}
 			bool within = Math.Abs(o[0]) < h[0] && Math.Abs(o[1]) < h[1] && Math.Abs(o[2]) < h[2];
 			if (r > 0f ? inside < r * r : within)
