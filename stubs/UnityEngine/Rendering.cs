@@ -126,13 +126,13 @@ namespace UnityEngine
 		}
 
 		// The getters hand out copies, as Unity's do.
-		public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = Arr(value); } }
-		public Vector2[] uv { get { return (Vector2[])m_UV.Clone(); } set { m_UV = Arr(value); } }
-		public Color[] colors { get { return (Color[])m_Colors.Clone(); } set { m_Colors = Arr(value); } }
-		public int[] triangles { get { return (int[])m_Triangles.Clone(); } set { m_Triangles = Arr(value); } }
+		public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = CopyOf(value); } }
+		public Vector2[] uv { get { return (Vector2[])m_UV.Clone(); } set { m_UV = CopyOf(value); } }
+		public Color[] colors { get { return (Color[])m_Colors.Clone(); } set { m_Colors = CopyOf(value); } }
+		public int[] triangles { get { return (int[])m_Triangles.Clone(); } set { m_Triangles = CopyOf(value); } }
 		public Bounds bounds { get; set; }
 
-		static T[] Arr<T>(T[] value) { return value != null ? (T[])value.Clone() : new T[0]; }
+		static T[] CopyOf<T>(T[] value) { return value != null ? (T[])value.Clone() : new T[0]; }
 
 		public void Clear()
 		{
