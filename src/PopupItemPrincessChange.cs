@@ -96,7 +96,7 @@ public class PopupItemPrincessChange : PopupItem
 	{
         Int32 count = m_Parameter.list;
 
-        // 5개 이상부터 스크롤 처리
+        // 5개 초과부터 스크롤 처리
         m_Scroll.control.verticalTo = 0f;
         // Unlike the other lists, this one starts scrolling above 5 rows and adds no margin.
         if (count > 5)
