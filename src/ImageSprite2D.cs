@@ -286,8 +286,8 @@ public class ImageSprite2D : HUDBehaviour
 		return GetMeshCount(m_MeshSprite, m_MeshType, m_MeshSpriteMode, m_MeshTilingMode, out a, out b);
 	}
 	/// <summary>
-	/// One-entry cache shared by the tiling and tight-sprite paths; the sprite key is overwritten
-	/// by each, so they invalidate each other.
+	/// One-entry cache shared by the tiling and tight-sprite paths; each overwrites the sprite key,
+	/// and a NaN width marks the tight path's entry, so they invalidate each other.
 	/// </summary>
 	private Sprite _sprite=null;
 	private int _spritetrianglesLength=0;
