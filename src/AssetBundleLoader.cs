@@ -386,8 +386,12 @@ public static class AssetBundleLoader
         string[] __assets = __value.GetAllAssetNames();
         for(int idx = 0; idx < __assets.Length; ++idx)
         {
-            // Entries are zeroed rather than removed, and lookups treat 0 as not found.
-            m_Assets[__assets[idx]] = 0;
+            // Only entries this bundle still owns are zeroed rather than removed, and lookups treat
+            // 0 as not found; a name a later bundle took over stays with that bundle.
+            if( m_Assets[__assets[idx]] == key )
+            {
+                m_Assets[__assets[idx]] = 0;
+            }
         }
 
         m_Bundles.Remove(key);

@@ -114,6 +114,7 @@ public class PopupItemRoomEvolve : PopupItem
 	{
 		m_Sozai1.root.SetActive (true);
 		m_Sozai1.icon.gameObject.SetActive (true);
+		m_Sozai1.icon.sprite = Utility.ItemImage (item);
 
 		m_Sozai1.have.value = have;
 		m_Sozai1.need.value = require;
@@ -131,6 +132,7 @@ public class PopupItemRoomEvolve : PopupItem
 	{
 		m_Sozai2.root.SetActive (true);
 		m_Sozai2.icon.gameObject.SetActive (true);
+		m_Sozai2.icon.sprite = Utility.ItemImage (item);
 
 		m_Sozai2.have.value = have;
 		m_Sozai2.need.value = require;
@@ -148,6 +150,7 @@ public class PopupItemRoomEvolve : PopupItem
 	{
 		m_Sozai3.root.SetActive (true);
 		m_Sozai3.icon.gameObject.SetActive (true);
+		m_Sozai3.icon.sprite = Utility.ItemImage (item);
 
 		m_Sozai3.have.value = have;
 		m_Sozai3.need.value = require;

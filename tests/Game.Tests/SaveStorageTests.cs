@@ -129,6 +129,21 @@ public class SaveStorageTests : IDisposable
 		Assert.Equal(new[] { 2 }, GlobalInstance.download.packageversion);
 	}
 
+	// Packages that stay bound side by side (the forms) may hold the same asset name: the later one owns it, and
+	// unbinding the earlier one leaves it found by name.
+	[Fact]
+	public void UnbindingAnEarlierPackageKeepsTheNameALaterOneHolds()
+	{
+		StorageService.FileWrite("p/p0100.pkg", StorageDocument.Cache, System.Text.Encoding.UTF8.GetBytes("stand-in package p0100\nForm/Body\n\tA\n"));
+		StorageService.FileWrite("p/p0101.pkg", StorageDocument.Cache, System.Text.Encoding.UTF8.GetBytes("stand-in package p0101\nForm/Body\n\tB\n"));
+		int older = AssetBundleLoader.Bind(new StorageHandle { path = "p/p0100.pkg", document = StorageDocument.Cache }, null);
+		int newer = AssetBundleLoader.Bind(new StorageHandle { path = "p/p0101.pkg", document = StorageDocument.Cache }, null);
+
+		AssetBundleLoader.Unbind(older);
+		Assert.Equal("B", AssetBundleLoader.Load<TextAsset>("Form/Body").text);
+		AssetBundleLoader.Unbind(newer);
+	}
+
 	[Fact]
 	public void CacheClearEmptiesNestedFoldersAndReportsTheEnd()
 	{
