@@ -386,8 +386,8 @@ public static class AssetBundleLoader
         string[] __assets = __value.GetAllAssetNames();
         for(int idx = 0; idx < __assets.Length; ++idx)
         {
-            // Only entries this bundle still owns are zeroed rather than removed, and lookups treat
-            // 0 as not found; a name a later bundle took over stays with that bundle.
+            // Entries are zeroed rather than removed, and lookups treat 0 as not found. A name that a
+            // later bundle took over stays with that bundle.
             if( m_Assets[__assets[idx]] == key )
             {
                 m_Assets[__assets[idx]] = 0;
